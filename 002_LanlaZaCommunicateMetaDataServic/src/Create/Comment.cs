@@ -1,0 +1,13 @@
+using System;
+
+namespace LanlaZa.Communicate.MetaDataService.Dto.Create
+{
+    public class Comment
+    {
+        public Guid Id { get; set; }
+
+        public string Importance { get; set; }
+
+        public string Text { get; set; }
+    }
+}

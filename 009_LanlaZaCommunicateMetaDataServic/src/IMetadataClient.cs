@@ -1,0 +1,61 @@
+namespace LanlaZa.Communicate.MetaDataService.Client;
+
+using System.Collections.Generic;
+using System.IO;
+using System.Threading;
+using System.Threading.Tasks;
+using LanlaZa.Communicate.MetaDataService.Client.Internal;
+using LanlaZa.Communicate.MetaDataService.Client.Internal.ClientInformation;
+using LanlaZa.Communicate.MetaDataService.Dto;
+using LanlaZa.Communicate.MetaDataService.Dto.Create;
+using LanlaZa.Communicate.RegionalServiceDiscoveryClient;
+
+/// <summary>
+/// Defines a way to access the resources exposed by the Communicate Metadata Web API.
+/// </summary>
+public interface IMetadataClient
+{
+    /// <summary>
+    /// Gets or creates a <see cref="IRegionalClient"/> in the specified region.
+    /// </summary>
+    /// <returns> A <see cref="IRegionalClient"/> that can be used to get and set data regarding the cases in the chosen region.</returns>
+    IRegionalClient GetRegionalClient(int regionId);
+
+    /// <summary>
+    /// Creates a new case using provided arguments.
+    /// </summary>
+    /// <param attachmentName="accessToken">The acccess token.</param>
+    /// <param attachmentName="companyCountryCode">The country code company</param>
+    /// <param attachmentName="treatmentGroupId">The treatment Group Id</param>
+    /// <param attachmentName="caseType">The case type</param>
+    /// <param attachmentName="model">The case model representing the type of the case.</param>
+    /// <param attachmentName="files">The files attached to the case.</param>
+    /// <returns>A task that represents the asynchronous operation.</returns>
+    Task<RegionalResult<CreatedCase>> CreateCaseAsync(
+        string accessToken,
+        string companyCountryCode,
+        Case model,
+        System.Guid treatmentGroupId,
+        string caseType,
+        List<KeyValuePair<Stream, string>> files,
+        CancellationToken cancellationToken = default);
+
+    /// <summary>
+    /// Creates a new case using provided arguments.
+    /// </summary>
+    /// <param attachmentName="accessToken">The acccess token.</param>
+    /// <param attachmentName="companyCountryCode">The country code company</param>
+    /// <param attachmentName="treatmentGroupId">The treatment Group Id</param>
+    /// <param attachmentName="caseType">The case type</param>
+    /// <param attachmentName="model">The case model representing the type of the case.</param>
+    /// <param attachmentName="attachments">The attached files.</param>
+    /// <returns>A task that represents the asynchronous operation.</returns>
+    Task<RegionalResult<CreatedCase>> CreateCaseAsync(
+        string accessToken,
+        string companyCountryCode,
+        Case model,
+        System.Guid treatmentGroupId,
+        string caseType,
+        CancellationToken cancellationToken = default,
+        params Attachment[] attachments);
+}

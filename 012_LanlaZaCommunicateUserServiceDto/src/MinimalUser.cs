@@ -1,0 +1,12 @@
+namespace LanlaZa.Communicate.UserService.Dto
+{
+	using System;
+
+	/// <summary>
+	/// Adds no members; it differs from User only by type.
+	/// </summary>
+	[Obsolete]
+	public class MinimalUser : User
+	{
+	}
+}

@@ -1,0 +1,11 @@
+namespace LanlaZa.Mobile.HttpHandling.Cases.Implementation
+{
+    /// <summary>
+    /// Selects how a case download runs.
+    /// </summary>
+    public enum DownloadType
+    {
+        Synchronize,
+        Refresh
+    }
+}
