@@ -1,0 +1,93 @@
+// Stand-in for Microsoft.Maui.Essentials' Microsoft.Maui.ApplicationModel (MainThread, AppInfo, VersionTracking,
+// Browser) off a device: the caller's thread plays the main thread, the version is the start assembly's, and a
+// browser opening is recorded for the start to follow.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Threading.Tasks;
+using Microsoft.Maui.Storage;
+
+namespace Microsoft.Maui.ApplicationModel
+{
+    public static class MainThread
+    {
+        public static void BeginInvokeOnMainThread(Action action) => action();
+
+        public static Task InvokeOnMainThreadAsync(Action action)
+        {
+            try
+            {
+                action();
+                return Task.CompletedTask;
+            }
+            catch (Exception e)
+            {
+                return Task.FromException(e);
+            }
+        }
+
+        public static Task InvokeOnMainThreadAsync(Func<Task> funcTask) => funcTask();
+    }
+
+    public static class AppInfo
+    {
+        private static Version AppVersion => (Assembly.GetEntryAssembly() ?? typeof(AppInfo).Assembly).GetName().Version;
+
+        public static string VersionString => AppVersion.ToString(3);
+
+        public static string BuildString => Math.Max(AppVersion.Revision, 0).ToString();
+    }
+
+    /// <summary>
+    /// The versions launched so far are kept in Preferences; this launch is recorded the first time it is asked.
+    /// </summary>
+    public static class VersionTracking
+    {
+        private const string VersionsKey = "VersionTracking.Versions";
+
+        private static readonly Lazy<string[]> _previousVersions = new Lazy<string[]>(() =>
+        {
+            string[] previous = Preferences.Get(VersionsKey, string.Empty)
+                .Split('|', StringSplitOptions.RemoveEmptyEntries);
+            if (!previous.Contains(AppInfo.VersionString))
+                Preferences.Set(VersionsKey, string.Join("|", previous.Append(AppInfo.VersionString)));
+            return previous;
+        });
+
+        public static bool IsFirstLaunchEver => _previousVersions.Value.Length == 0;
+
+        public static bool IsFirstLaunchForCurrentVersion => !_previousVersions.Value.Contains(AppInfo.VersionString);
+    }
+
+    public enum BrowserLaunchMode
+    {
+        SystemPreferred,
+        External
+    }
+
+    /// <summary>
+    /// Opening a page records its address; the start follows it (Opened, OpenedAddresses).
+    /// </summary>
+    public static class Browser
+    {
+        private static readonly List<Uri> _opened = new List<Uri>();
+
+        public static event EventHandler<Uri> Opened;
+
+        public static IReadOnlyList<Uri> OpenedAddresses
+        {
+            get { lock (_opened) return _opened.ToList(); }
+        }
+
+        public static Task<bool> OpenAsync(string uri) => OpenAsync(new Uri(uri), BrowserLaunchMode.SystemPreferred);
+
+        public static Task<bool> OpenAsync(Uri uri, BrowserLaunchMode launchMode)
+        {
+            lock (_opened)
+                _opened.Add(uri);
+            Opened?.Invoke(null, uri);
+            return Task.FromResult(true);
+        }
+    }
+}
