@@ -1,0 +1,9 @@
+namespace LanlaZa.Identity.Data.Dto
+{
+    /// <summary>
+    /// A user employed by a company.
+    /// </summary>
+    public class Employee
+    {
+    }
+}

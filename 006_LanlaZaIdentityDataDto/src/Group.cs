@@ -1,0 +1,9 @@
+namespace LanlaZa.Identity.Data.Dto
+{
+    /// <summary>
+    /// A group of employees within a company.
+    /// </summary>
+    public class Group
+    {
+    }
+}
