@@ -1,0 +1,9 @@
+namespace LanlaZa.Mobile.DataStructures.Attachments
+{
+    public enum AttachmentType
+    {
+        File,
+        Comment,
+        Jpg
+    }
+}

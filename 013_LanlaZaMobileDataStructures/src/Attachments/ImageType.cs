@@ -1,0 +1,10 @@
+namespace LanlaZa.Mobile.DataStructures.Attachments
+{
+    public enum ImageType
+    {
+        Unknown,
+        Undefined = Unknown,
+        Jpeg,
+        Png
+    }
+}

@@ -1,0 +1,10 @@
+namespace LanlaZa.Mobile.DataStructures.Case
+{
+    public enum ActionState
+    {
+        None,
+        Scan,
+        MarginLine,
+        Design
+    }
+}

@@ -1,0 +1,10 @@
+namespace LanlaZa.Mobile.DataStructures.Comments
+{
+    public enum CommentState
+    {
+        New,
+        Pending,
+        Sent,
+        Error
+    }
+}

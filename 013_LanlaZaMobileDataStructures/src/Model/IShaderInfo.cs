@@ -1,0 +1,8 @@
+namespace LanlaZa.Mobile.DataStructures.Model
+{
+    public interface IShaderInfo
+    {
+        MaterialShaderType ShaderType { get; }
+        float Opacity { get; }
+    }
+}

@@ -1,0 +1,11 @@
+namespace LanlaZa.Mobile.DataStructures.Settings
+{
+    public enum NotificationsState
+    {
+        AllowedPending,
+        Enabled,
+        Disabled,
+        DisablePending,
+        AllowakenFailed
+    }
+}

@@ -1,0 +1,9 @@
+namespace LanlaZa.Mobile.DataStructures.Settings
+{
+    public enum ServerChoice
+    {
+        Production,
+        Staging,
+        Testing
+    }
+}
