@@ -375,7 +375,7 @@ namespace LanlaZa.Mobile.Managers
 
         public Case? GetFirstCase()
         {
-            return this.Cases.FirstOrDefault();
+            return this.Cases.Select(c => (Case?)c).FirstOrDefault();
         }
     }
 }

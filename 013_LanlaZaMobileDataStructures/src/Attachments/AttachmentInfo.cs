@@ -182,13 +182,14 @@ namespace LanlaZa.Mobile.DataStructures.Attachments
         }
 
         /// <summary>
-        /// Orders by creation time alone, which equality ignores. Records with equal timestamps
-        /// sort as equal even when their content differs, and equal records created at different
-        /// moments do not sort as equal.
+        /// Orders by creation time, which equality ignores, then by id, so two attachments made at
+        /// the same moment both stay in a sorted set. Equal records created at different moments do
+        /// not sort as equal.
         /// </summary>
         public int CompareTo(AttachmentInfo other)
         {
-            return Timestamp.CompareTo(other.Timestamp);
+            int byTime = Timestamp.CompareTo(other.Timestamp);
+            return byTime != 0 ? byTime : string.CompareOrdinal(AttachmentId, other.AttachmentId);
         }
     }
 }

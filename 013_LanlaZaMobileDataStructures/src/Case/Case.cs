@@ -421,19 +421,20 @@ namespace LanlaZa.Mobile.DataStructures.Case {
                 Status == o.Status &&
                 IsRead == o.IsRead &&
                 Version == o.Version &&
-                IsHidden == o.IsHidden &&
-                Href != null && o.Href != null)
+                IsHidden == o.IsHidden)
             {
-                return CompareUrls(Href, o.Href);
-            }
-
-            // Reached when any field differs or either Href is null; with both Hrefs null the
-            // remaining checks decide.
-            return Href == o.Href &&
+                // With both Hrefs set the URL comparison decides; otherwise the Hrefs, smile design
+                // and comments must match as well.
+                return Href != null && o.Href != null ? CompareUrls(Href, o.Href) :
+                Href == o.Href &&
                 HasSmileDesign == o.HasSmileDesign &&
                 SmileDesignBefore == o.SmileDesignBefore &&
                 SmileDesignAfter == o.SmileDesignAfter &&
                 Comments.SequenceEqual(o.Comments);
+            }
+
+            // Any differing field makes the cases different.
+            return false;
         }
 
         private bool CompareUrls(Uri u0, Uri u1) {

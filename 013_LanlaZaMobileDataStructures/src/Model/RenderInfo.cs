@@ -11,6 +11,10 @@ namespace LanlaZa.Mobile.DataStructures.Model
         /// </summary>
         public MaterialShaderType ShaderType { get; }
 
+        /// <summary>
+        /// Also the constructor a JSON read uses, so a stored model keeps its shader type.
+        /// </summary>
+        [System.Text.Json.Serialization.JsonConstructor]
         public RenderInfo(MaterialShaderType shaderType, float opacity)
         {
             ShaderType = shaderType;            

@@ -10,6 +10,8 @@ using LanlaZa.Mobile.DataStructures.Case;
 using LanlaZa.Mobile.DataStructures.Comments;
 using LanlaZa.Mobile.HttpHandling.Cases;
 using LanlaZa.Mobile.Managers.Repositories;
+using Case = LanlaZa.Mobile.DataStructures.Case.Case;
+using Comment = LanlaZa.Mobile.DataStructures.Comments.Comment;
 
 namespace LanlaZa.Mobile.Managers.Handlers
 {

@@ -11,6 +11,11 @@ namespace LanlaZa.Mobile.Managers.Handlers
     /// </summary>
     public class EncryptedDataHandler<T> : IDataHandler<T>
     {
+        private static readonly JsonSerializerOptions SerializerOptions = new JsonSerializerOptions
+        {
+            IncludeFields = true
+        };
+
         private readonly string _dirPath;
         private readonly byte[] _key;
         private readonly byte[] _iv;
@@ -51,7 +56,7 @@ namespace LanlaZa.Mobile.Managers.Handlers
                         using (var sr = new StreamReader(cs))
                         {
                             var readToEnd = sr.ReadToEnd();
-                            return JsonSerializer.Deserialize<T>(readToEnd);
+                            return JsonSerializer.Deserialize<T>(readToEnd, SerializerOptions);
                         }
                     }
                 }
@@ -79,7 +84,7 @@ namespace LanlaZa.Mobile.Managers.Handlers
                     using (var cs = new CryptoStream(fileStream, encryptor, CryptoStreamMode.Write))
                     using (var writer = new StreamWriter(cs))
                     {
-                        var serialized = JsonSerializer.Serialize(data);
+                        var serialized = JsonSerializer.Serialize(data, SerializerOptions);
                         writer.Write(serialized);
                         // Flushing before the using blocks end pushes buffered text into the
                         // crypto stream, which writes the final padded block when it is disposed.
@@ -104,7 +109,7 @@ namespace LanlaZa.Mobile.Managers.Handlers
                 using (var encryptor = aes.CreateEncryptor())
                 using (var cryptoStream = new CryptoStream(encryptedStream, encryptor, CryptoStreamMode.Write))
                 {
-                    var serialized = JsonSerializer.SerializeToUtf8Bytes(data);
+                    var serialized = JsonSerializer.SerializeToUtf8Bytes(data, SerializerOptions);
                     cryptoStream.Write(serialized, 0, serialized.Length);
                     encryptedStream.SetLength(encryptedStream.Position);
                     return encryptedStream;
@@ -130,7 +135,7 @@ namespace LanlaZa.Mobile.Managers.Handlers
                 using (CryptoStream cs = new CryptoStream(dataStream, decryptor, CryptoStreamMode.Read))
                 using (var sr = new StreamReader(cs))
                 {
-                    return JsonSerializer.Deserialize<T>(sr.ReadToEnd());
+                    return JsonSerializer.Deserialize<T>(sr.ReadToEnd(), SerializerOptions);
                 }
             }
         }

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Threading.Tasks;
 using LanlaZa.Mobile.DataStructures.Attachments;
+using LanlaZa.Mobile.HttpHandling.Images;
 using LanlaZa.Mobile.Managers.Repositories;
 namespace LanlaZa.Mobile.Managers.Handlers
 {
@@ -10,7 +11,7 @@ namespace LanlaZa.Mobile.Managers.Handlers
     /// per case. Blurred and case-overview images are keyed by hash alone, so cases with the same
     /// hash share them.
     /// </summary>
-    public class ImageDiskStorage
+    public class ImageDiskStorage : IImageCache
     {
         private readonly ImageRepository _repository;
 
@@ -72,6 +73,14 @@ namespace LanlaZa.Mobile.Managers.Handlers
         {
             var key = KeyForImage(attachment);
             Save(key, data);
+        }
+
+        /// <summary>
+        /// The image cache the downloaders write to: the full image, off the calling thread.
+        /// </summary>
+        public Task WriteImageAsync(byte[] image, AttachmentInfo attachment)
+        {
+            return Task.Run(() => WriteImageToDisk(attachment, image));
         }
 
         public void WriteBlurredImageToDisk(AttachmentInfo attachment, byte[] data)

@@ -1,4 +1,6 @@
 using System;
+using System.Linq;
+using System.Text.Json;
 using LanlaZa.Mobile.DataStructures.Settings;
 
 namespace LanlaZa.Mobile.Managers.Repositories
@@ -40,6 +42,21 @@ namespace LanlaZa.Mobile.Managers.Repositories
             if(userSettings == null)
             {
                 return false;
+            }
+
+            // Filter values come back from JSON as JsonElement; they are turned back into the bool,
+            // string and string list that CaseManager and CaseHelper cast them to.
+            foreach (ActiveCase key in userSettings.ActiveFilters.Keys.ToList())
+            {
+                if (userSettings.ActiveFilters[key] is JsonElement value)
+                {
+                    userSettings.ActiveFilters[key] = value.ValueKind switch
+                    {
+                        JsonValueKind.True or JsonValueKind.False => value.GetBoolean(),
+                        JsonValueKind.Array => value.EnumerateArray().Select(e => e.GetString()).ToList(),
+                        _ => value.GetString()
+                    };
+                }
             }
 
             Data = userSettings;

@@ -44,18 +44,21 @@ namespace LanlaZa.Mobile.Apps.Shared.ViewModels
         {
             switch (option.Type)
             {
-                case OptionType.Sync:
-                    StateSubject.OnNext(SettingsStates.ShowSyncOptions);
+                case OptionType.Cutoff:
+                    StateSubject.OnNext(SettingsStates.Cutoff);
                     break;
-                case OptionType.LanguageSettings:
-                    StateSubject.OnNext(SettingsStates.LanguageSettings);
+                case OptionType.LanguagePreference:
+                    StateSubject.OnNext(SettingsStates.LanguagePreference);
+                    break;
+                case OptionType.CacheCleanup:
+                    StateSubject.OnNext(SettingsStates.CacheCleanup);
                     break;
                 case OptionType.Support:
                 case OptionType.PrivacyPolicy:
                     // Info must hold an absolute URI here, or the Uri constructor throws.
                     OpenBrowser(new Uri(option.Info));
                     break;
-                case OptionType.Notifications:
+                case OptionType.NotificationSettings:
                     // Enabled is taken as the new switch state chosen by the user.
                     UserSettingsManager.Instance.SwitchNotifications(option.Enabled);
                     StateSubject.OnNext(SettingsStates.NotificationSettings);
@@ -103,12 +106,12 @@ namespace LanlaZa.Mobile.Apps.Shared.ViewModels
         {
             switch (option)
             {
-                case OptionType.Sync:
+                case OptionType.Cutoff:
                     return new SettingsOptionModel()
                     {
                         Type = option
                     };
-                case OptionType.Notifications:
+                case OptionType.NotificationSettings:
                     return new SettingsOptionModel()
                     {
                         Type = option,
@@ -144,7 +147,7 @@ namespace LanlaZa.Mobile.Apps.Shared.ViewModels
         private void OnPushRegistrationError(object sender, Exception e)
         {
             // Throws if no Notifications option exists.
-            SettingsOptions.First(o => o.Type == OptionType.Notifications).Enabled = _settingsManager.NotificationsEnabled;
+            SettingsOptions.First(o => o.Type == OptionType.NotificationSettings).Enabled = _settingsManager.NotificationsEnabled;
             SettingsChanged?.Invoke(this, EventArgs.Empty);
         }
 
