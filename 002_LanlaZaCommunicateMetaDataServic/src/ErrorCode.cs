@@ -45,6 +45,27 @@ namespace LanlaZa.Communicate.MetaDataService.Dto
         /// <summary>
         /// Pinned at 1000 so it stays fixed as codes are added.
         /// </summary>
-        Unknown = 1000
+        Unknown = 1000,
+
+        /// <summary>
+        /// The older names of the same codes, as the metadata client still uses them.
+        /// </summary>
+        CaseAuthorizationFailed = CaseAuthorization,
+        CaseOutOfOrderCommand = UpdateOutOfOrder,
+        AuthenticationFailed = Authentication,
+        DcmAuthorizationFailed = DcmAuthorization,
+        AttachmentAuthorizationFailed = AttachmentAuthorization,
+        StlAuthorizationFailed = StlAuthorization,
+        DongleblockedExceptionErrorcode = DongleIsBlocked,
+        InputValidationFailed = Validation,
+        ClientValidationFailed = ClientAuthorization,
+        ValidationFailed = Authorization,
+        AttachmentDownloadFailed = AttachmentDownload,
+        AttachmentUploadFailed = AttachmentUpload,
+        AttachmentDeleteFailed = AttachmentDelete,
+        CompanyNotFoundException = CompanyNotFound,
+        UserNotFoundException = UserNotFound,
+        DcmFileFormatInvalid = DcmFileFormat,
+        StateNotSupported = UnsupportedState
     }
 }

@@ -9,6 +9,8 @@ using LanlaZa.Communicate.MetaDataService.Client.Internal.ClientInformation;
 using LanlaZa.Communicate.MetaDataService.Dto;
 using LanlaZa.Communicate.MetaDataService.Dto.Create;
 using LanlaZa.Communicate.RegionalServiceDiscoveryClient;
+using Case = LanlaZa.Communicate.MetaDataService.Dto.Create.Case;
+using Attachment = LanlaZa.Communicate.MetaDataService.Dto.Create.Attachment;
 
 /// <summary>
 /// Defines a way to access the resources exposed by the Communicate Metadata Web API.

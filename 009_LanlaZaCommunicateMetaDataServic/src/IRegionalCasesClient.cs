@@ -7,7 +7,8 @@ using System.Threading;
 using System.Threading.Tasks;
 using LanlaZa.Communicate.MetaDataService.Dto;
 using LanlaZa.Communicate.MetaDataService.Dto.Create;
-using LanlaZa.Communicate.MetaDataService.Dto.Update;
+using Case = LanlaZa.Communicate.MetaDataService.Dto.Case;
+using Attachment = LanlaZa.Communicate.MetaDataService.Dto.Create.Attachment;
 
 /// <summary>
 /// All case operations for one region; every call carries its own access token for authorization

@@ -32,12 +32,12 @@ namespace LanlaZa.Communicate.MetaDataService.Dto.Events
         public Guid NotificationReceiverId { get; set; }
 
         /// <summary>
-        /// Reads UpdateAuthor.TreatmentGroupId, not a user Id, and throws if UpdateAuthor is null.
+        /// Reads UpdateAuthor.UserId, and throws if UpdateAuthor is null.
         /// The empty setter lets deserialization pass over the value without error.
         /// </summary>
         public Guid CaseUpdatedByUserId
         {
-            get { return UpdateAuthor.TreatmentGroupId; }
+            get { return UpdateAuthor.UserId; }
             set { }
         }
 

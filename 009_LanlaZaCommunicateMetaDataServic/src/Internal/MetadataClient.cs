@@ -6,6 +6,8 @@ using System.Threading.Tasks;
 using LanlaZa.Communicate.MetaDataService.Dto;
 using LanlaZa.Communicate.MetaDataService.Dto.Create;
 using LanlaZa.Communicate.RegionalServiceDiscoveryClient.RegionResolution;
+using Case = LanlaZa.Communicate.MetaDataService.Dto.Create.Case;
+using Attachment = LanlaZa.Communicate.MetaDataService.Dto.Create.Attachment;
 
 namespace LanlaZa.Communicate.MetaDataService.Client.Internal
 {

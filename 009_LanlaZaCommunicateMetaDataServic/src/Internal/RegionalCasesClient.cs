@@ -12,7 +12,6 @@ using LanlaZa.Communicate.MetaDataService.Client.Exceptions;
 using LanlaZa.Communicate.MetaDataService.Client.Internal.ClientInformation;
 using LanlaZa.Communicate.MetaDataService.Dto;
 using LanlaZa.Communicate.MetaDataService.Dto.Create;
-using LanlaZa.Communicate.MetaDataService.Dto.Internal;
 using Attachment = LanlaZa.Communicate.MetaDataService.Dto.Create.Attachment;
 
 namespace LanlaZa.Communicate.MetaDataService.Client.Internal
