@@ -159,12 +159,18 @@ namespace LanlaZa.Mobile.DcmHandler.Encryption
             switch (instruction)
             {
                 case InstructionType.Restart32:
-                case InstructionType.Restart16:
                     vertexId0 = instructionStreamBinaryReader.ReadInt32();
                     vertexId1 = instructionStreamBinaryReader.ReadInt32();
                     vertexId2 = instructionStreamBinaryReader.ReadInt32();
                     break;
+                case InstructionType.Restart16:
+                    vertexId0 = instructionStreamBinaryReader.ReadUInt16();
+                    vertexId1 = instructionStreamBinaryReader.ReadUInt16();
+                    vertexId2 = instructionStreamBinaryReader.ReadUInt16();
+                    break;
                 case InstructionType.Absolute16:
+                    vertexId0 = instructionStreamBinaryReader.ReadUInt16();
+                    break;
                 case InstructionType.Absolute32:
                     vertexId0 = instructionStreamBinaryReader.ReadInt32();
                     break;
@@ -177,12 +183,18 @@ namespace LanlaZa.Mobile.DcmHandler.Encryption
             switch (instruction)
             {
                 case InstructionType.Restart32:
-                case InstructionType.Restart16:
                     instructionStreamBinaryWriter.Write(vertexId0);
                     instructionStreamBinaryWriter.Write(vertexId1);
                     instructionStreamBinaryWriter.Write(vertexId2);
                     break;
+                case InstructionType.Restart16:
+                    instructionStreamBinaryWriter.Write((ushort)vertexId0);
+                    instructionStreamBinaryWriter.Write((ushort)vertexId1);
+                    instructionStreamBinaryWriter.Write((ushort)vertexId2);
+                    break;
                 case InstructionType.Absolute16:
+                    instructionStreamBinaryWriter.Write((ushort)vertexId0);
+                    break;
                 case InstructionType.Absolute32:
                     instructionStreamBinaryWriter.Write(vertexId0);
                     break;
