@@ -1,6 +1,6 @@
 using System.Net.Http;
 using LanlaZa.Communicate.RegionalServiceDiscoveryClient.Internal;
-using LanlaZa.Communicate.RegionalServiceDiscoveryClient.Internal.ActiveRegionsClient;
+using LanlaZa.Communicate.ActiveRegions.Client;
 using LanlaZa.Communicate.RegionalServiceDiscoveryClient.Internal.ClientInformation;
 
 namespace LanlaZa.Communicate.RegionalServiceDiscoveryClient

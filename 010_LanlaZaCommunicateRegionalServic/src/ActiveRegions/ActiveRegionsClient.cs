@@ -1,14 +1,18 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
+using System.Net.Http;
 using System.Threading.Tasks;
+using LanlaZa.Communicate.RegionalServiceDiscoveryClient;
+using LanlaZa.Communicate.RegionalServiceDiscoveryClient.Internal;
+using LanlaZa.Communicate.RegionalServiceDiscoveryClient.Internal.ClientInformation;
 
-namespace LanlaZa.Communicate.RegionalServiceDiscoveryClient.Internal.ActiveRegionsClient
+namespace LanlaZa.Communicate.ActiveRegions.Client
 {
     /// <summary>
     /// Thin wrapper over the active regions endpoints, with one GET per call.
     /// </summary>
-    internal class ActiveRegionsClient : IActiveRegionsClient
+    public class ActiveRegionsClient : IActiveRegionsClient
     {
         private readonly ApiRequestHelper _apiRequestHelper;
         private readonly string _activeRegionsServiceEndpoint;
@@ -17,6 +21,19 @@ namespace LanlaZa.Communicate.RegionalServiceDiscoveryClient.Internal.ActiveRegi
         {
             _apiRequestHelper = apiRequestHelper;
             _activeRegionsServiceEndpoint = activeRegionsServiceEndpoint;
+        }
+
+        public ActiveRegionsClient(HttpClient httpClient, string activeRegionsServiceEndpoint, ClientSoftwareInformation clientSoftwareInformation)
+            : this(new ApiRequestHelper(httpClient, new HeaderUtility(clientSoftwareInformation)), activeRegionsServiceEndpoint)
+        {
+        }
+
+        /// <summary>
+        /// The caller's own active regions, as a patient identified by the bearer token.
+        /// </summary>
+        public Task<IEnumerable<int>> GetMyActiveRegions(string identityToken, CancellationToken cancellationToken = default)
+        {
+            return GetPatientActiveRegions(identityToken, cancellationToken);
         }
 
         public async Task<IEnumerable<int>> GetPatientActiveRegions(string identityToken, CancellationToken cancellationToken)
