@@ -31,16 +31,17 @@ namespace LanlaZa.Mobile.Managers
             string connectionServiceEndPoint = settings.ConnectionServiceEndPoint;
             HttpClient httpClient = HttpClientFactory.CreateDefaultHttpClient(ClientTimeOut);
 
-            // The identity client needs the data service's discovery document first, so it is made
-            // on first use; the other two are made then as well, over the same HttpClient.
+            // The identity and connection clients need their service's discovery document first, so
+            // each is made on first use; all three share one HttpClient.
             return new UserHandler(
                 new UserDataClient(getUserToken, ClientTimeOut, () => settings.UserApiEndPoint),
                 new LazyDataClient<IIdentityDataClient>(async () =>
                     new IdentityDataClient(await httpClient.GetDiscoveryDocumentAsync(dataServiceEndPoint), httpClient)),
                 new LazyDataClient<ITreatmentGroupsClient>(() =>
                     Task.FromResult<ITreatmentGroupsClient>(new TreatmentGroupsClient(treatmentGroupServiceEndPoint, httpClient))),
-                new LazyDataClient<IConnectionServiceClient>(() =>
-                    Task.FromResult<IConnectionServiceClient>(new ConnectionServiceClient(connectionServiceEndPoint, httpClient))),
+                new LazyDataClient<IConnectionServiceClient>(async () =>
+                    new ConnectionServiceClient(await httpClient.GetDiscoveryDocumentAsync(
+                        new Communicate.Connections.Client.DiscoveryDocumentRequest(connectionServiceEndPoint)), httpClient)),
                 getUserToken);
         }
 

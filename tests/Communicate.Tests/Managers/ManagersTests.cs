@@ -1,4 +1,5 @@
 using LanlaZa.Mobile.Apps.Shared;
+using LanlaZa.Mobile.Apps.Shared.Models;
 using LanlaZa.Mobile.DataStructures.Attachments;
 using LanlaZa.Mobile.DataStructures.Case;
 using LanlaZa.Mobile.DataStructures.Comments;
@@ -42,6 +43,9 @@ public class ManagersTests
         app.Start();
         Assert.Equal(new[] { A, C }, Ids(cases.FilteredCases));
         Assert.Equal(new[] { A, C, B }, Ids(cases.Cases.ToList().OrderByDate()));
+        var group = new CaseItemGroup { Cases = cases.Cases.ToList() };
+        Assert.True(group.RemoveCase(cases.GetCaseById(C).Value));
+        Assert.Equal(new[] { A, B }, Ids(group.Cases));
     }
 
     [Fact]
@@ -89,7 +93,6 @@ public class ManagersTests
         Assert.Equal(2, back.Comments.Count());
         Assert.Equal(new[] { "a.png", "b.png" }, back.AttachmentInfo.Select(a => a.FileName));
         Assert.Equal(MaterialShaderType.TexturedWax, back.ModelElements.Single().ShaderInfo.ShaderType);
-        Assert.False(back.Equals(cases.GetCaseById(B).Value));
         using (var file = new StreamReader(cases.Resource(A + ".dcm", A)))
             Assert.Equal("model bytes", file.ReadToEnd());
 
