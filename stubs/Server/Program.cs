@@ -8,6 +8,7 @@
 // Every service sits under the one address, so the app's endpoint settings all take it: identity and
 // data service at the address, metadata discovery, case origin and active regions at address + "/api",
 // the demo proxy at address + "/showcase/token". The regional services are at address + "/regional/{id}".
+using System.Security.Claims;
 using Microsoft.AspNetCore.Hosting.Server;
 using Microsoft.AspNetCore.Hosting.Server.Features;
 using Newtonsoft.Json;
@@ -51,18 +52,18 @@ public static class Program
     /// <summary>The address the caller reached this server under; the links it hands out start with it.</summary>
     public static string BaseAddress(HttpRequest request) => $"{request.Scheme}://{request.Host}{request.PathBase}";
 
-    /// <summary>The signed-in user named by a valid bearer token, or null.</summary>
-    public static Guid? Caller(HttpContext context)
+    /// <summary>The claims of a valid bearer token, or null.</summary>
+    public static ClaimsPrincipal Claims(HttpContext context)
     {
         var header = context.Request.Headers.Authorization.ToString();
-        if (!header.StartsWith("Bearer ", StringComparison.OrdinalIgnoreCase))
-        {
-            return null;
-        }
-
-        var principal = context.RequestServices.GetRequiredService<Tokens>().Validate(header.Substring(7).Trim());
-        return Guid.TryParse(principal?.FindFirst("sub")?.Value, out var id) ? id : null;
+        return header.StartsWith("Bearer ", StringComparison.OrdinalIgnoreCase)
+            ? context.RequestServices.GetRequiredService<Tokens>().Validate(header.Substring(7).Trim())
+            : null;
     }
+
+    /// <summary>The signed-in user named by a valid bearer token, or null.</summary>
+    public static Guid? Caller(HttpContext context) =>
+        Guid.TryParse(Claims(context)?.FindFirst("sub")?.Value, out var id) ? id : null;
 
     /// <summary>Newtonsoft.Json with default settings, as the metadata, discovery and token clients read it.</summary>
     public static IResult Json(object value, int statusCode = 200) =>

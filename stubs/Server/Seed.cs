@@ -42,6 +42,13 @@ public class SeedCompany
     public List<string> Roles { get; set; } = new();
     /// <summary>Base64 image bytes, or null for no logo.</summary>
     public string Logo { get; set; }
+    public List<SeedAgreement> Agreements { get; set; } = new();
+}
+
+public class SeedAgreement
+{
+    public string Name { get; set; }
+    public bool Accepted { get; set; }
 }
 
 public class SeedTreatmentGroup

@@ -1,6 +1,6 @@
 // Stands in for the storage of the vendor's cloud services: everything the server stand-in answers
 // from, loaded from the seed and kept in memory with what the app sends (comments, approvals, new
-// cases, consents, push subscriptions).
+// cases, push subscriptions).
 using LanlaZa.Communicate.MetaDataService.Dto;
 using Newtonsoft.Json;
 
@@ -29,8 +29,6 @@ public class Store
     public Seed Seed { get; }
     public Dictionary<Guid, StoredCase> Cases { get; } = new();
     public Dictionary<Guid, byte[]> Files { get; } = new();
-    /// <summary>Accepted agreements by company id.</summary>
-    public Dictionary<Guid, HashSet<string>> Consents { get; } = new();
     /// <summary>Push subscriptions by user id, with the device token they are paired to (null when unpaired).</summary>
     public Dictionary<Guid, string> Subscriptions { get; } = new();
 
