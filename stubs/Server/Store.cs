@@ -1,6 +1,7 @@
 // Stands in for the storage of the vendor's cloud services: everything the server stand-in answers
 // from, loaded from the seed and kept in memory with what the app sends (comments, approvals, new
 // cases, push subscriptions).
+using System.Security.Cryptography;
 using LanlaZa.Communicate.MetaDataService.Dto;
 using Newtonsoft.Json;
 
@@ -54,6 +55,18 @@ public class Store
     {
         Normalize(@case);
         @case.Version = Math.Max(@case.Version, 1);
+        // A file the seed gives without a hash gets the SHA1 of its bytes.
+        string HashOf(Guid id, string given) => given ?? (Files.TryGetValue(id, out var bytes) ? Convert.ToHexString(SHA1.HashData(bytes)) : null);
+        foreach (var attachment in @case.Attachments.Concat(@case.Comments.SelectMany(c => c.Attachments)))
+        {
+            attachment.Hash = HashOf(attachment.Id, attachment.Hash);
+        }
+
+        foreach (var model in @case.Scans.Concat<Model>(@case.Designs))
+        {
+            model.Hash = HashOf(model.Id, model.Hash);
+        }
+
         var stored = new StoredCase { Case = @case };
         foreach (var comment in @case.Comments)
         {
