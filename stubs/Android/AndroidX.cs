@@ -1,0 +1,700 @@
+// Stand-in for the AndroidX libraries the app names: RecyclerView (a holder is made and bound per item when the adapter
+// is set or notified), AppCompat/CardView/ConstraintLayout/DrawerLayout/SwipeRefreshLayout/ViewPager widgets, and the
+// Core/Preference/Transitions helpers.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Android.Content;
+using Android.Content.PM;
+using Android.Content.Res;
+using Android.Graphics;
+using Android.Graphics.Drawables;
+using Android.Runtime;
+using Android.Util;
+using Android.Views;
+using Android.Widget;
+
+namespace AndroidX.RecyclerView.Widget
+{
+    public class RecyclerView : ViewGroup
+    {
+        public const int NoPosition = -1;
+        public const int ScrollStateIdle = 0;
+        public const int ScrollStateDragging = 1;
+        public const int ScrollStateSettling = 2;
+        public const int Horizontal = 0;
+        public const int Vertical = 1;
+
+        private Adapter _adapter;
+        private LayoutManager _layout;
+        private List<ViewHolder> _holders = new List<ViewHolder>();
+        private readonly List<ItemDecoration> _decorations = new List<ItemDecoration>();
+        private readonly List<OnScrollListener> _scrollListeners = new List<OnScrollListener>();
+
+        public RecyclerView(Context context) : base(context) { }
+        public RecyclerView(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        public RecyclerView(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle) { }
+        protected RecyclerView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+
+        public int ScrollState { get; private set; }
+        public bool HasFixedSize { get; private set; }
+        public ItemAnimator Animator { get; private set; }
+        public IReadOnlyList<ItemDecoration> ItemDecorations => _decorations;
+        public int ItemDecorationCount => _decorations.Count;
+
+        public Adapter GetAdapter() => _adapter;
+
+        public virtual void SetAdapter(Adapter adapter)
+        {
+            _adapter?.Detach(this);
+            _adapter = adapter;
+            _adapter?.Attach(this);
+            Rebind();
+        }
+
+        public LayoutManager GetLayoutManager() => _layout;
+
+        public void SetLayoutManager(LayoutManager layout)
+        {
+            _layout = layout;
+            if (_layout != null) _layout.RecyclerView = this;
+            Rebind();
+        }
+
+        public void SetItemAnimator(ItemAnimator animator) => Animator = animator;
+        public void SetHasFixedSize(bool hasFixedSize) => HasFixedSize = hasFixedSize;
+        public void AddItemDecoration(ItemDecoration decor) => _decorations.Add(decor);
+        public void RemoveItemDecoration(ItemDecoration decor) => _decorations.Remove(decor);
+        public void AddOnScrollListener(OnScrollListener listener) => _scrollListeners.Add(listener);
+        public void RemoveOnScrollListener(OnScrollListener listener) => _scrollListeners.Remove(listener);
+        public void ClearOnScrollListeners() => _scrollListeners.Clear();
+
+        public void ScrollToPosition(int position)
+        {
+            if (_layout != null) _layout.FirstPosition = Math.Max(0, Math.Min(position, (_adapter?.ItemCount ?? 1) - 1));
+            foreach (var l in _scrollListeners.ToList()) l.OnScrolled(this, 0, 0);
+        }
+
+        public void SmoothScrollToPosition(int position)
+        {
+            SetScrollState(ScrollStateSettling);
+            ScrollToPosition(position);
+            SetScrollState(ScrollStateIdle);
+        }
+
+        public void SmoothScrollBy(int dx, int dy) => ScrollBy(dx, dy);
+
+        private void SetScrollState(int state)
+        {
+            ScrollState = state;
+            foreach (var l in _scrollListeners.ToList()) l.OnScrollStateChanged(this, state);
+        }
+
+        public ViewHolder GetChildViewHolder(View child) => _holders.FirstOrDefault(h => h.ItemView == child);
+        public int GetChildAdapterPosition(View child) => GetChildViewHolder(child)?.AdapterPosition ?? NoPosition;
+        public int GetChildLayoutPosition(View child) => GetChildAdapterPosition(child);
+        public ViewHolder FindViewHolderForAdapterPosition(int position) => _holders.FirstOrDefault(h => h.AdapterPosition == position);
+        public ViewHolder FindViewHolderForLayoutPosition(int position) => FindViewHolderForAdapterPosition(position);
+        public View FindChildViewUnder(float x, float y) => null;
+
+        /// <summary>The holders now bound, in adapter order.</summary>
+        public IReadOnlyList<ViewHolder> BoundHolders => _holders;
+
+        /// <summary>Binds a holder per item: holders of the same view type are reused, others created.</summary>
+        internal void Rebind()
+        {
+            var old = _holders;
+            _holders = new List<ViewHolder>();
+            RemoveAllViews();
+            if (_adapter == null || _layout == null)
+            {
+                foreach (var h in old) h.Unbind();
+                return;
+            }
+            var count = _adapter.ItemCount;
+            for (var i = 0; i < count; i++)
+            {
+                var type = _adapter.GetItemViewType(i);
+                var holder = old.FirstOrDefault(h => h.ItemViewType == type);
+                if (holder != null) old.Remove(holder);
+                else
+                {
+                    holder = _adapter.OnCreateViewHolder(this, type) ?? throw new Java.Lang.IllegalStateException("OnCreateViewHolder returned null");
+                    holder.ItemViewType = type;
+                }
+                holder.Position = i;
+                holder.Owner = this;
+                if (holder.ItemView.Parent is ViewGroup p) p.RemoveView(holder.ItemView);
+                _adapter.BindViewHolder(holder, i, null);
+                AddView(holder.ItemView);
+                _holders.Add(holder);
+            }
+            foreach (var h in old) { _adapter.OnViewRecycled(h); h.Unbind(); }
+        }
+
+        internal void RebindItem(int position, IList<Java.Lang.Object> payloads)
+        {
+            var holder = FindViewHolderForAdapterPosition(position);
+            if (holder == null || _adapter.GetItemViewType(position) != holder.ItemViewType) { Rebind(); return; }
+            _adapter.BindViewHolder(holder, position, payloads);
+        }
+
+        public abstract class Adapter : Java.Lang.Object
+        {
+            private readonly List<RecyclerView> _views = new List<RecyclerView>();
+
+            protected Adapter() { }
+            protected Adapter(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+
+            public abstract int ItemCount { get; }
+            public abstract ViewHolder OnCreateViewHolder(ViewGroup parent, int viewType);
+            public abstract void OnBindViewHolder(ViewHolder holder, int position);
+            public virtual void OnBindViewHolder(ViewHolder holder, int position, IList<Java.Lang.Object> payloads) => OnBindViewHolder(holder, position);
+            public virtual int GetItemViewType(int position) => 0;
+            public virtual long GetItemId(int position) => -1;
+            public bool HasStableIds { get; set; }
+            public virtual void OnViewRecycled(Java.Lang.Object holder) { }
+            public virtual void OnAttachedToRecyclerView(RecyclerView recyclerView) { }
+            public virtual void OnDetachedFromRecyclerView(RecyclerView recyclerView) { }
+
+            internal void BindViewHolder(ViewHolder holder, int position, IList<Java.Lang.Object> payloads)
+                => OnBindViewHolder(holder, position, payloads ?? new List<Java.Lang.Object>());
+
+            internal void Attach(RecyclerView view) { _views.Add(view); OnAttachedToRecyclerView(view); }
+            internal void Detach(RecyclerView view) { _views.Remove(view); OnDetachedFromRecyclerView(view); }
+
+            private void All() { foreach (var v in _views.ToList()) v.Rebind(); }
+
+            public void NotifyDataSetChanged() => All();
+            public void NotifyItemChanged(int position) { foreach (var v in _views.ToList()) v.RebindItem(position, null); }
+            public void NotifyItemChanged(int position, Java.Lang.Object payload) { foreach (var v in _views.ToList()) v.RebindItem(position, new List<Java.Lang.Object> { payload }); }
+            public void NotifyItemRangeChanged(int positionStart, int itemCount) => All();
+            public void NotifyItemRangeChanged(int positionStart, int itemCount, Java.Lang.Object payload) => All();
+            public void NotifyItemInserted(int position) => All();
+            public void NotifyItemRangeInserted(int positionStart, int itemCount) => All();
+            public void NotifyItemRemoved(int position) => All();
+            public void NotifyItemRangeRemoved(int positionStart, int itemCount) => All();
+            public void NotifyItemMoved(int fromPosition, int toPosition) => All();
+        }
+
+        public abstract class ViewHolder : Java.Lang.Object
+        {
+            protected ViewHolder(View itemView)
+            {
+                ItemView = itemView ?? throw new Java.Lang.IllegalArgumentException("itemView may not be null");
+            }
+
+            protected ViewHolder(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+
+            public View ItemView { get; }
+            internal int Position { get; set; } = NoPosition;
+            internal RecyclerView Owner { get; set; }
+            public int AdapterPosition => Position;
+            public int LayoutPosition => Position;
+            public int BindingAdapterPosition => Position;
+            public int AbsoluteAdapterPosition => Position;
+            public int OldPosition => NoPosition;
+            public int ItemViewType { get; internal set; }
+            public long ItemId => Owner?.GetAdapter()?.GetItemId(Position) ?? -1;
+            public bool IsRecyclable { get; set; } = true;
+            public void SetIsRecyclable(bool recyclable) => IsRecyclable = recyclable;
+            internal void Unbind() { Position = NoPosition; Owner = null; }
+        }
+
+        public abstract class LayoutManager : Java.Lang.Object
+        {
+            internal RecyclerView RecyclerView { get; set; }
+            internal int FirstPosition { get; set; }
+            public int ChildCount => RecyclerView?.ChildCount ?? 0;
+            public int ItemCount => RecyclerView?.GetAdapter()?.ItemCount ?? 0;
+            public View GetChildAt(int index) => RecyclerView?.GetChildAt(index);
+            public View FindViewByPosition(int position) => RecyclerView?.FindViewHolderForAdapterPosition(position)?.ItemView;
+            public int GetPosition(View view) => RecyclerView?.GetChildAdapterPosition(view) ?? NoPosition;
+            public virtual bool CanScrollVertically() => false;
+            public virtual bool CanScrollHorizontally() => false;
+            public void ScrollToPosition(int position) => RecyclerView?.ScrollToPosition(position);
+        }
+
+        public class State : Java.Lang.Object
+        {
+            public int ItemCount { get; internal set; }
+        }
+
+        public abstract class ItemDecoration : Java.Lang.Object
+        {
+            public virtual void GetItemOffsets(Rect outRect, View view, RecyclerView parent, State state) { }
+            public virtual void OnDraw(Canvas c, RecyclerView parent, State state) { }
+            public virtual void OnDrawOver(Canvas c, RecyclerView parent, State state) { }
+        }
+
+        public abstract class ItemAnimator : Java.Lang.Object { }
+
+        public abstract class OnScrollListener : Java.Lang.Object
+        {
+            public virtual void OnScrolled(RecyclerView recyclerView, int dx, int dy) { }
+            public virtual void OnScrollStateChanged(RecyclerView recyclerView, int newState) { }
+        }
+    }
+
+    public class LinearLayoutManager : RecyclerView.LayoutManager
+    {
+        public const int Horizontal = 0;
+        public const int Vertical = 1;
+
+        public LinearLayoutManager(Context context) : this(context, Vertical, false) { }
+        public LinearLayoutManager(Context context, int orientation, bool reverseLayout) { Orientation = orientation; ReverseLayout = reverseLayout; }
+
+        public int Orientation { get; set; }
+        public bool ReverseLayout { get; set; }
+        public bool StackFromEnd { get; set; }
+        public override bool CanScrollVertically() => Orientation == Vertical;
+        public override bool CanScrollHorizontally() => Orientation == Horizontal;
+
+        public int FindFirstVisibleItemPosition() => ItemCount == 0 ? RecyclerView.NoPosition : Math.Min(FirstPosition, ItemCount - 1);
+        public int FindFirstCompletelyVisibleItemPosition() => FindFirstVisibleItemPosition();
+        public int FindLastVisibleItemPosition() => ItemCount - 1;
+        public int FindLastCompletelyVisibleItemPosition() => ItemCount - 1;
+        public void ScrollToPositionWithOffset(int position, int offset) => ScrollToPosition(position);
+    }
+
+    public class GridLayoutManager : LinearLayoutManager
+    {
+        public GridLayoutManager(Context context, int spanCount) : base(context) { SpanCount = spanCount; }
+        public GridLayoutManager(Context context, int spanCount, int orientation, bool reverseLayout) : base(context, orientation, reverseLayout) { SpanCount = spanCount; }
+        public int SpanCount { get; set; }
+    }
+
+    public class DividerItemDecoration : RecyclerView.ItemDecoration
+    {
+        public const int Horizontal = 0;
+        public const int Vertical = 1;
+
+        public DividerItemDecoration(Context context, int orientation) { Orientation = orientation; }
+        public int Orientation { get; }
+        public Drawable Drawable { get; set; }
+        public void SetDrawable(Drawable drawable) => Drawable = drawable;
+    }
+
+    public class DefaultItemAnimator : RecyclerView.ItemAnimator { }
+
+    public abstract class SnapHelper : RecyclerView.OnScrollListener
+    {
+        public RecyclerView AttachedTo { get; private set; }
+        public void AttachToRecyclerView(RecyclerView recyclerView) => AttachedTo = recyclerView;
+        public virtual View FindSnapView(RecyclerView.LayoutManager layoutManager)
+            => layoutManager is LinearLayoutManager l ? l.FindViewByPosition(l.FindFirstVisibleItemPosition()) : null;
+    }
+
+    public class LinearSnapHelper : SnapHelper { }
+    public class PagerSnapHelper : SnapHelper { }
+}
+
+namespace AndroidX.AppCompat.Widget
+{
+    public class AppCompatTextView : TextView
+    {
+        public AppCompatTextView(Context context) : base(context) { }
+        public AppCompatTextView(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        public AppCompatTextView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+    }
+
+    public class AppCompatEditText : EditText
+    {
+        public AppCompatEditText(Context context) : base(context) { }
+        public AppCompatEditText(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        public AppCompatEditText(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+    }
+
+    public class AppCompatButton : Button
+    {
+        public AppCompatButton(Context context) : base(context) { }
+        public AppCompatButton(Context context, IAttributeSet attrs) : base(context, attrs) { }
+    }
+
+    public class AppCompatImageView : ImageView
+    {
+        public AppCompatImageView(Context context) : base(context) { }
+        public AppCompatImageView(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        public AppCompatImageView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+    }
+
+    public class AppCompatImageButton : ImageButton
+    {
+        public AppCompatImageButton(Context context) : base(context) { }
+        public AppCompatImageButton(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        public AppCompatImageButton(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+    }
+
+    public class SwitchCompat : CompoundButton
+    {
+        public SwitchCompat(Context context) : base(context) { }
+        public SwitchCompat(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        public SwitchCompat(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+        public ColorStateList ThumbTintList { get; set; }
+        public ColorStateList TrackTintList { get; set; }
+    }
+}
+
+namespace AndroidX.CardView.Widget
+{
+    public class CardView : FrameLayout
+    {
+        public CardView(Context context) : base(context) { }
+        public CardView(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        public CardView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+
+        public float Radius { get; set; }
+        public float CardElevation { get; set; }
+        public ColorStateList CardBackgroundColor { get; set; }
+        public bool UseCompatPadding { get; set; }
+        public void SetCardBackgroundColor(Color color) => CardBackgroundColor = ColorStateList.ValueOf(color);
+        public void SetCardBackgroundColor(int color) => CardBackgroundColor = ColorStateList.ValueOf(new Color(color));
+    }
+}
+
+namespace AndroidX.ConstraintLayout.Widget
+{
+    public class ConstraintLayout : ViewGroup
+    {
+        public ConstraintLayout(Context context) : base(context) { }
+        public ConstraintLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        public ConstraintLayout(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+        protected ConstraintLayout(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+
+        internal override ViewGroup.LayoutParams GenerateLayoutParams(int width, int height) => new LayoutParams(width, height);
+
+        public new class LayoutParams : MarginLayoutParams
+        {
+            public LayoutParams(int width, int height) : base(width, height) { }
+            public LayoutParams(ViewGroup.LayoutParams source) : base(source) { }
+        }
+    }
+
+    /// <summary>Constraints between views by id; ApplyTo keeps them on the layout (nothing is laid out).</summary>
+    public class ConstraintSet : Java.Lang.Object
+    {
+        public const int ParentId = 0;
+        public const int Left = 1, Right = 2, Top = 3, Bottom = 4, Baseline = 5, Start = 6, End = 7;
+
+        private readonly List<(int StartId, int StartSide, int EndId, int EndSide, int Margin)> _connections = new List<(int, int, int, int, int)>();
+
+        public IReadOnlyList<(int StartId, int StartSide, int EndId, int EndSide, int Margin)> Connections => _connections;
+
+        public void Clone(ConstraintLayout constraintLayout) { }
+        public void Clone(ConstraintSet set) => _connections.AddRange(set._connections);
+        public void Connect(int startId, int startSide, int endId, int endSide) => Connect(startId, startSide, endId, endSide, 0);
+        public void Connect(int startId, int startSide, int endId, int endSide, int margin)
+        {
+            _connections.RemoveAll(c => c.StartId == startId && c.StartSide == startSide);
+            _connections.Add((startId, startSide, endId, endSide, margin));
+        }
+        public void Clear(int viewId) => _connections.RemoveAll(c => c.StartId == viewId);
+        public void Clear(int viewId, int anchor) => _connections.RemoveAll(c => c.StartId == viewId && c.StartSide == anchor);
+        public void ApplyTo(ConstraintLayout constraintLayout) { }
+        public void ConstrainWidth(int viewId, int width) { }
+        public void ConstrainHeight(int viewId, int height) { }
+    }
+}
+
+namespace AndroidX.CoordinatorLayout.Widget
+{
+    public class CoordinatorLayout : ViewGroup
+    {
+        public CoordinatorLayout(Context context) : base(context) { }
+        public CoordinatorLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        public CoordinatorLayout(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+
+        internal override ViewGroup.LayoutParams GenerateLayoutParams(int width, int height) => new LayoutParams(width, height);
+
+        public new class LayoutParams : MarginLayoutParams
+        {
+            public LayoutParams(int width, int height) : base(width, height) { }
+            public Behavior Behavior { get; set; }
+        }
+
+        public abstract class Behavior : Java.Lang.Object { }
+    }
+}
+
+namespace AndroidX.DrawerLayout.Widget
+{
+    /// <summary>A layout with side drawers: the drawer children open and close.</summary>
+    public class DrawerLayout : ViewGroup
+    {
+        public const int LockModeUnlocked = 0;
+        public const int LockModeLockedClosed = 1;
+        public const int LockModeLockedOpen = 2;
+
+        private readonly HashSet<View> _open = new HashSet<View>();
+
+        public DrawerLayout(Context context) : base(context) { }
+        public DrawerLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        public DrawerLayout(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle) { }
+
+        public int LockMode { get; private set; }
+        public bool IsOpen => _open.Count > 0;
+
+        public event EventHandler<DrawerOpenedEventArgs> DrawerOpened;
+        public event EventHandler<DrawerClosedEventArgs> DrawerClosed;
+
+        private View Drawer => Enumerable.Range(1, Math.Max(0, ChildCount - 1)).Select(GetChildAt).LastOrDefault() ?? GetChildAt(0);
+
+        public void Open() => OpenDrawer(Drawer);
+        public void Close() { foreach (var d in _open.ToList()) CloseDrawer(d); }
+        public void OpenDrawer(View drawerView)
+        {
+            if (drawerView == null || LockMode == LockModeLockedClosed || !_open.Add(drawerView)) return;
+            DrawerOpened?.Invoke(this, new DrawerOpenedEventArgs(drawerView));
+        }
+        public void OpenDrawer(int gravity) => Open();
+        public void CloseDrawer(View drawerView)
+        {
+            if (drawerView == null || !_open.Remove(drawerView)) return;
+            DrawerClosed?.Invoke(this, new DrawerClosedEventArgs(drawerView));
+        }
+        public void CloseDrawer(int gravity) => Close();
+        public void CloseDrawers() => Close();
+        public bool IsDrawerOpen(View drawer) => _open.Contains(drawer);
+        public bool IsDrawerOpen(int drawerGravity) => IsOpen;
+        public void SetDrawerLockMode(int lockMode)
+        {
+            LockMode = lockMode;
+            if (lockMode == LockModeLockedClosed) Close();
+        }
+
+        public class DrawerOpenedEventArgs : EventArgs
+        {
+            public DrawerOpenedEventArgs(View drawerView) { DrawerView = drawerView; }
+            public View DrawerView { get; }
+        }
+
+        public class DrawerClosedEventArgs : EventArgs
+        {
+            public DrawerClosedEventArgs(View drawerView) { DrawerView = drawerView; }
+            public View DrawerView { get; }
+        }
+    }
+}
+
+namespace AndroidX.SwipeRefreshLayout.Widget
+{
+    public class SwipeRefreshLayout : ViewGroup
+    {
+        public SwipeRefreshLayout(Context context) : base(context) { }
+        public SwipeRefreshLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
+
+        public event EventHandler Refresh;
+        public bool Refreshing { get; set; }
+        public void SetColorSchemeResources(params int[] colorResIds) { }
+        public void SetColorSchemeColors(params int[] colors) { }
+
+        /// <summary>The start's pull-down: refreshing starts and the Refresh listeners run.</summary>
+        public void PullToRefresh()
+        {
+            Refreshing = true;
+            Refresh?.Invoke(this, EventArgs.Empty);
+        }
+    }
+}
+
+namespace AndroidX.ViewPager.Widget
+{
+    public abstract class PagerAdapter : Java.Lang.Object
+    {
+        public abstract int Count { get; }
+        internal ViewPager Pager { get; set; }
+        public virtual void NotifyDataSetChanged() => Pager?.Populate();
+        internal abstract View CreatePage(ViewGroup container, int position);
+    }
+
+    /// <summary>Pages of an adapter; the current page's view is the one shown.</summary>
+    public class ViewPager : ViewGroup
+    {
+        private PagerAdapter _adapter;
+        private int _current;
+
+        public ViewPager(Context context) : base(context) { }
+        public ViewPager(Context context, IAttributeSet attrs) : base(context, attrs) { }
+
+        public event EventHandler<PageSelectedEventArgs> PageSelected;
+        public int OffscreenPageLimit { get; set; } = 1;
+
+        public PagerAdapter Adapter
+        {
+            get => _adapter;
+            set
+            {
+                if (_adapter != null) _adapter.Pager = null;
+                _adapter = value;
+                if (_adapter != null) _adapter.Pager = this;
+                _current = 0;
+                Populate();
+            }
+        }
+
+        public int CurrentItem
+        {
+            get => _current;
+            set => SetCurrentItem(value, false);
+        }
+
+        public void SetCurrentItem(int item, bool smoothScroll)
+        {
+            if (_adapter == null || item < 0 || item >= _adapter.Count || item == _current) return;
+            _current = item;
+            Populate();
+            PageSelected?.Invoke(this, new PageSelectedEventArgs(item));
+        }
+
+        internal void Populate()
+        {
+            for (var i = 0; i < ChildCount; i++) GetChildAt(i).Visibility = ViewStates.Gone;
+            if (_adapter == null || _adapter.Count == 0) return;
+            var page = _adapter.CreatePage(this, _current);
+            if (page != null)
+            {
+                if (page.Parent == null) AddView(page);
+                page.Visibility = ViewStates.Visible;
+            }
+        }
+
+        public class PageSelectedEventArgs : EventArgs
+        {
+            public PageSelectedEventArgs(int position) { Position = position; }
+            public int Position { get; }
+        }
+    }
+}
+
+namespace AndroidX.Core.Widget
+{
+    public class NestedScrollView : FrameLayout
+    {
+        public NestedScrollView(Context context) : base(context) { }
+        public NestedScrollView(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        public void SmoothScrollTo(int x, int y) => ScrollTo(x, y);
+    }
+
+    public static class TextViewCompat
+    {
+        public static void SetTextAppearance(TextView textView, int resId) => textView.SetTextAppearance(resId);
+        public static void SetAutoSizeTextTypeUniformWithPresetSizes(TextView textView, int[] presetSizes, int unit) { }
+        public static void SetAutoSizeTextTypeWithDefaults(TextView textView, int autoSizeTextType) { }
+    }
+}
+
+namespace AndroidX.Core.Content
+{
+    public static class ContextCompat
+    {
+        public static int GetColor(Context context, int id) => context.GetColor(id);
+        public static ColorStateList GetColorStateList(Context context, int id) => context.Resources.GetColorStateList(id, context.Theme);
+        public static Drawable GetDrawable(Context context, int id) => context.GetDrawable(id);
+        public static Permission CheckSelfPermission(Context context, string permission) => context.CheckSelfPermission(permission);
+    }
+
+    public static class PermissionChecker
+    {
+        public const int PermissionGranted = 0;
+        public const int PermissionDenied = -1;
+        public static int CheckSelfPermission(Context context, string permission) => (int)context.CheckSelfPermission(permission);
+    }
+
+    public class FileProvider : Java.Lang.Object
+    {
+        /// <summary>Files are handed out by their own file: address here.</summary>
+        public static Android.Net.Uri GetUriForFile(Context context, string authority, Java.IO.File file) => Android.Net.Uri.FromFile(file);
+    }
+}
+
+namespace AndroidX.Core.App
+{
+    public static class ActivityCompat
+    {
+        public static void RequestPermissions(Android.App.Activity activity, string[] permissions, int requestCode)
+            => activity.RequestPermissions(permissions, requestCode);
+
+        public static bool ShouldShowRequestPermissionRationale(Android.App.Activity activity, string permission) => false;
+
+        public interface IOnRequestPermissionsResultCallback : IJavaObject
+        {
+            void OnRequestPermissionsResult(int requestCode, string[] permissions, [GeneratedEnum] Permission[] grantResults);
+        }
+    }
+
+    public sealed class NotificationManagerCompat : Java.Lang.Object
+    {
+        private readonly Context _context;
+        private NotificationManagerCompat(Context context) { _context = context; }
+        public static NotificationManagerCompat From(Context context) => new NotificationManagerCompat(context);
+        public bool AreNotificationsEnabled() => (_context.GetSystemService(Context.NotificationService) as Android.App.NotificationManager)?.AreNotificationsEnabled() ?? true;
+        public void CancelAll() => (_context.GetSystemService(Context.NotificationService) as Android.App.NotificationManager)?.CancelAll();
+        public void Notify(int id, Android.App.Notification notification) => (_context.GetSystemService(Context.NotificationService) as Android.App.NotificationManager)?.Notify(id, notification);
+    }
+}
+
+namespace AndroidX.Core.View
+{
+    public static class ViewCompat
+    {
+        public static WindowInsetsCompat GetRootWindowInsets(Android.Views.View view) => view.IsAttachedToWindow ? new WindowInsetsCompat() : null;
+        public static void SetElevation(Android.Views.View view, float elevation) => view.Elevation = elevation;
+    }
+
+    /// <summary>System bar insets: a 24dp status bar and a 48dp navigation bar at density 2.</summary>
+    public class WindowInsetsCompat : Java.Lang.Object
+    {
+        public AndroidX.Core.Graphics.Insets GetInsets(int typeMask) => new AndroidX.Core.Graphics.Insets(0, 48, 0, 96);
+
+        public static class Type
+        {
+            public static int SystemBars() => 7;
+            public static int StatusBars() => 1;
+            public static int NavigationBars() => 2;
+            public static int Ime() => 8;
+        }
+    }
+}
+
+namespace AndroidX.Core.Graphics
+{
+    public sealed class Insets : Java.Lang.Object
+    {
+        public Insets(int left, int top, int right, int bottom) { Left = left; Top = top; Right = right; Bottom = bottom; }
+        public int Left { get; }
+        public int Top { get; }
+        public int Right { get; }
+        public int Bottom { get; }
+    }
+}
+
+namespace AndroidX.Preference
+{
+    public static class PreferenceManager
+    {
+        public static ISharedPreferences GetDefaultSharedPreferences(Context context)
+            => context.GetSharedPreferences(context.PackageName + "_preferences", FileCreationMode.Private);
+    }
+}
+
+namespace AndroidX.Transitions
+{
+    public static class TransitionManager
+    {
+        public static void BeginDelayedTransition(ViewGroup sceneRoot) { }
+    }
+}
+
+namespace AndroidX.VectorDrawable.Graphics.Drawable
+{
+    public class VectorDrawableCompat : Android.Graphics.Drawables.Drawable
+    {
+        private VectorDrawableCompat(int resId) { ResourceId = resId; }
+
+        public static VectorDrawableCompat Create(Resources res, int resId, Resources.Theme theme)
+        {
+            res.GetDrawable(resId, theme);
+            return new VectorDrawableCompat(resId);
+        }
+    }
+}

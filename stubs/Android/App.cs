@@ -1,0 +1,496 @@
+// Stand-in for Android.App: Application, Activity, Instrumentation (how the start plays Android's part), Dialog, AlertDialog,
+// NotificationManager, Service.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Android.Content;
+using Android.Content.PM;
+using Android.Content.Res;
+using Android.OS;
+using Android.Runtime;
+using Android.Views;
+using Android.Views.InputMethods;
+using Android.Widget;
+
+namespace Android.App
+{
+    public enum Result { Canceled = 0, Ok = -1, FirstUser = 1 }
+
+    public enum FragmentTransit { None = 0, FragmentOpen = 4097, FragmentClose = 8194, FragmentFade = 4099 }
+
+    public enum DialogFragmentStyle { Normal = 0, NoTitle = 1, NoFrame = 2, NoInput = 3 }
+
+    public class Application : ContextWrapper
+    {
+        private static Context _context;
+
+        public Application() : base(null) { }
+        public Application(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
+
+        /// <summary>The application context of the process.</summary>
+        public static Context Context => _context;
+
+        internal Instrumentation Instrumentation { get; set; }
+
+        internal void Attach(Context @base, Instrumentation instrumentation)
+        {
+            Instrumentation = instrumentation;
+            AttachBase(@base);
+            _context = this;
+        }
+
+        public virtual void OnCreate() { }
+        public virtual void OnTerminate() { }
+        public virtual void OnLowMemory() { }
+        public virtual void OnConfigurationChanged(Configuration newConfig) { }
+    }
+
+    /// <summary>A start of an activity the app asked for (StartActivity/StartActivityForResult), for the start to act on.</summary>
+    public sealed class ActivityStart
+    {
+        internal ActivityStart(Context source, Intent intent, int requestCode)
+        {
+            Source = source; Intent = intent; RequestCode = requestCode;
+        }
+
+        public Context Source { get; }
+        public Intent Intent { get; }
+        public int RequestCode { get; }
+        /// <summary>Set when the source called FinishActivity(RequestCode).</summary>
+        public bool FinishRequested { get; internal set; }
+    }
+
+    /// <summary>
+    /// Plays the system's part: makes the application and activities and runs their lifecycle methods; records the
+    /// activity starts the app asks for (<see cref="Starts"/>).
+    /// </summary>
+    public class Instrumentation
+    {
+        private readonly List<ActivityStart> _starts = new List<ActivityStart>();
+        private AppContextImpl _baseContext;
+
+        public Instrumentation() : this("communicate.app", null) { }
+
+        public Instrumentation(string packageName, string dataDirectory)
+        {
+            PackageName = packageName;
+            DataDirectory = dataDirectory ?? System.IO.Path.Combine(System.IO.Path.GetTempPath(), "android-data", packageName);
+            Directory.CreateDirectory(DataDirectory);
+        }
+
+        public string PackageName { get; }
+        public string DataDirectory { get; }
+        public Application Application { get; private set; }
+        public Configuration Configuration { get; } = new Configuration();
+
+        /// <summary>Activity starts the app asked for, oldest first.</summary>
+        public IReadOnlyList<ActivityStart> Starts { get { lock (_starts) return _starts.ToList(); } }
+
+        /// <summary>Takes the oldest start request not yet acted on, or null.</summary>
+        public ActivityStart TakeStart()
+        {
+            lock (_starts)
+            {
+                var s = _starts.FirstOrDefault();
+                if (s != null) _starts.RemoveAt(0);
+                return s;
+            }
+        }
+
+        internal void RecordStart(Context source, Intent intent, int requestCode)
+        {
+            lock (_starts) _starts.Add(new ActivityStart(source, intent, requestCode));
+        }
+
+        internal void RecordFinish(Context source, int requestCode)
+        {
+            lock (_starts)
+                foreach (var s in _starts.Where(s => s.Source == source && s.RequestCode == requestCode))
+                    s.FinishRequested = true;
+            FinishRequested?.Invoke(source, requestCode);
+        }
+
+        /// <summary>Raised when an activity calls FinishActivity(requestCode): the start finishes what it started with it.</summary>
+        public event Action<Context, int> FinishRequested;
+
+        private AppContextImpl BaseContext => _baseContext ??= new AppContextImpl(this, new Resources(Configuration), new Dictionary<string, Java.Lang.Object>
+        {
+            [Context.NotificationService] = new NotificationManager(),
+            [Context.InputMethodService] = new InputMethodManager(),
+            [Context.WindowService] = new WindowManagerImpl(),
+        });
+
+        public Application NewApplication(Type type)
+        {
+            var app = (Application)Create(type);
+            BaseContext.Application = app;
+            app.Attach(BaseContext, this);
+            Application = app;
+            return app;
+        }
+
+        public void CallApplicationOnCreate(Application app) => app.OnCreate();
+
+        public Activity NewActivity(Type type, Intent intent)
+        {
+            var activity = (Activity)Create(type);
+            activity.Attach(this, Application, BaseContext, intent ?? new Intent(BaseContext, type));
+            return activity;
+        }
+
+        private static object Create(Type type)
+        {
+            var ctor = type.GetConstructor(Type.EmptyTypes);
+            if (ctor != null) return ctor.Invoke(null);
+            return Activator.CreateInstance(type, IntPtr.Zero, JniHandleOwnership.DoNotTransfer);
+        }
+
+        public void CallActivityOnCreate(Activity activity, Bundle icicle) => activity.PerformCreate(icicle);
+        public void CallActivityOnPostCreate(Activity activity, Bundle icicle) => activity.PerformPostCreate(icicle);
+        public void CallActivityOnStart(Activity activity) => activity.PerformStart();
+        public void CallActivityOnRestart(Activity activity) => activity.PerformRestart();
+        public void CallActivityOnResume(Activity activity) => activity.PerformResume();
+        public void CallActivityOnPause(Activity activity) => activity.PerformPause();
+        public void CallActivityOnStop(Activity activity) => activity.PerformStop();
+        public void CallActivityOnDestroy(Activity activity) => activity.PerformDestroy();
+        public void CallActivityOnNewIntent(Activity activity, Intent intent) => activity.PerformNewIntent(intent);
+        public void CallActivityOnSaveInstanceState(Activity activity, Bundle outState) => activity.PerformSaveInstanceState(outState);
+
+        /// <summary>Hands an activity the result of the activity it started for a result.</summary>
+        public void CallActivityOnActivityResult(Activity activity, int requestCode, Result resultCode, Intent data)
+            => activity.PerformActivityResult(requestCode, resultCode, data);
+    }
+
+    public class Activity : ContextThemeWrapper
+    {
+        private Instrumentation _instrumentation;
+        private Window _window;
+        private LayoutInflater _inflater;
+
+        public Activity() { }
+        public Activity(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
+
+        internal void Attach(Instrumentation instrumentation, Application application, Context @base, Intent intent)
+        {
+            _instrumentation = instrumentation;
+            Application = application;
+            Intent = intent;
+            AttachBase(@base);
+        }
+
+        public Application Application { get; private set; }
+        public Intent Intent { get; set; }
+        public Window Window => _window ??= new Window(this);
+        public IWindowManager WindowManager => (IWindowManager)GetSystemService(WindowService);
+        public virtual LayoutInflater LayoutInflater => _inflater ??= new LayoutInflater(this);
+        public bool IsFinishing { get; private set; }
+        public bool IsDestroyed { get; private set; }
+        public bool IsResumed { get; private set; }
+        public virtual bool IsTaskRoot => true;
+        public ScreenOrientation RequestedOrientation { get; set; } = ScreenOrientation.Unspecified;
+        public View CurrentFocus => null;
+        public Result ResultCode { get; private set; } = Result.Canceled;
+        public Intent ResultData { get; private set; }
+        public bool MovedToBack { get; private set; }
+
+        public override Java.Lang.Object GetSystemService(string name)
+            => name == LayoutInflaterService ? LayoutInflater : base.GetSystemService(name);
+
+        public virtual View FindViewById(int id) => Window.DecorView.FindViewById(id);
+        public T FindViewById<T>(int id) where T : View => (T)FindViewById(id);
+
+        public virtual void SetContentView(int layoutResID)
+        {
+            Window.ContentParent.RemoveAllViews();
+            LayoutInflater.Inflate(layoutResID, Window.ContentParent, true);
+        }
+
+        public virtual void SetContentView(View view)
+        {
+            Window.ContentParent.RemoveAllViews();
+            Window.ContentParent.AddView(view);
+        }
+
+        public void RunOnUiThread(Action action) => action();
+        public void RunOnUiThread(Java.Lang.IRunnable action) => action.Run();
+
+        public override void StartActivity(Intent intent) => _instrumentation.RecordStart(this, intent, -1);
+        public virtual void StartActivityForResult(Intent intent, int requestCode) => _instrumentation.RecordStart(this, intent, requestCode);
+        public virtual void StartActivityForResult(Type activityType, int requestCode)
+            => StartActivityForResult(new Intent(this, activityType), requestCode);
+        public void StartActivity(Type type) => StartActivity(new Intent(this, type));
+        public virtual void FinishActivity(int requestCode) => _instrumentation.RecordFinish(this, requestCode);
+        public virtual void Finish() => IsFinishing = true;
+        public void FinishAffinity() => IsFinishing = true;
+        public bool MoveTaskToBack(bool nonRoot) { MovedToBack = true; return true; }
+        public void SetResult(Result resultCode) => ResultCode = resultCode;
+        public void SetResult(Result resultCode, Intent data) { ResultCode = resultCode; ResultData = data; }
+
+        public virtual void RequestPermissions(string[] permissions, int requestCode)
+            => OnRequestPermissionsResult(requestCode, permissions, permissions.Select(p => CheckSelfPermission(p)).ToArray());
+
+        protected virtual void OnCreate(Bundle savedInstanceState) { }
+        protected virtual void OnPostCreate(Bundle savedInstanceState) { }
+        protected virtual void OnStart() { }
+        protected virtual void OnRestart() { }
+        protected virtual void OnResume() { }
+        protected virtual void OnPostResume() { }
+        protected virtual void OnPause() { }
+        protected virtual void OnStop() { }
+        protected virtual void OnDestroy() { }
+        protected virtual void OnNewIntent(Intent intent) { }
+        protected virtual void OnSaveInstanceState(Bundle outState) { }
+        protected virtual void OnActivityResult(int requestCode, [GeneratedEnum] Result resultCode, Intent data) { }
+        public virtual void OnBackPressed() => Finish();
+        public virtual void OnConfigurationChanged(Configuration newConfig) { }
+        public virtual void OnWindowFocusChanged(bool hasFocus) { }
+        public virtual void OnUserInteraction() { }
+        public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, [GeneratedEnum] Permission[] grantResults) { }
+        public virtual bool OnKeyDown([GeneratedEnum] Keycode keyCode, KeyEvent e) => false;
+        public virtual bool DispatchTouchEvent(MotionEvent ev) { OnUserInteraction(); return false; }
+
+        /// <summary>Fragments follow the activity through these (FragmentActivity).</summary>
+        internal virtual void DispatchState(int state) { }
+
+        internal void PerformCreate(Bundle b) { OnCreate(b); DispatchState(1); }
+        internal void PerformPostCreate(Bundle b) => OnPostCreate(b);
+        internal void PerformStart() { OnStart(); DispatchState(3); }
+        internal void PerformRestart() => OnRestart();
+        internal void PerformResume() { OnResume(); IsResumed = true; DispatchState(4); OnPostResume(); ViewTreeObserver.DispatchGlobalLayout(); }
+        internal void PerformPause() { DispatchState(3); IsResumed = false; OnPause(); }
+        internal void PerformStop() { DispatchState(2); OnStop(); }
+        internal void PerformDestroy() { DispatchState(0); OnDestroy(); IsDestroyed = true; }
+        internal void PerformNewIntent(Intent intent) => OnNewIntent(intent);
+        internal void PerformSaveInstanceState(Bundle outState) => OnSaveInstanceState(outState);
+        internal void PerformActivityResult(int requestCode, Result resultCode, Intent data)
+        {
+            if (this is AndroidX.Core.App.ComponentActivity c && c.DeliverLauncherResult(requestCode, resultCode, data)) return;
+            OnActivityResult(requestCode, resultCode, data);
+        }
+    }
+
+    public class Service : ContextWrapper
+    {
+        public Service() : base(null) { }
+        public Service(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
+
+        public Application Application { get; private set; }
+
+        /// <summary>Lets the start bind a service to the running application.</summary>
+        public void AttachTo(Application application)
+        {
+            Application = application;
+            AttachBase(application);
+        }
+
+        public virtual void OnCreate() { }
+        public virtual void OnDestroy() { }
+    }
+
+    public class NotificationManager : Java.Lang.Object
+    {
+        private readonly Dictionary<int, Notification> _posted = new Dictionary<int, Notification>();
+
+        public IReadOnlyDictionary<int, Notification> Posted => _posted;
+        public void Notify(int id, Notification notification) => _posted[id] = notification;
+        public void Cancel(int id) => _posted.Remove(id);
+        public void CancelAll() => _posted.Clear();
+        public void CreateNotificationChannel(NotificationChannel channel) { }
+        public bool AreNotificationsEnabled() => true;
+    }
+
+    public class Notification : Java.Lang.Object
+    {
+        public string Title { get; set; }
+        public string Text { get; set; }
+        public PendingIntent ContentIntent { get; set; }
+    }
+
+    public class NotificationChannel : Java.Lang.Object
+    {
+        public NotificationChannel(string id, string name, NotificationImportance importance) { Id = id; Name = name; Importance = importance; }
+        public string Id { get; }
+        public string Name { get; }
+        public NotificationImportance Importance { get; }
+        public string Description { get; set; }
+    }
+
+    public enum NotificationImportance { None = 0, Min = 1, Low = 2, Default = 3, High = 4, Max = 5 }
+
+    [Flags]
+    public enum PendingIntentFlags { OneShot = 0x40000000, UpdateCurrent = 0x8000000, Immutable = 0x4000000 }
+
+    public sealed class PendingIntent : Java.Lang.Object
+    {
+        private PendingIntent(Intent intent) { Intent = intent; }
+        public Intent Intent { get; }
+        public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => new PendingIntent(intent);
+    }
+
+    /// <summary>A window of content over the activity; while shown it is in <see cref="ShowingDialogs"/> for the start.</summary>
+    public class Dialog : Java.Lang.Object, IDialogInterface
+    {
+        private static readonly List<Dialog> Showing = new List<Dialog>();
+
+        public Dialog(Context context) : this(context, 0) { }
+        public Dialog(Context context, int themeResId)
+        {
+            Context = context;
+            Window = new Window(context);
+        }
+
+        /// <summary>Dialogs now on screen, most recent last.</summary>
+        public static IReadOnlyList<Dialog> ShowingDialogs { get { lock (Showing) return Showing.ToList(); } }
+
+        public Context Context { get; }
+        public Window Window { get; }
+        public bool IsShowing { get; private set; }
+        public bool Cancelable { get; private set; } = true;
+        public bool CanceledOnTouchOutside { get; private set; } = true;
+
+        public event EventHandler DismissEvent;
+        public event EventHandler CancelEvent;
+        public event EventHandler ShowEvent;
+
+        public void SetContentView(View view) { Window.ContentParent.RemoveAllViews(); Window.ContentParent.AddView(view); }
+        public void SetContentView(int layoutResID) => SetContentView(LayoutInflater.From(Context).Inflate(layoutResID, null));
+        public View FindViewById(int id) => Window.DecorView.FindViewById(id);
+        public T FindViewById<T>(int id) where T : View => (T)FindViewById(id);
+        public void SetCancelable(bool flag) => Cancelable = flag;
+        public void SetCanceledOnTouchOutside(bool cancel) => CanceledOnTouchOutside = cancel;
+        public void SetTitle(string title) { }
+        public void SetOnDismissListener(IDialogInterfaceOnDismissListener listener)
+        {
+            if (listener != null) DismissEvent += (s, e) => listener.OnDismiss(this);
+        }
+
+        protected virtual void OnCreate(Bundle savedInstanceState) { }
+
+        private bool _created;
+
+        public virtual void Show()
+        {
+            if (!_created) { _created = true; OnCreate(null); }
+            if (IsShowing) return;
+            IsShowing = true;
+            lock (Showing) Showing.Add(this);
+            ShowEvent?.Invoke(this, EventArgs.Empty);
+        }
+
+        public virtual void Dismiss()
+        {
+            if (!IsShowing) return;
+            IsShowing = false;
+            lock (Showing) Showing.Remove(this);
+            DismissEvent?.Invoke(this, EventArgs.Empty);
+        }
+
+        public virtual void Cancel()
+        {
+            CancelEvent?.Invoke(this, EventArgs.Empty);
+            Dismiss();
+        }
+
+        public void Hide() => Dismiss();
+    }
+
+    /// <summary>A dialog with a title, message or custom view and up to three buttons (android:id button1..3).</summary>
+    public class AlertDialog : Dialog
+    {
+        private readonly Dictionary<DialogButtonType, Button> _buttons = new Dictionary<DialogButtonType, Button>();
+
+        protected AlertDialog(Context context) : this(context, 0) { }
+        protected AlertDialog(Context context, int themeResId) : base(context, themeResId) { }
+
+        public Button GetButton(int whichButton) => _buttons.TryGetValue((DialogButtonType)whichButton, out var b) ? b : null;
+        public Button GetButton(DialogButtonType whichButton) => GetButton((int)whichButton);
+
+        public void SetMessage(string message) => Message.Text = message;
+        public void SetView(View view) { _custom.RemoveAllViews(); if (view != null) _custom.AddView(view); }
+
+        private TextView _title;
+        private TextView Message { get; set; }
+        private FrameLayout _custom;
+
+        private void Build(Builder b)
+        {
+            var root = new LinearLayout(Context) { Orientation = Android.Widget.Orientation.Vertical };
+            _title = new TextView(Context) { Id = Android.Resource.Id.Title, Text = b.TitleText };
+            Message = new TextView(Context) { Id = Android.Resource.Id.Message, Text = b.MessageText };
+            _custom = new FrameLayout(Context);
+            if (b.TitleText != null) root.AddView(_title);
+            if (b.MessageText != null) root.AddView(Message);
+            root.AddView(_custom);
+            if (b.CustomView != null) _custom.AddView(b.CustomView);
+            foreach (var (type, id) in new[] { (DialogButtonType.Positive, Android.Resource.Id.Button1), (DialogButtonType.Negative, Android.Resource.Id.Button2), (DialogButtonType.Neutral, Android.Resource.Id.Button3) })
+            {
+                if (!b.Buttons.TryGetValue(type, out var spec)) continue;
+                var button = new Button(Context) { Id = id, Text = spec.Text };
+                button.Click += (s, e) =>
+                {
+                    spec.Listener?.OnClick(this, (int)type);
+                    spec.Handler?.Invoke(this, new DialogClickEventArgs((int)type));
+                    Dismiss();
+                };
+                _buttons[type] = button;
+                root.AddView(button);
+            }
+            SetCancelable(b.IsCancelable);
+            SetContentView(root);
+        }
+
+        public class Builder : Java.Lang.Object
+        {
+            internal string TitleText;
+            internal string MessageText;
+            internal View CustomView;
+            internal bool IsCancelable = true;
+            internal readonly Dictionary<DialogButtonType, (string Text, IDialogInterfaceOnClickListener Listener, EventHandler<DialogClickEventArgs> Handler)> Buttons
+                = new Dictionary<DialogButtonType, (string, IDialogInterfaceOnClickListener, EventHandler<DialogClickEventArgs>)>();
+            private readonly int _theme;
+
+            public Builder(Context context) : this(context, 0) { }
+            public Builder(Context context, int themeResId) { Context = context; _theme = themeResId; }
+
+            public Context Context { get; }
+
+            public Builder SetTitle(string title) { TitleText = title; return this; }
+            public Builder SetTitle(int titleId) => SetTitle(Context.GetString(titleId));
+            public Builder SetMessage(string message) { MessageText = message; return this; }
+            public Builder SetMessage(int messageId) => SetMessage(Context.GetString(messageId));
+            public Builder SetView(View view) { CustomView = view; return this; }
+            public Builder SetView(int layoutResId) => SetView(LayoutInflater.From(Context).Inflate(layoutResId, null));
+            public Builder SetCancelable(bool cancelable) { IsCancelable = cancelable; return this; }
+
+            private Builder Button(DialogButtonType type, string text, IDialogInterfaceOnClickListener l, EventHandler<DialogClickEventArgs> h)
+            {
+                Buttons[type] = (text, l, h);
+                return this;
+            }
+
+            public Builder SetPositiveButton(string text, IDialogInterfaceOnClickListener listener) => Button(DialogButtonType.Positive, text, listener, null);
+            public Builder SetNegativeButton(string text, IDialogInterfaceOnClickListener listener) => Button(DialogButtonType.Negative, text, listener, null);
+            public Builder SetNeutralButton(string text, IDialogInterfaceOnClickListener listener) => Button(DialogButtonType.Neutral, text, listener, null);
+            public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) => Button(DialogButtonType.Positive, text, null, handler);
+            public Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler) => Button(DialogButtonType.Negative, text, null, handler);
+            public Builder SetNeutralButton(string text, EventHandler<DialogClickEventArgs> handler) => Button(DialogButtonType.Neutral, text, null, handler);
+            public Builder SetPositiveButton(int textId, EventHandler<DialogClickEventArgs> handler) => SetPositiveButton(Context.GetString(textId), handler);
+            public Builder SetNegativeButton(int textId, EventHandler<DialogClickEventArgs> handler) => SetNegativeButton(Context.GetString(textId), handler);
+
+            public AlertDialog Create()
+            {
+                var dialog = new AlertDialog(Context, _theme);
+                dialog.Build(this);
+                return dialog;
+            }
+
+            public AlertDialog Show()
+            {
+                var dialog = Create();
+                dialog.Show();
+                return dialog;
+            }
+        }
+    }
+}

@@ -1,0 +1,188 @@
+// Stand-in for Android.OS (Bundle, Handler, Looper, Build, Environment) and Android.Net.Uri, Android.Provider, Android.Database.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+
+namespace Android.OS
+{
+    public interface IParcelable : IDisposable { }
+
+    /// <summary>A map of named values.</summary>
+    public class Bundle : Java.Lang.Object
+    {
+        private readonly Dictionary<string, object> _values = new Dictionary<string, object>();
+
+        public Bundle() { }
+        public Bundle(Bundle other) { if (other != null) PutAll(other); }
+
+        public int Size() => _values.Count;
+        public bool IsEmpty => _values.Count == 0;
+        public ICollection<string> KeySet() => _values.Keys.ToList();
+        public bool ContainsKey(string key) => _values.ContainsKey(key);
+        public void Remove(string key) => _values.Remove(key);
+        public void Clear() => _values.Clear();
+        public void PutAll(Bundle bundle) { foreach (var p in bundle._values) _values[p.Key] = p.Value; }
+        public object Get(string key) => _values.TryGetValue(key, out var v) ? v : null;
+
+        private T Read<T>(string key, T defaultValue) => _values.TryGetValue(key, out var v) && v is T t ? t : defaultValue;
+
+        public void PutString(string key, string value) => _values[key] = value;
+        public void PutInt(string key, int value) => _values[key] = value;
+        public void PutLong(string key, long value) => _values[key] = value;
+        public void PutBoolean(string key, bool value) => _values[key] = value;
+        public void PutFloat(string key, float value) => _values[key] = value;
+        public void PutDouble(string key, double value) => _values[key] = value;
+        public void PutIntArray(string key, int[] value) => _values[key] = value;
+        public void PutStringArray(string key, string[] value) => _values[key] = value;
+        public void PutStringArrayList(string key, IList<string> value) => _values[key] = value;
+        public void PutBundle(string key, Bundle value) => _values[key] = value;
+        public void PutParcelable(string key, IParcelable value) => _values[key] = value;
+        public void PutSerializable(string key, object value) => _values[key] = value;
+
+        public string GetString(string key) => Read<string>(key, null);
+        public string GetString(string key, string defaultValue) => Read(key, defaultValue);
+        public int GetInt(string key) => Read(key, 0);
+        public int GetInt(string key, int defaultValue) => Read(key, defaultValue);
+        public long GetLong(string key) => Read(key, 0L);
+        public long GetLong(string key, long defaultValue) => Read(key, defaultValue);
+        public bool GetBoolean(string key) => Read(key, false);
+        public bool GetBoolean(string key, bool defaultValue) => Read(key, defaultValue);
+        public float GetFloat(string key) => Read(key, 0f);
+        public float GetFloat(string key, float defaultValue) => Read(key, defaultValue);
+        public double GetDouble(string key) => Read(key, 0d);
+        public int[] GetIntArray(string key) => Read<int[]>(key, null);
+        public string[] GetStringArray(string key) => Read<string[]>(key, null);
+        public IList<string> GetStringArrayList(string key) => Read<IList<string>>(key, null);
+        public Bundle GetBundle(string key) => Read<Bundle>(key, null);
+        public Java.Lang.Object GetParcelable(string key) => Read<IParcelable>(key, null) as Java.Lang.Object;
+    }
+
+    /// <summary>The main thread's looper; there is one thread of UI work here, the caller's.</summary>
+    public sealed class Looper : Java.Lang.Object
+    {
+        private Looper() { }
+        public static Looper MainLooper { get; } = new Looper();
+        public static Looper MyLooper() => MainLooper;
+        public static void Prepare() { }
+    }
+
+    /// <summary>Runs what is posted to it: Post at once, PostDelayed after the delay.</summary>
+    public class Handler : Java.Lang.Object
+    {
+        public Handler() { }
+        public Handler(Looper looper) { Looper = looper; }
+
+        public Looper Looper { get; } = Looper.MainLooper;
+
+        public bool Post(Action action) { action(); return true; }
+        public bool Post(Java.Lang.IRunnable r) { r.Run(); return true; }
+
+        public bool PostDelayed(Action action, long delayMillis)
+        {
+            Task.Delay(TimeSpan.FromMilliseconds(Math.Max(0, delayMillis))).ContinueWith(_ => action());
+            return true;
+        }
+
+        public bool PostDelayed(Java.Lang.IRunnable r, long delayMillis) => PostDelayed(r.Run, delayMillis);
+        public void RemoveCallbacksAndMessages(Java.Lang.Object token) { }
+        public void RemoveCallbacks(Java.Lang.IRunnable r) { }
+    }
+
+    public static class Build
+    {
+        public static string Manufacturer => "stand-in";
+        public static string Model => "net10.0";
+        public static string Brand => "stand-in";
+
+        public static class VERSION
+        {
+            public static BuildVersionCodes SdkInt => BuildVersionCodes.Tiramisu;
+            public static string Release => "13";
+        }
+    }
+
+    public enum BuildVersionCodes
+    {
+        Kitkat = 19, Lollipop = 21, M = 23, N = 24, O = 26, P = 28, Q = 29, R = 30, S = 31, Tiramisu = 33, UpsideDownCake = 34,
+    }
+
+    public static class Environment
+    {
+        public const string DirectoryPictures = "Pictures";
+        public const string DirectoryDownloads = "Download";
+        public const string DirectoryDocuments = "Documents";
+    }
+}
+
+namespace Android.Net
+{
+    public class Uri : Java.Lang.Object
+    {
+        private readonly string _text;
+        private Uri(string text) { _text = text; }
+
+        public static Uri Parse(string uriString) => new Uri(uriString);
+        public static Uri FromFile(Java.IO.File file) => new Uri("file://" + file.AbsolutePath);
+
+        private System.Uri Parsed => System.Uri.TryCreate(_text, UriKind.Absolute, out var u) ? u : null;
+        public string Scheme => Parsed?.Scheme;
+        public string Host => Parsed?.Host;
+        public string Path => Parsed != null ? System.Uri.UnescapeDataString(Parsed.AbsolutePath) : _text;
+        public string Query => Parsed?.Query.TrimStart('?');
+        public string LastPathSegment => Path?.Split('/').LastOrDefault(s => s.Length > 0);
+
+        public string GetQueryParameter(string key)
+        {
+            foreach (var part in (Query ?? string.Empty).Split('&'))
+            {
+                var eq = part.IndexOf('=');
+                var name = eq < 0 ? part : part.Substring(0, eq);
+                if (System.Uri.UnescapeDataString(name) == key)
+                    return eq < 0 ? string.Empty : System.Uri.UnescapeDataString(part.Substring(eq + 1).Replace('+', ' '));
+            }
+            return null;
+        }
+
+        public override string ToString() => _text;
+        public override bool Equals(object obj) => obj is Uri u && u._text == _text;
+        public override int GetHashCode() => _text?.GetHashCode() ?? 0;
+    }
+}
+
+namespace Android.Provider
+{
+    public static class MediaStore
+    {
+        public const string ActionImageCapture = "android.media.action.IMAGE_CAPTURE";
+        public const string ExtraOutput = "output";
+
+        public static class Images
+        {
+            public static class Media
+            {
+                public static Net.Uri ExternalContentUri { get; } = Net.Uri.Parse("content://media/external/images/media");
+                public const string InterfaceConsts_Data = "_data";
+            }
+        }
+
+        public static class MediaColumns
+        {
+            public const string Data = "_data";
+            public const string DisplayName = "_display_name";
+        }
+    }
+}
+
+namespace Android.Database
+{
+    public interface ICursor : IDisposable
+    {
+        int Count { get; }
+        bool MoveToFirst();
+        int GetColumnIndex(string columnName);
+        int GetColumnIndexOrThrow(string columnName);
+        string GetString(int columnIndex);
+        void Close();
+    }
+}

@@ -1,0 +1,125 @@
+// Stand-in for Android.Util (IAttributeSet read from a layout element, DisplayMetrics of a 1080x2160 phone, TypedValue,
+// Property) and the Android.Views.InputMethods keyboard.
+using System;
+using System.Linq;
+using System.Xml.Linq;
+using Android.Content.Res;
+using Android.Runtime;
+using Android.Views;
+
+namespace Android.Util
+{
+    public interface IAttributeSet : IJavaObject
+    {
+        int AttributeCount { get; }
+        string GetAttributeName(int index);
+        string GetAttributeValue(int index);
+        string GetAttributeValue(string namespaceUri, string name);
+        int GetAttributeResourceValue(string namespaceUri, string attribute, int defaultValue);
+        int GetAttributeIntValue(string namespaceUri, string attribute, int defaultValue);
+        bool GetAttributeBooleanValue(string namespaceUri, string attribute, bool defaultValue);
+    }
+
+    /// <summary>The attributes of one layout element.</summary>
+    internal sealed class XmlAttributeSet : Java.Lang.Object, IAttributeSet
+    {
+        private readonly XAttribute[] _attributes;
+
+        public XmlAttributeSet(XElement element)
+        {
+            Element = element;
+            _attributes = element.Attributes().Where(a => !a.IsNamespaceDeclaration).ToArray();
+        }
+
+        public XElement Element { get; }
+        public int AttributeCount => _attributes.Length;
+        public string GetAttributeName(int index) => _attributes[index].Name.LocalName;
+        public string GetAttributeValue(int index) => _attributes[index].Value;
+
+        /// <summary>A null namespace matches the name in any namespace.</summary>
+        public string GetAttributeValue(string namespaceUri, string name)
+            => _attributes.FirstOrDefault(a => a.Name.LocalName == name && (namespaceUri == null || a.Name.NamespaceName == namespaceUri))?.Value;
+
+        public string Android(string name) => GetAttributeValue(Views.LayoutInflater.AndroidNs, name);
+
+        public int GetAttributeResourceValue(string namespaceUri, string attribute, int defaultValue)
+        {
+            var v = GetAttributeValue(namespaceUri, attribute);
+            return v == null ? defaultValue : ResourceTable.IdOfReference(v);
+        }
+
+        public int GetAttributeIntValue(string namespaceUri, string attribute, int defaultValue)
+            => int.TryParse(GetAttributeValue(namespaceUri, attribute), out var i) ? i : defaultValue;
+
+        public bool GetAttributeBooleanValue(string namespaceUri, string attribute, bool defaultValue)
+            => bool.TryParse(GetAttributeValue(namespaceUri, attribute), out var b) ? b : defaultValue;
+    }
+
+    /// <summary>The screen: 1080 x 2160 pixels at density 2.</summary>
+    public class DisplayMetrics : Java.Lang.Object
+    {
+        public float Density { get; set; } = 2f;
+        public DisplayMetricsDensity DensityDpi { get; set; } = DisplayMetricsDensity.Xhigh;
+        public float ScaledDensity { get; set; } = 2f;
+        public int WidthPixels { get; set; } = 1080;
+        public int HeightPixels { get; set; } = 2160;
+        public float Xdpi { get; set; } = 320f;
+        public float Ydpi { get; set; } = 320f;
+    }
+
+    public enum DisplayMetricsDensity { Low = 120, Medium = 160, High = 240, Xhigh = 320, Xxhigh = 480, Xxxhigh = 640 }
+
+    public enum ComplexUnitType { Px = 0, Dip = 1, Sp = 2, Pt = 3, In = 4, Mm = 5 }
+
+    public class TypedValue : Java.Lang.Object
+    {
+        public static float ApplyDimension(ComplexUnitType unit, float value, DisplayMetrics metrics) => unit switch
+        {
+            ComplexUnitType.Dip => value * metrics.Density,
+            ComplexUnitType.Sp => value * metrics.ScaledDensity,
+            ComplexUnitType.Pt => value * metrics.Xdpi / 72f,
+            ComplexUnitType.In => value * metrics.Xdpi,
+            ComplexUnitType.Mm => value * metrics.Xdpi / 25.4f,
+            _ => value,
+        };
+    }
+
+    /// <summary>A named value of an object that animators can read and write.</summary>
+    public abstract class Property : Java.Lang.Object
+    {
+        protected Property(Java.Lang.Class type, string name) { Name = name; }
+        public string Name { get; }
+        public abstract Java.Lang.Object Get(Java.Lang.Object @object);
+        public virtual void Set(Java.Lang.Object @object, Java.Lang.Object value) { }
+    }
+
+    public static class Log
+    {
+        public static int Debug(string tag, string msg) { Console.Error.WriteLine($"D/{tag}: {msg}"); return 0; }
+        public static int Info(string tag, string msg) { Console.Error.WriteLine($"I/{tag}: {msg}"); return 0; }
+        public static int Warn(string tag, string msg) { Console.Error.WriteLine($"W/{tag}: {msg}"); return 0; }
+        public static int Error(string tag, string msg) { Console.Error.WriteLine($"E/{tag}: {msg}"); return 0; }
+    }
+}
+
+namespace Android.Views.InputMethods
+{
+    [Flags]
+    public enum ShowFlags { None = 0, Implicit = 1, Forced = 2 }
+
+    [Flags]
+    public enum HideSoftInputFlags { None = 0, ImplicitOnly = 1, NotAlways = 2 }
+
+    public enum ImeAction { Unspecified = 0, None = 1, Go = 2, Search = 3, Send = 4, Next = 5, Done = 6 }
+
+    /// <summary>The soft keyboard: it only remembers whether it is shown and for which view.</summary>
+    public class InputMethodManager : Java.Lang.Object
+    {
+        public View ShownFor { get; private set; }
+        public bool IsAcceptingText => ShownFor != null;
+
+        public bool ShowSoftInput(View view, ShowFlags flags) { ShownFor = view; return true; }
+        public bool HideSoftInputFromWindow(IBinder windowToken, HideSoftInputFlags flags) { ShownFor = null; return true; }
+        public void ToggleSoftInput(ShowFlags showFlags, HideSoftInputFlags hideFlags) { }
+    }
+}

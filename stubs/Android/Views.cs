@@ -1,0 +1,950 @@
+// Stand-in for Android.Views: View and ViewGroup keep what is set on them and raise their events; Window holds the
+// activity's content; ViewTreeObserver runs its global-layout listeners when a screen is resumed or changed.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using Android.Content;
+using Android.Content.Res;
+using Android.Graphics;
+using Android.Graphics.Drawables;
+using Android.OS;
+using Android.Runtime;
+using Android.Util;
+using Android.Views.Animations;
+
+namespace Android.Views
+{
+    public enum ViewStates { Visible = 0, Invisible = 4, Gone = 8 }
+
+    public enum LayerType { None = 0, Software = 1, Hardware = 2 }
+
+    public enum MeasureSpecMode { Unspecified = 0, AtMost = -2147483648, Exactly = 1073741824 }
+
+    public enum ScrollAxis { None = 0, Horizontal = 1, Vertical = 2 }
+
+    [Flags]
+    public enum GravityFlags
+    {
+        NoGravity = 0, Left = 3, Right = 5, Top = 48, Bottom = 80, CenterVertical = 16, CenterHorizontal = 1,
+        Center = 17, Start = 8388611, End = 8388613, FillVertical = 112, FillHorizontal = 7, Fill = 119,
+    }
+
+    [Flags]
+    public enum SoftInput
+    {
+        StateUnspecified = 0, StateHidden = 2, StateAlwaysHidden = 3, StateVisible = 4, AdjustUnspecified = 0,
+        AdjustResize = 16, AdjustPan = 32, AdjustNothing = 48,
+    }
+
+    [Flags]
+    public enum WindowManagerFlags
+    {
+        DimBehind = 0x2, NotFocusable = 0x8, NotTouchable = 0x10, KeepScreenOn = 0x80, LayoutNoLimits = 0x200,
+        Fullscreen = 0x400, ForceNotFullscreen = 0x800, Secure = 0x2000, TranslucentStatus = 0x4000000,
+        TranslucentNavigation = 0x8000000, DrawsSystemBarBackgrounds = int.MinValue,
+    }
+
+    [Flags]
+    public enum SystemUiFlags { Visible = 0, LowProfile = 1, HideNavigation = 2, Fullscreen = 4, LayoutStable = 256, LayoutFullscreen = 1024, LightStatusBar = 8192, ImmersiveSticky = 4096 }
+
+    public enum MotionEventActions
+    {
+        Down = 0, Up = 1, Move = 2, Cancel = 3, Outside = 4, PointerDown = 5, PointerUp = 6, Mask = 255,
+        Pointer1Down = 5, Pointer2Down = 261, Pointer1Up = 6, Pointer2Up = 262,
+    }
+
+    public enum KeyEventActions { Down = 0, Up = 1, Multiple = 2 }
+
+    public enum Keycode { Unknown = 0, Back = 4, Enter = 66, Del = 67, Search = 84 }
+
+    public interface IViewParent : IDisposable
+    {
+        IViewParent Parent { get; }
+        void RequestLayout();
+    }
+
+    public interface IViewManager : IDisposable
+    {
+        void AddView(View view, ViewGroup.LayoutParams @params);
+        void RemoveView(View view);
+    }
+
+    public interface IWindowManager : IViewManager
+    {
+        Display DefaultDisplay { get; }
+    }
+
+    public interface IMenuItem : IDisposable
+    {
+        int ItemId { get; }
+    }
+
+    public class View : Java.Lang.Object
+    {
+        private static int _nextGeneratedId = 1;
+        private ViewStates _visibility = ViewStates.Visible;
+        private IOnClickListener _clickListener;
+        private IOnTouchListener _touchListener;
+        private IOnApplyWindowInsetsListener _insetsListener;
+        private int _left, _top, _right, _bottom;
+        private bool _sizeSet;
+
+        public View(Context context) { Context = context; }
+        public View(Context context, IAttributeSet attrs) : this(context) { }
+        public View(Context context, IAttributeSet attrs, int defStyleAttr) : this(context) { }
+        public View(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : this(context) { }
+        protected View(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+
+        public static Property X { get; } = new FloatViewProperty("x", v => v.GetX(), (v, f) => v.SetX(f));
+        public static Property Y { get; } = new FloatViewProperty("y", v => v.GetY(), (v, f) => v.SetY(f));
+        public static Property ScaleXs { get; } = new FloatViewProperty("scaleX", v => v.ScaleX, (v, f) => v.ScaleX = f);
+        public static Property ScaleYs { get; } = new FloatViewProperty("scaleY", v => v.ScaleY, (v, f) => v.ScaleY = f);
+        public static Property TranslationXs { get; } = new FloatViewProperty("translationX", v => v.TranslationX, (v, f) => v.TranslationX = f);
+        public static Property TranslationYs { get; } = new FloatViewProperty("translationY", v => v.TranslationY, (v, f) => v.TranslationY = f);
+        public static Property Alphas { get; } = new FloatViewProperty("alpha", v => v.Alpha, (v, f) => v.Alpha = f);
+        public static Property Rotations { get; } = new FloatViewProperty("rotation", v => v.Rotation, (v, f) => v.Rotation = f);
+
+        public Context Context { get; }
+        public Resources Resources => Context?.Resources;
+        public virtual int Id { get; set; } = -1;
+        public Java.Lang.Object Tag { get; set; }
+        public string ContentDescription { get; set; }
+
+        public virtual ViewStates Visibility
+        {
+            get => _visibility;
+            set => _visibility = value;
+        }
+
+        public virtual bool Enabled { get; set; } = true;
+        public virtual bool Selected { get; set; }
+        public virtual bool Activated { get; set; }
+        public virtual bool Pressed { get; set; }
+        public bool Clickable { get; set; }
+        public bool LongClickable { get; set; }
+        public bool Focusable { get; set; }
+        public bool FocusableInTouchMode { get; set; }
+        public bool HapticFeedbackEnabled { get; set; }
+        public bool SoundEffectsEnabled { get; set; }
+        public bool NestedScrollingEnabled { get; set; }
+        public bool ClipToOutline { get; set; }
+        public bool IsFocused { get; private set; }
+        public bool HasFocus => IsFocused;
+        public bool IsShown
+        {
+            get
+            {
+                for (var v = this; v != null; v = v.Parent as View)
+                    if (v.Visibility != ViewStates.Visible) return false;
+                return true;
+            }
+        }
+        public bool IsAttachedToWindow => RootView is Window.DecorViewFrame;
+        public bool IsLaidOut => _sizeSet;
+        public SystemUiFlags SystemUiVisibility { get; set; }
+
+        public float Alpha { get; set; } = 1f;
+        public float Elevation { get; set; }
+        public float Rotation { get; set; }
+        public float RotationX { get; set; }
+        public float RotationY { get; set; }
+        public float ScaleX { get; set; } = 1f;
+        public float ScaleY { get; set; } = 1f;
+        public float PivotX { get; set; }
+        public float PivotY { get; set; }
+        public float TranslationX { get; set; }
+        public float TranslationY { get; set; }
+        public float TranslationZ { get; set; }
+        public int ScrollX { get; set; }
+        public int ScrollY { get; set; }
+
+        public float GetX() => _left + TranslationX;
+        public float GetY() => _top + TranslationY;
+        public void SetX(float x) => TranslationX = x - _left;
+        public void SetY(float y) => TranslationY = y - _top;
+
+        public int Left => _left;
+        public int Top => _top;
+        public int Right => _right;
+        public int Bottom => _bottom;
+        public int Width => _right - _left;
+        public int Height => _bottom - _top;
+        public int MeasuredWidth { get; private set; }
+        public int MeasuredHeight { get; private set; }
+        public int MinimumWidth { get; set; }
+        public int MinimumHeight { get; set; }
+
+        public int PaddingLeft { get; private set; }
+        public int PaddingTop { get; private set; }
+        public int PaddingRight { get; private set; }
+        public int PaddingBottom { get; private set; }
+        public int PaddingStart => PaddingLeft;
+        public int PaddingEnd => PaddingRight;
+
+        public void SetPadding(int left, int top, int right, int bottom)
+        {
+            PaddingLeft = left; PaddingTop = top; PaddingRight = right; PaddingBottom = bottom;
+        }
+
+        public void SetPaddingRelative(int start, int top, int end, int bottom) => SetPadding(start, top, end, bottom);
+
+        public virtual ViewGroup.LayoutParams LayoutParameters { get; set; }
+        public IViewParent Parent { get; internal set; }
+        public View RootView
+        {
+            get
+            {
+                var v = this;
+                while (v.Parent is View p) v = p;
+                return v;
+            }
+        }
+
+        public virtual Drawable Background { get; set; }
+        public ColorStateList BackgroundTintList { get; set; }
+        public void SetBackgroundColor(Color color) => Background = new ColorDrawable(color);
+        public void SetBackgroundResource(int resid) => Background = resid == 0 ? null : Context.Resources.GetDrawable(resid, null);
+        public void SetBackgroundDrawable(Drawable background) => Background = background;
+        public void SetBackground(Drawable background) => Background = background;
+
+        public Android.Views.Animations.Animation Animation { get; private set; }
+        public ViewTreeObserver ViewTreeObserver => ViewTreeObserver.Instance;
+        public IBinder WindowToken => IsAttachedToWindow ? new IBinder() : null;
+        public Handler Handler { get; } = new Handler();
+
+        public event EventHandler Click;
+        public event EventHandler<LongClickEventArgs> LongClick;
+        public event EventHandler<TouchEventArgs> Touch;
+        public event EventHandler<FocusChangeEventArgs> FocusChange;
+        public event EventHandler<ScrollChangeEventArgs> ScrollChange;
+        public event EventHandler<LayoutChangeEventArgs> LayoutChange;
+
+        public void SetOnClickListener(IOnClickListener l) { _clickListener = l; Clickable = true; }
+        public void SetOnTouchListener(IOnTouchListener l) => _touchListener = l;
+        public void SetOnApplyWindowInsetsListener(IOnApplyWindowInsetsListener listener) => _insetsListener = listener;
+        public bool HasOnClickListeners => Click != null || _clickListener != null;
+
+        /// <summary>Calls the click listeners (as a tap on the view does).</summary>
+        public virtual bool PerformClick()
+        {
+            var handled = false;
+            if (_clickListener != null) { _clickListener.OnClick(this); handled = true; }
+            if (Click != null) { Click(this, EventArgs.Empty); handled = true; }
+            return handled;
+        }
+
+        public virtual bool PerformLongClick()
+        {
+            if (LongClick == null) return false;
+            var e = new LongClickEventArgs(true);
+            LongClick(this, e);
+            return e.Handled;
+        }
+
+        /// <summary>Hands a touch to the touch listeners, then to OnTouchEvent.</summary>
+        public virtual bool DispatchTouchEvent(MotionEvent e)
+        {
+            if (_touchListener != null && Enabled && _touchListener.OnTouch(this, e)) return true;
+            if (Touch != null)
+            {
+                var args = new TouchEventArgs(true, e);
+                Touch(this, args);
+                if (args.Handled) return true;
+            }
+            return OnTouchEvent(e);
+        }
+
+        public virtual bool OnTouchEvent(MotionEvent e)
+        {
+            if (e.Action == MotionEventActions.Up && Enabled && (Clickable || HasOnClickListeners)) return PerformClick();
+            return Clickable;
+        }
+
+        public WindowInsets DispatchApplyWindowInsets(WindowInsets insets)
+            => _insetsListener != null ? _insetsListener.OnApplyWindowInsets(this, insets) : insets;
+
+        public bool RequestFocus()
+        {
+            if (IsFocused) return true;
+            IsFocused = true;
+            FocusChange?.Invoke(this, new FocusChangeEventArgs(true, true));
+            return true;
+        }
+
+        public virtual void ClearFocus()
+        {
+            if (!IsFocused) return;
+            IsFocused = false;
+            FocusChange?.Invoke(this, new FocusChangeEventArgs(true, false));
+        }
+
+        protected void RaiseScrollChange(int x, int y, int oldX, int oldY)
+            => ScrollChange?.Invoke(this, new ScrollChangeEventArgs(this, x, y, oldX, oldY));
+
+        public virtual void ScrollTo(int x, int y)
+        {
+            int ox = ScrollX, oy = ScrollY;
+            ScrollX = x; ScrollY = y;
+            OnScrollChanged(x, y, ox, oy);
+            RaiseScrollChange(x, y, ox, oy);
+        }
+
+        public void ScrollBy(int x, int y) => ScrollTo(ScrollX + x, ScrollY + y);
+        public virtual bool CanScrollVertically(int direction) => false;
+        public virtual bool CanScrollHorizontally(int direction) => false;
+        protected virtual void OnScrollChanged(int l, int t, int oldl, int oldt) { }
+        protected virtual bool OverScrollBy(int deltaX, int deltaY, int scrollX, int scrollY, int scrollRangeX, int scrollRangeY, int maxOverScrollX, int maxOverScrollY, bool isTouchEvent) => false;
+
+        public View FindViewById(int id) => FindViewTraversal(id);
+        public T FindViewById<T>(int id) where T : View => (T)FindViewTraversal(id);
+        protected internal virtual View FindViewTraversal(int id) => id == Id && id != -1 ? this : null;
+        public View FindViewWithTag(Java.Lang.Object tag) => FindViewWithTagTraversal(tag);
+        protected internal virtual View FindViewWithTagTraversal(Java.Lang.Object tag) => Equals(Tag, tag) ? this : null;
+
+        public static int GenerateViewId() => Interlocked.Increment(ref _nextGeneratedId) | 0x0A000000;
+
+        public static View Inflate(Context context, int resource, ViewGroup root) => LayoutInflater.From(context).Inflate(resource, root);
+
+        public bool Post(Action action) => Handler.Post(action);
+        public bool Post(Java.Lang.IRunnable action) => Handler.Post(action);
+        public bool PostDelayed(Action action, long delayMillis) => Handler.PostDelayed(action, delayMillis);
+        public bool PostDelayed(Java.Lang.IRunnable action, long delayMillis) => Handler.PostDelayed(action, delayMillis);
+        public bool RemoveCallbacks(Java.Lang.IRunnable action) => true;
+
+        public virtual void Invalidate() { }
+        public void PostInvalidate() => Invalidate();
+        public virtual void RequestLayout() => Parent?.RequestLayout();
+        public void ForceLayout() { }
+        public void BringToFront() => (Parent as ViewGroup)?.BringChildToFront(this);
+        public void SetLayerType(LayerType layerType, Paint paint) => LayerType = layerType;
+        public LayerType LayerType { get; private set; }
+
+        public virtual void Draw(Canvas canvas) => OnDraw(canvas);
+        protected virtual void OnDraw(Canvas canvas) { }
+
+        public void Measure(int widthMeasureSpec, int heightMeasureSpec) => OnMeasure(widthMeasureSpec, heightMeasureSpec);
+
+        protected virtual void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
+            => SetMeasuredDimension(GetDefaultSize(Math.Max(MinimumWidth, DesiredWidth), widthMeasureSpec),
+                GetDefaultSize(Math.Max(MinimumHeight, DesiredHeight), heightMeasureSpec));
+
+        /// <summary>The size the view's content asks for (text, children), for measuring.</summary>
+        internal virtual int DesiredWidth => PaddingLeft + PaddingRight + Math.Max(0, LayoutParameters?.Width ?? 0);
+        internal virtual int DesiredHeight => PaddingTop + PaddingBottom + Math.Max(0, LayoutParameters?.Height ?? 0);
+
+        protected void SetMeasuredDimension(int measuredWidth, int measuredHeight)
+        {
+            MeasuredWidth = measuredWidth;
+            MeasuredHeight = measuredHeight;
+        }
+
+        public static int GetDefaultSize(int size, int measureSpec)
+        {
+            var mode = MeasureSpec.GetMode(measureSpec);
+            var specSize = MeasureSpec.GetSize(measureSpec);
+            return mode == MeasureSpecMode.Exactly ? specSize : mode == MeasureSpecMode.AtMost ? Math.Min(size, specSize) : size;
+        }
+
+        public void Layout(int l, int t, int r, int b)
+        {
+            var changed = l != _left || t != _top || r != _right || b != _bottom;
+            int ow = Width, oh = Height;
+            _left = l; _top = t; _right = r; _bottom = b;
+            _sizeSet = true;
+            if (changed && (ow != Width || oh != Height)) OnSizeChanged(Width, Height, ow, oh);
+            OnLayout(changed, l, t, r, b);
+            if (changed) LayoutChange?.Invoke(this, new LayoutChangeEventArgs(l, t, r, b));
+        }
+
+        protected virtual void OnLayout(bool changed, int left, int top, int right, int bottom) { }
+        protected virtual void OnSizeChanged(int w, int h, int oldw, int oldh) { }
+        protected virtual void OnAttachedToWindow() { }
+        protected virtual void OnDetachedFromWindow() { }
+        protected virtual void OnFinishInflate() { }
+        internal void FinishInflate() => OnFinishInflate();
+
+        public bool GetGlobalVisibleRect(Rect r)
+        {
+            var (x, y) = LocationOnScreen();
+            r.Set(x, y, x + Width, y + Height);
+            return IsShown && Width > 0 && Height > 0;
+        }
+
+        public void GetWindowVisibleDisplayFrame(Rect outRect)
+        {
+            var m = Context.Resources.DisplayMetrics;
+            outRect.Set(0, 0, m.WidthPixels, m.HeightPixels);
+        }
+
+        public void GetLocationOnScreen(int[] location)
+        {
+            var (x, y) = LocationOnScreen();
+            location[0] = x; location[1] = y;
+        }
+
+        public void GetLocationInWindow(int[] location) => GetLocationOnScreen(location);
+
+        private (int, int) LocationOnScreen()
+        {
+            float x = 0, y = 0;
+            for (var v = this; v != null; v = v.Parent as View) { x += v.GetX(); y += v.GetY(); }
+            return ((int)x, (int)y);
+        }
+
+        public void StartAnimation(Android.Views.Animations.Animation animation)
+        {
+            Animation = animation;
+            animation?.RunOn(this);
+        }
+
+        public void ClearAnimation() => Animation = null;
+        public ViewPropertyAnimator Animate() => new ViewPropertyAnimator(this);
+
+        public override string ToString()
+        {
+            var name = Id != -1 && Context != null && ResourceTable.TryName(Id, out _, out var n) ? n : Id.ToString();
+            return GetType().Name + "#" + name;
+        }
+
+        public interface IOnClickListener : IJavaObject { void OnClick(View v); }
+        public interface IOnTouchListener : IJavaObject { bool OnTouch(View v, MotionEvent e); }
+        public interface IOnLongClickListener : IJavaObject { bool OnLongClick(View v); }
+        public interface IOnApplyWindowInsetsListener : IJavaObject { WindowInsets OnApplyWindowInsets(View v, WindowInsets insets); }
+        public interface IOnFocusChangeListener : IJavaObject { void OnFocusChange(View v, bool hasFocus); }
+
+        public class LongClickEventArgs : EventArgs
+        {
+            public LongClickEventArgs(bool handled) { Handled = handled; }
+            public bool Handled { get; set; }
+        }
+
+        public class TouchEventArgs : EventArgs
+        {
+            public TouchEventArgs(bool handled, MotionEvent e) { Handled = handled; Event = e; }
+            public bool Handled { get; set; }
+            public MotionEvent Event { get; }
+        }
+
+        public class FocusChangeEventArgs : EventArgs
+        {
+            public FocusChangeEventArgs(bool handled, bool hasFocus) { Handled = handled; HasFocus = hasFocus; }
+            public bool Handled { get; set; }
+            public bool HasFocus { get; }
+        }
+
+        public class ScrollChangeEventArgs : EventArgs
+        {
+            public ScrollChangeEventArgs(View v, int scrollX, int scrollY, int oldScrollX, int oldScrollY)
+            {
+                V = v; ScrollX = scrollX; ScrollY = scrollY; OldScrollX = oldScrollX; OldScrollY = oldScrollY;
+            }
+            public View V { get; }
+            public int ScrollX { get; }
+            public int ScrollY { get; }
+            public int OldScrollX { get; }
+            public int OldScrollY { get; }
+        }
+
+        public class LayoutChangeEventArgs : EventArgs
+        {
+            public LayoutChangeEventArgs(int left, int top, int right, int bottom) { Left = left; Top = top; Right = right; Bottom = bottom; }
+            public int Left { get; }
+            public int Top { get; }
+            public int Right { get; }
+            public int Bottom { get; }
+        }
+
+        public static class MeasureSpec
+        {
+            public static int MakeMeasureSpec(int size, [GeneratedEnum] MeasureSpecMode mode) => (size & 0x3FFFFFFF) | (int)mode;
+            public static MeasureSpecMode GetMode(int measureSpec) => (MeasureSpecMode)(measureSpec & unchecked((int)0xC0000000));
+            public static int GetSize(int measureSpec) => measureSpec & 0x3FFFFFFF;
+        }
+
+        private sealed class FloatViewProperty : Property
+        {
+            private readonly Func<View, float> _get;
+            private readonly Action<View, float> _set;
+            public FloatViewProperty(string name, Func<View, float> get, Action<View, float> set) : base(null, name) { _get = get; _set = set; }
+            public override Java.Lang.Object Get(Java.Lang.Object @object) => _get((View)@object);
+            public override void Set(Java.Lang.Object @object, Java.Lang.Object value) => _set((View)@object, Convert.ToSingle(value.ToNet()));
+        }
+    }
+
+    public sealed class IBinder : Java.Lang.Object { }
+
+    public class ViewGroup : View, IViewParent, IViewManager
+    {
+        private readonly List<View> _children = new List<View>();
+
+        public ViewGroup(Context context) : base(context) { }
+        public ViewGroup(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        public ViewGroup(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+        public ViewGroup(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr, defStyleRes) { }
+        protected ViewGroup(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+
+        public int ChildCount => _children.Count;
+        public bool ClipChildren { get; set; } = true;
+        public bool ClipToPadding { get; set; } = true;
+        public DescendantFocusability DescendantFocusability { get; set; }
+        IViewParent IViewParent.Parent => Parent;
+
+        public View GetChildAt(int index) => index >= 0 && index < _children.Count ? _children[index] : null;
+        public int IndexOfChild(View child) => _children.IndexOf(child);
+
+        public void AddView(View child) => AddView(child, -1);
+        public void AddView(View child, int index) => AddView(child, index, child.LayoutParameters ?? GenerateDefaultLayoutParams());
+        public void AddView(View child, int width, int height) => AddView(child, -1, GenerateLayoutParams(width, height));
+        public void AddView(View child, LayoutParams @params) => AddView(child, -1, @params);
+
+        public virtual void AddView(View child, int index, LayoutParams @params)
+        {
+            if (child.Parent != null) throw new Java.Lang.IllegalStateException("The specified child already has a parent. You must call removeView() on the child's parent first.");
+            child.LayoutParameters = Convert(@params);
+            child.Parent = this;
+            if (index < 0 || index > _children.Count) _children.Add(child);
+            else _children.Insert(index, child);
+            OnViewAdded(child);
+        }
+
+        public virtual void RemoveView(View view)
+        {
+            if (!_children.Remove(view)) return;
+            view.Parent = null;
+            OnViewRemoved(view);
+        }
+
+        public void RemoveViewAt(int index) => RemoveView(GetChildAt(index));
+
+        public virtual void RemoveAllViews()
+        {
+            foreach (var c in _children.ToList()) RemoveView(c);
+        }
+
+        public void RemoveAllViewsInLayout() => RemoveAllViews();
+
+        internal void BringChildToFront(View child)
+        {
+            if (_children.Remove(child)) _children.Add(child);
+        }
+
+        public virtual void OnViewAdded(View child) { }
+        public virtual void OnViewRemoved(View child) { }
+
+        protected internal override View FindViewTraversal(int id)
+        {
+            if (id == Id && id != -1) return this;
+            foreach (var c in _children)
+            {
+                var v = c.FindViewTraversal(id);
+                if (v != null) return v;
+            }
+            return null;
+        }
+
+        protected internal override View FindViewWithTagTraversal(Java.Lang.Object tag)
+        {
+            if (Equals(Tag, tag)) return this;
+            foreach (var c in _children)
+            {
+                var v = c.FindViewWithTagTraversal(tag);
+                if (v != null) return v;
+            }
+            return null;
+        }
+
+        internal override int DesiredWidth => Math.Max(base.DesiredWidth, _children.Select(c => c.MeasuredWidth).DefaultIfEmpty(0).Max());
+        internal override int DesiredHeight => Math.Max(base.DesiredHeight, _children.Select(c => c.MeasuredHeight).DefaultIfEmpty(0).Sum());
+
+        protected override void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
+        {
+            foreach (var c in _children)
+                c.Measure(MeasureSpec.MakeMeasureSpec(MeasureSpec.GetSize(widthMeasureSpec), MeasureSpecMode.AtMost),
+                    MeasureSpec.MakeMeasureSpec(MeasureSpec.GetSize(heightMeasureSpec), MeasureSpecMode.AtMost));
+            base.OnMeasure(widthMeasureSpec, heightMeasureSpec);
+        }
+
+        protected override void OnLayout(bool changed, int l, int t, int r, int b) { }
+
+        /// <summary>The layout params this group gives a child of the given size (a subclass's own LayoutParams type).</summary>
+        internal virtual LayoutParams GenerateLayoutParams(int width, int height) => new MarginLayoutParams(width, height);
+        protected virtual LayoutParams GenerateDefaultLayoutParams() => GenerateLayoutParams(LayoutParams.WrapContent, LayoutParams.WrapContent);
+        internal LayoutParams Convert(LayoutParams p)
+        {
+            if (p == null) return GenerateDefaultLayoutParams();
+            var wanted = GenerateLayoutParams(p.Width, p.Height);
+            return wanted.GetType().IsInstanceOfType(p) ? p : wanted.CopyFrom(p);
+        }
+
+        public class LayoutParams : Java.Lang.Object
+        {
+            public const int MatchParent = -1;
+            public const int FillParent = -1;
+            public const int WrapContent = -2;
+
+            public LayoutParams(int width, int height) { Width = width; Height = height; }
+            public LayoutParams(LayoutParams source) { Width = source.Width; Height = source.Height; }
+
+            public int Width { get; set; }
+            public int Height { get; set; }
+
+            internal virtual LayoutParams CopyFrom(LayoutParams source)
+            {
+                Width = source.Width; Height = source.Height;
+                return this;
+            }
+        }
+
+        public class MarginLayoutParams : LayoutParams
+        {
+            public MarginLayoutParams(int width, int height) : base(width, height) { }
+            public MarginLayoutParams(LayoutParams source) : base(source) { CopyFrom(source); }
+
+            public int LeftMargin { get; set; }
+            public int TopMargin { get; set; }
+            public int RightMargin { get; set; }
+            public int BottomMargin { get; set; }
+            public int MarginStart { get => LeftMargin; set => LeftMargin = value; }
+            public int MarginEnd { get => RightMargin; set => RightMargin = value; }
+
+            public void SetMargins(int left, int top, int right, int bottom)
+            {
+                LeftMargin = left; TopMargin = top; RightMargin = right; BottomMargin = bottom;
+            }
+
+            internal override LayoutParams CopyFrom(LayoutParams source)
+            {
+                base.CopyFrom(source);
+                if (source is MarginLayoutParams m && !ReferenceEquals(m, this))
+                    SetMargins(m.LeftMargin, m.TopMargin, m.RightMargin, m.BottomMargin);
+                return this;
+            }
+        }
+    }
+
+    public enum DescendantFocusability { BeforeDescendants = 131072, AfterDescendants = 262144, BlockDescendants = 393216 }
+
+    /// <summary>Global-layout listeners; they run when a screen is resumed or a fragment transaction is committed.</summary>
+    public sealed class ViewTreeObserver : Java.Lang.Object
+    {
+        internal static readonly ViewTreeObserver Instance = new ViewTreeObserver();
+        private readonly List<IOnGlobalLayoutListener> _listeners = new List<IOnGlobalLayoutListener>();
+        private readonly List<EventHandler> _handlers = new List<EventHandler>();
+
+        public bool IsAlive => true;
+
+        public event EventHandler GlobalLayout
+        {
+            add { lock (_listeners) _handlers.Add(value); }
+            remove { lock (_listeners) _handlers.Remove(value); }
+        }
+
+        public void AddOnGlobalLayoutListener(IOnGlobalLayoutListener listener) { lock (_listeners) _listeners.Add(listener); }
+        public void RemoveOnGlobalLayoutListener(IOnGlobalLayoutListener victim) { lock (_listeners) _listeners.Remove(victim); }
+        public void RemoveGlobalOnLayoutListener(IOnGlobalLayoutListener victim) => RemoveOnGlobalLayoutListener(victim);
+
+        public static void DispatchGlobalLayout()
+        {
+            IOnGlobalLayoutListener[] listeners;
+            EventHandler[] handlers;
+            lock (Instance._listeners)
+            {
+                listeners = Instance._listeners.ToArray();
+                handlers = Instance._handlers.ToArray();
+            }
+            foreach (var l in listeners) l.OnGlobalLayout();
+            foreach (var h in handlers) h(Instance, EventArgs.Empty);
+        }
+
+        public interface IOnGlobalLayoutListener : IJavaObject { void OnGlobalLayout(); }
+    }
+
+    public class ContextThemeWrapper : ContextWrapper
+    {
+        public ContextThemeWrapper() : base(null) { }
+        public ContextThemeWrapper(Context @base, int themeResId) : base(@base) { }
+        protected ContextThemeWrapper(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
+        public void SetTheme(int resid) { }
+    }
+
+    /// <summary>The window of an activity or dialog: a decor frame holding the content (android:id/content).</summary>
+    public class Window : Java.Lang.Object
+    {
+        private DecorViewFrame _decor;
+
+        public Window(Context context) { Context = context; }
+
+        public Context Context { get; }
+        public View DecorView => Decor;
+        internal ViewGroup ContentParent => (ViewGroup)Decor.GetChildAt(0);
+        private DecorViewFrame Decor
+        {
+            get
+            {
+                if (_decor != null) return _decor;
+                _decor = new DecorViewFrame(Context);
+                _decor.AddView(new Widget.FrameLayout(Context) { Id = Android.Resource.Id.Content },
+                    new ViewGroup.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent));
+                return _decor;
+            }
+        }
+
+        public WindowManagerLayoutParams Attributes { get; set; } = new WindowManagerLayoutParams();
+        public WindowManagerFlags Flags => Attributes.Flags;
+        public SoftInput SoftInputMode { get; private set; }
+        public Color StatusBarColor { get; private set; }
+        public Color NavigationBarColor { get; set; }
+        public Drawable BackgroundDrawable { get; private set; }
+        public GravityFlags Gravity { get; private set; }
+
+        public void AddFlags(WindowManagerFlags flags) => Attributes.Flags |= flags;
+        public void ClearFlags(WindowManagerFlags flags) => Attributes.Flags &= ~flags;
+        public void SetFlags(WindowManagerFlags flags, WindowManagerFlags mask) => Attributes.Flags = (Attributes.Flags & ~mask) | (flags & mask);
+        public void SetSoftInputMode(SoftInput mode) => SoftInputMode = mode;
+        public void SetStatusBarColor(Color color) => StatusBarColor = color;
+        public void SetNavigationBarColor(Color color) => NavigationBarColor = color;
+        public void SetLayout(int width, int height) { Attributes.Width = width; Attributes.Height = height; }
+        public void SetGravity(GravityFlags gravity) => Gravity = gravity;
+        public void SetBackgroundDrawable(Drawable drawable) => BackgroundDrawable = drawable;
+        public void SetBackgroundDrawableResource(int resId) => BackgroundDrawable = new Drawable { ResourceId = resId };
+        public void SetWindowAnimations(int resId) { }
+        public void SetDimAmount(float amount) => Attributes.DimAmount = amount;
+        public View FindViewById(int id) => Decor.FindViewById(id);
+        public T FindViewById<T>(int id) where T : View => (T)Decor.FindViewById(id);
+
+        internal sealed class DecorViewFrame : Widget.FrameLayout
+        {
+            public DecorViewFrame(Context context) : base(context) { }
+        }
+    }
+
+    public class WindowManagerLayoutParams : ViewGroup.LayoutParams
+    {
+        public WindowManagerLayoutParams() : base(MatchParent, MatchParent) { }
+        public WindowManagerFlags Flags { get; set; }
+        public GravityFlags Gravity { get; set; }
+        public float DimAmount { get; set; }
+        public int X { get; set; }
+        public int Y { get; set; }
+        public SoftInput SoftInputMode { get; set; }
+    }
+
+    internal sealed class WindowManagerImpl : Java.Lang.Object, IWindowManager
+    {
+        public Display DefaultDisplay { get; } = new Display();
+        public void AddView(View view, ViewGroup.LayoutParams @params) { }
+        public void RemoveView(View view) { }
+    }
+
+    public class Display : Java.Lang.Object
+    {
+        public void GetSize(Point outSize)
+        {
+            var m = new DisplayMetrics();
+            outSize.Set(m.WidthPixels, m.HeightPixels);
+        }
+
+        public void GetRealSize(Point outSize) => GetSize(outSize);
+        public void GetMetrics(DisplayMetrics outMetrics) { }
+        public SurfaceOrientation Rotation => SurfaceOrientation.Rotation0;
+    }
+
+    public enum SurfaceOrientation { Rotation0 = 0, Rotation90 = 1, Rotation180 = 2, Rotation270 = 3 }
+
+    public class WindowInsets : Java.Lang.Object
+    {
+        public WindowInsets(int top, int bottom) { SystemWindowInsetTop = top; SystemWindowInsetBottom = bottom; }
+        public int SystemWindowInsetTop { get; }
+        public int SystemWindowInsetBottom { get; }
+        public int SystemWindowInsetLeft => 0;
+        public int SystemWindowInsetRight => 0;
+    }
+
+    /// <summary>A touch at a point (the start builds these for taps).</summary>
+    public class MotionEvent : Java.Lang.Object
+    {
+        private readonly float[] _xs, _ys;
+
+        private MotionEvent(MotionEventActions action, float[] xs, float[] ys, long time)
+        {
+            Action = action; _xs = xs; _ys = ys; EventTime = time; DownTime = time;
+        }
+
+        public static MotionEvent Obtain(long downTime, long eventTime, MotionEventActions action, float x, float y, int metaState)
+            => new MotionEvent(action, new[] { x }, new[] { y }, eventTime);
+
+        public MotionEventActions Action { get; }
+        public MotionEventActions ActionMasked => (MotionEventActions)((int)Action & 0xff);
+        public int ActionIndex => ((int)Action >> 8) & 0xff;
+        public long EventTime { get; }
+        public long DownTime { get; }
+        public int PointerCount => _xs.Length;
+        public int HistorySize => 0;
+        public float RawX => _xs[0];
+        public float RawY => _ys[0];
+        public float GetX() => _xs[0];
+        public float GetY() => _ys[0];
+        public float GetX(int pointerIndex) => _xs[pointerIndex];
+        public float GetY(int pointerIndex) => _ys[pointerIndex];
+        public float GetRawX(int pointerIndex) => _xs[pointerIndex];
+        public float GetRawY(int pointerIndex) => _ys[pointerIndex];
+        public int GetPointerId(int pointerIndex) => pointerIndex;
+        public float GetHistoricalX(int pos) => _xs[0];
+        public float GetHistoricalY(int pos) => _ys[0];
+        public float GetHistoricalX(int pointerIndex, int pos) => _xs[pointerIndex];
+        public float GetHistoricalY(int pointerIndex, int pos) => _ys[pointerIndex];
+        public void Recycle() { }
+    }
+
+    public class KeyEvent : Java.Lang.Object
+    {
+        public KeyEvent(KeyEventActions action, Keycode code) { Action = action; KeyCode = code; }
+        public KeyEventActions Action { get; }
+        public Keycode KeyCode { get; }
+    }
+
+    public class ViewPropertyAnimator : Java.Lang.Object
+    {
+        private readonly View _view;
+        private readonly List<Action> _changes = new List<Action>();
+        private Action _end;
+
+        internal ViewPropertyAnimator(View view) { _view = view; }
+
+        public ViewPropertyAnimator TranslationX(float value) { _changes.Add(() => _view.TranslationX = value); return this; }
+        public ViewPropertyAnimator TranslationY(float value) { _changes.Add(() => _view.TranslationY = value); return this; }
+        public ViewPropertyAnimator X(float value) { _changes.Add(() => _view.SetX(value)); return this; }
+        public ViewPropertyAnimator Y(float value) { _changes.Add(() => _view.SetY(value)); return this; }
+        public ViewPropertyAnimator Alpha(float value) { _changes.Add(() => _view.Alpha = value); return this; }
+        public ViewPropertyAnimator ScaleX(float value) { _changes.Add(() => _view.ScaleX = value); return this; }
+        public ViewPropertyAnimator ScaleY(float value) { _changes.Add(() => _view.ScaleY = value); return this; }
+        public ViewPropertyAnimator Rotation(float value) { _changes.Add(() => _view.Rotation = value); return this; }
+        public ViewPropertyAnimator SetDuration(long duration) => this;
+        public ViewPropertyAnimator SetStartDelay(long delay) => this;
+        public ViewPropertyAnimator SetInterpolator(ITimeInterpolator interpolator) => this;
+        public ViewPropertyAnimator WithEndAction(Action action) { _end = action; return this; }
+
+        /// <summary>Animations end at once: the view takes the final values.</summary>
+        public void Start()
+        {
+            foreach (var c in _changes) c();
+            _changes.Clear();
+            _end?.Invoke();
+        }
+
+        public void Cancel() => _changes.Clear();
+    }
+
+    public interface ITimeInterpolator : IJavaObject
+    {
+        float GetInterpolation(float input);
+    }
+
+    /// <summary>Calls the frame callback once per posted frame.</summary>
+    public sealed class Choreographer : Java.Lang.Object
+    {
+        private Choreographer() { }
+        public static Choreographer Instance { get; } = new Choreographer();
+
+        public void PostFrameCallback(IFrameCallback callback) => new Handler().PostDelayed(() => callback.DoFrame(DateTime.UtcNow.Ticks * 100), 16);
+        public void PostFrameCallbackDelayed(IFrameCallback callback, long delayMillis) => new Handler().PostDelayed(() => callback.DoFrame(DateTime.UtcNow.Ticks * 100), delayMillis);
+        public void RemoveFrameCallback(IFrameCallback callback) { }
+
+        public interface IFrameCallback : IJavaObject { void DoFrame(long frameTimeNanos); }
+    }
+
+    /// <summary>Hands a single Up touch to the listener as a single tap; other gestures are not recognised.</summary>
+    public class GestureDetector : Java.Lang.Object
+    {
+        private readonly IOnGestureListener _listener;
+        private MotionEvent _down;
+
+        public GestureDetector(Context context, IOnGestureListener listener) { _listener = listener; }
+        public GestureDetector(IOnGestureListener listener) { _listener = listener; }
+
+        public bool OnTouchEvent(MotionEvent e)
+        {
+            switch (e.ActionMasked)
+            {
+                case MotionEventActions.Down:
+                    _down = e;
+                    return _listener.OnDown(e);
+                case MotionEventActions.Move when _down != null:
+                    return _listener.OnScroll(_down, e, _down.GetX() - e.GetX(), _down.GetY() - e.GetY());
+                case MotionEventActions.Up:
+                    var handled = _listener.OnSingleTapUp(e);
+                    if (_listener is IOnDoubleTapListener d) handled |= d.OnSingleTapConfirmed(e);
+                    _down = null;
+                    return handled;
+            }
+            return false;
+        }
+
+        public interface IOnGestureListener : IJavaObject
+        {
+            bool OnDown(MotionEvent e);
+            bool OnFling(MotionEvent e1, MotionEvent e2, float velocityX, float velocityY);
+            void OnLongPress(MotionEvent e);
+            bool OnScroll(MotionEvent e1, MotionEvent e2, float distanceX, float distanceY);
+            void OnShowPress(MotionEvent e);
+            bool OnSingleTapUp(MotionEvent e);
+        }
+
+        public interface IOnDoubleTapListener : IJavaObject
+        {
+            bool OnDoubleTap(MotionEvent e);
+            bool OnDoubleTapEvent(MotionEvent e);
+            bool OnSingleTapConfirmed(MotionEvent e);
+        }
+
+        public class SimpleOnGestureListener : Java.Lang.Object, IOnGestureListener, IOnDoubleTapListener
+        {
+            public virtual bool OnDown(MotionEvent e) => false;
+            public virtual bool OnFling(MotionEvent e1, MotionEvent e2, float velocityX, float velocityY) => false;
+            public virtual void OnLongPress(MotionEvent e) { }
+            public virtual bool OnScroll(MotionEvent e1, MotionEvent e2, float distanceX, float distanceY) => false;
+            public virtual void OnShowPress(MotionEvent e) { }
+            public virtual bool OnSingleTapUp(MotionEvent e) => false;
+            public virtual bool OnDoubleTap(MotionEvent e) => false;
+            public virtual bool OnDoubleTapEvent(MotionEvent e) => false;
+            public virtual bool OnSingleTapConfirmed(MotionEvent e) => false;
+        }
+    }
+
+    /// <summary>A view showing a SurfaceTexture; the texture is made at once and the listener told it is available.</summary>
+    public class TextureView : View
+    {
+        private ISurfaceTextureListener _listener;
+
+        public TextureView(Context context) : base(context) { }
+        public TextureView(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        public TextureView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+
+        public SurfaceTexture SurfaceTexture { get; private set; }
+        public bool IsAvailable => SurfaceTexture != null;
+        public Bitmap Bitmap => Bitmap.CreateBitmap(Math.Max(1, Width), Math.Max(1, Height), Bitmap.Config.Argb8888);
+        public bool Opaque { get; private set; } = true;
+        public void SetOpaque(bool opaque) => Opaque = opaque;
+
+        public ISurfaceTextureListener SurfaceTextureListener
+        {
+            get => _listener;
+            set
+            {
+                _listener = value;
+                if (value == null) return;
+                SurfaceTexture ??= new SurfaceTexture(0);
+                value.OnSurfaceTextureAvailable(SurfaceTexture, Math.Max(1, Width), Math.Max(1, Height));
+            }
+        }
+
+        public interface ISurfaceTextureListener : IJavaObject
+        {
+            void OnSurfaceTextureAvailable(SurfaceTexture surface, int width, int height);
+            bool OnSurfaceTextureDestroyed(SurfaceTexture surface);
+            void OnSurfaceTextureSizeChanged(SurfaceTexture surface, int width, int height);
+            void OnSurfaceTextureUpdated(SurfaceTexture surface);
+        }
+    }
+}

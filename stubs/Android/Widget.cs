@@ -1,0 +1,687 @@
+// Stand-in for Android.Widget: widgets keep what is set on them (text, checked, progress, images) and raise their events
+// (Click, TextChanged, CheckedChange, ProgressChanged, ItemClick); list views make a row per adapter item.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Android.Content;
+using Android.Content.Res;
+using Android.Graphics;
+using Android.Graphics.Drawables;
+using Android.Runtime;
+using Android.Text;
+using Android.Util;
+using Android.Views;
+using Android.Views.InputMethods;
+
+namespace Android.Widget
+{
+    public enum Orientation { Horizontal = 0, Vertical = 1 }
+
+    public enum ToastLength { Short = 0, Long = 1 }
+
+    public enum LayoutRules
+    {
+        LeftOf = 0, RightOf = 1, Above = 2, Below = 3, AlignBaseline = 4, AlignLeft = 5, AlignTop = 6, AlignRight = 7,
+        AlignBottom = 8, AlignParentLeft = 9, AlignParentTop = 10, AlignParentRight = 11, AlignParentBottom = 12,
+        CenterInParent = 13, CenterHorizontal = 14, CenterVertical = 15, StartOf = 16, EndOf = 17, AlignStart = 18,
+        AlignEnd = 19, AlignParentStart = 20, AlignParentEnd = 21,
+    }
+
+    public class TextView : View
+    {
+        private string _text = string.Empty;
+        private readonly List<ITextWatcher> _watchers = new List<ITextWatcher>();
+
+        public TextView(Context context) : base(context) { }
+        public TextView(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        public TextView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+        public TextView(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr, defStyleRes) { }
+        protected TextView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+
+        public event EventHandler<TextChangedEventArgs> BeforeTextChanged;
+        public event EventHandler<TextChangedEventArgs> TextChanged;
+        public event EventHandler<AfterTextChangedEventArgs> AfterTextChanged;
+        public event EventHandler<EditorActionEventArgs> EditorAction;
+
+        /// <summary>Setting the text tells the text watchers and raises the text-change events.</summary>
+        public virtual string Text
+        {
+            get => _text;
+            set
+            {
+                var old = _text;
+                var text = value ?? string.Empty;
+                foreach (var w in _watchers.ToList()) w.BeforeTextChanged(new Java.Lang.String(old), 0, old.Length, text.Length);
+                BeforeTextChanged?.Invoke(this, new TextChangedEventArgs(old, 0, old.Length, text.Length));
+                _text = text;
+                TextFormatted = null;
+                foreach (var w in _watchers.ToList()) w.OnTextChanged(new Java.Lang.String(text), 0, old.Length, text.Length);
+                TextChanged?.Invoke(this, new TextChangedEventArgs(text, 0, old.Length, text.Length));
+                var editable = new SpannableStringBuilder(text);
+                foreach (var w in _watchers.ToList()) w.AfterTextChanged(editable);
+                AfterTextChanged?.Invoke(this, new AfterTextChangedEventArgs(editable));
+            }
+        }
+
+        public Java.Lang.ICharSequence TextFormatted { get; private set; }
+        public string Hint { get; set; }
+        public float TextSize { get; set; } = 14f;
+        public Typeface Typeface { get; set; }
+        public GravityFlags Gravity { get; set; }
+        public int CurrentTextColor { get; private set; } = Color.Black.ToArgb();
+        public ColorStateList TextColors => ColorStateList.ValueOf(new Color(CurrentTextColor));
+        public int MaxLines { get; set; } = int.MaxValue;
+        public int MaxWidth { get; private set; }
+        public int LineCount => Math.Max(1, _text.Split('\n').Length);
+        public TextUtils.TruncateAt Ellipsize { get; set; }
+        public Text.InputTypes InputType { get; set; }
+        public ImeAction ImeOptions { get; set; }
+        public PaintFlags PaintFlags { get; set; }
+        public float LetterSpacing { get; set; }
+        public bool AllCaps { get; private set; }
+        public bool IsSingleLine { get; private set; }
+        public IEditable EditableText => new SpannableStringBuilder(_text);
+        public TextPaint Paint { get; } = new TextPaint();
+        public int SelectionStart { get; private set; }
+
+        public void SetText(string text, BufferType type) => Text = text;
+        public void SetText(int resid) => Text = Context.Resources.GetString(resid);
+        public void SetText(Java.Lang.ICharSequence text, BufferType type)
+        {
+            Text = text?.ToString();
+            TextFormatted = text;
+        }
+        public void SetText(char[] text, int start, int len) => Text = new string(text, start, len);
+        public void SetTextColor(Color color) => CurrentTextColor = color.ToArgb();
+        public void SetTextColor(ColorStateList colors) => CurrentTextColor = colors.DefaultColor;
+        public void SetTextSize(ComplexUnitType unit, float size) => TextSize = TypedValue.ApplyDimension(unit, size, Context.Resources.DisplayMetrics);
+        public void SetTypeface(Typeface tf, TypefaceStyle style) => Typeface = tf;
+        public void SetTypeface(Typeface tf) => Typeface = tf;
+        public void SetMaxWidth(int maxPixels) => MaxWidth = maxPixels;
+        public void SetWidth(int pixels) { MinimumWidth = pixels; MaxWidth = pixels; }
+        public void SetHeight(int pixels) => MinimumHeight = pixels;
+        public void SetMinWidth(int minPixels) => MinimumWidth = minPixels;
+        public void SetMaxLines(int maxLines) => MaxLines = maxLines;
+        public void SetLines(int lines) => MaxLines = lines;
+        public void SetSingleLine() => SetSingleLine(true);
+        public void SetSingleLine(bool singleLine) { IsSingleLine = singleLine; if (singleLine) MaxLines = 1; }
+        public void SetAllCaps(bool allCaps) => AllCaps = allCaps;
+        public void SetLineSpacing(float add, float mult) { }
+        public void SetHintTextColor(Color color) { }
+        public void SetCompoundDrawablesWithIntrinsicBounds(int left, int top, int right, int bottom) { }
+        public void SetCompoundDrawablesWithIntrinsicBounds(Drawable left, Drawable top, Drawable right, Drawable bottom) { }
+        public void SetTextAppearance(int resId) { }
+        public void SetAutoSizeTextTypeUniformWithConfiguration(int min, int max, int step, int unit) { }
+        public void AddTextChangedListener(ITextWatcher watcher) => _watchers.Add(watcher);
+        public void RemoveTextChangedListener(ITextWatcher watcher) => _watchers.Remove(watcher);
+        public virtual bool OnKeyPreIme([GeneratedEnum] Keycode keyCode, KeyEvent e) => false;
+
+        /// <summary>The start's "press enter" on a field: the editor-action listeners get the field's IME action.</summary>
+        public void OnEditorAction(ImeAction actionCode)
+        {
+            EditorAction?.Invoke(this, new EditorActionEventArgs(false, actionCode, null));
+        }
+
+        internal override int DesiredWidth => Math.Max(base.DesiredWidth, (int)(_text.Split('\n').Max(l => l.Length) * TextSize * 0.55f) + PaddingLeft + PaddingRight);
+        internal override int DesiredHeight => Math.Max(base.DesiredHeight, (int)(LineCount * TextSize * 1.2f) + PaddingTop + PaddingBottom);
+
+        public override string ToString() => base.ToString() + " \"" + _text + "\"";
+
+        public enum BufferType { Normal = 0, Spannable = 1, Editable = 2 }
+
+        public class EditorActionEventArgs : EventArgs
+        {
+            public EditorActionEventArgs(bool handled, ImeAction actionId, KeyEvent e) { Handled = handled; ActionId = actionId; Event = e; }
+            public bool Handled { get; set; }
+            public ImeAction ActionId { get; }
+            public KeyEvent Event { get; }
+        }
+    }
+
+    [Flags]
+    public enum PaintFlags { UnderlineText = 8, StrikeThruText = 16, AntiAlias = 1 }
+
+    public class EditText : TextView
+    {
+        public EditText(Context context) : base(context) { Focusable = true; }
+        public EditText(Context context, IAttributeSet attrs) : base(context, attrs) { Focusable = true; }
+        public EditText(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { Focusable = true; }
+        protected EditText(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+
+        public void SetSelection(int index) { }
+        public void SetSelection(int start, int stop) { }
+        public void SelectAll() { }
+    }
+
+    public class AutoCompleteTextView : EditText
+    {
+        public AutoCompleteTextView(Context context) : base(context) { }
+        public AutoCompleteTextView(Context context, IAttributeSet attrs) : base(context, attrs) { }
+    }
+
+    public class Button : TextView
+    {
+        public Button(Context context) : base(context) { Clickable = true; }
+        public Button(Context context, IAttributeSet attrs) : base(context, attrs) { Clickable = true; }
+        public Button(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { Clickable = true; }
+        protected Button(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+    }
+
+    public class CompoundButton : Button
+    {
+        private bool _checked;
+
+        public CompoundButton(Context context) : base(context) { }
+        public CompoundButton(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        public CompoundButton(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+        protected CompoundButton(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+
+        public event EventHandler<CheckedChangeEventArgs> CheckedChange;
+
+        public virtual bool Checked
+        {
+            get => _checked;
+            set
+            {
+                if (_checked == value) return;
+                _checked = value;
+                CheckedChange?.Invoke(this, new CheckedChangeEventArgs(value));
+            }
+        }
+
+        public void Toggle() => Checked = !Checked;
+
+        /// <summary>A tap toggles the button, then the click listeners run.</summary>
+        public override bool PerformClick()
+        {
+            Toggle();
+            base.PerformClick();
+            return true;
+        }
+
+        public class CheckedChangeEventArgs : EventArgs
+        {
+            public CheckedChangeEventArgs(bool isChecked) { IsChecked = isChecked; }
+            public bool IsChecked { get; }
+        }
+    }
+
+    public class CheckBox : CompoundButton
+    {
+        public CheckBox(Context context) : base(context) { }
+        public CheckBox(Context context, IAttributeSet attrs) : base(context, attrs) { }
+    }
+
+    public class RadioButton : CompoundButton
+    {
+        public RadioButton(Context context) : base(context) { }
+        public RadioButton(Context context, IAttributeSet attrs) : base(context, attrs) { }
+    }
+
+    public class Switch : CompoundButton
+    {
+        public Switch(Context context) : base(context) { }
+        public Switch(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        public Switch(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+        public Drawable ThumbDrawable { get; set; }
+        public Drawable TrackDrawable { get; set; }
+    }
+
+    public class ToggleButton : CompoundButton
+    {
+        public ToggleButton(Context context) : base(context) { }
+        public ToggleButton(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        public string TextOn { get; set; }
+        public string TextOff { get; set; }
+    }
+
+    public class ImageView : View
+    {
+        private Drawable _drawable;
+
+        public ImageView(Context context) : base(context) { }
+        public ImageView(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        public ImageView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+        public ImageView(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr, defStyleRes) { }
+        protected ImageView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+
+        public Drawable Drawable => _drawable;
+        public Matrix ImageMatrix { get; set; } = new Matrix();
+        public ScaleType ScaleTypeValue { get; private set; } = ScaleType.FitCenter;
+        public ColorStateList ImageTintList { get; set; }
+        public bool AdjustViewBounds { get; set; }
+        public ColorFilter ColorFilter { get; private set; }
+
+        public virtual void SetImageBitmap(Bitmap bm) => SetImageDrawable(bm == null ? null : new BitmapDrawable(Resources, bm));
+        public virtual void SetImageDrawable(Drawable drawable) { _drawable = drawable; Invalidate(); }
+        public virtual void SetImageResource(int resId) => SetImageDrawable(resId == 0 ? null : Context.Resources.GetDrawable(resId, null));
+        public void SetImageURI(Net.Uri uri) => SetImageDrawable(new Drawable());
+        public void SetScaleType(ScaleType scaleType) => ScaleTypeValue = scaleType;
+        public void SetColorFilter(Color color, PorterDuff.Mode mode) => ColorFilter = new PorterDuffColorFilter(color, mode);
+        public void SetColorFilter(Color color) => SetColorFilter(color, PorterDuff.Mode.SrcAtop);
+        public void SetColorFilter(ColorFilter cf) => ColorFilter = cf;
+        public void ClearColorFilter() => ColorFilter = null;
+        public void SetImageMatrix(Matrix matrix) => ImageMatrix = matrix;
+        public void SetAdjustViewBounds(bool adjustViewBounds) => AdjustViewBounds = adjustViewBounds;
+
+        internal override int DesiredWidth => Math.Max(base.DesiredWidth, _drawable?.IntrinsicWidth ?? 0);
+        internal override int DesiredHeight => Math.Max(base.DesiredHeight, _drawable?.IntrinsicHeight ?? 0);
+
+        public sealed class ScaleType : Java.Lang.Object
+        {
+            private readonly string _name;
+            private ScaleType(string name) { _name = name; }
+            public static ScaleType Center { get; } = new ScaleType("CENTER");
+            public static ScaleType CenterCrop { get; } = new ScaleType("CENTER_CROP");
+            public static ScaleType CenterInside { get; } = new ScaleType("CENTER_INSIDE");
+            public static ScaleType FitCenter { get; } = new ScaleType("FIT_CENTER");
+            public static ScaleType FitXy { get; } = new ScaleType("FIT_XY");
+            public static ScaleType Matrix { get; } = new ScaleType("MATRIX");
+            public override string ToString() => _name;
+        }
+    }
+
+    public class ImageButton : ImageView
+    {
+        public ImageButton(Context context) : base(context) { Clickable = true; }
+        public ImageButton(Context context, IAttributeSet attrs) : base(context, attrs) { Clickable = true; }
+        public ImageButton(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { Clickable = true; }
+        protected ImageButton(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+    }
+
+    public class ProgressBar : View
+    {
+        private int _progress;
+
+        public ProgressBar(Context context) : base(context) { }
+        public ProgressBar(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        public ProgressBar(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+
+        public virtual int Progress
+        {
+            get => _progress;
+            set
+            {
+                var p = Math.Max(Min, Math.Min(Max, value));
+                if (p == _progress) return;
+                _progress = p;
+                OnProgressChanged(p, false);
+            }
+        }
+
+        public int Max { get; set; } = 100;
+        public int Min { get; set; }
+        public bool Indeterminate { get; set; }
+        public Drawable IndeterminateDrawable { get; set; } = new Drawable();
+        public Drawable ProgressDrawable { get; set; } = new Drawable();
+        public ColorStateList ProgressTintList { get; set; }
+        public void SetProgress(int progress, bool animate) => Progress = progress;
+
+        internal virtual void OnProgressChanged(int progress, bool fromUser) { }
+    }
+
+    public class AbsSeekBar : ProgressBar
+    {
+        public AbsSeekBar(Context context) : base(context) { }
+        public AbsSeekBar(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        public AbsSeekBar(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+
+        public Drawable Thumb { get; private set; }
+        public int ThumbOffset { get; set; }
+        public void SetThumb(Drawable thumb) => Thumb = thumb;
+    }
+
+    public class SeekBar : AbsSeekBar
+    {
+        public SeekBar(Context context) : base(context) { }
+        public SeekBar(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        public SeekBar(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+
+        public event EventHandler<ProgressChangedEventArgs> ProgressChanged;
+        public event EventHandler<StartTrackingTouchEventArgs> StartTrackingTouch;
+        public event EventHandler<StopTrackingTouchEventArgs> StopTrackingTouch;
+
+        internal override void OnProgressChanged(int progress, bool fromUser)
+            => ProgressChanged?.Invoke(this, new ProgressChangedEventArgs(this, progress, fromUser));
+
+        /// <summary>The start's drag of the thumb: tracking starts, the progress moves (from the user), tracking stops.</summary>
+        public void SlideTo(int progress)
+        {
+            StartTrackingTouch?.Invoke(this, new StartTrackingTouchEventArgs(this));
+            var old = Progress;
+            Progress = progress;
+            if (old == Progress) OnProgressChanged(Progress, true);
+            StopTrackingTouch?.Invoke(this, new StopTrackingTouchEventArgs(this));
+        }
+
+        public class ProgressChangedEventArgs : EventArgs
+        {
+            public ProgressChangedEventArgs(SeekBar seekBar, int progress, bool fromUser) { SeekBar = seekBar; Progress = progress; FromUser = fromUser; }
+            public SeekBar SeekBar { get; }
+            public int Progress { get; }
+            public bool FromUser { get; }
+        }
+
+        public class StartTrackingTouchEventArgs : EventArgs
+        {
+            public StartTrackingTouchEventArgs(SeekBar seekBar) { SeekBar = seekBar; }
+            public SeekBar SeekBar { get; }
+        }
+
+        public class StopTrackingTouchEventArgs : EventArgs
+        {
+            public StopTrackingTouchEventArgs(SeekBar seekBar) { SeekBar = seekBar; }
+            public SeekBar SeekBar { get; }
+        }
+    }
+
+    public class Space : View
+    {
+        public Space(Context context) : base(context) { }
+        public Space(Context context, IAttributeSet attrs) : base(context, attrs) { }
+    }
+
+    public class FrameLayout : ViewGroup
+    {
+        public FrameLayout(Context context) : base(context) { }
+        public FrameLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        public FrameLayout(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+        public FrameLayout(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr, defStyleRes) { }
+        protected FrameLayout(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+
+        public Drawable Foreground { get; set; }
+
+        internal override ViewGroup.LayoutParams GenerateLayoutParams(int width, int height) => new LayoutParams(width, height);
+
+        public new class LayoutParams : MarginLayoutParams
+        {
+            public LayoutParams(int width, int height) : base(width, height) { }
+            public LayoutParams(int width, int height, GravityFlags gravity) : base(width, height) { Gravity = gravity; }
+            public LayoutParams(ViewGroup.LayoutParams source) : base(source) { }
+            public GravityFlags Gravity { get; set; }
+        }
+    }
+
+    public class ScrollView : FrameLayout
+    {
+        public ScrollView(Context context) : base(context) { }
+        public ScrollView(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        public ScrollView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+        public void SmoothScrollTo(int x, int y) => ScrollTo(x, y);
+        public bool FullScroll(FocusSearchDirection direction) => true;
+    }
+
+    public enum FocusSearchDirection { Up = 33, Down = 130, Left = 17, Right = 66 }
+
+    public class HorizontalScrollView : FrameLayout
+    {
+        public HorizontalScrollView(Context context) : base(context) { }
+        public HorizontalScrollView(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        public void SmoothScrollTo(int x, int y) => ScrollTo(x, y);
+    }
+
+    public class LinearLayout : ViewGroup
+    {
+        public LinearLayout(Context context) : base(context) { }
+        public LinearLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        public LinearLayout(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+        public LinearLayout(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr, defStyleRes) { }
+        protected LinearLayout(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+
+        public Orientation Orientation { get; set; }
+        public float WeightSum { get; set; }
+        public GravityFlags Gravity { get; set; }
+        public void SetGravity(GravityFlags gravity) => Gravity = gravity;
+
+        internal override ViewGroup.LayoutParams GenerateLayoutParams(int width, int height) => new LayoutParams(width, height);
+
+        public new class LayoutParams : MarginLayoutParams
+        {
+            public LayoutParams(int width, int height) : base(width, height) { }
+            public LayoutParams(int width, int height, float weight) : base(width, height) { Weight = weight; }
+            public LayoutParams(ViewGroup.LayoutParams source) : base(source) { }
+            public float Weight { get; set; }
+            public GravityFlags Gravity { get; set; }
+        }
+    }
+
+    public class RadioGroup : LinearLayout
+    {
+        public RadioGroup(Context context) : base(context) { }
+        public RadioGroup(Context context, IAttributeSet attrs) : base(context, attrs) { }
+    }
+
+    public class RelativeLayout : ViewGroup
+    {
+        public RelativeLayout(Context context) : base(context) { }
+        public RelativeLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        public RelativeLayout(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+        public RelativeLayout(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr, defStyleRes) { }
+        protected RelativeLayout(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+
+        public GravityFlags Gravity { get; set; }
+        public void SetGravity(GravityFlags gravity) => Gravity = gravity;
+
+        internal override ViewGroup.LayoutParams GenerateLayoutParams(int width, int height) => new LayoutParams(width, height);
+
+        public new class LayoutParams : MarginLayoutParams
+        {
+            private readonly Dictionary<LayoutRules, int> _rules = new Dictionary<LayoutRules, int>();
+
+            public LayoutParams(int width, int height) : base(width, height) { }
+            public LayoutParams(ViewGroup.LayoutParams source) : base(source) { CopyRules(source); }
+            public LayoutParams(MarginLayoutParams source) : base(source) { CopyRules(source); }
+            public LayoutParams(LayoutParams source) : base(source) { CopyRules(source); }
+
+            private void CopyRules(ViewGroup.LayoutParams source)
+            {
+                if (source is LayoutParams r) foreach (var p in r._rules) _rules[p.Key] = p.Value;
+            }
+
+            public void AddRule(LayoutRules verb) => _rules[verb] = -1;
+            public void AddRule(LayoutRules verb, int subject) => _rules[verb] = subject;
+            public void RemoveRule(LayoutRules verb) => _rules.Remove(verb);
+            public int GetRule(LayoutRules verb) => _rules.TryGetValue(verb, out var v) ? v : 0;
+            public int[] GetRules() => Enum.GetValues(typeof(LayoutRules)).Cast<LayoutRules>().Distinct().Select(GetRule).ToArray();
+            public bool AlignWithParent { get; set; }
+        }
+    }
+
+    public class AdapterView : ViewGroup
+    {
+        public AdapterView(Context context) : base(context) { }
+        public AdapterView(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        public AdapterView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+
+        public event EventHandler<ItemClickEventArgs> ItemClick;
+
+        public int FirstVisiblePosition => 0;
+        public int LastVisiblePosition => ChildCount - 1;
+
+        /// <summary>A tap on the row at the position.</summary>
+        public bool PerformItemClick(View view, int position, long id)
+        {
+            if (ItemClick == null) return false;
+            ItemClick(this, new ItemClickEventArgs(this, view, position, id));
+            return true;
+        }
+
+        public class ItemClickEventArgs : EventArgs
+        {
+            public ItemClickEventArgs(AdapterView parent, View view, int position, long id) { Parent = parent; View = view; Position = position; Id = id; }
+            public AdapterView Parent { get; }
+            public View View { get; }
+            public int Position { get; }
+            public long Id { get; }
+        }
+    }
+
+    public interface IListAdapter : IAdapter { }
+
+    public interface IAdapter : IJavaObject
+    {
+        int Count { get; }
+        Java.Lang.Object GetItem(int position);
+        long GetItemId(int position);
+        View GetView(int position, View convertView, ViewGroup parent);
+        void RegisterDataSetObserver(Database.DataSetObserver observer);
+        void UnregisterDataSetObserver(Database.DataSetObserver observer);
+    }
+
+    public abstract class BaseAdapter : Java.Lang.Object, IListAdapter
+    {
+        private readonly List<Database.DataSetObserver> _observers = new List<Database.DataSetObserver>();
+
+        protected BaseAdapter() { }
+        protected BaseAdapter(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+
+        public abstract int Count { get; }
+        public abstract Java.Lang.Object GetItem(int position);
+        public abstract long GetItemId(int position);
+        public abstract View GetView(int position, View convertView, ViewGroup parent);
+        public virtual bool HasStableIds => false;
+        public virtual int ViewTypeCount => 1;
+        public virtual int GetItemViewType(int position) => 0;
+        public virtual bool IsEmpty => Count == 0;
+
+        public void RegisterDataSetObserver(Database.DataSetObserver observer) => _observers.Add(observer);
+        public void UnregisterDataSetObserver(Database.DataSetObserver observer) => _observers.Remove(observer);
+        public virtual void NotifyDataSetChanged() { foreach (var o in _observers.ToList()) o.OnChanged(); }
+        public void NotifyDataSetInvalidated() { foreach (var o in _observers.ToList()) o.OnInvalidated(); }
+    }
+
+    public abstract class BaseAdapter<T> : BaseAdapter
+    {
+        public abstract T this[int position] { get; }
+        public override Java.Lang.Object GetItem(int position) => null;
+    }
+
+    /// <summary>A list that makes a row for every item of its adapter (after its header views).</summary>
+    public class ListView : AdapterView
+    {
+        private IListAdapter _adapter;
+        private readonly List<View> _headers = new List<View>();
+        private readonly Observer _observer;
+
+        public ListView(Context context) : base(context) { _observer = new Observer(this); }
+        public ListView(Context context, IAttributeSet attrs) : base(context, attrs) { _observer = new Observer(this); }
+        public ListView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { _observer = new Observer(this); }
+
+        public Drawable Divider { get; set; }
+        public int DividerHeight { get; set; }
+        public int HeaderViewsCount => _headers.Count;
+
+        public IListAdapter Adapter
+        {
+            get => _adapter;
+            set
+            {
+                _adapter?.UnregisterDataSetObserver(_observer);
+                _adapter = value;
+                _adapter?.RegisterDataSetObserver(_observer);
+                Populate();
+            }
+        }
+
+        public void AddHeaderView(View v) { _headers.Add(v); Populate(); }
+
+        internal void Populate()
+        {
+            var old = Enumerable.Range(0, ChildCount).Select(GetChildAt).Where(c => !_headers.Contains(c)).ToList();
+            RemoveAllViews();
+            foreach (var h in _headers) AddView(h);
+            if (_adapter == null) return;
+            for (var i = 0; i < _adapter.Count; i++)
+            {
+                var row = _adapter.GetView(i, i < old.Count ? old[i] : null, this);
+                if (row.Parent is ViewGroup p) p.RemoveView(row);
+                var position = i;
+                AddView(row);
+            }
+        }
+
+        /// <summary>A tap on the row of adapter position <paramref name="position"/>.</summary>
+        public bool TapItem(int position)
+            => PerformItemClick(GetChildAt(position + _headers.Count), position + _headers.Count, _adapter?.GetItemId(position) ?? position);
+
+        private sealed class Observer : Database.DataSetObserver
+        {
+            private readonly ListView _list;
+            public Observer(ListView list) { _list = list; }
+            public override void OnChanged() => _list.Populate();
+        }
+    }
+
+    public class Toast : Java.Lang.Object
+    {
+        private static readonly List<Toast> ShownToasts = new List<Toast>();
+
+        public Toast(Context context) { Context = context; }
+
+        /// <summary>Toasts shown so far, most recent last (for the start to print).</summary>
+        public static IReadOnlyList<Toast> Shown { get { lock (ShownToasts) return ShownToasts.ToList(); } }
+
+        public Context Context { get; }
+        public string Text { get; private set; }
+        public ToastLength Duration { get; set; }
+        public View View { get; set; }
+        public bool IsCancelled { get; private set; }
+
+        public static Toast MakeText(Context context, string text, ToastLength duration) => new Toast(context) { Text = text, Duration = duration };
+        public static Toast MakeText(Context context, int resId, ToastLength duration) => MakeText(context, context.GetString(resId), duration);
+        public void SetText(string text) => Text = text;
+        public void SetGravity(GravityFlags gravity, int xOffset, int yOffset) { }
+        public void Show() { lock (ShownToasts) ShownToasts.Add(this); }
+        public void Cancel() => IsCancelled = true;
+    }
+
+    /// <summary>A list of groups with children; the rows are made from the adapter like ListView's.</summary>
+    public class ExpandableListView : ListView
+    {
+        private IExpandableListAdapter _expandableAdapter;
+        private readonly HashSet<int> _expanded = new HashSet<int>();
+
+        public ExpandableListView(Context context) : base(context) { }
+        public ExpandableListView(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        public ExpandableListView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+        protected ExpandableListView(IntPtr javaReference, JniHandleOwnership transfer) : this((Context)null) { }
+
+        public IExpandableListAdapter ExpandableListAdapter => _expandableAdapter;
+        public void SetAdapter(IExpandableListAdapter adapter) { _expandableAdapter = adapter; Rebuild(); }
+        public void SetGroupIndicator(Drawable groupIndicator) { }
+        public void SetChildDivider(Drawable childDivider) { }
+        public bool IsGroupExpanded(int groupPosition) => _expanded.Contains(groupPosition);
+        public bool ExpandGroup(int groupPosition) { var r = _expanded.Add(groupPosition); Rebuild(); return r; }
+        public bool CollapseGroup(int groupPosition) { var r = _expanded.Remove(groupPosition); Rebuild(); return r; }
+
+        private void Rebuild()
+        {
+            RemoveAllViews();
+            if (_expandableAdapter == null) return;
+            for (var g = 0; g < _expandableAdapter.GroupCount; g++)
+            {
+                AddView(_expandableAdapter.GetGroupView(g, _expanded.Contains(g), null, this));
+                if (!_expanded.Contains(g)) continue;
+                for (var c = 0; c < _expandableAdapter.GetChildrenCount(g); c++)
+                    AddView(_expandableAdapter.GetChildView(g, c, c == _expandableAdapter.GetChildrenCount(g) - 1, null, this));
+            }
+        }
+    }
+
+    public interface IExpandableListAdapter : IJavaObject
+    {
+        int GroupCount { get; }
+        int GetChildrenCount(int groupPosition);
+        View GetGroupView(int groupPosition, bool isExpanded, View convertView, ViewGroup parent);
+        View GetChildView(int groupPosition, int childPosition, bool isLastChild, View convertView, ViewGroup parent);
+    }
+}
+
+namespace Android.Database
+{
+    public abstract class DataSetObserver : Java.Lang.Object
+    {
+        public virtual void OnChanged() { }
+        public virtual void OnInvalidated() { }
+    }
+}
