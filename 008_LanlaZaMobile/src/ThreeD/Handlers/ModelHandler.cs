@@ -302,9 +302,8 @@ public class ModelHandler
 
     public void RenderLastStage()
     {
-        // This is the stage count minus one, which equals the highest stage number only when
-        // stages are numbered 0 to n-1 without gaps.
-        var lastStage = _treatmentStages.Count - 1;
+        // The highest stage number, or -1 when there are no stages.
+        var lastStage = _treatmentStages.Count == 0 ? -1 : (int)LastStage;
         if (lastStage < 0)
         {
             throw new IndexOutOfRangeException($"Internal error: stage number should be >= 0 (was {lastStage})");
@@ -417,11 +416,9 @@ public class ModelHandler
             }
 
             var modelProjection = renderModel.ModelProjection;
-            // The translation row is added again after Transform, so translation is applied twice
-            // to both corners.
-            var modelOffset = new Silk.NET.Maths.Vector3D<float>(modelProjection.M41, modelProjection.M42, modelProjection.M43);
-            var maxBounds = Silk.NET.Maths.Vector3D.Add(Silk.NET.Maths.Vector3D.Transform(renderModel.MaxBoundsNonProjected, modelProjection), modelOffset);
-            var minBounds = Silk.NET.Maths.Vector3D.Add(Silk.NET.Maths.Vector3D.Transform(renderModel.MinBoundsNonProjected, modelProjection), modelOffset);
+            // Transform applies the translation row as well.
+            var maxBounds = Silk.NET.Maths.Vector3D.Transform(renderModel.MaxBoundsNonProjected, modelProjection);
+            var minBounds = Silk.NET.Maths.Vector3D.Transform(renderModel.MinBoundsNonProjected, modelProjection);
 
             bounds.Add(maxBounds);
             bounds.Add(minBounds);

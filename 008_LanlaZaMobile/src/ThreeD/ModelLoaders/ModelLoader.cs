@@ -7,6 +7,7 @@ using LanlaZa.Mobile.ThreeD.Models;
 using System;
 using System.Collections.Generic;
 using Silk.NET.OpenGLES;
+using StbImageSharp;
 
 namespace LanlaZa.Mobile.ThreeD.ModelLoaders
 {
@@ -171,6 +172,57 @@ namespace LanlaZa.Mobile.ThreeD.ModelLoaders
         }
 
         /// <summary>
+        /// Loads a textured facet model: every triangle gets its own three vertices of position,
+        /// normal and texture coordinate (8 floats, 32 bytes), and each texture image becomes a GL
+        /// texture of the material.
+        /// </summary>
+        public static unsafe Material SetupDCMTextured(GL gl, FacetModel model, IShaderInfo shaderInfo)
+        {
+            var facetCount = model.FacetCount;
+            var vertexData = new float[facetCount * 3 * FLOATS_PER_TEXTURED_VERTEX];
+            var indices = new uint[facetCount * 3];
+            CreateFacetAndTextureData(vertexData, indices, model, 3 * FLOATS_PER_TEXTURED_VERTEX, FLOATS_PER_TEXTURED_VERTEX);
+
+            var modelObject = new Material.GLModelObjects();
+            gl.GenBuffers(1, ref modelObject.VertexBuffer);
+            gl.BindBuffer(GLEnum.ArrayBuffer, modelObject.VertexBuffer);
+            fixed (float* buffer = vertexData)
+                gl.BufferData(GLEnum.ArrayBuffer, (nuint)(vertexData.Length * sizeof(float)), buffer, GLEnum.StaticDraw);
+            gl.BindBuffer(GLEnum.ArrayBuffer, 0);
+
+            gl.GenBuffers(1, ref modelObject.VertexIndexBuffer);
+            gl.BindBuffer(GLEnum.ElementArrayBuffer, modelObject.VertexIndexBuffer);
+            fixed (uint* buffer = indices)
+                gl.BufferData(GLEnum.ElementArrayBuffer, (nuint)(indices.Length * sizeof(uint)), buffer, GLEnum.StaticDraw);
+            gl.BindBuffer(GLEnum.ElementArrayBuffer, 0);
+            modelObject.NumberOfElements = indices.Length;
+
+            var material = MaterialCreator.MaterialFactory(gl, shaderInfo.ShaderType, true);
+            material.OpenGLModelObjects = modelObject;
+            material.SetTextures(model.TextureObjects.Select(texture => CreateTexture(gl, texture)).ToArray());
+            return material;
+        }
+
+        /// <summary>
+        /// Decodes the PNG or JPEG image to RGBA, records its size on the container and uploads it.
+        /// </summary>
+        private static uint CreateTexture(GL gl, TextureContainer texture)
+        {
+            var image = ImageResult.FromMemory(texture.ImageData, ColorComponents.RedGreenBlueAlpha);
+            texture.Width = image.Width;
+            texture.Heigth = image.Height;
+            texture.BytesPerPixel = 4;
+
+            var name = gl.GenTexture();
+            gl.BindTexture(GLEnum.Texture2D, name);
+            gl.TexParameter(GLEnum.Texture2D, GLEnum.TextureMinFilter, (int)GLEnum.Linear);
+            gl.TexParameter(GLEnum.Texture2D, GLEnum.TextureMagFilter, (int)GLEnum.Linear);
+            gl.TexImage2D(GLEnum.Texture2D, 0, (int)GLEnum.Rgba, (uint)image.Width, (uint)image.Height, 0, GLEnum.Rgba, GLEnum.UnsignedByte, new ReadOnlySpan<byte>(image.Data));
+            gl.BindTexture(GLEnum.Texture2D, 0);
+            return name;
+        }
+
+        /// <summary>
         /// Interleaves position then normal for each vertex, 6 floats or 24 bytes, which is the
         /// stride and the attribute offsets 0 and 12 that RenderModel.RenderMaterial reads for
         /// untextured materials.
@@ -282,6 +334,7 @@ namespace LanlaZa.Mobile.ThreeD.ModelLoaders
         private const int STL_HEADER_SIZE = 84;
         private const int STL_FACET_SIZE = 50;
         private const int BYTES_PER_VERTEX_AND_NORMAL = 6;
+        private const int FLOATS_PER_TEXTURED_VERTEX = 8;
 
     }
 }

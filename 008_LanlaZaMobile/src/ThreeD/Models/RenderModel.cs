@@ -26,22 +26,22 @@ namespace LanlaZa.Mobile.ThreeD.Models
         public Vector3D<float> CenterOfMassNonProjected { get; private set; }
         public Vector3D<float> CenterOfMass
         {
-             // Transform is followed by adding row 4 of the matrix as the translation, so the
-             // result is in the same placed space the model is drawn in.
-             get { return Vector3D.Add(Vector3D.Transform(CenterOfMassNonProjected, _modelProjection), new Vector3D<float>(_modelProjection.M41, _modelProjection.M42, _modelProjection.M43)); }
+             // Transform also applies row 4 of the matrix, the translation, so the result is in
+             // the same placed space the model is drawn in.
+             get { return Vector3D.Transform(CenterOfMassNonProjected, _modelProjection); }
         }
 
         public Vector3D<float> MinBoundsNonProjected { get; private set; }
         public Vector3D<float> MinBounds
         {
-            get { return Vector3D.Add(Vector3D.Transform(MinBoundsNonProjected, _modelProjection), new Vector3D<float>(_modelProjection.M41, _modelProjection.M42, _modelProjection.M43)); }
+            get { return Vector3D.Transform(MinBoundsNonProjected, _modelProjection); }
         }
 
 
         public Vector3D<float> MaxBoundsNonProjected { get; private set; }
         public Vector3D<float> MaxBounds
         {
-            get { return Vector3D.Add(Vector3D.Transform(MaxBoundsNonProjected, _modelProjection), new Vector3D<float>(_modelProjection.M41, _modelProjection.M42, _modelProjection.M43)); }
+            get { return Vector3D.Transform(MaxBoundsNonProjected, _modelProjection); }
         }
         
         public bool UpdateRenderer { get; set; }
@@ -75,8 +75,8 @@ namespace LanlaZa.Mobile.ThreeD.Models
         {
             Matrix4X4<float> fromMat = GLMTypeConversions.ToMatrix4(fromMatrix);
             Matrix4X4<float> toMat = GLMTypeConversions.ToMatrix4(toMatrix);
-            Matrix3X3<float> fromRot = new Matrix3X3<float>(fromMat);
-            Matrix3X3<float> toRot = new Matrix3X3<float>(toMat);
+            Matrix3X3<float> fromRot = new Matrix3X3<float>(Matrix4X4.Transpose(fromMat));
+            Matrix3X3<float> toRot = new Matrix3X3<float>(Matrix4X4.Transpose(toMat));
             Quaternion<float> fromRotQuat = Quaternion<float>.CreateFromRotationMatrix(fromRot);
             Quaternion<float> toRotQuat = Quaternion<float>.CreateFromRotationMatrix(toRot);
             Vector3D<float> axis;
@@ -85,10 +85,10 @@ namespace LanlaZa.Mobile.ThreeD.Models
             Matrix4X4<float> rot = Matrix4X4.CreateFromAxisAngle(axis, angle);
 
 
-            // The translation is taken from Column3 of the untransposed matrices and placed in
-            // Row3, the same row layout SetModelProjection produces by transposing.
-            Vector4D<float> trans = Vector4D.Lerp(fromMat.Column3, toMat.Column3, blend);
-            rot.Row3 = trans;
+            // The translation is taken from Column4 of the untransposed matrices and placed in
+            // Row4, the same row layout SetModelProjection produces by transposing.
+            Vector4D<float> trans = Vector4D.Lerp(fromMat.Column4, toMat.Column4, blend);
+            rot.Row4 = trans;
             _modelProjection = rot;
         }
 

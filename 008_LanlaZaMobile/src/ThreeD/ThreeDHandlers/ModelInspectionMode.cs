@@ -1,0 +1,10 @@
+namespace LanlaZa.Mobile.ThreeD.ThreeDHandlers
+{
+    public enum ModelInspectionMode
+    {
+        Default,
+        Timeline,
+        BeforeAfterSlider,
+        Toggle
+    }
+}
