@@ -14,7 +14,7 @@ namespace LanlaZa.Mobile.HttpHandling.Cases
         /// <summary>
         /// The returned info describes the outcome for the given case.
         /// </summary>
-        Task<CaseUpdateInfo> UpdateCase(LanlaZa.Mobile.DataStructures.Case.Case target, Action didStart);
+        Task<CaseUpdateInfo> UpdateCase(LanlaZa.Mobile.DataStructures.Case.Case target, Action onCaseFetched);
         void Cancel();
     }
 }

@@ -11,9 +11,9 @@ namespace LanlaZa.Mobile.HttpHandling.Images
         bool InProgress { get; }
         bool IsCancelled { get; }
         /// <summary>
-        /// The notification is optional and receives the finished attachment.
+        /// onImageDownloaded is optional and receives the finished attachment.
         /// </summary>
-        void AddToQueue(string regionId, AttachmentInfo attachment, IImageConverter converter, Action<AttachmentInfo> notification = null);
+        void AddToQueue(string regionId, AttachmentInfo attachment, IImageConverter converter, Action<AttachmentInfo> onImageDownloaded = null);
         void Cancel();
     }
 }

@@ -10,6 +10,10 @@ namespace LanlaZa.Mobile.HttpHandling.Cases.Dto
         Created,
         Deleted,
         Updated,
-        Ignored
+        Ignored,
+        // The names the app reads them by.
+        New = Created,
+        Removed = Deleted,
+        None = Ignored
     }
 }

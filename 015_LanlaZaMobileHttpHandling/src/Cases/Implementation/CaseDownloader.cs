@@ -45,7 +45,7 @@ namespace LanlaZa.Mobile.HttpHandling.Cases.Implementation
                 if (newestCase == null)
                 {
                     _caseCache.Reset();
-                    caseUpdated?.Invoke(new CaseUpdateInfo(null, CaseUpdateType.Ignored, DateTime.UtcNow));
+                    caseUpdated?.Invoke(new CaseUpdateInfo(null, CaseUpdateType.Ignored, DateTime.UtcNow, false));
                     return;
                 }
 
@@ -64,7 +64,7 @@ namespace LanlaZa.Mobile.HttpHandling.Cases.Implementation
                 else
                 {
                     // Reports the cached id, not the downloaded one; both are equal on this path.
-                    caseUpdated?.Invoke(new CaseUpdateInfo(cached.Value.Id, CaseUpdateType.Ignored, DateTime.UtcNow));
+                    caseUpdated?.Invoke(new CaseUpdateInfo(cached.Value.Id, CaseUpdateType.Ignored, DateTime.UtcNow, false));
                 }
             }, didStart);
         }

@@ -100,7 +100,7 @@ namespace LanlaZa.Mobile.HttpHandling.Cases.Implementation
                     {
                         // Stops at the first deletion; increments already applied stay on target,
                         // and later ones are not examined.
-                        return new CaseUpdateFullInfo(target, target.Id, CaseUpdateType.Deleted, caseUpdate.UpdatedTime);
+                        return new CaseUpdateFullInfo(target, target.Id, CaseUpdateType.Deleted, caseUpdate.UpdatedTime, false);
                     }
 
                     Dictionary<string, string> fullComments = await GetFullCommentsForIncrement(regionId, target.Id, caseIncrement.Comments, cancellationSource);
@@ -245,7 +245,7 @@ namespace LanlaZa.Mobile.HttpHandling.Cases.Implementation
             {
                 // A history entry is written whenever either part is recognised, even if the
                 // values equal the current ones.
-                target.UpdateStateHistory(isLocal: false, status: newStatus, setByUser: user.UserId);
+                target.UpdateStateHistory(setLocalStateDate: false, status: newStatus, userId: user.UserId);
             }
         }
 
@@ -296,7 +296,7 @@ namespace LanlaZa.Mobile.HttpHandling.Cases.Implementation
                         if (scan.FileType.ToLower() == "dcm")
                         {
                             var resource = new ModelResource($"{scan.Id}.dcm", scan.Href.AbsoluteUri, scan.Hash);
-                            var render = ShaderConverter.ShaderForModelType(modelType, isLocal: true);
+                            var render = ShaderConverter.ShaderForModelType(modelType, isTrios: true);
                             var renderInfo = new RenderInfo(render.ShaderType, render.Opacity);
                             var info = new ModelInfo(scan.Id.ToString(), resource, renderInfo, modelType, affiliation);
 
@@ -330,7 +330,7 @@ namespace LanlaZa.Mobile.HttpHandling.Cases.Implementation
                         if (design.FileType.ToLower() == "dcm")
                         {
                             var resource = new ModelResource($"{design.Id}.dcm", design.Href.AbsoluteUri, design.Hash);
-                            var render = ShaderConverter.ShaderForModelType(modelType, isLocal: true);
+                            var render = ShaderConverter.ShaderForModelType(modelType, isTrios: true);
                             var renderInfo = new RenderInfo(render.ShaderType, render.Opacity);
                             var info = new ModelInfo(design.Id.ToString(), resource, renderInfo, modelType, affiliation);
                             modelList.Add(info);
@@ -361,12 +361,12 @@ namespace LanlaZa.Mobile.HttpHandling.Cases.Implementation
             // text from the record.
             var commentText = fullText.ContainsKey(comment.Id.ToString()) ? fullText[comment.Id.ToString()] : comment.ShortComment;
             var commentModel = new DataStructures.Comments.Comment(
-                caseGuid: target.Id,
-                messageGuid: comment.Id,
+                caseId: target.Id,
+                commentId: comment.Id,
                 message: commentText,
-                userName: comment.Author,
-                created: comment.Timestamp,
-                state: DataStructures.Comments.CommentState.Sent);
+                author: comment.Author,
+                timestamp: comment.Timestamp,
+                commentState: DataStructures.Comments.CommentState.Sent);
 
             foreach (var attachmentDto in comment.Attachments)
             {

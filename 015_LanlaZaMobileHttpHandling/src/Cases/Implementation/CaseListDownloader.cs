@@ -136,8 +136,6 @@ namespace LanlaZa.Mobile.HttpHandling.Cases.Implementation
 
         private async Task<CaseUpdateFullInfo> CreateNewCaseFromScratch(string regionId, string caseId, DownloadType downloadType, IEnumerable<UpdatedCase> updates, DateTime latestCheckedDate)
         {
-            var url = updates.First().Href.AbsoluteUri;
-            url.Remove(url.IndexOf("version"));
             var @case = await DataClient.GetCaseAsync(regionId, caseId, CancellationTokenSource.Token);
 
             // Failed or deleted cases are not stored. They come back as Ignored with no case

@@ -8,6 +8,7 @@ using LanlaZa.Communicate.MetaDataService.Dto;
 using LanlaZa.Mobile.DataStructures.Comments;
 using LanlaZa.Mobile.HttpHandling.Cases.Clients;
 using LanlaZa.Mobile.HttpHandling.Exceptions;
+using Comment = LanlaZa.Mobile.DataStructures.Comments.Comment;
 
 namespace LanlaZa.Mobile.HttpHandling.Cases.Implementation
 {
