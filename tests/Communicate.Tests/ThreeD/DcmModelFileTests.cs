@@ -15,10 +15,11 @@ namespace Communicate.Tests.ThreeD;
 public class DcmModelFileTests
 {
     internal static readonly float[] Points = { 0, 0, 0, 1, 0, 0, 0, 1, 0, 1, 1, 0.5f };
-    private static readonly byte[] Png = { 0x89, (byte)'P', (byte)'N', (byte)'G', 13, 10, 26, 10 };
+    // A 1x1 PNG image.
+    private static readonly byte[] Png = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mP8z8BQDwAEhQGAhKmMIQAAAABJRU5ErkJggg==");
 
     // Restart makes facet (0,1,2); VertexList then adds vertex 3 against the current edge.
-    private static readonly byte[] Strip32 = { 4, 0 };
+    internal static readonly byte[] Strip32 = { 4, 0 };
     // The same two facets through the 16-bit instructions: Restart16 0 1 2, Absolute16 3.
     private static readonly byte[] Strip16 = { 5, 0, 0, 1, 0, 2, 0, 7, 3, 0 };
 
