@@ -50,7 +50,7 @@ namespace Android.Content
         public string GetString(int resId) => Resources.GetString(resId);
         public string GetString(int resId, params Java.Lang.Object[] formatArgs) => Resources.GetString(resId, formatArgs);
         public string GetText(int resId) => Resources.GetText(resId);
-        public int GetColor(int id) => Resources.GetColor(id, null).ToArgb();
+        public Android.Graphics.Color GetColor(int id) => Resources.GetColor(id, null);
         public Drawable GetDrawable(int id) => Resources.GetDrawable(id, Theme);
 
         public ISharedPreferences GetSharedPreferences(string name, FileCreationMode mode) => SharedPreferencesStore.Get(name);
@@ -229,6 +229,9 @@ namespace Android.Content
         public ICursor Query(Net.Uri uri, string[] projection, string selection, string[] selectionArgs, string sortOrder)
             => new PathCursor(uri?.Path, projection);
 
+        public ICursor Query(Net.Uri uri, string[] projection, string selection, string[] selectionArgs)
+            => Query(uri, projection, selection, selectionArgs, null);
+
         private sealed class PathCursor : Java.Lang.Object, ICursor
         {
             private readonly string _path;
@@ -247,18 +250,18 @@ namespace Android.Content
         }
     }
 
-    public interface IDialogInterface : IDisposable
+    public interface IDialogInterface : Android.Runtime.IJavaObject
     {
         void Cancel();
         void Dismiss();
     }
 
-    public interface IDialogInterfaceOnClickListener : IDisposable
+    public interface IDialogInterfaceOnClickListener : Android.Runtime.IJavaObject
     {
         void OnClick(IDialogInterface dialog, int which);
     }
 
-    public interface IDialogInterfaceOnDismissListener : IDisposable
+    public interface IDialogInterfaceOnDismissListener : Android.Runtime.IJavaObject
     {
         void OnDismiss(IDialogInterface dialog);
     }
@@ -271,7 +274,7 @@ namespace Android.Content
         public int Which { get; }
     }
 
-    public interface ISharedPreferences : IDisposable
+    public interface ISharedPreferences : Android.Runtime.IJavaObject
     {
         ISharedPreferencesEditor Edit();
         bool Contains(string key);
@@ -283,7 +286,7 @@ namespace Android.Content
         IDictionary<string, object> All { get; }
     }
 
-    public interface ISharedPreferencesEditor : IDisposable
+    public interface ISharedPreferencesEditor : Android.Runtime.IJavaObject
     {
         ISharedPreferencesEditor PutBoolean(string key, bool value);
         ISharedPreferencesEditor PutInt(string key, int value);

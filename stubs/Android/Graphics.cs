@@ -63,7 +63,7 @@ namespace Android.Graphics
             return new Color(unchecked((int)value));
         }
 
-        public static explicit operator int(Color color) => color.ToArgb();
+        public static implicit operator int(Color color) => color.ToArgb();
         public static bool operator ==(Color a, Color b) => a._argb == b._argb;
         public static bool operator !=(Color a, Color b) => a._argb != b._argb;
         public override bool Equals(object obj) => obj is Color c && c._argb == _argb;

@@ -5,7 +5,7 @@ using Android.Runtime;
 
 namespace Java.Lang
 {
-    public interface ICharSequence : IDisposable
+    public interface ICharSequence : Android.Runtime.IJavaObject
     {
         int Length();
         char CharAt(int index);
@@ -125,7 +125,7 @@ namespace Java.Lang
         public NoSuchMethodError(string message) : base(message) { }
     }
 
-    public interface IRunnable : IDisposable
+    public interface IRunnable : Android.Runtime.IJavaObject
     {
         void Run();
     }

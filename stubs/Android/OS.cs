@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 
 namespace Android.OS
 {
-    public interface IParcelable : IDisposable { }
+    public interface IParcelable : Android.Runtime.IJavaObject { }
 
     /// <summary>A map of named values.</summary>
     public class Bundle : Java.Lang.Object
@@ -117,7 +117,7 @@ namespace Android.OS
 
 namespace Android.Net
 {
-    public class Uri : Java.Lang.Object
+    public class Uri : Java.Lang.Object, OS.IParcelable
     {
         private readonly string _text;
         private Uri(string text) { _text = text; }
@@ -176,7 +176,7 @@ namespace Android.Provider
 
 namespace Android.Database
 {
-    public interface ICursor : IDisposable
+    public interface ICursor : Android.Runtime.IJavaObject
     {
         int Count { get; }
         bool MoveToFirst();

@@ -422,7 +422,7 @@ namespace Android.Content.Res
         public int GetInteger(int index, int defValue) => GetInt(index, defValue);
         public float GetFloat(int index, float defValue) => Raw(index) is string s ? float.Parse(s, CultureInfo.InvariantCulture) : defValue;
         public bool GetBoolean(int index, bool defValue) => Raw(index) is string s ? bool.Parse(s) : defValue;
-        public int GetColor(int index, int defValue) => Raw(index) is string s ? Color.ParseColor(s).ToArgb() : defValue;
+        public Color GetColor(int index, int defValue) => Raw(index) is string s ? Color.ParseColor(s) : new Color(defValue);
         public float GetDimension(int index, float defValue) => Raw(index) is string s ? _resources.ParseDimension(s) : defValue;
         public int GetDimensionPixelSize(int index, int defValue) => Raw(index) is string s ? (int)_resources.ParseDimension(s) : defValue;
         public int GetResourceId(int index, int defValue) => HasValue(index) ? ResourceTable.IdOfReference(_values[index]) : defValue;

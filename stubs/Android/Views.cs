@@ -58,13 +58,13 @@ namespace Android.Views
 
     public enum Keycode { Unknown = 0, Back = 4, Enter = 66, Del = 67, Search = 84 }
 
-    public interface IViewParent : IDisposable
+    public interface IViewParent : IJavaObject
     {
         IViewParent Parent { get; }
         void RequestLayout();
     }
 
-    public interface IViewManager : IDisposable
+    public interface IViewManager : IJavaObject
     {
         void AddView(View view, ViewGroup.LayoutParams @params);
         void RemoveView(View view);
@@ -75,7 +75,7 @@ namespace Android.Views
         Display DefaultDisplay { get; }
     }
 
-    public interface IMenuItem : IDisposable
+    public interface IMenuItem : IJavaObject
     {
         int ItemId { get; }
     }
@@ -369,6 +369,13 @@ namespace Android.Views
             var (x, y) = LocationOnScreen();
             r.Set(x, y, x + Width, y + Height);
             return IsShown && Width > 0 && Height > 0;
+        }
+
+        public bool GetGlobalVisibleRect(Rect r, Point globalOffset)
+        {
+            var shown = GetGlobalVisibleRect(r);
+            globalOffset?.Set(r.Left, r.Top);
+            return shown;
         }
 
         public void GetWindowVisibleDisplayFrame(Rect outRect)
