@@ -27,7 +27,7 @@ public static class CaseRoutes
             }
 
             var region = RegionOf(store, countryCode);
-            return region == null ? Results.NotFound() : Program.Json(new { CaseOrigin = new { CountryCode = countryCode.ToUpperInvariant(), Version = 1 }, RegionId = region.Id });
+            return region == null ? Results.NotFound() : Program.Json(new { CaseOrigin = new { CountryCode = countryCode.ToUpperInvariant(), region.Version }, RegionId = region.Id });
         });
 
         app.MapGet("/api/v1/regions/{countryCode}/{version:int}", (string countryCode, int version, HttpContext context, Store store) =>
@@ -38,7 +38,7 @@ public static class CaseRoutes
             }
 
             var region = RegionOf(store, countryCode);
-            return region == null || version != 1 ? Results.NotFound() : Program.Json(new { RegionId = region.Id });
+            return region == null || version != region.Version ? Results.NotFound() : Program.Json(new { RegionId = region.Id });
         });
 
         app.MapGet("/api/regions/treatmentgroups/{treatmentGroupId:guid}", (Guid treatmentGroupId, HttpContext context, Store store) =>

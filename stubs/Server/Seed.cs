@@ -18,6 +18,8 @@ public class SeedRegion
 {
     public int Id { get; set; }
     public List<string> Countries { get; set; } = new();
+    /// <summary>The version of the country-to-region mapping that places a country's cases here.</summary>
+    public int Version { get; set; } = 1;
 }
 
 public class SeedUser
