@@ -53,7 +53,7 @@ namespace LanlaZa.Mobile.DcmHandler
                 doc.Load(stream);
                 CompressionComponentXml.ReadFormatVersion(doc);
             }
-            catch (Exception e) when (e is XmlException || e is IOException || e is NullReferenceException)
+            catch (Exception e) when (e is XmlException || e is IOException)
             {
                 throw new XmlSchemaException("Not an HPS/DCM model file: " + e.Message, e);
             }
