@@ -43,9 +43,9 @@ namespace LanlaZa.Communicate.Exceptions.Factory
             var exceptionMessage = BuildExceptionMessage(objectType, responseContent);
             constructorArguments.Add(exceptionMessage);
 
-            // Adds an inner exception only when some declared constructor takes more than two
-            // parameters and one of them is an Exception.
-            if (!objectType.GetTypeInfo().DeclaredConstructors.Any(c => c.GetParameters().Count() > constructorArguments.Count + 1 && c.GetParameters().Any(p => p.ParameterType == typeof(Exception))))
+            // Adds an inner exception only when some declared constructor takes the message and
+            // one more parameter, one of them an Exception.
+            if (!objectType.GetTypeInfo().DeclaredConstructors.Any(c => c.GetParameters().Count() >= constructorArguments.Count + 1 && c.GetParameters().Any(p => p.ParameterType == typeof(Exception))))
             {
                 return constructorArguments.ToArray();
             }

@@ -27,12 +27,10 @@ namespace LanlaZa.Communicate.RegionalServiceDiscoveryClient.Internal.Caching
             Func<CancellationToken, Task<TValue>> valueFactory,
             CancellationToken cancellationToken)
         {
+            // Taken before try, so a cancelled wait never releases a semaphore it did not take.
+            await _itemLock.WaitAsync(cancellationToken).ConfigureAwait(false);
             try
             {
-                // If the wait is cancelled, the semaphore is released in finally without having
-                // been taken, which raises the count above one.
-                await _itemLock.WaitAsync(cancellationToken).ConfigureAwait(false);
-
                 // A null value is always refetched, so a factory that returns null is called every
                 // time.
                 if (_value != null && IsStillValid(utcDateTimeProvider(), itemTimeout))
