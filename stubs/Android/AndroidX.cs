@@ -31,10 +31,43 @@ namespace AndroidX.RecyclerView.Widget
         private readonly List<ItemDecoration> _decorations = new List<ItemDecoration>();
         private readonly List<OnScrollListener> _scrollListeners = new List<OnScrollListener>();
 
-        public RecyclerView(Context context) : base(context) { }
-        public RecyclerView(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public RecyclerView(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle) { }
-        protected RecyclerView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+        private readonly Observer _observer;
+
+        public RecyclerView(Context context) : base(context) { _observer = new Observer(this); }
+        public RecyclerView(Context context, IAttributeSet attrs) : base(context, attrs) { _observer = new Observer(this); }
+        public RecyclerView(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle) { _observer = new Observer(this); }
+        protected RecyclerView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { _observer = new Observer(this); }
+
+        /// <summary>Rebinds the list when its adapter's data changes (one item alone when only it changed).</summary>
+        private sealed class Observer : AdapterDataObserver
+        {
+            private readonly RecyclerView _view;
+            public Observer(RecyclerView view) { _view = view; }
+            public override void OnChanged() => _view.Rebind();
+            public override void OnItemRangeChanged(int positionStart, int itemCount)
+            {
+                if (itemCount == 1) _view.RebindItem(positionStart, null);
+                else _view.Rebind();
+            }
+            public override void OnItemRangeChanged(int positionStart, int itemCount, Java.Lang.Object payload)
+            {
+                if (itemCount == 1) _view.RebindItem(positionStart, payload == null ? null : new List<Java.Lang.Object> { payload });
+                else _view.Rebind();
+            }
+            public override void OnItemRangeInserted(int positionStart, int itemCount) => _view.Rebind();
+            public override void OnItemRangeRemoved(int positionStart, int itemCount) => _view.Rebind();
+            public override void OnItemRangeMoved(int fromPosition, int toPosition, int itemCount) => _view.Rebind();
+        }
+
+        public abstract class AdapterDataObserver : Java.Lang.Object
+        {
+            public virtual void OnChanged() { }
+            public virtual void OnItemRangeChanged(int positionStart, int itemCount) { }
+            public virtual void OnItemRangeChanged(int positionStart, int itemCount, Java.Lang.Object payload) => OnItemRangeChanged(positionStart, itemCount);
+            public virtual void OnItemRangeInserted(int positionStart, int itemCount) { }
+            public virtual void OnItemRangeRemoved(int positionStart, int itemCount) { }
+            public virtual void OnItemRangeMoved(int fromPosition, int toPosition, int itemCount) { }
+        }
 
         public int ScrollState { get; private set; }
         public bool HasFixedSize { get; private set; }
@@ -46,9 +79,9 @@ namespace AndroidX.RecyclerView.Widget
 
         public virtual void SetAdapter(Adapter adapter)
         {
-            _adapter?.Detach(this);
+            if (_adapter != null) { _adapter.UnregisterAdapterDataObserver(_observer); _adapter.OnDetachedFromRecyclerView(this); }
             _adapter = adapter;
-            _adapter?.Attach(this);
+            if (_adapter != null) { _adapter.RegisterAdapterDataObserver(_observer); _adapter.OnAttachedToRecyclerView(this); }
             Rebind();
         }
 
@@ -141,7 +174,7 @@ namespace AndroidX.RecyclerView.Widget
 
         public abstract class Adapter : Java.Lang.Object
         {
-            private readonly List<RecyclerView> _views = new List<RecyclerView>();
+            private readonly List<AdapterDataObserver> _observers = new List<AdapterDataObserver>();
 
             protected Adapter() { }
             protected Adapter(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
@@ -153,6 +186,7 @@ namespace AndroidX.RecyclerView.Widget
             public virtual int GetItemViewType(int position) => 0;
             public virtual long GetItemId(int position) => -1;
             public bool HasStableIds { get; set; }
+            public bool HasObservers => _observers.Count > 0;
             public virtual void OnViewRecycled(Java.Lang.Object holder) { }
             public virtual void OnAttachedToRecyclerView(RecyclerView recyclerView) { }
             public virtual void OnDetachedFromRecyclerView(RecyclerView recyclerView) { }
@@ -160,21 +194,21 @@ namespace AndroidX.RecyclerView.Widget
             internal void BindViewHolder(ViewHolder holder, int position, IList<Java.Lang.Object> payloads)
                 => OnBindViewHolder(holder, position, payloads ?? new List<Java.Lang.Object>());
 
-            internal void Attach(RecyclerView view) { _views.Add(view); OnAttachedToRecyclerView(view); }
-            internal void Detach(RecyclerView view) { _views.Remove(view); OnDetachedFromRecyclerView(view); }
+            public void RegisterAdapterDataObserver(AdapterDataObserver observer) => _observers.Add(observer);
+            public void UnregisterAdapterDataObserver(AdapterDataObserver observer) => _observers.Remove(observer);
 
-            private void All() { foreach (var v in _views.ToList()) v.Rebind(); }
+            private void Tell(Action<AdapterDataObserver> change) { foreach (var o in _observers.ToList()) change(o); }
 
-            public void NotifyDataSetChanged() => All();
-            public void NotifyItemChanged(int position) { foreach (var v in _views.ToList()) v.RebindItem(position, null); }
-            public void NotifyItemChanged(int position, Java.Lang.Object payload) { foreach (var v in _views.ToList()) v.RebindItem(position, new List<Java.Lang.Object> { payload }); }
-            public void NotifyItemRangeChanged(int positionStart, int itemCount) => All();
-            public void NotifyItemRangeChanged(int positionStart, int itemCount, Java.Lang.Object payload) => All();
-            public void NotifyItemInserted(int position) => All();
-            public void NotifyItemRangeInserted(int positionStart, int itemCount) => All();
-            public void NotifyItemRemoved(int position) => All();
-            public void NotifyItemRangeRemoved(int positionStart, int itemCount) => All();
-            public void NotifyItemMoved(int fromPosition, int toPosition) => All();
+            public void NotifyDataSetChanged() => Tell(o => o.OnChanged());
+            public void NotifyItemChanged(int position) => Tell(o => o.OnItemRangeChanged(position, 1));
+            public void NotifyItemChanged(int position, Java.Lang.Object payload) => Tell(o => o.OnItemRangeChanged(position, 1, payload));
+            public void NotifyItemRangeChanged(int positionStart, int itemCount) => Tell(o => o.OnItemRangeChanged(positionStart, itemCount));
+            public void NotifyItemRangeChanged(int positionStart, int itemCount, Java.Lang.Object payload) => Tell(o => o.OnItemRangeChanged(positionStart, itemCount, payload));
+            public void NotifyItemInserted(int position) => Tell(o => o.OnItemRangeInserted(position, 1));
+            public void NotifyItemRangeInserted(int positionStart, int itemCount) => Tell(o => o.OnItemRangeInserted(positionStart, itemCount));
+            public void NotifyItemRemoved(int position) => Tell(o => o.OnItemRangeRemoved(position, 1));
+            public void NotifyItemRangeRemoved(int positionStart, int itemCount) => Tell(o => o.OnItemRangeRemoved(positionStart, itemCount));
+            public void NotifyItemMoved(int fromPosition, int toPosition) => Tell(o => o.OnItemRangeMoved(fromPosition, toPosition, 1));
         }
 
         public abstract class ViewHolder : Java.Lang.Object
@@ -501,10 +535,24 @@ namespace AndroidX.ViewPager.Widget
 {
     public abstract class PagerAdapter : Java.Lang.Object
     {
-        public abstract int Count { get; }
+        public const int PositionUnchanged = -1;
+        public const int PositionNone = -2;
+
         internal ViewPager Pager { get; set; }
-        public virtual void NotifyDataSetChanged() => Pager?.Populate();
-        internal abstract View CreatePage(ViewGroup container, int position);
+
+        public abstract int Count { get; }
+        public abstract bool IsViewFromObject(View view, Java.Lang.Object @object);
+        public virtual Java.Lang.Object InstantiateItem(ViewGroup container, int position)
+            => throw new Java.Lang.RuntimeException("Required method instantiateItem was not overridden");
+        public virtual void DestroyItem(ViewGroup container, int position, Java.Lang.Object @object)
+            => throw new Java.Lang.RuntimeException("Required method destroyItem was not overridden");
+        public virtual int GetItemPosition(Java.Lang.Object @object) => PositionUnchanged;
+        public virtual void StartUpdate(ViewGroup container) { }
+        public virtual void FinishUpdate(ViewGroup container) { }
+        public virtual void SetPrimaryItem(ViewGroup container, int position, Java.Lang.Object @object) { }
+        public virtual string GetPageTitle(int position) => null;
+        public virtual float GetPageWidth(int position) => 1f;
+        public virtual void NotifyDataSetChanged() => Pager?.DataSetChanged();
     }
 
     /// <summary>Pages of an adapter; the current page's view is the one shown.</summary>
@@ -524,7 +572,12 @@ namespace AndroidX.ViewPager.Widget
             get => _adapter;
             set
             {
-                if (_adapter != null) _adapter.Pager = null;
+                if (_adapter != null)
+                {
+                    foreach (var p in _items) _adapter.DestroyItem(this, p.Key, p.Value);
+                    _adapter.Pager = null;
+                }
+                _items.Clear();
                 _adapter = value;
                 if (_adapter != null) _adapter.Pager = this;
                 _current = 0;
@@ -546,15 +599,46 @@ namespace AndroidX.ViewPager.Widget
             PageSelected?.Invoke(this, new PageSelectedEventArgs(item));
         }
 
+        private readonly Dictionary<int, Java.Lang.Object> _items = new Dictionary<int, Java.Lang.Object>();
+
+        /// <summary>The page objects made so far by position (the current one and its neighbours).</summary>
+        public IReadOnlyDictionary<int, Java.Lang.Object> Items => _items;
+
+        internal void DataSetChanged()
+        {
+            foreach (var p in _items.ToList())
+            {
+                var newPosition = _adapter.GetItemPosition(p.Value);
+                if (newPosition == PagerAdapter.PositionNone || p.Key >= _adapter.Count)
+                {
+                    _adapter.DestroyItem(this, p.Key, p.Value);
+                    _items.Remove(p.Key);
+                }
+            }
+            if (_current >= _adapter.Count) _current = Math.Max(0, _adapter.Count - 1);
+            Populate();
+        }
+
+        /// <summary>Makes the current page and the pages within OffscreenPageLimit of it; drops the others; shows the current one.</summary>
         internal void Populate()
         {
-            for (var i = 0; i < ChildCount; i++) GetChildAt(i).Visibility = ViewStates.Gone;
-            if (_adapter == null || _adapter.Count == 0) return;
-            var page = _adapter.CreatePage(this, _current);
-            if (page != null)
+            if (_adapter == null) return;
+            _adapter.StartUpdate(this);
+            var from = Math.Max(0, _current - OffscreenPageLimit);
+            var to = Math.Min(_adapter.Count - 1, _current + OffscreenPageLimit);
+            foreach (var p in _items.Where(p => p.Key < from || p.Key > to).ToList())
             {
-                if (page.Parent == null) AddView(page);
-                page.Visibility = ViewStates.Visible;
+                _adapter.DestroyItem(this, p.Key, p.Value);
+                _items.Remove(p.Key);
+            }
+            for (var i = from; i <= to; i++)
+                if (!_items.ContainsKey(i)) _items[i] = _adapter.InstantiateItem(this, i);
+            if (_items.TryGetValue(_current, out var current)) _adapter.SetPrimaryItem(this, _current, current);
+            _adapter.FinishUpdate(this);
+            for (var i = 0; i < ChildCount; i++)
+            {
+                var child = GetChildAt(i);
+                child.Visibility = current != null && _adapter.IsViewFromObject(child, current) ? ViewStates.Visible : ViewStates.Gone;
             }
         }
 

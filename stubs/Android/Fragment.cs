@@ -532,13 +532,25 @@ namespace AndroidX.Fragment.App
         protected FragmentPagerAdapter(FragmentManager fm, int behavior) { _manager = fm; }
 
         public abstract Fragment GetItem(int position);
+        public virtual long GetItemId(int position) => position;
 
-        internal override View CreatePage(ViewGroup container, int position)
+        /// <summary>The page's fragment, added to the pager (its view goes into the pager).</summary>
+        public override Java.Lang.Object InstantiateItem(ViewGroup container, int position)
         {
             var fragment = GetItem(position);
-            if (!fragment.IsAdded) _manager.BeginTransaction().Add(container.Id, fragment).Commit();
-            return fragment.View;
+            if (fragment.IsAdded && fragment.IsDetached) _manager.BeginTransaction().Attach(fragment).Commit();
+            else if (!fragment.IsAdded)
+            {
+                if (container.Id == -1) container.Id = View.GenerateViewId();
+                _manager.BeginTransaction().Add(container.Id, fragment).Commit();
+            }
+            return fragment;
         }
+
+        public override void DestroyItem(ViewGroup container, int position, Java.Lang.Object @object)
+            => _manager.BeginTransaction().Detach((Fragment)@object).Commit();
+
+        public override bool IsViewFromObject(View view, Java.Lang.Object @object) => ((Fragment)@object).View == view;
     }
 }
 

@@ -495,6 +495,8 @@ namespace Android.Views
         public bool ClipChildren { get; set; } = true;
         public bool ClipToPadding { get; set; } = true;
         public DescendantFocusability DescendantFocusability { get; set; }
+        public void SetClipToPadding(bool clipToPadding) => ClipToPadding = clipToPadding;
+        public void SetClipChildren(bool clipChildren) => ClipChildren = clipChildren;
         IViewParent IViewParent.Parent => Parent;
 
         public View GetChildAt(int index) => index >= 0 && index < _children.Count ? _children[index] : null;
@@ -781,6 +783,10 @@ namespace Android.Views
         public static MotionEvent Obtain(long downTime, long eventTime, MotionEventActions action, float x, float y, int metaState)
             => new MotionEvent(action, new[] { x }, new[] { y }, eventTime);
 
+        /// <summary>A touch of several pointers at once (xs[i], ys[i]).</summary>
+        public static MotionEvent Obtain(long eventTime, MotionEventActions action, float[] xs, float[] ys)
+            => new MotionEvent(action, (float[])xs.Clone(), (float[])ys.Clone(), eventTime);
+
         public MotionEventActions Action { get; }
         public MotionEventActions ActionMasked => (MotionEventActions)((int)Action & 0xff);
         public int ActionIndex => ((int)Action >> 8) & 0xff;
@@ -916,6 +922,58 @@ namespace Android.Views
             public virtual bool OnDoubleTap(MotionEvent e) => false;
             public virtual bool OnDoubleTapEvent(MotionEvent e) => false;
             public virtual bool OnSingleTapConfirmed(MotionEvent e) => false;
+        }
+    }
+
+    /// <summary>Two-finger scaling: the span between the first two pointers, relative to the previous event's.</summary>
+    public class ScaleGestureDetector : Java.Lang.Object
+    {
+        private readonly IOnScaleGestureListener _listener;
+        private float _previousSpan;
+
+        public ScaleGestureDetector(Context context, IOnScaleGestureListener listener) { _listener = listener; }
+
+        public float ScaleFactor { get; private set; } = 1f;
+        public float FocusX { get; private set; }
+        public float FocusY { get; private set; }
+        public bool IsInProgress { get; private set; }
+
+        public bool OnTouchEvent(MotionEvent e)
+        {
+            var ending = e.ActionMasked == MotionEventActions.Up || e.ActionMasked == MotionEventActions.Cancel
+                || e.ActionMasked == MotionEventActions.PointerUp || e.PointerCount < 2;
+            if (ending)
+            {
+                if (IsInProgress) { IsInProgress = false; _listener.OnScaleEnd(this); }
+                return true;
+            }
+            float dx = e.GetX(1) - e.GetX(0), dy = e.GetY(1) - e.GetY(0);
+            var span = (float)Math.Sqrt(dx * dx + dy * dy);
+            FocusX = (e.GetX(0) + e.GetX(1)) / 2; FocusY = (e.GetY(0) + e.GetY(1)) / 2;
+            if (!IsInProgress)
+            {
+                _previousSpan = span;
+                ScaleFactor = 1f;
+                IsInProgress = _listener.OnScaleBegin(this);
+                return true;
+            }
+            ScaleFactor = _previousSpan > 0 ? span / _previousSpan : 1f;
+            if (_listener.OnScale(this)) _previousSpan = span;
+            return true;
+        }
+
+        public interface IOnScaleGestureListener : IJavaObject
+        {
+            bool OnScale(ScaleGestureDetector detector);
+            bool OnScaleBegin(ScaleGestureDetector detector);
+            void OnScaleEnd(ScaleGestureDetector detector);
+        }
+
+        public class SimpleOnScaleGestureListener : Java.Lang.Object, IOnScaleGestureListener
+        {
+            public virtual bool OnScale(ScaleGestureDetector detector) => false;
+            public virtual bool OnScaleBegin(ScaleGestureDetector detector) => true;
+            public virtual void OnScaleEnd(ScaleGestureDetector detector) { }
         }
     }
 

@@ -635,24 +635,52 @@ namespace Android.Widget
         public void Cancel() => IsCancelled = true;
     }
 
-    /// <summary>A list of groups with children; the rows are made from the adapter like ListView's.</summary>
+    /// <summary>A list of groups with children: a row per group, and the child rows of the expanded groups.</summary>
     public class ExpandableListView : ListView
     {
         private IExpandableListAdapter _expandableAdapter;
         private readonly HashSet<int> _expanded = new HashSet<int>();
+        private readonly Observer _groupsObserver;
 
-        public ExpandableListView(Context context) : base(context) { }
-        public ExpandableListView(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public ExpandableListView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+        public ExpandableListView(Context context) : base(context) { _groupsObserver = new Observer(this); }
+        public ExpandableListView(Context context, IAttributeSet attrs) : base(context, attrs) { _groupsObserver = new Observer(this); }
+        public ExpandableListView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { _groupsObserver = new Observer(this); }
         protected ExpandableListView(IntPtr javaReference, JniHandleOwnership transfer) : this((Context)null) { }
 
+        public event EventHandler<GroupClickEventArgs> GroupClick;
+        public event EventHandler<ChildClickEventArgs> ChildClick;
+
         public IExpandableListAdapter ExpandableListAdapter => _expandableAdapter;
-        public void SetAdapter(IExpandableListAdapter adapter) { _expandableAdapter = adapter; Rebuild(); }
+
+        public void SetAdapter(IExpandableListAdapter adapter)
+        {
+            _expandableAdapter?.UnregisterDataSetObserver(_groupsObserver);
+            _expandableAdapter = adapter;
+            _expandableAdapter?.RegisterDataSetObserver(_groupsObserver);
+            Rebuild();
+        }
+
         public void SetGroupIndicator(Drawable groupIndicator) { }
         public void SetChildDivider(Drawable childDivider) { }
         public bool IsGroupExpanded(int groupPosition) => _expanded.Contains(groupPosition);
         public bool ExpandGroup(int groupPosition) { var r = _expanded.Add(groupPosition); Rebuild(); return r; }
         public bool CollapseGroup(int groupPosition) { var r = _expanded.Remove(groupPosition); Rebuild(); return r; }
+
+        /// <summary>A tap on a group row: the GroupClick listeners, else the group expands or collapses.</summary>
+        public bool TapGroup(int groupPosition)
+        {
+            var e = new GroupClickEventArgs(this, null, groupPosition, _expandableAdapter.GetGroupId(groupPosition));
+            GroupClick?.Invoke(this, e);
+            if (GroupClick != null && e.Handled) return true;
+            return IsGroupExpanded(groupPosition) ? CollapseGroup(groupPosition) : ExpandGroup(groupPosition);
+        }
+
+        public bool TapChild(int groupPosition, int childPosition)
+        {
+            var e = new ChildClickEventArgs(this, null, groupPosition, childPosition, _expandableAdapter.GetChildId(groupPosition, childPosition));
+            ChildClick?.Invoke(this, e);
+            return e.Handled;
+        }
 
         private void Rebuild()
         {
@@ -660,20 +688,90 @@ namespace Android.Widget
             if (_expandableAdapter == null) return;
             for (var g = 0; g < _expandableAdapter.GroupCount; g++)
             {
-                AddView(_expandableAdapter.GetGroupView(g, _expanded.Contains(g), null, this));
+                AddRow(_expandableAdapter.GetGroupView(g, _expanded.Contains(g), null, this));
                 if (!_expanded.Contains(g)) continue;
-                for (var c = 0; c < _expandableAdapter.GetChildrenCount(g); c++)
-                    AddView(_expandableAdapter.GetChildView(g, c, c == _expandableAdapter.GetChildrenCount(g) - 1, null, this));
+                var count = _expandableAdapter.GetChildrenCount(g);
+                for (var c = 0; c < count; c++)
+                    AddRow(_expandableAdapter.GetChildView(g, c, c == count - 1, null, this));
             }
+        }
+
+        private void AddRow(View row)
+        {
+            if (row.Parent is ViewGroup p) p.RemoveView(row);
+            AddView(row);
+        }
+
+        private sealed class Observer : Database.DataSetObserver
+        {
+            private readonly ExpandableListView _list;
+            public Observer(ExpandableListView list) { _list = list; }
+            public override void OnChanged() => _list.Rebuild();
+        }
+
+        public class GroupClickEventArgs : EventArgs
+        {
+            public GroupClickEventArgs(ExpandableListView parent, View clickedView, int groupPosition, long id)
+            { Parent = parent; ClickedView = clickedView; GroupPosition = groupPosition; Id = id; Handled = true; }
+            public ExpandableListView Parent { get; }
+            public View ClickedView { get; }
+            public int GroupPosition { get; }
+            public long Id { get; }
+            public bool Handled { get; set; }
+        }
+
+        public class ChildClickEventArgs : EventArgs
+        {
+            public ChildClickEventArgs(ExpandableListView parent, View clickedView, int groupPosition, int childPosition, long id)
+            { Parent = parent; ClickedView = clickedView; GroupPosition = groupPosition; ChildPosition = childPosition; Id = id; Handled = true; }
+            public ExpandableListView Parent { get; }
+            public View ClickedView { get; }
+            public int GroupPosition { get; }
+            public int ChildPosition { get; }
+            public long Id { get; }
+            public bool Handled { get; set; }
         }
     }
 
     public interface IExpandableListAdapter : IJavaObject
     {
         int GroupCount { get; }
+        bool HasStableIds { get; }
         int GetChildrenCount(int groupPosition);
+        Java.Lang.Object GetGroup(int groupPosition);
+        Java.Lang.Object GetChild(int groupPosition, int childPosition);
+        long GetGroupId(int groupPosition);
+        long GetChildId(int groupPosition, int childPosition);
         View GetGroupView(int groupPosition, bool isExpanded, View convertView, ViewGroup parent);
         View GetChildView(int groupPosition, int childPosition, bool isLastChild, View convertView, ViewGroup parent);
+        bool IsChildSelectable(int groupPosition, int childPosition);
+        void RegisterDataSetObserver(Database.DataSetObserver observer);
+        void UnregisterDataSetObserver(Database.DataSetObserver observer);
+    }
+
+    public abstract class BaseExpandableListAdapter : Java.Lang.Object, IExpandableListAdapter
+    {
+        private readonly List<Database.DataSetObserver> _observers = new List<Database.DataSetObserver>();
+
+        protected BaseExpandableListAdapter() { }
+        protected BaseExpandableListAdapter(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+
+        public abstract int GroupCount { get; }
+        public abstract bool HasStableIds { get; }
+        public abstract int GetChildrenCount(int groupPosition);
+        public abstract Java.Lang.Object GetGroup(int groupPosition);
+        public abstract Java.Lang.Object GetChild(int groupPosition, int childPosition);
+        public abstract long GetGroupId(int groupPosition);
+        public abstract long GetChildId(int groupPosition, int childPosition);
+        public abstract View GetGroupView(int groupPosition, bool isExpanded, View convertView, ViewGroup parent);
+        public abstract View GetChildView(int groupPosition, int childPosition, bool isLastChild, View convertView, ViewGroup parent);
+        public abstract bool IsChildSelectable(int groupPosition, int childPosition);
+        public virtual bool IsEmpty => GroupCount == 0;
+
+        public void RegisterDataSetObserver(Database.DataSetObserver observer) => _observers.Add(observer);
+        public void UnregisterDataSetObserver(Database.DataSetObserver observer) => _observers.Remove(observer);
+        public virtual void NotifyDataSetChanged() { foreach (var o in _observers.ToList()) o.OnChanged(); }
+        public virtual void NotifyDataSetInvalidated() { foreach (var o in _observers.ToList()) o.OnInvalidated(); }
     }
 }
 
