@@ -52,7 +52,7 @@ namespace AndroidX.Fragment.App
         public Fragment TargetFragment { get; private set; }
         public FragmentManager FragmentManager => Host;
         public FragmentManager ParentFragmentManager => Host ?? throw new Java.Lang.IllegalStateException($"Fragment {this} not associated with a fragment manager.");
-        public FragmentManager ChildFragmentManager => _childFragmentManager ??= new FragmentManager(Host?.Activity, this);
+        public FragmentManager ChildFragmentManager => _childFragmentManager ??= new FragmentManager(null, this);
         public LayoutInflater LayoutInflater => _inflater ??= new LayoutInflater(Context, ChildFragmentManager);
         public AndroidX.Lifecycle.Lifecycle Lifecycle { get; } = new AndroidX.Lifecycle.Lifecycle();
         internal FragmentManager Host { get; set; }
@@ -271,14 +271,16 @@ namespace AndroidX.Fragment.App
         private readonly List<List<FragmentTransaction.Op>> _backStack = new List<List<FragmentTransaction.Op>>();
         private int _state;
 
+        private readonly FragmentActivity _activity;
+
         internal FragmentManager(FragmentActivity activity, Fragment parent)
         {
-            Activity = activity;
+            _activity = activity;
             ParentFragment = parent;
             _state = parent?.State ?? Fragment.Initializing;
         }
 
-        internal FragmentActivity Activity { get; set; }
+        internal FragmentActivity Activity => _activity ?? ParentFragment?.Activity;
         internal Fragment ParentFragment { get; }
         public IList<Fragment> Fragments => _added.ToList();
         public int BackStackEntryCount => _backStack.Count;
@@ -372,6 +374,8 @@ namespace AndroidX.Fragment.App
                     f.Tag = op.Tag ?? f.Tag;
                     f.Host = this;
                     f.IsRemoving = false;
+                    // A dialog fragment added into a container shows its view there, not in a dialog.
+                    if (f is DialogFragment d && f.State == Fragment.Initializing) d.ShowsDialog = op.ContainerId == 0;
                     _added.Add(f);
                     MoveFragment(f, Target(f));
                     break;
