@@ -69,6 +69,7 @@ namespace AndroidX.RecyclerView.Widget
             public virtual void OnItemRangeMoved(int fromPosition, int toPosition, int itemCount) { }
         }
 
+        internal override int? StackOrientation => (_layout as LinearLayoutManager)?.Orientation ?? 1;
         public int ScrollState { get; private set; }
         public bool HasFixedSize { get; private set; }
         public ItemAnimator Animator { get; private set; }

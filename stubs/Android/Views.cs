@@ -114,7 +114,12 @@ namespace Android.Views
         public virtual ViewStates Visibility
         {
             get => _visibility;
-            set => _visibility = value;
+            set
+            {
+                if (_visibility == value) return;
+                _visibility = value;
+                MarkLayoutDirty();
+            }
         }
 
         public virtual bool Enabled { get; set; } = true;
@@ -159,19 +164,33 @@ namespace Android.Views
         public int ScrollX { get; set; }
         public int ScrollY { get; set; }
 
-        public float GetX() => _left + TranslationX;
-        public float GetY() => _top + TranslationY;
-        public void SetX(float x) => TranslationX = x - _left;
-        public void SetY(float y) => TranslationY = y - _top;
+        public float GetX() => Left + TranslationX;
+        public float GetY() => Top + TranslationY;
+        public void SetX(float x) => TranslationX = x - Left;
+        public void SetY(float y) => TranslationY = y - Top;
 
-        public int Left => _left;
-        public int Top => _top;
-        public int Right => _right;
-        public int Bottom => _bottom;
-        public int Width => _right - _left;
-        public int Height => _bottom - _top;
-        public int MeasuredWidth { get; private set; }
-        public int MeasuredHeight { get; private set; }
+        public int Left { get { EnsureLaidOut(); return _left; } }
+        public int Top { get { EnsureLaidOut(); return _top; } }
+        public int Right { get { EnsureLaidOut(); return _right; } }
+        public int Bottom { get { EnsureLaidOut(); return _bottom; } }
+        public int Width { get { EnsureLaidOut(); return _right - _left; } }
+        public int Height { get { EnsureLaidOut(); return _bottom - _top; } }
+        public int MeasuredWidth { get { EnsureLaidOut(); return _measuredWidth; } }
+        public int MeasuredHeight { get { EnsureLaidOut(); return _measuredHeight; } }
+        internal int _measuredWidth, _measuredHeight;
+
+        /// <summary>A change that can move or resize views: the window lays its tree out again before sizes are next read.</summary>
+        internal void MarkLayoutDirty()
+        {
+            if (RootView is Window.DecorViewFrame decor) decor.Dirty = true;
+        }
+
+        private void EnsureLaidOut()
+        {
+            var v = this;
+            while (v.Parent is View p) v = p;
+            if (v is Window.DecorViewFrame decor && decor.Dirty && !decor.InLayout) decor.LayOut();
+        }
         public int MinimumWidth { get; set; }
         public int MinimumHeight { get; set; }
 
@@ -189,7 +208,13 @@ namespace Android.Views
 
         public void SetPaddingRelative(int start, int top, int end, int bottom) => SetPadding(start, top, end, bottom);
 
-        public virtual ViewGroup.LayoutParams LayoutParameters { get; set; }
+        private ViewGroup.LayoutParams _layoutParameters;
+
+        public virtual ViewGroup.LayoutParams LayoutParameters
+        {
+            get => _layoutParameters;
+            set { _layoutParameters = value; MarkLayoutDirty(); }
+        }
         public IViewParent Parent { get; internal set; }
         public View RootView
         {
@@ -314,7 +339,7 @@ namespace Android.Views
 
         public virtual void Invalidate() { }
         public void PostInvalidate() => Invalidate();
-        public virtual void RequestLayout() => Parent?.RequestLayout();
+        public virtual void RequestLayout() => MarkLayoutDirty();
         public void ForceLayout() { }
         public void BringToFront() => (Parent as ViewGroup)?.BringChildToFront(this);
         public void SetLayerType(LayerType layerType, Paint paint) => LayerType = layerType;
@@ -330,13 +355,13 @@ namespace Android.Views
                 GetDefaultSize(Math.Max(MinimumHeight, DesiredHeight), heightMeasureSpec));
 
         /// <summary>The size the view's content asks for (text, children), for measuring.</summary>
-        internal virtual int DesiredWidth => PaddingLeft + PaddingRight + Math.Max(0, LayoutParameters?.Width ?? 0);
-        internal virtual int DesiredHeight => PaddingTop + PaddingBottom + Math.Max(0, LayoutParameters?.Height ?? 0);
+        internal virtual int DesiredWidth => PaddingLeft + PaddingRight;
+        internal virtual int DesiredHeight => PaddingTop + PaddingBottom;
 
         protected void SetMeasuredDimension(int measuredWidth, int measuredHeight)
         {
-            MeasuredWidth = measuredWidth;
-            MeasuredHeight = measuredHeight;
+            _measuredWidth = measuredWidth;
+            _measuredHeight = measuredHeight;
         }
 
         public static int GetDefaultSize(int size, int measureSpec)
@@ -514,6 +539,7 @@ namespace Android.Views
             child.Parent = this;
             if (index < 0 || index > _children.Count) _children.Add(child);
             else _children.Insert(index, child);
+            MarkLayoutDirty();
             OnViewAdded(child);
         }
 
@@ -521,6 +547,7 @@ namespace Android.Views
         {
             if (!_children.Remove(view)) return;
             view.Parent = null;
+            MarkLayoutDirty();
             OnViewRemoved(view);
         }
 
@@ -563,18 +590,72 @@ namespace Android.Views
             return null;
         }
 
-        internal override int DesiredWidth => Math.Max(base.DesiredWidth, _children.Select(c => c.MeasuredWidth).DefaultIfEmpty(0).Max());
-        internal override int DesiredHeight => Math.Max(base.DesiredHeight, _children.Select(c => c.MeasuredHeight).DefaultIfEmpty(0).Sum());
+        /// <summary>Children stacked in a row (0) or column (1), or laid over each other (null).</summary>
+        internal virtual int? StackOrientation => null;
 
+        private IEnumerable<View> Shown => _children.Where(c => c.Visibility != ViewStates.Gone);
+
+        private static (int L, int T, int R, int B) Margins(View c)
+            => c.LayoutParameters is MarginLayoutParams m ? (m.LeftMargin, m.TopMargin, m.RightMargin, m.BottomMargin) : (0, 0, 0, 0);
+
+        private static int ChildSpec(int size, int available)
+            => size >= 0 ? MeasureSpec.MakeMeasureSpec(size, MeasureSpecMode.Exactly)
+                : MeasureSpec.MakeMeasureSpec(Math.Max(0, available), size == LayoutParams.MatchParent ? MeasureSpecMode.Exactly : MeasureSpecMode.AtMost);
+
+        /// <summary>Measures the children (match_parent fills, wrap_content asks its content; a stack shares the space in order).</summary>
         protected override void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
         {
-            foreach (var c in _children)
-                c.Measure(MeasureSpec.MakeMeasureSpec(MeasureSpec.GetSize(widthMeasureSpec), MeasureSpecMode.AtMost),
-                    MeasureSpec.MakeMeasureSpec(MeasureSpec.GetSize(heightMeasureSpec), MeasureSpecMode.AtMost));
-            base.OnMeasure(widthMeasureSpec, heightMeasureSpec);
+            var availW = MeasureSpec.GetSize(widthMeasureSpec) - PaddingLeft - PaddingRight;
+            var availH = MeasureSpec.GetSize(heightMeasureSpec) - PaddingTop - PaddingBottom;
+            int usedW = 0, usedH = 0, maxW = 0, maxH = 0;
+            foreach (var c in Shown)
+            {
+                var (ml, mt, mr, mb) = Margins(c);
+                var lp = c.LayoutParameters ?? GenerateDefaultLayoutParams();
+                var w = StackOrientation == 0 ? availW - usedW : availW;
+                var h = StackOrientation == 1 ? availH - usedH : availH;
+                c.Measure(ChildSpec(lp.Width, w - ml - mr), ChildSpec(lp.Height, h - mt - mb));
+                var cw = c._measuredWidth + ml + mr;
+                var ch = c._measuredHeight + mt + mb;
+                usedW += cw; usedH += ch;
+                maxW = Math.Max(maxW, cw); maxH = Math.Max(maxH, ch);
+            }
+            var desiredW = (StackOrientation == 0 ? usedW : maxW) + PaddingLeft + PaddingRight;
+            var desiredH = (StackOrientation == 1 ? usedH : maxH) + PaddingTop + PaddingBottom;
+            SetMeasuredDimension(GetDefaultSize(Math.Max(MinimumWidth, Math.Max(desiredW, DesiredWidthOwn)), widthMeasureSpec),
+                GetDefaultSize(Math.Max(MinimumHeight, Math.Max(desiredH, DesiredHeightOwn)), heightMeasureSpec));
         }
 
-        protected override void OnLayout(bool changed, int l, int t, int r, int b) { }
+        internal virtual int DesiredWidthOwn => PaddingLeft + PaddingRight;
+        internal virtual int DesiredHeightOwn => PaddingTop + PaddingBottom;
+
+        /// <summary>Places the children: one after another in a stack, else at the top left (or where gravity/rules put them).</summary>
+        protected override void OnLayout(bool changed, int l, int t, int r, int b)
+        {
+            int width = r - l, height = b - t;
+            int x = PaddingLeft, y = PaddingTop;
+            foreach (var c in Shown)
+            {
+                var (ml, mt, mr, mb) = Margins(c);
+                int cw = c._measuredWidth, ch = c._measuredHeight;
+                int left, top;
+                if (StackOrientation == 0) { left = x + ml; top = PaddingTop + mt; x = left + cw + mr; }
+                else if (StackOrientation == 1) { left = PaddingLeft + ml; top = y + mt; y = top + ch + mb; }
+                else (left, top) = Place(c, width, height, ml, mt, mr, mb);
+                c.Layout(left, top, left + cw, top + ch);
+            }
+        }
+
+        internal virtual (int Left, int Top) Place(View child, int width, int height, int ml, int mt, int mr, int mb)
+        {
+            var gravity = child.LayoutParameters is Widget.FrameLayout.LayoutParams f ? f.Gravity : GravityFlags.NoGravity;
+            int cw = child._measuredWidth, ch = child._measuredHeight;
+            var left = (gravity & GravityFlags.Right) == GravityFlags.Right && (gravity & GravityFlags.Left) != GravityFlags.Left ? width - PaddingRight - mr - cw
+                : (gravity & GravityFlags.CenterHorizontal) != 0 && (gravity & GravityFlags.Left) != GravityFlags.Left ? (width - cw) / 2 : PaddingLeft + ml;
+            var top = (gravity & GravityFlags.Bottom) == GravityFlags.Bottom ? height - PaddingBottom - mb - ch
+                : (gravity & GravityFlags.CenterVertical) != 0 ? (height - ch) / 2 : PaddingTop + mt;
+            return (left, top);
+        }
 
         /// <summary>The layout params this group gives a child of the given size (a subclass's own LayoutParams type).</summary>
         internal virtual LayoutParams GenerateLayoutParams(int width, int height) => new MarginLayoutParams(width, height);
@@ -692,7 +773,7 @@ namespace Android.Views
             get
             {
                 if (_decor != null) return _decor;
-                _decor = new DecorViewFrame(Context);
+                _decor = new DecorViewFrame(Context, this);
                 _decor.AddView(new Widget.FrameLayout(Context) { Id = Android.Resource.Id.Content },
                     new ViewGroup.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent));
                 return _decor;
@@ -713,7 +794,7 @@ namespace Android.Views
         public void SetSoftInputMode(SoftInput mode) => SoftInputMode = mode;
         public void SetStatusBarColor(Color color) => StatusBarColor = color;
         public void SetNavigationBarColor(Color color) => NavigationBarColor = color;
-        public void SetLayout(int width, int height) { Attributes.Width = width; Attributes.Height = height; }
+        public void SetLayout(int width, int height) { Attributes.Width = width; Attributes.Height = height; Decor.Dirty = true; }
         public void SetGravity(GravityFlags gravity) => Gravity = gravity;
         public void SetBackgroundDrawable(Drawable drawable) => BackgroundDrawable = drawable;
         public void SetBackgroundDrawableResource(int resId) => BackgroundDrawable = new Drawable { ResourceId = resId };
@@ -724,7 +805,26 @@ namespace Android.Views
 
         internal sealed class DecorViewFrame : Widget.FrameLayout
         {
-            public DecorViewFrame(Context context) : base(context) { }
+            private readonly Window _window;
+            public DecorViewFrame(Context context, Window window) : base(context) { _window = window; Dirty = true; }
+            public bool Dirty;
+            public bool InLayout;
+
+            /// <summary>Measures and places the window's views on the screen (or at the window's set size).</summary>
+            public void LayOut()
+            {
+                InLayout = true;
+                try
+                {
+                    Dirty = false;
+                    var m = Context.Resources.DisplayMetrics;
+                    var w = _window.Attributes.Width > 0 ? _window.Attributes.Width : m.WidthPixels;
+                    var h = _window.Attributes.Height > 0 ? _window.Attributes.Height : m.HeightPixels;
+                    Measure(MeasureSpec.MakeMeasureSpec(w, MeasureSpecMode.Exactly), MeasureSpec.MakeMeasureSpec(h, MeasureSpecMode.Exactly));
+                    Layout(0, 0, w, h);
+                }
+                finally { InLayout = false; }
+            }
         }
     }
 
@@ -854,13 +954,13 @@ namespace Android.Views
         float GetInterpolation(float input);
     }
 
-    /// <summary>Calls the frame callback once per posted frame.</summary>
+    /// <summary>Calls the frame callback once per posted frame, at once (like Handler.Post).</summary>
     public sealed class Choreographer : Java.Lang.Object
     {
         private Choreographer() { }
         public static Choreographer Instance { get; } = new Choreographer();
 
-        public void PostFrameCallback(IFrameCallback callback) => new Handler().PostDelayed(() => callback.DoFrame(DateTime.UtcNow.Ticks * 100), 16);
+        public void PostFrameCallback(IFrameCallback callback) => callback.DoFrame(DateTime.UtcNow.Ticks * 100);
         public void PostFrameCallbackDelayed(IFrameCallback callback, long delayMillis) => new Handler().PostDelayed(() => callback.DoFrame(DateTime.UtcNow.Ticks * 100), delayMillis);
         public void RemoveFrameCallback(IFrameCallback callback) { }
 

@@ -55,6 +55,7 @@ namespace Android.Widget
                 BeforeTextChanged?.Invoke(this, new TextChangedEventArgs(old, 0, old.Length, text.Length));
                 _text = text;
                 TextFormatted = null;
+                MarkLayoutDirty();
                 foreach (var w in _watchers.ToList()) w.OnTextChanged(new Java.Lang.String(text), 0, old.Length, text.Length);
                 TextChanged?.Invoke(this, new TextChangedEventArgs(text, 0, old.Length, text.Length));
                 var editable = new SpannableStringBuilder(text);
@@ -65,7 +66,7 @@ namespace Android.Widget
 
         public Java.Lang.ICharSequence TextFormatted { get; private set; }
         public string Hint { get; set; }
-        public float TextSize { get; set; } = 14f;
+        public float TextSize { get; set; } = 28f;
         public Typeface Typeface { get; set; }
         public GravityFlags Gravity { get; set; }
         public int CurrentTextColor { get; private set; } = Color.Black.ToArgb();
@@ -122,7 +123,7 @@ namespace Android.Widget
             EditorAction?.Invoke(this, new EditorActionEventArgs(false, actionCode, null));
         }
 
-        internal override int DesiredWidth => Math.Max(base.DesiredWidth, (int)(_text.Split('\n').Max(l => l.Length) * TextSize * 0.55f) + PaddingLeft + PaddingRight);
+        internal override int DesiredWidth => (int)(_text.Split('\n').Max(l => l.Length) * TextSize * 0.55f) + PaddingLeft + PaddingRight;
         internal override int DesiredHeight => Math.Max(base.DesiredHeight, (int)(LineCount * TextSize * 1.2f) + PaddingTop + PaddingBottom);
 
         public override string ToString() => base.ToString() + " \"" + _text + "\"";
@@ -429,6 +430,7 @@ namespace Android.Widget
         protected LinearLayout(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
         public Orientation Orientation { get; set; }
+        internal override int? StackOrientation => (int)Orientation;
         public float WeightSum { get; set; }
         public GravityFlags Gravity { get; set; }
         public void SetGravity(GravityFlags gravity) => Gravity = gravity;
@@ -463,6 +465,32 @@ namespace Android.Widget
         public void SetGravity(GravityFlags gravity) => Gravity = gravity;
 
         internal override ViewGroup.LayoutParams GenerateLayoutParams(int width, int height) => new LayoutParams(width, height);
+
+        /// <summary>The parent-alignment, centring and below/above/left-of/right-of rules.</summary>
+        internal override (int Left, int Top) Place(View child, int width, int height, int ml, int mt, int mr, int mb)
+        {
+            if (!(child.LayoutParameters is LayoutParams p)) return base.Place(child, width, height, ml, mt, mr, mb);
+            int cw = child.MeasuredWidth, ch = child.MeasuredHeight;
+            var left = PaddingLeft + ml;
+            var top = PaddingTop + mt;
+            View Anchor(LayoutRules rule) => p.GetRule(rule) is int id && id > 0 ? Sibling(id) : null;
+            if (Anchor(LayoutRules.RightOf) is View ro) left = ro.Right + ml;
+            if (Anchor(LayoutRules.LeftOf) is View lo) left = lo.Left - mr - cw;
+            if (Anchor(LayoutRules.Below) is View be) top = be.Bottom + mt;
+            if (Anchor(LayoutRules.Above) is View ab) top = ab.Top - mb - ch;
+            if (p.GetRule(LayoutRules.AlignParentRight) != 0 || p.GetRule(LayoutRules.AlignParentEnd) != 0) left = width - PaddingRight - mr - cw;
+            if (p.GetRule(LayoutRules.AlignParentBottom) != 0) top = height - PaddingBottom - mb - ch;
+            if (p.GetRule(LayoutRules.CenterInParent) != 0 || p.GetRule(LayoutRules.CenterHorizontal) != 0) left = (width - cw) / 2;
+            if (p.GetRule(LayoutRules.CenterInParent) != 0 || p.GetRule(LayoutRules.CenterVertical) != 0) top = (height - ch) / 2;
+            return (left, top);
+        }
+
+        private View Sibling(int id)
+        {
+            for (var i = 0; i < ChildCount; i++)
+                if (GetChildAt(i).Id == id) return GetChildAt(i);
+            return null;
+        }
 
         public new class LayoutParams : MarginLayoutParams
         {
@@ -559,6 +587,8 @@ namespace Android.Widget
     /// <summary>A list that makes a row for every item of its adapter (after its header views).</summary>
     public class ListView : AdapterView
     {
+        internal override int? StackOrientation => 1;
+
         private IListAdapter _adapter;
         private readonly List<View> _headers = new List<View>();
         private readonly Observer _observer;
