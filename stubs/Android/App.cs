@@ -257,7 +257,7 @@ namespace Android.App
         internal void PerformPostCreate(Bundle b) => OnPostCreate(b);
         internal void PerformStart() { OnStart(); DispatchState(3); }
         internal void PerformRestart() => OnRestart();
-        internal void PerformResume() { OnResume(); IsResumed = true; DispatchState(4); OnPostResume(); ViewTreeObserver.DispatchGlobalLayout(); }
+        internal void PerformResume() { OnResume(); IsResumed = true; DispatchState(4); OnPostResume(); Window.DecorView.ViewTreeObserver.DispatchOnGlobalLayout(); }
         internal void PerformPause() { DispatchState(3); IsResumed = false; OnPause(); }
         internal void PerformStop() { DispatchState(2); OnStop(); }
         internal void PerformDestroy() { DispatchState(0); OnDestroy(); IsDestroyed = true; }
@@ -376,6 +376,7 @@ namespace Android.App
             IsShowing = true;
             lock (Showing) Showing.Add(this);
             ShowEvent?.Invoke(this, EventArgs.Empty);
+            Window.DecorView.ViewTreeObserver.DispatchOnGlobalLayout();
         }
 
         public virtual void Dismiss()

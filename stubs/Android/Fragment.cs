@@ -300,7 +300,7 @@ namespace AndroidX.Fragment.App
             var ops = _backStack[_backStack.Count - 1];
             _backStack.RemoveAt(_backStack.Count - 1);
             for (var i = ops.Count - 1; i >= 0; i--) Undo(ops[i]);
-            ViewTreeObserver.DispatchGlobalLayout();
+            Activity?.Window.DecorView.ViewTreeObserver.DispatchOnGlobalLayout();
         }
 
         public bool PopBackStackImmediate()
@@ -359,7 +359,7 @@ namespace AndroidX.Fragment.App
         {
             foreach (var op in ops) Do(op);
             if (addToBackStack) _backStack.Add(ops);
-            ViewTreeObserver.DispatchGlobalLayout();
+            Activity?.Window.DecorView.ViewTreeObserver.DispatchOnGlobalLayout();
         }
 
         private void Do(FragmentTransaction.Op op)

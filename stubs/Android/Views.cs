@@ -234,7 +234,19 @@ namespace Android.Views
         public void SetBackground(Drawable background) => Background = background;
 
         public Android.Views.Animations.Animation Animation { get; private set; }
-        public ViewTreeObserver ViewTreeObserver => ViewTreeObserver.Instance;
+        private ViewTreeObserver _observer;
+
+        /// <summary>The observer of the view's tree (the window's once the view is in one; listeners added before move to it).</summary>
+        public ViewTreeObserver ViewTreeObserver => RootView.Observer;
+
+        internal ViewTreeObserver Observer => _observer ??= new ViewTreeObserver();
+
+        internal void MoveObserverTo(View newRoot)
+        {
+            if (_observer == null || newRoot == this) return;
+            newRoot.Observer.Merge(_observer);
+            _observer = null;
+        }
         public IBinder WindowToken => IsAttachedToWindow ? new IBinder() : null;
         public Handler Handler { get; } = new Handler();
 
@@ -539,6 +551,7 @@ namespace Android.Views
             child.Parent = this;
             if (index < 0 || index > _children.Count) _children.Add(child);
             else _children.Insert(index, child);
+            child.MoveObserverTo(RootView);
             MarkLayoutDirty();
             OnViewAdded(child);
         }
@@ -715,10 +728,9 @@ namespace Android.Views
 
     public enum DescendantFocusability { BeforeDescendants = 131072, AfterDescendants = 262144, BlockDescendants = 393216 }
 
-    /// <summary>Global-layout listeners; they run when a screen is resumed or a fragment transaction is committed.</summary>
+    /// <summary>Global-layout listeners of a view tree; they run when a screen is resumed or a fragment transaction is committed.</summary>
     public sealed class ViewTreeObserver : Java.Lang.Object
     {
-        internal static readonly ViewTreeObserver Instance = new ViewTreeObserver();
         private readonly List<IOnGlobalLayoutListener> _listeners = new List<IOnGlobalLayoutListener>();
         private readonly List<EventHandler> _handlers = new List<EventHandler>();
 
@@ -734,17 +746,26 @@ namespace Android.Views
         public void RemoveOnGlobalLayoutListener(IOnGlobalLayoutListener victim) { lock (_listeners) _listeners.Remove(victim); }
         public void RemoveGlobalOnLayoutListener(IOnGlobalLayoutListener victim) => RemoveOnGlobalLayoutListener(victim);
 
-        public static void DispatchGlobalLayout()
+        internal void Merge(ViewTreeObserver other)
+        {
+            lock (_listeners)
+            {
+                _listeners.AddRange(other._listeners);
+                _handlers.AddRange(other._handlers);
+            }
+        }
+
+        public void DispatchOnGlobalLayout()
         {
             IOnGlobalLayoutListener[] listeners;
             EventHandler[] handlers;
-            lock (Instance._listeners)
+            lock (_listeners)
             {
-                listeners = Instance._listeners.ToArray();
-                handlers = Instance._handlers.ToArray();
+                listeners = _listeners.ToArray();
+                handlers = _handlers.ToArray();
             }
             foreach (var l in listeners) l.OnGlobalLayout();
-            foreach (var h in handlers) h(Instance, EventArgs.Empty);
+            foreach (var h in handlers) h(this, EventArgs.Empty);
         }
 
         public interface IOnGlobalLayoutListener : IJavaObject { void OnGlobalLayout(); }
