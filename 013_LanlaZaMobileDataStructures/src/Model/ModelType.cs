@@ -80,7 +80,6 @@ namespace LanlaZa.Mobile.DataStructures.Model
         NewPreparation,
         Occlusal,
         Margin,
-        Bridge,
         AdhesiveBridge,
         ClassicBridge,
         CastInject,
@@ -159,6 +158,7 @@ namespace LanlaZa.Mobile.DataStructures.Model
         // The same models under the names the shading and slider code use.
         OpposingModel = Antagonist,
         Venner = Veneer,
+        Bridge = WaxupBridge,
         Denture = GingivaFullDenture
     }
 }
