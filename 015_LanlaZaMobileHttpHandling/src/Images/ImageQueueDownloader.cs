@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
 using LanlaZa.Mobile.DataStructures.Attachments;
+using LanlaZa.Mobile.HttpHandling.Exceptions;
 
 namespace LanlaZa.Mobile.HttpHandling.Images
 {
@@ -71,8 +72,12 @@ namespace LanlaZa.Mobile.HttpHandling.Images
                     await ImageDownloader.Download(DataClient, _imageCache, item.Converter, item.RegionId, item.Attachment, null, item.Token);
                     item.OnImageDownloaded?.Invoke(item.Attachment);
                 }
-                catch (Exception)
+                catch (Exception e)
                 {
+                    if (!e.IsCancelationType())
+                    {
+                        Console.WriteLine(e);
+                    }
                 }
             }
         }
