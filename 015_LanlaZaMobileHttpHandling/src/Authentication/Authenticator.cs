@@ -105,7 +105,7 @@ namespace LanlaZa.Mobile.HttpHandling.Authentication
             if (!IsInitialized)
             {
                 throw new Exception(
-                    "Internal error: User not logged in - call SetupNewAsync(..) or SetupCached(..) prior to this call");
+                    "Internal error: User not logged in - call SetupAsync(..) or SetupCached(..) prior to this call");
             }
 
             await ValidateToken();
