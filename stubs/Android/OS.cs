@@ -67,7 +67,10 @@ namespace Android.OS
         public static void Prepare() { }
     }
 
-    /// <summary>Runs what is posted to it: Post at once, PostDelayed after the delay.</summary>
+    /// <summary>
+    /// Runs what is posted to it: Post at once, PostDelayed after the delay on the poster's synchronization context
+    /// (the start's main thread) if it has one.
+    /// </summary>
     public class Handler : Java.Lang.Object
     {
         public Handler() { }
@@ -80,7 +83,12 @@ namespace Android.OS
 
         public bool PostDelayed(Action action, long delayMillis)
         {
-            Task.Delay(TimeSpan.FromMilliseconds(Math.Max(0, delayMillis))).ContinueWith(_ => action());
+            var main = System.Threading.SynchronizationContext.Current;
+            Task.Delay(TimeSpan.FromMilliseconds(Math.Max(0, delayMillis))).ContinueWith(_ =>
+            {
+                if (main != null) main.Post(state => action(), null);
+                else action();
+            });
             return true;
         }
 
