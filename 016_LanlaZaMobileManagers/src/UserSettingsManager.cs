@@ -200,6 +200,15 @@ namespace LanlaZa.Mobile.Managers
             }
         }
 
+        /// <summary>
+        /// The values LanguageType holds: the device's language, or the one chosen in the app.
+        /// </summary>
+        public enum LanguageSelectionType
+        {
+            System,
+            Custom
+        }
+
         public int LanguageType
         {
             get => _repository.Data.LanguageType;

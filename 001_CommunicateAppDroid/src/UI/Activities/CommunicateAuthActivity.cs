@@ -15,13 +15,13 @@ namespace CommunicateApp.Droid.UI.Activities
     [IntentFilter(new[] { Intent.ActionView },
         Categories = new []{ Intent.CategoryBrowsable, Intent.CategoryDefault },
         DataScheme = "https",
-        DataHost = "mobileapps.example",
+        DataHost = "mobileapps.vendor.example",
         DataPath = "/android/communicate/auth",
         AutoVerify = true)]
     [IntentFilter(new[] { Intent.ActionView },
         Categories = new[] { Intent.CategoryBrowsable, Intent.CategoryDefault },
         DataScheme = "https",
-        DataHost = "mobileapps.example",
+        DataHost = "mobileapps.vendor.example",
         DataPath = "/android/communicate/logout",
         AutoVerify = true)]
     [Activity(MainLauncher = true,

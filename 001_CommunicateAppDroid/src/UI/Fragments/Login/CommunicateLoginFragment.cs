@@ -1,8 +1,5 @@
 using Android.Views;
-using CommunicateApp.Droid.Bindings;
 using CommunicateStyle;
-using LanlaZa.Mobile.Droid.Shared.Customization;
-using LanlaZa.Mobile.Droid.Shared.Factories;
 using LanlaZa.Mobile.Droid.Shared.UI.Fragments.Login;
 using LanlaZa.Mobile.Droid.Shared.Utils;
 using LanlaZa.Droid.Extensions;

@@ -24,7 +24,7 @@ namespace LanlaZa.Mobile.Droid.Shared.Utils
         /// </summary>
         public static bool IsNotOrdinary()
         {
-            var languageCode = UserSettingsManager.Instance.LanguageType == UserSettingsManager.LanguageSelectionType.System
+            var languageCode = UserSettingsManager.Instance.LanguageType == (int)UserSettingsManager.LanguageSelectionType.System
                 ? _systemLanguageCode
                 : _languageCode ?? _systemLanguageCode;
 
@@ -33,7 +33,7 @@ namespace LanlaZa.Mobile.Droid.Shared.Utils
 
         public static Context CreateLanguageContext(Context context)
         {
-            if (UserSettingsManager.Instance.LanguageType == UserSettingsManager.LanguageSelectionType.System)
+            if (UserSettingsManager.Instance.LanguageType == (int)UserSettingsManager.LanguageSelectionType.System)
             {
                 // Read again on every call, so the current system language is used.
                 _systemLanguageCode = Locale.Default.Language;

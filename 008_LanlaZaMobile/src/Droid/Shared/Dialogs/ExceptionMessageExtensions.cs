@@ -1,0 +1,34 @@
+using System;
+using System.Net.Http;
+using System.Security.Authentication;
+using Android.Content;
+using LanlaZa.Mobile.Droid.Shared.Localization;
+using LanlaZa.Mobile.HttpHandling.Exceptions;
+
+namespace LanlaZa.Mobile.Droid.Shared.Dialogs
+{
+    public static class ExceptionMessageExtensions
+    {
+        /// <summary>
+        /// Turns a failure into the text shown to the user: cancellations, timeouts, a missing
+        /// connection and rejected sign-ins get their own texts, everything else the general one.
+        /// </summary>
+        public static string Parse(this Exception exception, Context context)
+        {
+            ILocalizedHttpErrorStrings strings = new LocalizedHttpErrorStrings(context);
+
+            if (exception is TimeoutException || exception.InnerException is TimeoutException)
+                return strings.ServerRequestTimeoutLocalizedString;
+            if (exception.IsCancelationType())
+                return strings.CanceledLocalizedString;
+            if (exception is HttpRequestException)
+                return strings.NoInternetLocalizedString;
+            if (exception is InvalidCredentialException)
+                return strings.IncorrectUsernameOrPasswordString;
+            if (exception is TokenException || exception is AuthenticationException)
+                return strings.AuthenticationFailedString;
+
+            return strings.RequestFailedLocalizedString;
+        }
+    }
+}

@@ -1,0 +1,87 @@
+// The start of the app on this machine. It plays Android's part and no more: it builds MyApplication and
+// runs OnCreate through Instrumentation, starts the launcher activity, follows the browser sign-in to the
+// server the app is pointed at and hands the redirect back to the activity whose intent filter takes it,
+// starts the activities the app asks for, and lets a person use the screen with typed commands.
+using System;
+using System.IO;
+using System.Threading;
+using LanlaZa.Mobile.DataStructures.Settings;
+using LanlaZa.Mobile.Managers;
+using Microsoft.Maui.Storage;
+
+namespace Communicate.Device;
+
+public static class Program
+{
+    private const string Usage =
+        "usage: Communicate.Device <server address, e.g. http://127.0.0.1:5080> [--data <folder>]\n" +
+        "commands: show | tap <idname> | type <idname> <text> | back | quit";
+
+    public static DeviceSynchronizationContext MainContext { get; } = new DeviceSynchronizationContext();
+
+    public static int Main(string[] args)
+    {
+        if (args.Length < 1 || !Uri.TryCreate(args[0], UriKind.Absolute, out var server))
+        {
+            Console.Error.WriteLine(Usage);
+            return 2;
+        }
+
+        var dataIndex = Array.IndexOf(args, "--data");
+        var dataFolder = dataIndex >= 0 && dataIndex + 1 < args.Length
+            ? Path.GetFullPath(args[dataIndex + 1])
+            : Path.Combine(Path.GetTempPath(), "communicate-device", Guid.NewGuid().ToString("N"));
+        FileSystem.Root = dataFolder;
+
+        var device = new Device(dataFolder);
+        var context = MainContext;
+        SynchronizationContext.SetSynchronizationContext(context);
+
+        device.Boot(() => UserSettingsManager.Instance.Update(Endpoints(server.ToString().TrimEnd('/'))));
+        device.Show();
+        Console.WriteLine(Usage);
+
+        var reader = new Thread(() =>
+        {
+            string line;
+            while ((line = Console.ReadLine()) != null)
+            {
+                var command = line;
+                context.Post(_ => device.Command(command), null);
+                if (command.Trim() == "quit")
+                    return;
+            }
+
+            context.Post(_ => device.Command("quit"), null);
+        }) { IsBackground = true };
+        reader.Start();
+
+        context.Run(device);
+        return 0;
+    }
+
+    /// <summary>
+    /// Every service of the server stand-in sits under the one address; the metadata discovery,
+    /// case origin and active regions APIs under its /api.
+    /// </summary>
+    private static EndpointConfiguration Endpoints(string address)
+    {
+        var current = UserSettingsManager.Instance;
+        return new EndpointConfiguration(current.ClientApplicationId, current.ClientApplicationSecret)
+        {
+            CaseApiServerChoice = current.CaseApiServerChoice,
+            UserApiEndPoint = address,
+            DataServiceEndPoint = address,
+            TreatmentGroupsServiceEndpoint = address,
+            ConnectionServiceEndPoint = address,
+            IdentityApiEndPoint = address,
+            IntegrationApiEndPoint = address,
+            CaseOriginApiEndPoint = address + "/api",
+            MetadataDiscoveryApiEndPoint = address + "/api",
+            ActiveRegionsApiEndPoint = address + "/api",
+            ConsentsApiEndPoint = address,
+            UserProfileUrl = address + "/user",
+            ResetPasswordWebUrl = address + "/account/forgotpassword"
+        };
+    }
+}
