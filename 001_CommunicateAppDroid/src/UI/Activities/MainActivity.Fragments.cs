@@ -1,4 +1,5 @@
 using AndroidX.Fragment.App;
+using CommunicateApp.Droid.UI.Adapters;
 using CommunicateApp.Droid.UI.Fragments;
 using CommunicateApp.Droid.UI.Fragments.Guides;
 using CommunicateApp.Droid.UI.Fragments.OrderList;
@@ -39,7 +40,7 @@ namespace CommunicateApp.Droid.UI.Activities
             if (this.IsTablet())
             {
                 // The order list moves into this panel beside the case on tablets.
-                _orderListMainFragment.NavigationLayout = LayoutInflater.Inflate(Resource.Layout.navigation_layout, null);
+                _orderListMainFragment.NavigationLayout = LayoutInflater.Inflate(Resource.Layout.navigation_router, null);
                 _settingsFragment.DismissAction = OnSettingsClosed;
                 _helpCenterFragment.OnDialogDismissed = OnHelpCenterClosed;
             }
@@ -54,7 +55,7 @@ namespace CommunicateApp.Droid.UI.Activities
 
         private void AddHidden(FragmentTransaction transaction, Fragment fragment, string tag)
         {
-            transaction.Add(Resource.Id.content_frame, fragment, tag).Hide(fragment);
+            transaction.Add(Resource.Id.main_content, fragment, tag).Hide(fragment);
         }
     }
 }

@@ -7,6 +7,10 @@ namespace CommunicateApp.Droid.UI.Adapters
     {
         General,
         ThreeDView,
-        ImageFlow
+        ImageFlow,
+        // The 3D view's help shows the 3D guide, and in screenshot mode the guide to annotating
+        // the image.
+        Model3D = ThreeDView,
+        Screenshot = ImageFlow
     }
 }
