@@ -1,6 +1,5 @@
 using Android.Content;
 using Android.Graphics;
-using Android.Icu.Text;
 using Android.Runtime;
 using Android.Views;
 using Android.Graphics.Drawables;

@@ -4,16 +4,12 @@ using Android.Views;
 using Android.Widget;
 using AndroidX.AppCompat.Widget;
 using AndroidX.RecyclerView.Widget;
-using CommunicateApp.Droid.Extensions;
 using CommunicateApp.Droid.Helpers;
-using CommunicateApp.Droid.ModelWrappers;
 using CommunicateApp.Droid.UI.Adapters;
 using Java.Util;
-using LanlaZa.Communicate.MetaDataService.Dto.Cases;
 using LanlaZa.Droid.Extensions;
 using LanlaZa.Mobile.Apps.Shared.ViewModels;
 using LanlaZa.Mobile.Droid.Shared.Dialogs;
-using LanlaZa.Mobile.Droid.Shared.Extensions;
 using LanlaZa.Mobile.DataStructures;
 
 namespace CommunicateApp.Droid.UI.Fragments

@@ -3,7 +3,6 @@ using Android.Views;
 using Android.Widget;
 using AndroidX.Core.Widget;
 using AndroidX.RecyclerView.Widget;
-using CommunicateApp.Shared;
 using System;
 using LanlaZa.Mobile.Apps.Shared.Models;
 

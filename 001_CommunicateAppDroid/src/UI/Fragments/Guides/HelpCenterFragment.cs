@@ -14,14 +14,12 @@ using CommunicateApp.Droid.UI.Adapters.ViewHolders;
 using CommunicateApp.Droid.UI.Custom;
 using System;
 using System.Collections.Generic;
-using LanlaZa.Communicate.Droid.Tracking;
 using AndroidX.RecyclerView.Widget;
 using AndroidX.AppCompat.Widget;
 using AndroidX.Core.Content;
 using CommunicateApp.Droid;
 using static CommunicateApp.Droid.UI.Adapters.ViewHolders.HelpCenterGeneralViewHolder;
 using static CommunicateApp.Droid.UI.Adapters.ViewHolders.TwoTitlesViewHolder;
-using static LanlaZa.Mobile.Droid.Shared.StatusBar;
 using Orientation = Android.Widget.Orientation;
 
 namespace CommunicateApp.Droid.UI.Fragments.Guides

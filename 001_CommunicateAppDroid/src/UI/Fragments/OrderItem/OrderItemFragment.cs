@@ -52,6 +52,8 @@ using LanlaZa.Mobile.Managers;
 using LanlaZa.Mobile.Managers.Handlers;
 using GlobalResource = _Microsoft.Android.Resource.Designer.Resource;
 using ExpandableListView = CommunicateApp.Droid.UI.Custom.ExpandableListView;
+using Case = LanlaZa.Mobile.DataStructures.Case.Case;
+using Comment = LanlaZa.Mobile.DataStructures.Comments.Comment;
 using AndroidX.ViewPager.Widget;
 
 namespace CommunicateApp.Droid.UI.Fragments.OrderItem

@@ -14,7 +14,6 @@ using LanlaZa.Mobile.Apps.Shared.Models;
 using LanlaZa.Mobile.DataStructures.Case;
 using LanlaZa.Mobile.Droid.Shared.Utils;
 using LanlaZa.Mobile.Managers;
-using LanlaZa.Mobile.Managers.CaseDto.Enums;
 using static Android.Views.ViewGroup;
 
 namespace CommunicateApp.Droid.UI.Fragments.CaseOverview.OrderList.Adapters 

@@ -9,7 +9,6 @@ using Google.Android.Material.Card;
 using LanlaZa.Mobile.DataStructures.Case;
 using static Android.Resource;
 using static AndroidX.Core.Content.ContextCompat;
-using Size = LanlaZa.Droid.Extensions.Size;
 using AndroidX.Core.Content;
 using Color = Android.Graphics.Color;
 using LanlaZa.Mobile.Apps.Shared;

@@ -3,6 +3,7 @@ using Android.Net;
 using Android.OS;
 using Android.Views;
 using Android.Widget;
+using Uri = Android.Net.Uri;
 using LanlaZa.Mobile.Managers;
 
 namespace LanlaZa.Mobile.Droid.Shared.UI.Fragments.Login {
