@@ -663,7 +663,7 @@ namespace CommunicateApp.Droid.UI.Activities
             {
                 // Removed cases are still looked up so their patient name can be shown. An unknown
                 // id gives an empty name.
-                var caseOpt = CaseManager.TryGetCaseById(orderId, ignoreCaseRemoved: true);
+                var caseOpt = CaseManager.TryGetCaseById(orderId, includeHidden: true);
                 var title = ResourceContext?.GetString(Resource.String.PushNotification_Title);
                 var body = ResourceContext?.GetString(Resource.String.PushNotification_Description, caseOpt.HasValue ? caseOpt.Value.PatientName : string.Empty);
                 var confirmatioText = ResourceContext?.GetString(Resource.String.PushNotification_GoToOrder);
@@ -754,7 +754,7 @@ namespace CommunicateApp.Droid.UI.Activities
         /// <summary>
         /// Any result other than Ok, including a failure, counts as cancelled by the user.
         /// </summary>
-        private AuthResponse ResultToAuthResponse(Result resultCode) => resultCode == Result.Ok ? AuthResponse.Success : AuthResponse.CancelledByUser;
+        private AuthResponse ResultToAuthResponse(Result resultCode) => resultCode == Result.Ok ? AuthResponse.Success : AuthResponse.Canceled;
 
         private void OnLanguageChanged()
         {

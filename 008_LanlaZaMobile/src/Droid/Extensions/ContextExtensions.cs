@@ -1,5 +1,7 @@
 using Android.App;
 using Android.Content;
+using Android.Graphics;
+using Android.Views;
 using Android.Views.InputMethods;
 
 namespace LanlaZa.Droid.Extensions
@@ -32,6 +34,26 @@ namespace LanlaZa.Droid.Extensions
 
             var inputMethodManager = (InputMethodManager)activity.GetSystemService(Context.InputMethodService);
             inputMethodManager.HideSoftInputFromWindow(focus.WindowToken, HideSoftInputFlags.None);
+        }
+
+        /// <summary>
+        /// The window's size in pixels, as the display reports it.
+        /// </summary>
+        public static (int width, int height) GetWindowSize(this Activity activity)
+        {
+            var metrics = activity.Resources.DisplayMetrics;
+            return (metrics.WidthPixels, metrics.HeightPixels);
+        }
+
+        /// <summary>
+        /// The soft keyboard counts as shown when it covers more than a sixth of the window.
+        /// </summary>
+        public static bool KeyboardVisible(this View view)
+        {
+            var root = view.RootView;
+            var visible = new Rect();
+            root.GetWindowVisibleDisplayFrame(visible);
+            return root.Height - visible.Height() > root.Height / 6;
         }
     }
 }

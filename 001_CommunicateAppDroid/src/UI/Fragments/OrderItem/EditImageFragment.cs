@@ -473,7 +473,7 @@ namespace CommunicateApp.Droid.UI.Fragments.OrderItem
             // ScreenLayout packs several fields, so the size class has to be masked out before it
             // is compared.
             var screenSizeMask = Resources.Configuration.ScreenLayout & ScreenLayout.SizeMask;
-            if (screenSizeMask < ScreenLayout.SizeLarge && Resources.Configuration.Orientation == Orientation.Landscape)
+            if (screenSizeMask < ScreenLayout.SizeLarge && Resources.Configuration.Orientation == Android.Content.Res.Orientation.Landscape)
             {
                 _backImageButton.Visibility = visibility;
             }

@@ -1245,7 +1245,7 @@ namespace CommunicateApp.Droid.UI.Fragments.OrderItem
 
                 // Approval starts only after the dialog is confirmed. The progress dialog cannot
                 // be cancelled, so the user has to wait for the result.
-                var dialog = new InteractionDialog(confirmationString, message, title, cancelString, (userAction) =>
+                var dialog = new InteractionDialog(title, message, confirmationString, cancelString, (userAction) =>
                 {
                     if (userAction == InteractionDialog.ButtonActionType.Confirm)
                     {
@@ -1288,7 +1288,7 @@ namespace CommunicateApp.Droid.UI.Fragments.OrderItem
                 }
 
                 // Same flow as approval, but sends a rejection.
-                var dialog = new InteractionDialog(confirmationString, message, title, cancelString, (userAction) =>
+                var dialog = new InteractionDialog(title, message, confirmationString, cancelString, (userAction) =>
                 {
                     if (userAction == InteractionDialog.ButtonActionType.Confirm)
                     {

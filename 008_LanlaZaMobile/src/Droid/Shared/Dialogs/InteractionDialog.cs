@@ -9,7 +9,7 @@ namespace LanlaZa.Mobile.Droid.Shared.Dialogs
 {
     public class InteractionDialog : DialogFragment, IDialogInterfaceOnClickListener
     {
-        public enum ButtonActionType { Dismiss, Cancel, Positive, Negative, Neutral, }
+        public enum ButtonActionType { Dismiss, Cancel, Positive, Negative, Neutral, Confirm = Positive, Full = Positive, }
 
         private Action<ButtonActionType> _userAction;
         private readonly string _title;

@@ -74,7 +74,7 @@ public static class ImageHelpers
         return await BitmapFactory.DecodeByteArrayAsync(imageBytes, 0, imageBytes.Length, options);
     }
 
-    public static async Task<Bitmap?> ResizeToBitmap(byte[] originalByteImage, int resizeToMaxDimension)=>
+    public static async Task<Bitmap?> ResizeToBitmap(this byte[] originalByteImage, int resizeToMaxDimension)=>
         await DecodeByteArrayAsync(originalByteImage, resizeToMaxDimension);
 
     /// <summary>

@@ -239,7 +239,7 @@ namespace CommunicateApp.Droid.UI.Fragments.OrderItem.Models
                                                                         order.Id,
                                                                         order.RestorationModelInfo,
                                                                         showMarginLines,
-                                                                        modelsLoadedAndShowSliderView: () => {
+                                                                        renderingStarted: () => {
                                                                             // This callback may run off the UI thread, so the
                                                                             // visibility change is posted to the UI thread.
                                                                             Activity.RunOnUiThread(() => View.Visibility = ViewStates.Visible);

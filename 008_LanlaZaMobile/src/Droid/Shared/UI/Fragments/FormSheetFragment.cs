@@ -173,7 +173,12 @@ namespace LanlaZa.Mobile.Droid.Shared.UI.Fragments
         {
             Open,
             SlideIn,
-            None
+            None,
+            // Named by callers for their screens; shown like None.
+            Replace,
+            FlowForward,
+            SlideFromBottom,
+            MarginUpAndDown
         }
 
         public static void ShowFullScreen(this Fragment fragment, FragmentActivity activity, FragmentTransition transition = FragmentTransition.SlideIn)

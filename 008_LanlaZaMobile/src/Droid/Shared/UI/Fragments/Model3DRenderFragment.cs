@@ -13,7 +13,7 @@ using LanlaZa.Mobile.Managers.Handlers;
 using LanlaZa.Mobile.ThreeD.Handlers;
 using Silk.NET.OpenGLES;
 using System.Threading;
-using LanlaZa.Mobile.ThreeD.Renderer;
+using LanlaZa.Mobile.ThreeD.ThreeDHandlers;
 using Android.Graphics.Drawables;
 using Android.Widget;
 using LanlaZa.Mobile.Droid.Shared.UI.ThreeD;

@@ -190,7 +190,7 @@ namespace CommunicateApp.Droid.UI.Fragments.CaseOverview.OrderList.Adapters
 
             // Cases are grouped by month of last change; the header shows "MMMM yyyy", or "today"
             // for the current day's group.
-            DateTime groupDate = newCase.Modified.ToGroupDate();
+            DateTime groupDate = CaseHelper.ToGroupDate(newCase.Modified);
 
             CaseItemGroup caseGroup = _caseGroups.FirstOrDefault(g => g.Date == groupDate);
 
