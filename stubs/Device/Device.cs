@@ -24,6 +24,7 @@ public sealed class Device
     private readonly List<Entry> _stack = new();
     private readonly HttpClient _browser = new(new HttpClientHandler { AllowAutoRedirect = false });
     private Application _application;
+    private int _toastsShown;
 
     private sealed record Entry(Activity Activity, Activity Caller, int RequestCode);
 
@@ -121,6 +122,17 @@ public sealed class Device
 
         foreach (var entry in _stack.Where(e => e.Activity.IsFinishing).Reverse().ToList())
             Finish(entry);
+
+        var toasts = Toast.Shown;
+        foreach (var toast in toasts.Skip(_toastsShown))
+        {
+            var text = new StringBuilder();
+            if (toast.View != null)
+                Print(toast.View, 1, text);
+            Console.Write($"> toast {toast.Text}\n{text}");
+        }
+
+        _toastsShown = toasts.Count;
     }
 
     private void Start(Type type, Intent intent, Activity caller, int requestCode)

@@ -5,11 +5,11 @@ namespace LanlaZa.Mobile.ThreeD.Extensions
     public static class ModelInfoExtensions
     {
         /// <summary>
-        /// True when the sliders stand for exactly the case's models, compared by model id.
+        /// True when the models shown are exactly the listed models, compared by id.
         /// </summary>
-        public static bool SequenceEqualById(this HashSet<ModelInfo> models, HashSet<SliderModelInfo> sliders)
+        public static bool SequenceEqualById(this IEnumerable<ModelInfo> models, IEnumerable<SliderModelInfo> shown)
         {
-            return models.Select(m => m.ModelId).ToHashSet().SetEquals(sliders.Select(s => s.ModelId));
+            return models.Select(m => m.ModelId).ToHashSet().SetEquals(shown.Select(s => s.ModelId));
         }
     }
 }
