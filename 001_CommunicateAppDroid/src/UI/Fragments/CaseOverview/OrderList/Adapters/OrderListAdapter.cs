@@ -14,7 +14,6 @@ using LanlaZa.Mobile.Apps.Shared.Models;
 using LanlaZa.Mobile.DataStructures.Case;
 using LanlaZa.Mobile.Droid.Shared.Utils;
 using LanlaZa.Mobile.Managers;
-using LanlaZa.Mobile.Managers.CaseDto.Enums;
 using static Android.Views.ViewGroup;
 
 namespace CommunicateApp.Droid.UI.Fragments.CaseOverview.OrderList.Adapters 
@@ -191,7 +190,7 @@ namespace CommunicateApp.Droid.UI.Fragments.CaseOverview.OrderList.Adapters
 
             // Cases are grouped by month of last change; the header shows "MMMM yyyy", or "today"
             // for the current day's group.
-            DateTime groupDate = newCase.Modified.ToGroupDate();
+            DateTime groupDate = CaseHelper.ToGroupDate(newCase.Modified);
 
             CaseItemGroup caseGroup = _caseGroups.FirstOrDefault(g => g.Date == groupDate);
 
