@@ -2,9 +2,13 @@ using System.Security;
 using System.Text;
 using System.Xml;
 using System.Xml.Schema;
+using Communicate.Tests.Managers;
+using LanlaZa.Mobile.DataStructures.Model;
 using LanlaZa.Mobile.DataStructures.ThreeD;
 using LanlaZa.Mobile.DcmHandler;
 using LanlaZa.Mobile.DcmHandler.Encryption;
+using LanlaZa.Mobile.Managers;
+using LanlaZa.Mobile.Managers.Handlers;
 using Xunit;
 
 namespace Communicate.Tests.ThreeD;
@@ -12,6 +16,7 @@ namespace Communicate.Tests.ThreeD;
 /// <summary>
 /// Model files written here in the HPS/DCM layout the reader expects, loaded into facet models.
 /// </summary>
+[Collection("Managers")]
 public class DcmModelFileTests
 {
     internal static readonly float[] Points = { 0, 0, 0, 1, 0, 0, 0, 1, 0, 1, 1, 0.5f };
@@ -59,9 +64,21 @@ public class DcmModelFileTests
     }
 
     [Fact]
-    public void PlainFileLoadsVerticesFacetsSplinesAndTexture()
+    public void CaseModelFileLoadsThroughTheLoaderWithItsMarginLine()
     {
-        AssertWrittenModel(Load(ModelXml("CA", Strip32)));
+        using var app = new AppData();
+        var download = Path.Combine(app.Dir, "download.tmp");
+        File.WriteAllText(download, ModelXml("CA", Strip32));
+        // The server's "UpperJaw" type converts to JawModel, the jaw whose margin lines are drawn.
+        var info = new ModelInfo("jaw-1", new ModelResource("jaw-1.dcm", "/models/jaw-1", "AB"),
+            new RenderInfo(MaterialShaderType.TexturedSmooth, 1f), ModelType.JawModel, ModelAffiliation.Upper);
+        CaseManager.Instance.AddResource("case-1", download, info).Wait();
+
+        var models = new DcmLoader(new DcmHandler()).LoadFacetModelsFromDisk(new[] { info }, "case-1", true, _ => { }, CancellationToken.None).Result;
+        AssertWrittenModel(models.Single(m => m.ModelId == "jaw-1").FacetModel);
+        // One tube of 32 slices per segment of the three-point line, closing segment included.
+        var marginLine = models.Single(m => m.ModelId == "margin_line");
+        Assert.Equal((ModelType.MarginLine, 3 * 32 * 2), (marginLine.ModelType, marginLine.FacetModel.FacetCount));
     }
 
     [Fact]
