@@ -64,7 +64,7 @@ internal sealed class AppData : IDisposable
 internal sealed class FakeCaseModifier : ICaseModifier
 {
     public bool Fail { get; set; }
-    public List<(string Text, int Attachments)> Sent { get; } = new();
+    public List<string> Calls { get; } = new();
     public bool InProgress => false;
     public bool IsCancelled => false;
 
@@ -72,11 +72,16 @@ internal sealed class FakeCaseModifier : ICaseModifier
     {
         if (Fail)
             return Task.FromException(new HttpRequestException("server unreachable"));
-        Sent.Add((comment.Text, attachmentStreams.Count));
+        Calls.Add($"comment {comment.Text} with {attachmentStreams.Count}");
         return Task.CompletedTask;
     }
 
-    public Task ApproveCaseAsync(string caseId) => Task.CompletedTask;
+    public Task ApproveCaseAsync(string caseId)
+    {
+        Calls.Add("approve " + caseId);
+        return Task.CompletedTask;
+    }
+
     public Task RejectCaseAsync(string caseId) => Task.CompletedTask;
     public Task<LanlaZa.Communicate.MetaDataService.Dto.Permissions> GetPermissionsAsync(string caseId) => Task.FromResult<LanlaZa.Communicate.MetaDataService.Dto.Permissions>(null);
     public void Cancel() { }

@@ -5,6 +5,8 @@ using LanlaZa.Mobile.DataStructures.Case;
 using LanlaZa.Mobile.DataStructures.Comments;
 using LanlaZa.Mobile.DataStructures.Model;
 using LanlaZa.Mobile.DataStructures.Settings;
+using LanlaZa.Mobile.DataStructures.User;
+using LanlaZa.Mobile.HttpHandling.Cases.Converters;
 using LanlaZa.Mobile.Managers;
 using LanlaZa.Mobile.Managers.Handlers;
 using LanlaZa.Mobile.Managers.Repositories;
@@ -120,9 +122,35 @@ public class ManagersTests
         Assert.Equal(comment.CommentID, cases.CommentHandler.PeekPendingComment()?.CommentID);
         app.Modifier.Fail = false;
         await cases.CommentHandler.SendPendingComments();
-        Assert.Equal(("Please shorten the margin", 1), app.Modifier.Sent.Single());
+        Assert.Equal("comment Please shorten the margin with 1", app.Modifier.Calls.Single());
         Assert.Equal(CommentState.Sent, cases.CommentHandler.Comment(A, comment.CommentID).CommentState);
         Assert.Null(cases.CommentHandler.PeekPendingComment());
+    }
+
+    [Fact]
+    public async Task Approving_a_received_design_goes_after_the_pending_comments_and_closes_the_approval_step()
+    {
+        using var app = new AppData();
+        var users = new UserRepository(new DataHandler<User>(Path.Combine(app.Dir, "user")));
+        users.Save(new User { AccountID = "me", UserType = UserType.Clinic });
+        UserManager.Instance.SetupRepository(users);
+        Case @case = AppData.NewCase(A, "Ann Lee", 1, "lab-1");
+        @case.Actors.Add(new CaseActor("me", "Me", "me@clinic.test", new HashSet<ActorRole> { ActorRole.Doctor }));
+        @case.State = CaseStateConverter.GetStateFromString(CaseStateConverter.DesignedState);
+        @case.Status = Status.Pending;
+        @case.CaseState = CaseState.PreparationsDesignReceived;
+        CaseManager.Instance.AddCase(@case);
+        Assert.Equal(ActionState.Design, @case.CurrentActionState("me"));
+        app.Modifier.Fail = true;
+        await CaseManager.Instance.CommentHandler.AddCommentAsync(new Comment(A, "Looks good", "Me", DateTime.UtcNow, CommentState.Pending), Array.Empty<MemoryStream>());
+
+        app.Modifier.Fail = false;
+        await CaseManager.Instance.CommentHandler.ApproveCase(A, "me");
+        Assert.Equal(new[] { "comment Looks good with 0", "approve " + A }, app.Modifier.Calls);
+        Case approved = CaseManager.Instance.GetCaseById(A).Value;
+        Assert.Equal(Status.Approved, approved.Status);
+        Assert.Equal(CaseState.PreparationsDesignApproved, approved.CaseState);
+        Assert.Equal(ActionState.None, approved.CurrentActionState("me"));
     }
 
     [Fact]
