@@ -23,13 +23,12 @@ public sealed class DeviceSynchronizationContext : SynchronizationContext
             try
             {
                 item.Callback(item.State);
+                device.ActOnRequests();
             }
             catch (Exception e)
             {
                 Console.WriteLine($"! {e.GetType().Name}: {e.Message}");
             }
-
-            device.ActOnRequests();
         }
     }
 }
