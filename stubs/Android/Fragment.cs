@@ -127,6 +127,7 @@ namespace AndroidX.Fragment.App
                         OnViewStateRestored(null);
                         State = ViewCreated;
                         _childFragmentManager?.DispatchState(ViewCreated);
+                        _childFragmentManager?.ExecutePending();
                         break;
                     case ViewCreated:
                         OnStart();
@@ -269,6 +270,7 @@ namespace AndroidX.Fragment.App
     {
         private readonly List<Fragment> _added = new List<Fragment>();
         private readonly List<List<FragmentTransaction.Op>> _backStack = new List<List<FragmentTransaction.Op>>();
+        private readonly List<(List<FragmentTransaction.Op>, bool)> _pending = new List<(List<FragmentTransaction.Op>, bool)>();
         private int _state;
 
         private readonly FragmentActivity _activity;
@@ -336,6 +338,13 @@ namespace AndroidX.Fragment.App
 
         private void MoveFragment(Fragment f, int target) => f.MoveToState(target, f.State < Fragment.ViewCreated ? Container(f) : null);
 
+        internal void ExecutePending()
+        {
+            var pending = _pending.ToList();
+            _pending.Clear();
+            foreach (var (ops, addToBackStack) in pending) Execute(ops, addToBackStack);
+        }
+
         /// <summary>A &lt;fragment&gt; of a layout: made up to its view, which the inflater puts in place.</summary>
         internal View AddLayoutFragment(Fragment f, int id, string tag, ViewGroup parent)
         {
@@ -357,6 +366,12 @@ namespace AndroidX.Fragment.App
 
         internal void Execute(List<FragmentTransaction.Op> ops, bool addToBackStack)
         {
+            // Commits are asynchronous: one made while the parent fragment makes its view runs once that view exists.
+            if (ParentFragment != null && ParentFragment.View == null && ParentFragment.State == Fragment.Created)
+            {
+                _pending.Add((ops, addToBackStack));
+                return;
+            }
             foreach (var op in ops) Do(op);
             if (addToBackStack) _backStack.Add(ops);
             Activity?.Window.DecorView.ViewTreeObserver.DispatchOnGlobalLayout();

@@ -308,7 +308,7 @@ namespace CommunicateApp.Droid.UI.Fragments.OrderItem
             var negative = ResourceContext.GetString(Resource.String.take_picture);
             var cancel = ResourceContext.GetString(Resource.String.cancel);
 
-            new AttachmentAlertDialog(message, positiveButton, neutral, negative, cancel, action =>
+            new AttachmentAlertDialog(message, null, positiveButton, negative, neutral, action =>
             {
                 if (action == DialogButtonType.Positive)
                 {

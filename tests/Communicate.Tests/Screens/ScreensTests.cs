@@ -1,0 +1,198 @@
+using Android.App;
+using Android.Views;
+using Android.Widget;
+using AndroidX.Fragment.App;
+using AndroidX.RecyclerView.Widget;
+using Communicate.Tests.App;
+using Communicate.Tests.Managers;
+using Communicate.Tests.ThreeD;
+using CommunicateApp.Droid;
+using CommunicateApp.Droid.UI.Activities;
+using CommunicateApp.Droid.UI.Adapters;
+using CommunicateApp.Droid.UI.Dialogs;
+using CommunicateApp.Droid.UI.Fragments;
+using CommunicateApp.Droid.UI.Fragments.CaseOverview.OrderList.Adapters;
+using CommunicateApp.Droid.UI.Fragments.Guides;
+using CommunicateApp.Droid.UI.Fragments.OrderItem;
+using CommunicateApp.Droid.UI.Fragments.OrderItem.Models;
+using CommunicateApp.Droid.UI.Fragments.OrderList;
+using CommunicateApp.Droid.UI.Fragments.Settings;
+using LanlaZa.Mobile.DataStructures.Attachments;
+using LanlaZa.Mobile.DataStructures.Case;
+using LanlaZa.Mobile.DataStructures.Model;
+using LanlaZa.Mobile.Droid.Shared.Dialogs;
+using LanlaZa.Mobile.Droid.Shared.UI.Fragments;
+using LanlaZa.Mobile.Managers;
+using Xunit;
+using Fragment = AndroidX.Fragment.App.Fragment;
+
+namespace Communicate.Tests.Screens;
+
+/// <summary>
+/// Every screen opened the way MainActivity reaches it, on the app started as the start starts it and signed in
+/// through the server stand-in, with a case (a comment, an image, a cached 3D model) in CaseManager. A screen
+/// that throws while opening, or looks up a view its layout lacks, fails its route.
+/// </summary>
+[Collection("Managers")]
+public class ScreensTests : IClassFixture<AppStartTests.Phone>
+{
+    private const string CaseId = "case-1";
+    private readonly AppStartTests.Phone _phone;
+
+    public ScreensTests(AppStartTests.Phone phone) => _phone = phone;
+
+    private static async Task Until(Func<bool> condition)
+    {
+        for (var waited = 0; !condition(); waited += 50)
+        {
+            Assert.True(waited < 20000, "timed out");
+            await Task.Delay(50);
+        }
+    }
+
+    /// <summary>Signs the clinic user in through the browser and starts the main screen the app asks for.</summary>
+    private async Task<MainActivity> Main()
+    {
+        if (UserManager.Instance.IsAuthenticated)
+            await UserManager.Instance.FinishLogout();
+        var auth = _phone.Launch<CommunicateAuthActivity>();
+        var starts = _phone.Instrumentation.Starts.Count;
+        var opened = Microsoft.Maui.ApplicationModel.Browser.OpenedAddresses.Count;
+        auth.FindViewById<Button>(Resource.Id.login_button).PerformClick();
+        await _phone.FollowBrowser(auth, opened);
+        await Until(() => _phone.Instrumentation.Starts.Skip(starts).Any(s => s.Intent.Component == typeof(MainActivity)));
+
+        var @case = AppData.NewCase(CaseId, "Ann Lee", 1, "lab-1", "Margin is short");
+        @case.AttachmentInfo.Add(new AttachmentInfo("image-1", AttachmentType.Jpg, "AB", "photo.jpg", CaseId));
+        var model = Path.GetTempFileName();
+        File.WriteAllText(model, DcmModelFileTests.ModelXml("CA", DcmModelFileTests.Strip32));
+        await CaseManager.Instance.AddResource(CaseId, model, @case.ModelElements.Single());
+        CaseManager.Instance.AddCase(@case);
+        return _phone.Launch<MainActivity>(_phone.Instrumentation.Starts.Skip(starts).First(s => s.Intent.Component == typeof(MainActivity)).Intent);
+    }
+
+    private static T Shown<T>(FragmentManager manager) where T : Fragment
+    {
+        var fragment = manager.Fragments.OfType<T>().LastOrDefault();
+        Assert.True(fragment != null, typeof(T).Name + " is not open");
+        Assert.True(fragment.IsAdded && !fragment.IsHidden && (fragment is DialogFragment { ShowsDialog: true } d
+            ? Dialog.ShowingDialogs.Contains(d.Dialog) : fragment.View?.Visibility == ViewStates.Visible), typeof(T).Name + " is not shown");
+        return fragment;
+    }
+
+    private static IEnumerable<View> Views(View view) =>
+        new[] { view }.Concat(view is ViewGroup g ? Enumerable.Range(0, g.ChildCount).SelectMany(i => Views(g.GetChildAt(i))) : Enumerable.Empty<View>());
+
+    private static View Row(View root, int recyclerId, string title) =>
+        Views(root.FindViewById<RecyclerView>(recyclerId)).OfType<TextView>().First(t => t.Text == title).Parent as View;
+
+    private static void Tap(View view)
+    {
+        view.DispatchTouchEvent(MotionEvent.Obtain(0, 0, MotionEventActions.Down, 1, 1, 0));
+        view.DispatchTouchEvent(MotionEvent.Obtain(0, 10, MotionEventActions.Up, 1, 1, 0));
+    }
+
+    private static Dialog ShowingDialog(string text) =>
+        Dialog.ShowingDialogs.LastOrDefault(d => Views(d.Window.DecorView).OfType<TextView>().Any(t => t.Text == text))
+        ?? throw new Xunit.Sdk.XunitException($"no dialog shows \"{text}\"");
+
+    [Theory]
+    [InlineData("Cases", typeof(OrderListMainFragment))]
+    [InlineData("Create case", typeof(CreatePatientFragment))]
+    [InlineData("Settings", typeof(SettingsFragment))]
+    [InlineData("Help center", typeof(HelpCenterFragment))]
+    public async Task MenuEntryShowsItsScreen(string entry, Type screen)
+    {
+        var main = await Main();
+        main.FindViewById(Resource.Id.menuButton).PerformClick();
+        Row(main.Window.DecorView, Resource.Id.menu_recycler_view, entry).PerformClick();
+
+        var shown = main.SupportFragmentManager.Fragments.Where(f => !f.IsHidden && f.View?.Visibility == ViewStates.Visible).ToList();
+        Assert.Contains(shown, f => f.GetType() == screen);
+        Assert.Equal(entry, main.FindViewById<TextView>(Resource.Id.navigationTitle).Text);
+    }
+
+    [Fact]
+    public async Task CaseTapOpensTheCaseWithItsCommentsImagesModelAndImageEditor()
+    {
+        var main = await Main();
+        var list = main.SupportFragmentManager.FindFragmentByTag(nameof(OrderListMainFragment)).View;
+        var row = list.FindViewById<RecyclerView>(Resource.Id.recycler).BoundHolders.OfType<OrderViewHolder>().Single();
+        Tap(Views(row.ItemView).First(v => v.Id == Resource.Id.itemOrderContainerView));
+
+        var caseScreen = Shown<OrderItemFragment>(main.SupportFragmentManager);
+        Assert.Contains(Views(caseScreen.View).OfType<TextView>(), t => t.Text == "Margin is short");
+        var images = Shown<Model2DFragment>(caseScreen.ChildFragmentManager);
+        var pager = images.View.FindViewById<AndroidX.ViewPager.Widget.ViewPager>(Resource.Id.vpSlider);
+        Views(pager).OfType<ImageView>().First().PerformClick();
+        var fullScreen = Shown<FullScreenImageFragment>(main.SupportFragmentManager);
+        fullScreen.View.FindViewById(Resource.Id.ibBackFullScreenImage).PerformClick();
+        Assert.DoesNotContain(main.SupportFragmentManager.Fragments, f => f is FullScreenImageFragment);
+
+        caseScreen.View.FindViewById(Resource.Id.ibSwitch2D3D).PerformClick();
+        var model = Shown<Model3DFragment>(caseScreen.ChildFragmentManager);
+        await Until(() => model.ChildFragmentManager.Fragments.OfType<Model3DRenderFragment>().Any());
+        model.View.FindViewById(Resource.Id.ibHelp).PerformClick();
+        Assert.Equal(GuideType.Model3D, Shown<HelpCenterFragment>(main.SupportFragmentManager).GuideType);
+        main.OnBackPressed();
+
+        // The comment's image button offers the 3D screenshot, which leads to the image editor and its guide.
+        caseScreen.View.FindViewById(Resource.Id.buttonAddComment)?.PerformClick();
+        caseScreen.View.FindViewById(Resource.Id.buttonAddImage).PerformClick();
+        var attachment = Shown<AttachmentAlertDialog>(main.SupportFragmentManager);
+        Assert.Equal(("3D model", "Take picture", "Import photo"), (attachment.Dialog.FindViewById<Button>(Resource.Id.takeScreenshot).Text,
+            attachment.Dialog.FindViewById<Button>(Resource.Id.takePhoto).Text, attachment.Dialog.FindViewById<Button>(Resource.Id.importPhoto).Text));
+        attachment.Dialog.FindViewById(Resource.Id.takeScreenshot).PerformClick();
+        model.View.FindViewById(Resource.Id.ibScreenshot).PerformClick();
+        var editor = Shown<EditImageFragment>(main.SupportFragmentManager);
+        editor.View.FindViewById(Resource.Id.ibInfoEditImage).PerformClick();
+        Assert.Equal(GuideType.ImageFlow, Shown<HelpCenterFragment>(main.SupportFragmentManager).GuideType);
+
+        // Approving asks first, with the title as title and the confirm label on the button.
+        caseScreen.View.FindViewById(Resource.Id.approveButton).PerformClick();
+        var ask = ShowingDialog(main.GetString(Resource.String.orderItemFragmentApproveTitle));
+        Assert.Equal(main.GetString(Resource.String.orderItemFragmentApprove), ask.FindViewById<Button>(Android.Resource.Id.Button1).Text);
+        ask.Cancel();
+    }
+
+    [Fact]
+    public async Task SettingsRowsOpenCutoffLanguageAndNotificationScreensAndClearTheCache()
+    {
+        var main = await Main();
+        main.FindViewById(Resource.Id.menuButton).PerformClick();
+        Row(main.Window.DecorView, Resource.Id.menu_recycler_view, "Settings").PerformClick();
+        var settings = Shown<SettingsFragment>(main.SupportFragmentManager);
+
+        Row(settings.View, Resource.Id.option_recycler, "Show cases of the last").PerformClick();
+        Shown<CutoffFragment>(main.SupportFragmentManager);
+        main.OnBackPressed();
+        Row(settings.View, Resource.Id.option_recycler, "Language").PerformClick();
+        Shown<LanguageSettingsFragment>(main.SupportFragmentManager);
+        main.OnBackPressed();
+        settings.View.FindViewById(Resource.Id.page_setting_container_notification).PerformClick();
+        Shown<NotificationSettingsFragment>(main.SupportFragmentManager);
+        main.OnBackPressed();
+
+        Row(settings.View, Resource.Id.option_recycler, "Clear cache").PerformClick();
+        await Until(() => CaseManager.Instance.Cases.Count == 0);
+    }
+
+    [Fact]
+    public async Task FiltersLockScreenPushDialogAndLogoutOpenOverTheMainScreen()
+    {
+        var main = await Main();
+        main.FindViewById(Resource.Id.filtersButton).PerformClick();
+        var filters = (FiltersFragment)main.SupportFragmentManager.FindFragmentById(Resource.Id.filtersFragment);
+        Assert.Contains(Views(filters.View).OfType<TextView>(), t => t.Text == "Newest first");
+
+        main.ShowLockScreen(true);
+        Shown<LockScreenFragment>(main.SupportFragmentManager);
+        main.ShowLockScreen(false);
+
+        main.OnUpdateForCaseReceived(CaseId);
+        Shown<PushNotificationDialog>(main.SupportFragmentManager);
+
+        main.FindViewById(Resource.Id.logout).PerformClick();
+        ShowingDialog(main.GetString(Resource.String.logout_Title)).Cancel();
+    }
+}
