@@ -14,7 +14,7 @@ namespace Communicate.Device;
 public static class Program
 {
     private const string Usage =
-        "usage: Communicate.Device <server address, e.g. http://127.0.0.1:5080> [--data <folder>]\n" +
+        "usage: Communicate.Device <server address, e.g. http://127.0.0.1:5080> [--seed <seed file>] [--data <folder>]\n" +
         "commands: show | tap <idname> | type <idname> <text> | back | quit";
 
     public static DeviceSynchronizationContext MainContext { get; } = new DeviceSynchronizationContext();
@@ -32,6 +32,11 @@ public static class Program
             ? Path.GetFullPath(args[dataIndex + 1])
             : Path.Combine(Path.GetTempPath(), "communicate-device", Guid.NewGuid().ToString("N"));
         FileSystem.Root = dataFolder;
+
+        // With --seed the server stand-in starts here too, at that address, from that seed.
+        var seedIndex = Array.IndexOf(args, "--seed");
+        if (seedIndex >= 0 && seedIndex + 1 < args.Length)
+            global::Communicate.Server.Program.Build(new[] { "--urls", server.GetLeftPart(UriPartial.Authority), "--seed", Path.GetFullPath(args[seedIndex + 1]) }).StartAsync().Wait();
 
         var device = new Device(dataFolder);
         var context = MainContext;
