@@ -129,9 +129,10 @@ public class ScreensTests : IClassFixture<AppStartTests.Phone>
         fullScreen.View.FindViewById(Resource.Id.ibBackFullScreenImage).PerformClick();
         Assert.DoesNotContain(main.SupportFragmentManager.Fragments, f => f is FullScreenImageFragment);
 
-        caseScreen.View.FindViewById(Resource.Id.ibSwitch2D3D).PerformClick();
+        // Once the cached model is loaded the case shows it beside the images, and the switch appears.
+        await Until(() => caseScreen.View.FindViewById(Resource.Id.ibSwitch2D3D).Visibility == ViewStates.Visible);
         var model = Shown<Model3DFragment>(caseScreen.ChildFragmentManager);
-        await Until(() => model.ChildFragmentManager.Fragments.OfType<Model3DRenderFragment>().Any());
+        Assert.True(model.IsReady);
         model.View.FindViewById(Resource.Id.ibHelp).PerformClick();
         Assert.Equal(GuideType.Model3D, Shown<HelpCenterFragment>(main.SupportFragmentManager).GuideType);
         main.OnBackPressed();
