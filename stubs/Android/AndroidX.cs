@@ -713,8 +713,6 @@ namespace AndroidX.Core.App
         private NotificationManagerCompat(Context context) { _context = context; }
         public static NotificationManagerCompat From(Context context) => new NotificationManagerCompat(context);
         public bool AreNotificationsEnabled() => (_context.GetSystemService(Context.NotificationService) as Android.App.NotificationManager)?.AreNotificationsEnabled() ?? true;
-        public void CancelAll() => (_context.GetSystemService(Context.NotificationService) as Android.App.NotificationManager)?.CancelAll();
-        public void Notify(int id, Android.App.Notification notification) => (_context.GetSystemService(Context.NotificationService) as Android.App.NotificationManager)?.Notify(id, notification);
     }
 }
 

@@ -41,8 +41,6 @@ namespace Android.App
         }
 
         public virtual void OnCreate() { }
-        public virtual void OnTerminate() { }
-        public virtual void OnLowMemory() { }
         public virtual void OnConfigurationChanged(Configuration newConfig) { }
     }
 
@@ -155,7 +153,6 @@ namespace Android.App
         public void CallActivityOnStop(Activity activity) => activity.PerformStop();
         public void CallActivityOnDestroy(Activity activity) => activity.PerformDestroy();
         public void CallActivityOnNewIntent(Activity activity, Intent intent) => activity.PerformNewIntent(intent);
-        public void CallActivityOnSaveInstanceState(Activity activity, Bundle outState) => activity.PerformSaveInstanceState(outState);
 
         /// <summary>Hands an activity the result of the activity it started for a result.</summary>
         public void CallActivityOnActivityResult(Activity activity, int requestCode, Result resultCode, Intent data)
@@ -182,20 +179,14 @@ namespace Android.App
         public Application Application { get; private set; }
         public Intent Intent { get; set; }
         public Window Window => _window ??= new Window(this);
-        public IWindowManager WindowManager => (IWindowManager)GetSystemService(WindowService);
         public virtual LayoutInflater LayoutInflater => _inflater ??= new LayoutInflater(this);
         public bool IsFinishing { get; private set; }
         public bool IsDestroyed { get; private set; }
-        public bool IsResumed { get; private set; }
         public virtual bool IsTaskRoot => true;
         public ScreenOrientation RequestedOrientation { get; set; } = ScreenOrientation.Unspecified;
         public View CurrentFocus => null;
         public Result ResultCode { get; private set; } = Result.Canceled;
         public Intent ResultData { get; private set; }
-        public bool MovedToBack { get; private set; }
-
-        public override Java.Lang.Object GetSystemService(string name)
-            => name == LayoutInflaterService ? LayoutInflater : base.GetSystemService(name);
 
         public virtual View FindViewById(int id) => Window.DecorView.FindViewById(id);
         public T FindViewById<T>(int id) where T : View => (T)FindViewById(id);
@@ -213,7 +204,6 @@ namespace Android.App
         }
 
         public void RunOnUiThread(Action action) => action();
-        public void RunOnUiThread(Java.Lang.IRunnable action) => action.Run();
 
         public override void StartActivity(Intent intent) => _instrumentation.RecordStart(this, intent, -1);
         public virtual void StartActivityForResult(Intent intent, int requestCode) => _instrumentation.RecordStart(this, intent, requestCode);
@@ -222,8 +212,7 @@ namespace Android.App
         public void StartActivity(Type type) => StartActivity(new Intent(this, type));
         public virtual void FinishActivity(int requestCode) => _instrumentation.RecordFinish(this, requestCode);
         public virtual void Finish() => IsFinishing = true;
-        public void FinishAffinity() => IsFinishing = true;
-        public bool MoveTaskToBack(bool nonRoot) { MovedToBack = true; return true; }
+        public bool MoveTaskToBack(bool nonRoot) => true;
         public void SetResult(Result resultCode) => ResultCode = resultCode;
         public void SetResult(Result resultCode, Intent data) { ResultCode = resultCode; ResultData = data; }
 
@@ -235,19 +224,16 @@ namespace Android.App
         protected virtual void OnStart() { }
         protected virtual void OnRestart() { }
         protected virtual void OnResume() { }
-        protected virtual void OnPostResume() { }
         protected virtual void OnPause() { }
         protected virtual void OnStop() { }
         protected virtual void OnDestroy() { }
         protected virtual void OnNewIntent(Intent intent) { }
-        protected virtual void OnSaveInstanceState(Bundle outState) { }
         protected virtual void OnActivityResult(int requestCode, [GeneratedEnum] Result resultCode, Intent data) { }
         public virtual void OnBackPressed() => Finish();
         public virtual void OnConfigurationChanged(Configuration newConfig) { }
         public virtual void OnWindowFocusChanged(bool hasFocus) { }
         public virtual void OnUserInteraction() { }
         public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, [GeneratedEnum] Permission[] grantResults) { }
-        public virtual bool OnKeyDown([GeneratedEnum] Keycode keyCode, KeyEvent e) => false;
         public virtual bool DispatchTouchEvent(MotionEvent ev) { OnUserInteraction(); return false; }
 
         /// <summary>Fragments follow the activity through these (FragmentActivity).</summary>
@@ -257,12 +243,11 @@ namespace Android.App
         internal void PerformPostCreate(Bundle b) => OnPostCreate(b);
         internal void PerformStart() { OnStart(); DispatchState(3); }
         internal void PerformRestart() => OnRestart();
-        internal void PerformResume() { OnResume(); IsResumed = true; DispatchState(4); OnPostResume(); Window.DecorView.ViewTreeObserver.DispatchOnGlobalLayout(); }
-        internal void PerformPause() { DispatchState(3); IsResumed = false; OnPause(); }
+        internal void PerformResume() { OnResume(); DispatchState(4); Window.DecorView.ViewTreeObserver.DispatchOnGlobalLayout(); }
+        internal void PerformPause() { DispatchState(3); OnPause(); }
         internal void PerformStop() { DispatchState(2); OnStop(); }
         internal void PerformDestroy() { DispatchState(0); OnDestroy(); IsDestroyed = true; }
         internal void PerformNewIntent(Intent intent) => OnNewIntent(intent);
-        internal void PerformSaveInstanceState(Bundle outState) => OnSaveInstanceState(outState);
         internal void PerformActivityResult(int requestCode, Result resultCode, Intent data)
         {
             if (this is AndroidX.Core.App.ComponentActivity c && c.DeliverLauncherResult(requestCode, resultCode, data)) return;
@@ -288,44 +273,11 @@ namespace Android.App
         public virtual void OnDestroy() { }
     }
 
+    /// <summary>The app posts no notifications of its own here (pushes arrive through FirebaseService), so there is nothing to cancel.</summary>
     public class NotificationManager : Java.Lang.Object
     {
-        private readonly Dictionary<int, Notification> _posted = new Dictionary<int, Notification>();
-
-        public IReadOnlyDictionary<int, Notification> Posted => _posted;
-        public void Notify(int id, Notification notification) => _posted[id] = notification;
-        public void Cancel(int id) => _posted.Remove(id);
-        public void CancelAll() => _posted.Clear();
-        public void CreateNotificationChannel(NotificationChannel channel) { }
+        public void CancelAll() { }
         public bool AreNotificationsEnabled() => true;
-    }
-
-    public class Notification : Java.Lang.Object
-    {
-        public string Title { get; set; }
-        public string Text { get; set; }
-        public PendingIntent ContentIntent { get; set; }
-    }
-
-    public class NotificationChannel : Java.Lang.Object
-    {
-        public NotificationChannel(string id, string name, NotificationImportance importance) { Id = id; Name = name; Importance = importance; }
-        public string Id { get; }
-        public string Name { get; }
-        public NotificationImportance Importance { get; }
-        public string Description { get; set; }
-    }
-
-    public enum NotificationImportance { None = 0, Min = 1, Low = 2, Default = 3, High = 4, Max = 5 }
-
-    [Flags]
-    public enum PendingIntentFlags { OneShot = 0x40000000, UpdateCurrent = 0x8000000, Immutable = 0x4000000 }
-
-    public sealed class PendingIntent : Java.Lang.Object
-    {
-        private PendingIntent(Intent intent) { Intent = intent; }
-        public Intent Intent { get; }
-        public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => new PendingIntent(intent);
     }
 
     /// <summary>A window of content over the activity; while shown it is in <see cref="ShowingDialogs"/> for the start.</summary>
@@ -345,25 +297,19 @@ namespace Android.App
 
         public Context Context { get; }
         public Window Window { get; }
-        public bool IsShowing { get; private set; }
-        public bool Cancelable { get; private set; } = true;
-        public bool CanceledOnTouchOutside { get; private set; } = true;
+        private bool _showing;
+        private bool _cancelable = true;
+        private bool _canceledOnTouchOutside = true;
 
         public event EventHandler DismissEvent;
         public event EventHandler CancelEvent;
-        public event EventHandler ShowEvent;
 
         public void SetContentView(View view) { Window.ContentParent.RemoveAllViews(); Window.ContentParent.AddView(view); }
         public void SetContentView(int layoutResID) => SetContentView(LayoutInflater.From(Context).Inflate(layoutResID, null));
         public View FindViewById(int id) => Window.DecorView.FindViewById(id);
         public T FindViewById<T>(int id) where T : View => (T)FindViewById(id);
-        public void SetCancelable(bool flag) => Cancelable = flag;
-        public void SetCanceledOnTouchOutside(bool cancel) => CanceledOnTouchOutside = cancel;
-        public void SetTitle(string title) { }
-        public void SetOnDismissListener(IDialogInterfaceOnDismissListener listener)
-        {
-            if (listener != null) DismissEvent += (s, e) => listener.OnDismiss(this);
-        }
+        public void SetCancelable(bool flag) => _cancelable = flag;
+        public void SetCanceledOnTouchOutside(bool cancel) => _canceledOnTouchOutside = cancel;
 
         protected virtual void OnCreate(Bundle savedInstanceState) { }
 
@@ -372,17 +318,16 @@ namespace Android.App
         public virtual void Show()
         {
             if (!_created) { _created = true; OnCreate(null); }
-            if (IsShowing) return;
-            IsShowing = true;
+            if (_showing) return;
+            _showing = true;
             lock (Showing) Showing.Add(this);
-            ShowEvent?.Invoke(this, EventArgs.Empty);
             Window.DecorView.ViewTreeObserver.DispatchOnGlobalLayout();
         }
 
         public virtual void Dismiss()
         {
-            if (!IsShowing) return;
-            IsShowing = false;
+            if (!_showing) return;
+            _showing = false;
             lock (Showing) Showing.Remove(this);
             DismissEvent?.Invoke(this, EventArgs.Empty);
         }
@@ -474,10 +419,6 @@ namespace Android.App
             public Builder SetNegativeButton(string text, IDialogInterfaceOnClickListener listener) => Button(DialogButtonType.Negative, text, listener, null);
             public Builder SetNeutralButton(string text, IDialogInterfaceOnClickListener listener) => Button(DialogButtonType.Neutral, text, listener, null);
             public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) => Button(DialogButtonType.Positive, text, null, handler);
-            public Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler) => Button(DialogButtonType.Negative, text, null, handler);
-            public Builder SetNeutralButton(string text, EventHandler<DialogClickEventArgs> handler) => Button(DialogButtonType.Neutral, text, null, handler);
-            public Builder SetPositiveButton(int textId, EventHandler<DialogClickEventArgs> handler) => SetPositiveButton(Context.GetString(textId), handler);
-            public Builder SetNegativeButton(int textId, EventHandler<DialogClickEventArgs> handler) => SetNegativeButton(Context.GetString(textId), handler);
 
             public AlertDialog Create()
             {

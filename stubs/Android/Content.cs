@@ -18,8 +18,6 @@ namespace Android.Content
         public const string InputMethodService = "input_method";
         public const string WindowService = "window";
         public const string NotificationService = "notification";
-        public const string ClipboardService = "clipboard";
-        public const string LayoutInflaterService = "layout_inflater";
 
         protected Context() { }
         protected Context(IntPtr handle, Runtime.JniHandleOwnership transfer) : base(handle, transfer) { }
@@ -28,7 +26,7 @@ namespace Android.Content
         public abstract Context ApplicationContext { get; }
         public abstract string PackageName { get; }
         public abstract Java.IO.File CacheDir { get; }
-        public abstract Java.IO.File FilesDir { get; }
+        internal abstract Java.IO.File FilesDir { get; }
         public virtual Java.IO.File ExternalCacheDir => CacheDir;
         public virtual Java.IO.File GetExternalFilesDir(string type)
         {
@@ -38,7 +36,6 @@ namespace Android.Content
         }
         public virtual ContentResolver ContentResolver => new ContentResolver(this);
         public virtual Resources.Theme Theme => null;
-        public virtual Looper MainLooper => Looper.MainLooper;
 
         public abstract Java.Lang.Object GetSystemService(string name);
         public abstract void StartActivity(Intent intent);
@@ -53,13 +50,12 @@ namespace Android.Content
         public Android.Graphics.Color GetColor(int id) => Resources.GetColor(id, null);
         public Drawable GetDrawable(int id) => Resources.GetDrawable(id, Theme);
 
-        public ISharedPreferences GetSharedPreferences(string name, FileCreationMode mode) => SharedPreferencesStore.Get(name);
+        internal ISharedPreferences GetSharedPreferences(string name, FileCreationMode mode) => SharedPreferencesStore.Get(name);
 
         public TypedArray ObtainStyledAttributes(IAttributeSet set, int[] attrs) => ObtainStyledAttributes(set, attrs, 0, 0);
         public TypedArray ObtainStyledAttributes(IAttributeSet set, int[] attrs, int defStyleAttr, int defStyleRes)
             => new TypedArray(Resources, set, attrs);
 
-        public virtual void SendBroadcast(Intent intent) { }
     }
 
     public enum FileCreationMode { Private = 0, Append = 32768 }
@@ -71,8 +67,6 @@ namespace Android.Content
 
         public ContextWrapper(Context @base) { _base = @base; }
         protected ContextWrapper(IntPtr handle, Runtime.JniHandleOwnership transfer) : base(handle, transfer) { }
-
-        public Context BaseContext => _base;
 
         protected virtual void AttachBaseContext(Context @base)
         {
@@ -88,7 +82,7 @@ namespace Android.Content
         public override Context ApplicationContext => Base.ApplicationContext;
         public override string PackageName => Base.PackageName;
         public override Java.IO.File CacheDir => Base.CacheDir;
-        public override Java.IO.File FilesDir => Base.FilesDir;
+        internal override Java.IO.File FilesDir => Base.FilesDir;
         public override Resources.Theme Theme => Base.Theme;
         public override Java.Lang.Object GetSystemService(string name) => Base.GetSystemService(name);
         public override void StartActivity(Intent intent) => Base.StartActivity(intent);
@@ -115,7 +109,7 @@ namespace Android.Content
         public override Context ApplicationContext => (Context)Application ?? this;
         public override string PackageName => _instrumentation.PackageName;
         public override Java.IO.File CacheDir => Folder("cache");
-        public override Java.IO.File FilesDir => Folder("files");
+        internal override Java.IO.File FilesDir => Folder("files");
         public override Java.Lang.Object GetSystemService(string name) => _services.TryGetValue(name, out var s) ? s : null;
         public override void StartActivity(Intent intent) => _instrumentation.RecordStart(this, intent, -1);
         public override Context CreateConfigurationContext(Configuration overrideConfiguration)
@@ -134,12 +128,9 @@ namespace Android.Content
         public const string ActionMain = "android.intent.action.MAIN";
         public const string ActionView = "android.intent.action.VIEW";
         public const string ActionPick = "android.intent.action.PICK";
-        public const string ActionSend = "android.intent.action.SEND";
-        public const string ActionGetContent = "android.intent.action.GET_CONTENT";
         public const string CategoryLauncher = "android.intent.category.LAUNCHER";
         public const string CategoryDefault = "android.intent.category.DEFAULT";
         public const string CategoryBrowsable = "android.intent.category.BROWSABLE";
-        public const string ExtraStream = "android.intent.extra.STREAM";
 
         private readonly HashSet<string> _categories = new HashSet<string>();
 
@@ -165,34 +156,21 @@ namespace Android.Content
         public Bundle Extras { get; private set; }
 
         public Intent SetAction(string action) { Action = action; return this; }
-        public Intent SetData(Net.Uri data) { Data = data; return this; }
         public Intent SetType(string type) { Type = type; return this; }
-        public Intent SetDataAndType(Net.Uri data, string type) { Data = data; Type = type; return this; }
-        public Intent SetFlags(ActivityFlags flags) { Flags = flags; return this; }
         public Intent AddFlags(ActivityFlags flags) { Flags |= flags; return this; }
         public Intent AddCategory(string category) { _categories.Add(category); return this; }
         public bool HasCategory(string category) => _categories.Contains(category);
-        public Intent SetClass(Context packageContext, Type type) { Component = type; return this; }
 
         private Bundle Ensure() => Extras ??= new Bundle();
         public Intent PutExtra(string name, string value) { Ensure().PutString(name, value); return this; }
         public Intent PutExtra(string name, int value) { Ensure().PutInt(name, value); return this; }
-        public Intent PutExtra(string name, long value) { Ensure().PutLong(name, value); return this; }
         public Intent PutExtra(string name, bool value) { Ensure().PutBoolean(name, value); return this; }
-        public Intent PutExtra(string name, int[] value) { Ensure().PutIntArray(name, value); return this; }
         public Intent PutExtra(string name, string[] value) { Ensure().PutStringArray(name, value); return this; }
-        public Intent PutExtra(string name, Bundle value) { Ensure().PutBundle(name, value); return this; }
         public Intent PutExtra(string name, IParcelable value) { Ensure().PutParcelable(name, value); return this; }
         public Intent PutExtras(Bundle extras) { Ensure().PutAll(extras); return this; }
         public bool HasExtra(string name) => Extras?.ContainsKey(name) ?? false;
-        public string GetStringExtra(string name) => Extras?.GetString(name);
         public int GetIntExtra(string name, int defaultValue) => Extras?.GetInt(name, defaultValue) ?? defaultValue;
-        public bool GetBooleanExtra(string name, bool defaultValue) => Extras?.GetBoolean(name, defaultValue) ?? defaultValue;
-        public long GetLongExtra(string name, long defaultValue) => Extras?.GetLong(name, defaultValue) ?? defaultValue;
         public int[] GetIntArrayExtra(string name) => Extras?.GetIntArray(name);
-        public string[] GetStringArrayExtra(string name) => Extras?.GetStringArray(name);
-
-        public static Intent CreateChooser(Intent target, string title) => target;
 
         public override string ToString() => $"Intent {{ act={Action} dat={Data} cmp={Component?.FullName} }}";
     }
@@ -223,8 +201,6 @@ namespace Android.Content
             return new AssetFileDescriptor(new Java.IO.FileDescriptor(path));
         }
 
-        public System.IO.Stream OpenInputStream(Net.Uri uri) => File.OpenRead(uri.Path);
-
         /// <summary>Queries of media content answer with the file's own path in the data column.</summary>
         public ICursor Query(Net.Uri uri, string[] projection, string selection, string[] selectionArgs, string sortOrder)
             => new PathCursor(uri?.Path, projection);
@@ -244,7 +220,6 @@ namespace Android.Content
                 var i = Array.IndexOf(_columns, columnName);
                 return i >= 0 ? i : throw new ArgumentException("column '" + columnName + "' does not exist");
             }
-            public int GetColumnIndex(string columnName) => Array.IndexOf(_columns, columnName);
             public string GetString(int columnIndex) => _path;
             public void Close() { }
         }
@@ -281,7 +256,6 @@ namespace Android.Content
         bool GetBoolean(string key, bool defValue);
         int GetInt(string key, int defValue);
         long GetLong(string key, long defValue);
-        float GetFloat(string key, float defValue);
         string GetString(string key, string defValue);
         IDictionary<string, object> All { get; }
     }
@@ -291,7 +265,6 @@ namespace Android.Content
         ISharedPreferencesEditor PutBoolean(string key, bool value);
         ISharedPreferencesEditor PutInt(string key, int value);
         ISharedPreferencesEditor PutLong(string key, long value);
-        ISharedPreferencesEditor PutFloat(string key, float value);
         ISharedPreferencesEditor PutString(string key, string value);
         ISharedPreferencesEditor Remove(string key);
         ISharedPreferencesEditor Clear();
@@ -321,7 +294,6 @@ namespace Android.Content
         public bool GetBoolean(string key, bool defValue) => Read(key, defValue);
         public int GetInt(string key, int defValue) => Read(key, defValue);
         public long GetLong(string key, long defValue) => Read(key, defValue);
-        public float GetFloat(string key, float defValue) => Read(key, defValue);
         public string GetString(string key, string defValue) => Read(key, defValue);
         public ISharedPreferencesEditor Edit() => new Editor(this);
 
@@ -335,7 +307,6 @@ namespace Android.Content
             public ISharedPreferencesEditor PutBoolean(string key, bool value) => Put(key, value);
             public ISharedPreferencesEditor PutInt(string key, int value) => Put(key, value);
             public ISharedPreferencesEditor PutLong(string key, long value) => Put(key, value);
-            public ISharedPreferencesEditor PutFloat(string key, float value) => Put(key, value);
             public ISharedPreferencesEditor PutString(string key, string value) => Put(key, value);
             public ISharedPreferencesEditor Remove(string key) => Put(key, null);
             public ISharedPreferencesEditor Clear() { _clear = true; return this; }

@@ -1,6 +1,6 @@
 // Stand-in for AndroidX.Fragment.App, AndroidX.Activity(.Result) and AndroidX.AppCompat.App: fragments follow their host's
-// state; a committed transaction runs the lifecycle at once (OnAttach, OnCreate, OnCreateView, OnViewCreated,
-// OnActivityCreated, then OnStart/OnResume as far as the host is) and puts the fragment's view in its container.
+// state; a committed transaction runs the lifecycle at once (OnCreate, OnCreateView, OnViewCreated, then OnStart/OnResume
+// as far as the host is) and puts the fragment's view in its container.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -41,62 +41,43 @@ namespace AndroidX.Fragment.App
         public bool IsAdded => Host != null && !IsRemoving;
         public bool IsHidden { get; internal set; }
         public bool IsVisible => IsAdded && !IsHidden && View != null && View.Visibility == ViewStates.Visible;
-        public bool IsResumed => State == Resumed;
-        public bool IsDetached { get; internal set; }
-        public bool IsRemoving { get; internal set; }
-        public bool IsInLayout { get; internal set; }
+        internal bool IsRemoving { get; set; }
+        internal bool IsInLayout { get; set; }
         public bool RetainInstance { get; set; }
-        public bool HasOptionsMenu { get; private set; }
-        public bool UserVisibleHint { get; set; } = true;
         public Fragment ParentFragment => Host?.ParentFragment;
-        public Fragment TargetFragment { get; private set; }
         public FragmentManager FragmentManager => Host;
-        public FragmentManager ParentFragmentManager => Host ?? throw new Java.Lang.IllegalStateException($"Fragment {this} not associated with a fragment manager.");
         public FragmentManager ChildFragmentManager => _childFragmentManager ??= new FragmentManager(null, this);
         public LayoutInflater LayoutInflater => _inflater ??= new LayoutInflater(Context, ChildFragmentManager);
         public AndroidX.Lifecycle.Lifecycle Lifecycle { get; } = new AndroidX.Lifecycle.Lifecycle();
         internal FragmentManager Host { get; set; }
 
-        public FragmentActivity RequireActivity() => Activity ?? throw new Java.Lang.IllegalStateException($"Fragment {this} not attached to an activity.");
-        public Context RequireContext() => Context ?? throw new Java.Lang.IllegalStateException($"Fragment {this} not attached to a context.");
-        public View RequireView() => View ?? throw new Java.Lang.IllegalStateException($"Fragment {this} did not return a View from onCreateView() or this was called before onCreateView().");
-        public Bundle RequireArguments() => Arguments ?? throw new Java.Lang.IllegalStateException($"Fragment {this} does not have any arguments.");
-        public FragmentManager RequireFragmentManager() => ParentFragmentManager;
+        internal FragmentActivity RequireActivity() => Activity ?? throw new Java.Lang.IllegalStateException($"Fragment {this} not attached to an activity.");
+        internal Context RequireContext() => Context ?? throw new Java.Lang.IllegalStateException($"Fragment {this} not attached to a context.");
 
         public string GetString(int resId) => Resources.GetString(resId);
         public string GetString(int resId, params Java.Lang.Object[] formatArgs) => Resources.GetString(resId, formatArgs);
-        public string GetText(int resId) => Resources.GetText(resId);
-        public void SetHasOptionsMenu(bool hasMenu) => HasOptionsMenu = hasMenu;
-        public void SetTargetFragment(Fragment fragment, int requestCode) => TargetFragment = fragment;
 
         public void StartActivity(Intent intent) => RequireActivity().StartActivity(intent);
         public void StartActivityForResult(Intent intent, int requestCode) => RequireActivity().StartActivityForResult(intent, requestCode);
-        public void RequestPermissions(string[] permissions, int requestCode)
-            => OnRequestPermissionsResult(requestCode, permissions, permissions.Select(p => RequireContext().CheckSelfPermission(p)).ToArray());
 
         public ActivityResultLauncher RegisterForActivityResult(ActivityResultContract contract, IActivityResultCallback callback)
             => new ActivityResultLauncher(() => RequireActivity(), contract, callback);
 
-        public virtual void OnAttach(Context context) { }
         public virtual void OnCreate(Bundle savedInstanceState) { }
         public virtual View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
             => ContentLayoutId != 0 ? inflater.Inflate(ContentLayoutId, container, false) : null;
         public virtual void OnViewCreated(View view, Bundle savedInstanceState) { }
-        public virtual void OnActivityCreated(Bundle savedInstanceState) { }
-        public virtual void OnViewStateRestored(Bundle savedInstanceState) { }
         public virtual void OnStart() { }
         public virtual void OnResume() { }
         public virtual void OnPause() { }
         public virtual void OnStop() { }
         public virtual void OnDestroyView() { }
         public virtual void OnDestroy() { }
-        public virtual void OnDetach() { }
-        public virtual void OnHiddenChanged(bool hidden) { }
         public virtual void OnSaveInstanceState(Bundle outState) { }
         public virtual void OnConfigurationChanged(Configuration newConfig) { }
-        public virtual void OnActivityResult(int requestCode, int resultCode, Intent data) { }
         public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, [GeneratedEnum] Permission[] grantResults) { }
-        public virtual void OnLowMemory() { }
+
+        internal virtual void ViewMade() { }
 
         /// <summary>The inflater the fragment's OnCreateView gets: it places &lt;fragment&gt; tags in the child manager.</summary>
         internal virtual LayoutInflater PerformGetLayoutInflater(Bundle savedInstanceState) => LayoutInflater;
@@ -109,7 +90,6 @@ namespace AndroidX.Fragment.App
                 switch (State)
                 {
                     case Initializing:
-                        OnAttach(Host.Activity);
                         OnCreate(null);
                         State = Created;
                         Lifecycle.Move(AndroidX.Lifecycle.Lifecycle.State.Created);
@@ -123,8 +103,7 @@ namespace AndroidX.Fragment.App
                             if (IsHidden) View.Visibility = ViewStates.Gone;
                             OnViewCreated(View, null);
                         }
-                        OnActivityCreated(null);
-                        OnViewStateRestored(null);
+                        ViewMade();
                         State = ViewCreated;
                         _childFragmentManager?.DispatchState(ViewCreated);
                         break;
@@ -166,7 +145,6 @@ namespace AndroidX.Fragment.App
                     case Created:
                         _childFragmentManager?.DispatchState(Initializing);
                         OnDestroy();
-                        OnDetach();
                         State = Initializing;
                         Lifecycle.Move(AndroidX.Lifecycle.Lifecycle.State.Destroyed);
                         break;
@@ -177,12 +155,10 @@ namespace AndroidX.Fragment.App
         public override string ToString() => GetType().Name + (Tag != null ? "{tag=" + Tag + "}" : string.Empty);
     }
 
-    public class DialogFragment : Fragment, IDialogInterfaceOnDismissListener
+    public class DialogFragment : Fragment
     {
         public const int StyleNormal = 0;
         public const int StyleNoTitle = 1;
-        public const int StyleNoFrame = 2;
-        public const int StyleNoInput = 3;
 
         private bool _dismissed;
 
@@ -191,7 +167,7 @@ namespace AndroidX.Fragment.App
 
         public Dialog Dialog { get; private set; }
         public bool Cancelable { get; set; } = true;
-        public bool ShowsDialog { get; set; } = true;
+        internal bool ShowsDialog { get; set; } = true;
         public int Style { get; private set; }
         public int Theme { get; private set; }
 
@@ -209,21 +185,17 @@ namespace AndroidX.Fragment.App
             return transaction.Add(this, tag).Commit();
         }
 
-        public void ShowNow(FragmentManager manager, string tag) => Show(manager, tag);
-
         public virtual void Dismiss()
         {
             if (_dismissed) return;
             _dismissed = true;
             Dialog?.Dismiss();
-            if (Host != null) ParentFragmentManager.BeginTransaction().Remove(this).Commit();
+            if (Host != null) Host.BeginTransaction().Remove(this).Commit();
         }
-
-        public void DismissAllowingStateLoss() => Dismiss();
 
         public virtual Dialog OnCreateDialog(Bundle savedInstanceState) => new Dialog(RequireContext(), Theme);
         public virtual void OnCancel(IDialogInterface dialog) { }
-        public virtual void OnDismiss(IDialogInterface dialog)
+        private void OnDismiss()
         {
             if (!_dismissed) Dismiss();
         }
@@ -235,14 +207,13 @@ namespace AndroidX.Fragment.App
                 Dialog = OnCreateDialog(savedInstanceState);
                 Dialog.SetCancelable(Cancelable);
                 Dialog.CancelEvent += (s, e) => OnCancel(Dialog);
-                Dialog.DismissEvent += (s, e) => OnDismiss(Dialog);
+                Dialog.DismissEvent += (s, e) => OnDismiss();
             }
             return base.PerformGetLayoutInflater(savedInstanceState);
         }
 
-        public override void OnActivityCreated(Bundle savedInstanceState)
+        internal override void ViewMade()
         {
-            base.OnActivityCreated(savedInstanceState);
             if (Dialog != null && View != null && View.Parent == null) Dialog.SetContentView(View);
         }
 
@@ -285,7 +256,6 @@ namespace AndroidX.Fragment.App
         public IList<Fragment> Fragments => _added.ToList();
         public int BackStackEntryCount => _backStack.Count;
         public bool IsDestroyed { get; private set; }
-        public bool IsStateSaved => false;
 
         public FragmentTransaction BeginTransaction() => new FragmentTransaction(this);
 
@@ -303,16 +273,6 @@ namespace AndroidX.Fragment.App
             Activity?.Window.DecorView.ViewTreeObserver.DispatchOnGlobalLayout();
         }
 
-        public bool PopBackStackImmediate()
-        {
-            var had = _backStack.Count > 0;
-            PopBackStack();
-            return had;
-        }
-
-        public void PopBackStack(string name, int flags) => PopBackStack();
-        public bool ExecutePendingTransactions() => false;
-
         internal void DispatchState(int state)
         {
             _state = state;
@@ -322,7 +282,6 @@ namespace AndroidX.Fragment.App
 
         private int Target(Fragment f)
         {
-            if (f.IsDetached) return Math.Min(_state, Fragment.Created);
             return f.IsInLayout || _state >= Fragment.Created || f.ContainerId != 0 || f is DialogFragment ? Math.Max(_state, Fragment.ViewCreated) : _state;
         }
 
@@ -398,21 +357,11 @@ namespace AndroidX.Fragment.App
                     if (f.IsHidden) break;
                     f.IsHidden = true;
                     if (f.View != null) f.View.Visibility = ViewStates.Gone;
-                    f.OnHiddenChanged(true);
                     break;
                 case FragmentTransaction.OpKind.Show:
                     if (!f.IsHidden) break;
                     f.IsHidden = false;
                     if (f.View != null) f.View.Visibility = ViewStates.Visible;
-                    f.OnHiddenChanged(false);
-                    break;
-                case FragmentTransaction.OpKind.Detach:
-                    f.IsDetached = true;
-                    MoveFragment(f, Target(f));
-                    break;
-                case FragmentTransaction.OpKind.Attach:
-                    f.IsDetached = false;
-                    MoveFragment(f, Target(f));
                     break;
             }
         }
@@ -426,8 +375,7 @@ namespace AndroidX.Fragment.App
                 FragmentTransaction.OpKind.Remove => FragmentTransaction.OpKind.Add,
                 FragmentTransaction.OpKind.Hide => FragmentTransaction.OpKind.Show,
                 FragmentTransaction.OpKind.Show => FragmentTransaction.OpKind.Hide,
-                FragmentTransaction.OpKind.Detach => FragmentTransaction.OpKind.Attach,
-                _ => FragmentTransaction.OpKind.Detach,
+                _ => FragmentTransaction.OpKind.Show,
             };
             var containerId = op.Fragment.ContainerId;
             Do(new FragmentTransaction.Op(kind, op.Fragment, op.ContainerId != 0 ? op.ContainerId : containerId, op.Tag));
@@ -438,12 +386,9 @@ namespace AndroidX.Fragment.App
 
     public class FragmentTransaction : Java.Lang.Object
     {
-        public const int TransitNone = 0;
-        public const int TransitFragmentOpen = 4097;
-        public const int TransitFragmentClose = 8194;
         public const int TransitFragmentFade = 4099;
 
-        internal enum OpKind { Add, Replace, Remove, Hide, Show, Detach, Attach }
+        internal enum OpKind { Add, Replace, Remove, Hide, Show }
 
         internal sealed class Op
         {
@@ -475,14 +420,10 @@ namespace AndroidX.Fragment.App
         public FragmentTransaction Remove(Fragment fragment) => With(new Op(OpKind.Remove, fragment));
         public FragmentTransaction Hide(Fragment fragment) => fragment == null ? this : With(new Op(OpKind.Hide, fragment));
         public FragmentTransaction Show(Fragment fragment) => With(new Op(OpKind.Show, fragment));
-        public FragmentTransaction Detach(Fragment fragment) => With(new Op(OpKind.Detach, fragment));
-        public FragmentTransaction Attach(Fragment fragment) => With(new Op(OpKind.Attach, fragment));
         public FragmentTransaction AddToBackStack(string name) { _addToBackStack = true; return this; }
         public FragmentTransaction SetCustomAnimations(int enter, int exit) => this;
         public FragmentTransaction SetCustomAnimations(int enter, int exit, int popEnter, int popExit) => this;
         public FragmentTransaction SetTransition(int transit) => this;
-        public FragmentTransaction SetReorderingAllowed(bool reorderingAllowed) => this;
-        public bool IsEmpty => _ops.Count == 0;
 
         public int Commit()
         {
@@ -492,9 +433,6 @@ namespace AndroidX.Fragment.App
             return _addToBackStack ? _manager.BackStackEntryCount - 1 : -1;
         }
 
-        public int CommitAllowingStateLoss() => Commit();
-        public void CommitNow() => Commit();
-        public void CommitNowAllowingStateLoss() => Commit();
     }
 
     public class FragmentActivity : AndroidX.Activity.ComponentActivity
@@ -520,41 +458,6 @@ namespace AndroidX.Fragment.App
             foreach (var f in SupportFragmentManager.Fragments) f.OnConfigurationChanged(newConfig);
         }
 
-        public override void OnRequestPermissionsResult(int requestCode, string[] permissions, [GeneratedEnum] Permission[] grantResults)
-            => base.OnRequestPermissionsResult(requestCode, permissions, grantResults);
-    }
-
-    /// <summary>A pager adapter whose pages are fragments of the given manager.</summary>
-    public abstract class FragmentPagerAdapter : AndroidX.ViewPager.Widget.PagerAdapter
-    {
-        public const int BehaviorSetUserVisibleHint = 0;
-        public const int BehaviorResumeOnlyCurrentFragment = 1;
-
-        private readonly FragmentManager _manager;
-
-        protected FragmentPagerAdapter(FragmentManager fm) : this(fm, BehaviorSetUserVisibleHint) { }
-        protected FragmentPagerAdapter(FragmentManager fm, int behavior) { _manager = fm; }
-
-        public abstract Fragment GetItem(int position);
-        public virtual long GetItemId(int position) => position;
-
-        /// <summary>The page's fragment, added to the pager (its view goes into the pager).</summary>
-        public override Java.Lang.Object InstantiateItem(ViewGroup container, int position)
-        {
-            var fragment = GetItem(position);
-            if (fragment.IsAdded && fragment.IsDetached) _manager.BeginTransaction().Attach(fragment).Commit();
-            else if (!fragment.IsAdded)
-            {
-                if (container.Id == -1) container.Id = View.GenerateViewId();
-                _manager.BeginTransaction().Add(container.Id, fragment).Commit();
-            }
-            return fragment;
-        }
-
-        public override void DestroyItem(ViewGroup container, int position, Java.Lang.Object @object)
-            => _manager.BeginTransaction().Detach((Fragment)@object).Commit();
-
-        public override bool IsViewFromObject(View view, Java.Lang.Object @object) => ((Fragment)@object).View == view;
     }
 }
 
@@ -626,7 +529,6 @@ namespace AndroidX.Activity.Result
             activity.StartForResult(intent, (code, data) => _callback.OnActivityResult(_contract.ParseResult((int)code, data)));
         }
 
-        public void Unregister() { }
     }
 }
 
@@ -649,10 +551,8 @@ namespace AndroidX.AppCompat.App
 
     public static class AppCompatDelegate
     {
-        public const int ModeNightFollowSystem = -1;
         public const int ModeNightNo = 1;
-        public const int ModeNightYes = 2;
-        public static int DefaultNightMode { get; set; } = ModeNightFollowSystem;
+        public static int DefaultNightMode { get; set; } = -1;
     }
 }
 
@@ -673,10 +573,9 @@ namespace AndroidX.Lifecycle
     {
         private readonly List<ILifecycleObserver> _observers = new List<ILifecycleObserver>();
 
-        public State CurrentState { get; private set; } = State.Initialized;
+        private State CurrentState { get; set; } = State.Initialized;
 
         public void AddObserver(ILifecycleObserver observer) { lock (_observers) _observers.Add(observer); }
-        public void RemoveObserver(ILifecycleObserver observer) { lock (_observers) _observers.Remove(observer); }
 
         /// <summary>Moves the owner to a state, calling the observers' methods for each event passed.</summary>
         public void Move(State target)

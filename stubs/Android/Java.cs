@@ -8,7 +8,6 @@ namespace Java.Lang
     public interface ICharSequence : Android.Runtime.IJavaObject
     {
         int Length();
-        char CharAt(int index);
     }
 
     /// <summary>Base of every bound Java type: a plain .NET object with a Handle kept for callers that pass it on.</summary>
@@ -17,13 +16,14 @@ namespace Java.Lang
         public Object() { }
         public Object(IntPtr handle, JniHandleOwnership transfer) { Handle = handle; }
 
+        private bool _disposed;
+
         public IntPtr Handle { get; protected set; }
-        public bool IsDisposed { get; private set; }
 
         public void Dispose()
         {
-            if (IsDisposed) return;
-            IsDisposed = true;
+            if (_disposed) return;
+            _disposed = true;
             Dispose(true);
             GC.SuppressFinalize(this);
         }
@@ -61,7 +61,6 @@ namespace Java.Lang
         private readonly string _value;
         public String(string value) { _value = value ?? string.Empty; }
         public int Length() => _value.Length;
-        public char CharAt(int index) => _value[index];
         internal override object ToNet() => _value;
         public override string ToString() => _value;
         public override bool Equals(object obj) => obj is String s && s._value == _value;
@@ -72,7 +71,6 @@ namespace Java.Lang
     {
         public Class(System.Type type) { Type = type; }
         public System.Type Type { get; }
-        public static Class FromType(System.Type type) => new Class(type);
     }
 
     public sealed class Integer : Object
@@ -92,7 +90,6 @@ namespace Java.Lang
     {
         public Throwable() { }
         public Throwable(string message) : base(message) { }
-        public Throwable(string message, System.Exception inner) : base(message, inner) { }
     }
 
     public class Exception : Throwable
@@ -124,18 +121,6 @@ namespace Java.Lang
         public NoSuchMethodError() { }
         public NoSuchMethodError(string message) : base(message) { }
     }
-
-    public interface IRunnable : Android.Runtime.IJavaObject
-    {
-        void Run();
-    }
-
-    public sealed class Runnable : Object, IRunnable
-    {
-        private readonly Action _action;
-        public Runnable(Action action) { _action = action; }
-        public void Run() => _action?.Invoke();
-    }
 }
 
 namespace Java.IO
@@ -151,8 +136,6 @@ namespace Java.IO
         public string AbsolutePath => System.IO.Path.GetFullPath(Path);
         public string Name => System.IO.Path.GetFileName(Path);
         public string Parent => System.IO.Path.GetDirectoryName(AbsolutePath);
-        public File ParentFile => Parent == null ? null : new File(Parent);
-        public bool IsDirectory => System.IO.Directory.Exists(Path);
 
         public bool Exists() => System.IO.File.Exists(Path) || System.IO.Directory.Exists(Path);
         public bool CanWrite() => Exists();
@@ -196,17 +179,12 @@ namespace Java.Util
         private static Locale _default;
         private static Locale _display;
 
-        public Locale(string language) : this(language, string.Empty) { }
-        public Locale(string language, string country)
+        public Locale(string language)
         {
             Language = (language ?? string.Empty).Replace('_', '-').Split('-')[0].ToLowerInvariant();
-            Country = country ?? string.Empty;
-            Tag = language;
         }
 
-        internal string Tag { get; }
         public string Language { get; }
-        public string Country { get; }
 
         public static Locale Default
         {
@@ -224,8 +202,7 @@ namespace Java.Util
             else _default = locale;
         }
 
-        public string ToLanguageTag() => string.IsNullOrEmpty(Country) ? Tag : Language + "-" + Country;
-        public override string ToString() => string.IsNullOrEmpty(Country) ? Language : Language + "_" + Country;
+        public override string ToString() => Language;
 
         public sealed class Category : Java.Lang.Object
         {
@@ -243,9 +220,6 @@ namespace Java.Interop
     [AttributeUsage(AttributeTargets.Method | AttributeTargets.Constructor)]
     public sealed class ExportAttribute : Attribute
     {
-        public ExportAttribute() { }
-        public ExportAttribute(string name) { Name = name; }
-        public string Name { get; }
     }
 }
 

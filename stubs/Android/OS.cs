@@ -16,13 +16,11 @@ namespace Android.OS
         public Bundle() { }
         public Bundle(Bundle other) { if (other != null) PutAll(other); }
 
-        public int Size() => _values.Count;
         public bool IsEmpty => _values.Count == 0;
-        public ICollection<string> KeySet() => _values.Keys.ToList();
         public bool ContainsKey(string key) => _values.ContainsKey(key);
         public void Remove(string key) => _values.Remove(key);
         public void Clear() => _values.Clear();
-        public void PutAll(Bundle bundle) { foreach (var p in bundle._values) _values[p.Key] = p.Value; }
+        internal void PutAll(Bundle bundle) { foreach (var p in bundle._values) _values[p.Key] = p.Value; }
         public object Get(string key) => _values.TryGetValue(key, out var v) ? v : null;
 
         private T Read<T>(string key, T defaultValue) => _values.TryGetValue(key, out var v) && v is T t ? t : defaultValue;
@@ -31,14 +29,9 @@ namespace Android.OS
         public void PutInt(string key, int value) => _values[key] = value;
         public void PutLong(string key, long value) => _values[key] = value;
         public void PutBoolean(string key, bool value) => _values[key] = value;
-        public void PutFloat(string key, float value) => _values[key] = value;
-        public void PutDouble(string key, double value) => _values[key] = value;
         public void PutIntArray(string key, int[] value) => _values[key] = value;
         public void PutStringArray(string key, string[] value) => _values[key] = value;
-        public void PutStringArrayList(string key, IList<string> value) => _values[key] = value;
-        public void PutBundle(string key, Bundle value) => _values[key] = value;
-        public void PutParcelable(string key, IParcelable value) => _values[key] = value;
-        public void PutSerializable(string key, object value) => _values[key] = value;
+        internal void PutParcelable(string key, IParcelable value) => _values[key] = value;
 
         public string GetString(string key) => Read<string>(key, null);
         public string GetString(string key, string defaultValue) => Read(key, defaultValue);
@@ -48,23 +41,8 @@ namespace Android.OS
         public long GetLong(string key, long defaultValue) => Read(key, defaultValue);
         public bool GetBoolean(string key) => Read(key, false);
         public bool GetBoolean(string key, bool defaultValue) => Read(key, defaultValue);
-        public float GetFloat(string key) => Read(key, 0f);
-        public float GetFloat(string key, float defaultValue) => Read(key, defaultValue);
-        public double GetDouble(string key) => Read(key, 0d);
         public int[] GetIntArray(string key) => Read<int[]>(key, null);
         public string[] GetStringArray(string key) => Read<string[]>(key, null);
-        public IList<string> GetStringArrayList(string key) => Read<IList<string>>(key, null);
-        public Bundle GetBundle(string key) => Read<Bundle>(key, null);
-        public Java.Lang.Object GetParcelable(string key) => Read<IParcelable>(key, null) as Java.Lang.Object;
-    }
-
-    /// <summary>The main thread's looper; there is one thread of UI work here, the caller's.</summary>
-    public sealed class Looper : Java.Lang.Object
-    {
-        private Looper() { }
-        public static Looper MainLooper { get; } = new Looper();
-        public static Looper MyLooper() => MainLooper;
-        public static void Prepare() { }
     }
 
     /// <summary>
@@ -73,13 +51,7 @@ namespace Android.OS
     /// </summary>
     public class Handler : Java.Lang.Object
     {
-        public Handler() { }
-        public Handler(Looper looper) { Looper = looper; }
-
-        public Looper Looper { get; } = Looper.MainLooper;
-
         public bool Post(Action action) { action(); return true; }
-        public bool Post(Java.Lang.IRunnable r) { r.Run(); return true; }
 
         public bool PostDelayed(Action action, long delayMillis)
         {
@@ -92,16 +64,11 @@ namespace Android.OS
             return true;
         }
 
-        public bool PostDelayed(Java.Lang.IRunnable r, long delayMillis) => PostDelayed(r.Run, delayMillis);
-        public void RemoveCallbacksAndMessages(Java.Lang.Object token) { }
-        public void RemoveCallbacks(Java.Lang.IRunnable r) { }
     }
 
     public static class Build
     {
-        public static string Manufacturer => "stand-in";
         public static string Model => "net10.0";
-        public static string Brand => "stand-in";
 
         public static class VERSION
         {
@@ -118,8 +85,6 @@ namespace Android.OS
     public static class Environment
     {
         public const string DirectoryPictures = "Pictures";
-        public const string DirectoryDownloads = "Download";
-        public const string DirectoryDocuments = "Documents";
     }
 }
 
@@ -138,7 +103,6 @@ namespace Android.Net
         public string Host => Parsed?.Host;
         public string Path => Parsed != null ? System.Uri.UnescapeDataString(Parsed.AbsolutePath) : _text;
         public string Query => Parsed?.Query.TrimStart('?');
-        public string LastPathSegment => Path?.Split('/').LastOrDefault(s => s.Length > 0);
 
         public string GetQueryParameter(string key)
         {
@@ -169,15 +133,12 @@ namespace Android.Provider
         {
             public static class Media
             {
-                public static Net.Uri ExternalContentUri { get; } = Net.Uri.Parse("content://media/external/images/media");
-                public const string InterfaceConsts_Data = "_data";
             }
         }
 
         public static class MediaColumns
         {
             public const string Data = "_data";
-            public const string DisplayName = "_display_name";
         }
     }
 }
@@ -188,7 +149,6 @@ namespace Android.Database
     {
         int Count { get; }
         bool MoveToFirst();
-        int GetColumnIndex(string columnName);
         int GetColumnIndexOrThrow(string columnName);
         string GetString(int columnIndex);
         void Close();

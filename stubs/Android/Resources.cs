@@ -224,26 +224,13 @@ namespace Android.Content.Res
         public string[] GetStringArray(int id)
             => Find(id, "array").Elements("item").Select(i => UnescapeString(Resolve(i.Value, "string"))).ToArray();
 
-        public int[] GetIntArray(int id)
-            => Find(id, "array").Elements("item").Select(i => int.Parse(Resolve(i.Value, "integer"), CultureInfo.InvariantCulture)).ToArray();
-
-        public int GetInteger(int id) => int.Parse(Resolve(Find(id, "integer").Value, "integer"), CultureInfo.InvariantCulture);
-
-        public bool GetBoolean(int id) => bool.Parse(Resolve(Find(id, "bool").Value, "bool"));
-
         public Color GetColor(int id, Theme theme) => Color.ParseColor(Resolve(Find(id, "color").Value, "color"));
 
-        public Color GetColor(int id) => GetColor(id, null);
-
         public ColorStateList GetColorStateList(int id, Theme theme) => ColorStateList.ValueOf(GetColor(id, theme));
-
-        public ColorStateList GetColorStateList(int id) => GetColorStateList(id, null);
 
         public float GetDimension(int id) => ParseDimension(Resolve(Find(id, "dimen").Value, "dimen"));
 
         public int GetDimensionPixelSize(int id) => (int)global::System.Math.Round(GetDimension(id));
-
-        public int GetDimensionPixelOffset(int id) => (int)GetDimension(id);
 
         /// <summary>Drawables are not decoded: the drawable only knows which resource it came from.</summary>
         public Drawable GetDrawable(int id, Theme theme)
@@ -252,17 +239,9 @@ namespace Android.Content.Res
             return new Drawable { ResourceId = id };
         }
 
-        public Drawable GetDrawable(int id) => GetDrawable(id, null);
-
         public Typeface GetFont(int id) => Typeface.FromResource(ResourceTable.Name(id, "font"));
 
         public string GetResourceEntryName(int id) => ResourceTable.Name(id, null);
-
-        public string GetResourceName(int id)
-        {
-            ResourceTable.TryName(id, out var kind, out var name);
-            return kind + "/" + ResourceTable.Name(id, null);
-        }
 
         public int GetIdentifier(string name, string defType, string defPackage) => ResourceTable.IdOf(defType, name);
 
@@ -355,19 +334,14 @@ namespace Android.Content.Res
         public Configuration(Configuration other)
         {
             Locale = other.Locale; Orientation = other.Orientation; ScreenLayout = other.ScreenLayout;
-            ScreenWidthDp = other.ScreenWidthDp; ScreenHeightDp = other.ScreenHeightDp; SmallestScreenWidthDp = other.SmallestScreenWidthDp;
-            FontScale = other.FontScale; UiMode = other.UiMode;
+            SmallestScreenWidthDp = other.SmallestScreenWidthDp;
         }
 
         public Java.Util.Locale Locale { get; set; }
         public Orientation Orientation { get; set; } = Orientation.Portrait;
         public ScreenLayout ScreenLayout { get; set; } = ScreenLayout.SizeNormal;
-        public int ScreenWidthDp { get; set; } = 411;
-        public int ScreenHeightDp { get; set; } = 843;
-        public int SmallestScreenWidthDp { get; set; } = 411;
-        public float FontScale { get; set; } = 1f;
-        public UiMode UiMode { get; set; } = UiMode.NightNo;
-        public Java.Util.Locale[] Locales => new[] { Locale };
+        /// <summary>A phone: 1080 px at density 2.</summary>
+        public int SmallestScreenWidthDp { get; set; } = 540;
 
         public void SetLocale(Java.Util.Locale locale) => Locale = locale;
     }
@@ -380,9 +354,6 @@ namespace Android.Content.Res
         SizeUndefined = 0, SizeSmall = 1, SizeNormal = 2, SizeLarge = 3, SizeXlarge = 4, SizeMask = 15,
     }
 
-    [Flags]
-    public enum UiMode { NightUndefined = 0, NightNo = 16, NightYes = 32, NightMask = 48 }
-
     public class ColorStateList : Java.Lang.Object
     {
         private ColorStateList(Color color) { DefaultColor = color.ToArgb(); }
@@ -394,7 +365,6 @@ namespace Android.Content.Res
     {
         public AssetFileDescriptor(Java.IO.FileDescriptor fileDescriptor) { FileDescriptor = fileDescriptor; }
         public Java.IO.FileDescriptor FileDescriptor { get; }
-        public void Close() { }
     }
 
     /// <summary>The attributes a layout element gives a custom view, read through the view's styleable attribute list.</summary>
@@ -412,20 +382,15 @@ namespace Android.Content.Res
                     _values[i] = set.GetAttributeValue(null, name);
         }
 
-        public int Length() => _values.Length;
         public bool HasValue(int index) => index >= 0 && index < _values.Length && _values[index] != null;
         private string Raw(int index) => HasValue(index) ? _resources.ResolveValue(_values[index], null) : null;
 
         public string GetString(int index) => Raw(index);
-        public string GetText(int index) => Raw(index);
         public int GetInt(int index, int defValue) => Raw(index) is string s ? int.Parse(s, CultureInfo.InvariantCulture) : defValue;
-        public int GetInteger(int index, int defValue) => GetInt(index, defValue);
-        public float GetFloat(int index, float defValue) => Raw(index) is string s ? float.Parse(s, CultureInfo.InvariantCulture) : defValue;
         public bool GetBoolean(int index, bool defValue) => Raw(index) is string s ? bool.Parse(s) : defValue;
         public Color GetColor(int index, int defValue) => Raw(index) is string s ? Color.ParseColor(s) : new Color(defValue);
         public float GetDimension(int index, float defValue) => Raw(index) is string s ? _resources.ParseDimension(s) : defValue;
         public int GetDimensionPixelSize(int index, int defValue) => Raw(index) is string s ? (int)_resources.ParseDimension(s) : defValue;
-        public int GetResourceId(int index, int defValue) => HasValue(index) ? ResourceTable.IdOfReference(_values[index]) : defValue;
         public void Recycle() { }
     }
 }
@@ -433,35 +398,22 @@ namespace Android.Content.Res
 namespace Android
 {
     /// <summary>The framework's own resource ids the app names.</summary>
-    public sealed partial class Resource
+    public sealed class Resource
     {
         public sealed class Id
         {
             public const int Content = 0x01020002;
             public const int Message = 0x0102000b;
-            public const int Button1 = 0x01020019;
-            public const int Button2 = 0x0102001a;
-            public const int Button3 = 0x0102001b;
-            public const int Title = 0x01020016;
+            internal const int Button1 = 0x01020019;
+            internal const int Button2 = 0x0102001a;
+            internal const int Button3 = 0x0102001b;
+            internal const int Title = 0x01020016;
 
             internal static readonly Dictionary<int, string> Names = new Dictionary<int, string>
             {
                 [Content] = "content", [Message] = "message", [Button1] = "button1", [Button2] = "button2",
                 [Button3] = "button3", [Title] = "title",
             };
-        }
-
-        public sealed class Style
-        {
-            public const int ThemeBlackNoTitleBarFullscreen = 0x01030007;
-            public const int ThemeTranslucentNoTitleBar = 0x0103000f;
-        }
-
-        public sealed class Color
-        {
-            public const int Transparent = 0x0106000d;
-            public const int White = 0x0106000b;
-            public const int Black = 0x0106000c;
         }
     }
 
@@ -473,8 +425,6 @@ namespace Android
             public const string PostNotifications = "android.permission.POST_NOTIFICATIONS";
             public const string ReadExternalStorage = "android.permission.READ_EXTERNAL_STORAGE";
             public const string WriteExternalStorage = "android.permission.WRITE_EXTERNAL_STORAGE";
-            public const string ReadMediaImages = "android.permission.READ_MEDIA_IMAGES";
-            public const string Internet = "android.permission.INTERNET";
         }
     }
 }

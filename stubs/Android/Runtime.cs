@@ -20,19 +20,9 @@ namespace Android.Runtime
     }
 
     [AttributeUsage(AttributeTargets.All)]
-    public sealed class RegisterAttribute : Attribute
-    {
-        public RegisterAttribute(string name) { Name = name; }
-        public RegisterAttribute(string name, string signature, string connector) { Name = name; }
-        public string Name { get; }
-        public bool DoNotGenerateAcw { get; set; }
-    }
-
-    [AttributeUsage(AttributeTargets.All)]
     public sealed class PreserveAttribute : Attribute
     {
         public bool AllMembers { get; set; }
-        public bool Conditional { get; set; }
     }
 
     [AttributeUsage(AttributeTargets.ReturnValue | AttributeTargets.Parameter)]
@@ -50,8 +40,6 @@ namespace Android.App
         public string Theme { get; set; }
         public bool LargeHeap { get; set; }
         public bool HardwareAccelerated { get; set; }
-        public bool AllowBackup { get; set; }
-        public string Name { get; set; }
     }
 
     [AttributeUsage(AttributeTargets.Class)]
@@ -63,13 +51,11 @@ namespace Android.App
         public string RoundIcon { get; set; }
         public string Theme { get; set; }
         public bool Exported { get; set; }
-        public bool NoHistory { get; set; }
         public bool ResizeableActivity { get; set; }
         public LaunchMode LaunchMode { get; set; }
         public ScreenOrientation ScreenOrientation { get; set; }
         public ConfigChanges ConfigurationChanges { get; set; }
         public SoftInput WindowSoftInputMode { get; set; }
-        public string Name { get; set; }
     }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
@@ -81,24 +67,12 @@ namespace Android.App
         public string DataScheme { get; set; }
         public string DataHost { get; set; }
         public string DataPath { get; set; }
-        public string DataPathPrefix { get; set; }
         public bool AutoVerify { get; set; }
-        public int Priority { get; set; }
     }
 
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class ServiceAttribute : Attribute
     {
         public bool Exported { get; set; }
-        public string Name { get; set; }
-    }
-
-    [AttributeUsage(AttributeTargets.Class)]
-    public sealed class MetaDataAttribute : Attribute
-    {
-        public MetaDataAttribute(string name) { Name = name; }
-        public string Name { get; }
-        public string Value { get; set; }
-        public string Resource { get; set; }
     }
 }

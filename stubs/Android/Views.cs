@@ -344,10 +344,7 @@ namespace Android.Views
         public static View Inflate(Context context, int resource, ViewGroup root) => LayoutInflater.From(context).Inflate(resource, root);
 
         public bool Post(Action action) => Handler.Post(action);
-        public bool Post(Java.Lang.IRunnable action) => Handler.Post(action);
         public bool PostDelayed(Action action, long delayMillis) => Handler.PostDelayed(action, delayMillis);
-        public bool PostDelayed(Java.Lang.IRunnable action, long delayMillis) => Handler.PostDelayed(action, delayMillis);
-        public bool RemoveCallbacks(Java.Lang.IRunnable action) => true;
 
         public virtual void Invalidate() { }
         public void PostInvalidate() => Invalidate();
