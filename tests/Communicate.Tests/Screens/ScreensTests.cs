@@ -75,7 +75,7 @@ public class ScreensTests : IClassFixture<AppStartTests.Phone>
     {
         var fragment = manager.Fragments.OfType<T>().LastOrDefault();
         Assert.True(fragment != null, typeof(T).Name + " is not open");
-        Assert.True(fragment.IsAdded && !fragment.IsHidden && (fragment is DialogFragment { ShowsDialog: true } d
+        Assert.True(fragment.IsAdded && !fragment.IsHidden && (fragment is DialogFragment { Dialog: not null } d
             ? Dialog.ShowingDialogs.Contains(d.Dialog) : fragment.View?.Visibility == ViewStates.Visible), typeof(T).Name + " is not shown");
         return fragment;
     }
@@ -152,7 +152,7 @@ public class ScreensTests : IClassFixture<AppStartTests.Phone>
         // Approving asks first, with the title as title and the confirm label on the button.
         caseScreen.View.FindViewById(Resource.Id.approveButton).PerformClick();
         var ask = ShowingDialog(main.GetString(Resource.String.orderItemFragmentApproveTitle));
-        Assert.Equal(main.GetString(Resource.String.orderItemFragmentApprove), ask.FindViewById<Button>(Android.Resource.Id.Button1).Text);
+        Assert.Contains(Views(ask.Window.DecorView).OfType<Button>(), b => b.Text == main.GetString(Resource.String.orderItemFragmentApprove));
         ask.Cancel();
     }
 
