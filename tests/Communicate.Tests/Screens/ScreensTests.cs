@@ -116,8 +116,10 @@ public class ScreensTests : IClassFixture<AppStartTests.Phone>
     public async Task CaseTapOpensTheCaseWithItsCommentsImagesModelAndImageEditor()
     {
         var main = await Main();
-        var list = main.SupportFragmentManager.FindFragmentByTag(nameof(OrderListMainFragment)).View;
-        var row = list.FindViewById<RecyclerView>(Resource.Id.recycler).BoundHolders.OfType<OrderViewHolder>().Single();
+        // The row, once the list's first download has finished.
+        var list = main.SupportFragmentManager.FindFragmentByTag(nameof(OrderListMainFragment)).ChildFragmentManager.Fragments.OfType<OrderListFragment>().Single();
+        await Until(() => !list.Refreshing);
+        var row = list.View.FindViewById<RecyclerView>(Resource.Id.recycler).BoundHolders.ToArray().OfType<OrderViewHolder>().Single();
         Tap(Views(row.ItemView).First(v => v.Id == Resource.Id.itemOrderContainerView));
 
         var caseScreen = Shown<OrderItemFragment>(main.SupportFragmentManager);
@@ -133,9 +135,14 @@ public class ScreensTests : IClassFixture<AppStartTests.Phone>
         await Until(() => caseScreen.View.FindViewById(Resource.Id.ibSwitch2D3D).Visibility == ViewStates.Visible);
         var model = Shown<Model3DFragment>(caseScreen.ChildFragmentManager);
         Assert.True(model.IsReady);
+        // A tap maximises the model; its help is the 3D guide (the screenshot guide only while taking one).
+        Tap(model.View.FindViewById(Resource.Id.flModel3D));
+        await Until(() => model.IsMaximized);
         model.View.FindViewById(Resource.Id.ibHelp).PerformClick();
         Assert.Equal(GuideType.Model3D, Shown<HelpCenterFragment>(main.SupportFragmentManager).GuideType);
         main.OnBackPressed();
+        main.OnBackPressed();
+        await Until(() => !model.IsMaximized);
 
         // The comment's image button offers the 3D screenshot, which leads to the image editor and its guide.
         caseScreen.View.FindViewById(Resource.Id.buttonAddComment)?.PerformClick();
@@ -144,6 +151,10 @@ public class ScreensTests : IClassFixture<AppStartTests.Phone>
         Assert.Equal(("3D model", "Take picture", "Import photo"), (attachment.Dialog.FindViewById<Button>(Resource.Id.takeScreenshot).Text,
             attachment.Dialog.FindViewById<Button>(Resource.Id.takePhoto).Text, attachment.Dialog.FindViewById<Button>(Resource.Id.importPhoto).Text));
         attachment.Dialog.FindViewById(Resource.Id.takeScreenshot).PerformClick();
+        await Until(() => model.IsMaximized);
+        model.View.FindViewById(Resource.Id.ibHelp).PerformClick();
+        Assert.Equal(GuideType.Screenshot, Shown<HelpCenterFragment>(main.SupportFragmentManager).GuideType);
+        main.OnBackPressed();
         model.View.FindViewById(Resource.Id.ibScreenshot).PerformClick();
         var editor = Shown<EditImageFragment>(main.SupportFragmentManager);
         editor.View.FindViewById(Resource.Id.ibInfoEditImage).PerformClick();
@@ -179,9 +190,18 @@ public class ScreensTests : IClassFixture<AppStartTests.Phone>
     }
 
     [Fact]
-    public async Task FiltersLockScreenPushDialogAndLogoutOpenOverTheMainScreen()
+    public async Task FiltersCreatePatientDialogLockScreenPushDialogAndLogoutOpenOverTheMainScreen()
     {
         var main = await Main();
+        main.FindViewById(Resource.Id.menuButton).PerformClick();
+        Row(main.Window.DecorView, Resource.Id.menu_recycler_view, "Create case").PerformClick();
+        Shown<CreatePatientFragment>(main.SupportFragmentManager).View.FindViewById(Resource.Id.addAttachmentRelativeLayout).PerformClick();
+        var starts = _phone.Instrumentation.Starts.Count;
+        var buttons = Views(ShowingDialog("Add attachment").Window.DecorView).OfType<Button>().ToList();
+        Assert.Equal(new[] { "Choose from gallery", "Take picture", "Cancel" }, buttons.Select(b => b.Text));
+        buttons[1].PerformClick();
+        Assert.Equal(Android.Provider.MediaStore.ActionImageCapture, _phone.Instrumentation.Starts.Skip(starts).Single().Intent.Action);
+
         main.FindViewById(Resource.Id.filtersButton).PerformClick();
         var filters = (FiltersFragment)main.SupportFragmentManager.FindFragmentById(Resource.Id.filtersFragment);
         Assert.Contains(Views(filters.View).OfType<TextView>(), t => t.Text == "Newest first");

@@ -107,7 +107,7 @@ namespace CommunicateApp.Droid.UI.Custom
 
                 MaxSteps = a.GetInt(Resource.Styleable.StepsView_maxSteps, 0);
                 CurrentStep = a.GetInt(Resource.Styleable.StepsView_currentStep, 0);
-                StepType = (StepType)a.GetInt(Resource.Styleable.StepsView_currentStep, 0);
+                StepType = (StepType)a.GetInt(Resource.Styleable.StepsView_stepType, 0);
 
                 // The TypedArray is returned to the pool only after every attribute has been read.
                 a.Recycle();

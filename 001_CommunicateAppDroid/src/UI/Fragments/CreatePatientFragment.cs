@@ -251,7 +251,7 @@ namespace CommunicateApp.Droid.UI.Fragments
             var secondOptionButton =
                 ResourceContext.GetString(Resource.String
                     .add_attachment_dialog_second_button);
-            new InteractionDialog(title, cancelButton, firstOptionButton, secondOptionButton, action =>
+            new InteractionDialog(title, null, secondOptionButton, firstOptionButton, cancelButton, action =>
             {
                 // The dialog maps Negative to taking a photo and Positive to importing from the
                 // gallery; cancel does nothing.

@@ -68,9 +68,9 @@ namespace CommunicateApp.Droid.UI.Fragments.Dialogs
             base.OnStart();
             // -1 is MATCH_PARENT for both width and height, which makes the dialog fill the
             // screen.
-            Dialog.Window.SetLayout(-1, -1);
             if (Dialog.Window != null)
             {
+                Dialog.Window.SetLayout(-1, -1);
                 Dialog.Window.SetStatusBarColor(Color.Transparent);
             }
         }

@@ -1295,7 +1295,7 @@ namespace CommunicateApp.Droid.UI.Fragments.OrderItem
                         _progressDialog = new CustomProgressDialog(Activity)
                         {
                             Title = ResourceContext.GetString(Resource.String.orderItemFragmentPleaseWait),
-                            Message = ResourceContext.GetString(Resource.String.orderItemFragmentApproving),
+                            Message = ResourceContext.GetString(Resource.String.orderItemFragmentRejecting),
                             IsCancelable = false
                         }.Show();
                         UpdateApprovalStateAsync(Status.Rejected);

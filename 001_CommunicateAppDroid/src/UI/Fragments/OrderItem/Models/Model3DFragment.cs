@@ -274,7 +274,7 @@ namespace CommunicateApp.Droid.UI.Fragments.OrderItem.Models
             _autoRotateTimer.Stop();
 
             _model3DRenderFragment.RestrictRotations = false;
-            _isInScreenshotMode = true;
+            _isInScreenshotMode = false;
 
             IsMaximized = true;
             ShowElementsForMaximizedView();
@@ -411,8 +411,7 @@ namespace CommunicateApp.Droid.UI.Fragments.OrderItem.Models
 
         private void AnimateStatusBarColor(int startingColor, int endingColor, int duration = 1000)
         {
-            var colorAnimation = ObjectAnimator.OfInt(Activity.Window.FindViewById(Android.Resource.Id.Content)
-                .Top, "backgroundColor", startingColor, endingColor);
+            var colorAnimation = ValueAnimator.OfInt(startingColor, endingColor);
 
             colorAnimation.AddUpdateListener(new ViewColorAnimationListener(Activity));
             colorAnimation.SetEvaluator(new ArgbEvaluator());
@@ -423,7 +422,7 @@ namespace CommunicateApp.Droid.UI.Fragments.OrderItem.Models
 
         private void AnimateViewColor(View view, int startingColor, int endingColor, int duration = 1000)
         {
-            var colorAnimation = ObjectAnimator.OfInt(view.Id, "backgroundColor", startingColor, endingColor);
+            var colorAnimation = ObjectAnimator.OfInt(view, "backgroundColor", startingColor, endingColor);
             colorAnimation.SetDuration(duration);
             colorAnimation.SetEvaluator(new ArgbEvaluator());
             colorAnimation.SetInterpolator(new DecelerateInterpolator());

@@ -233,7 +233,7 @@ namespace CommunicateApp.Droid.UI.Fragments.CaseOverview.OrderList.Adapters
         private void RefreshItemCells(int index) 
         {
             // This is the index of the last item. Example: with 10 items and index 4, it marks
-            // items 4 to 8 changed, 5 in all. An item at index 9 is reported as inserted instead.
+            // items 4 to 9 changed, 6 in all. An item at index 9 is reported as inserted instead.
             int itemCount = _itemsSource.Count - 1;
 
             if (index == itemCount)
@@ -242,7 +242,7 @@ namespace CommunicateApp.Droid.UI.Fragments.CaseOverview.OrderList.Adapters
                 return;
             }
 
-            NotifyItemRangeChanged(index, itemCount - index);
+            NotifyItemRangeChanged(index, itemCount - index + 1);
         }
 
         public void RemoveCaseFromGroup(string caseId) 

@@ -142,8 +142,8 @@ namespace CommunicateApp.Droid.UI.Fragments.CaseOverview.OrderList.Adapters
             _detailsTextView.SetTextSize(ComplexUnitType.Px, ResourceContext.Resources.GetDimension(Resource.Dimension.regular_text_size_12));
             _detailsTextView.SetTypeface(FontHelper.RegularFont(ResourceContext), TypefaceStyle.Normal);
 
-            int spaceBetweenSideAndItem = ((int) MetricsHelper.ConvertDpToPx(ItemView.Context, ResourceContext.Resources.GetDimension(Resource.Dimension.regular_padding_side)));
-            int spaceBetweenItemAndItem = ((int)MetricsHelper.ConvertDpToPx(ItemView.Context, ResourceContext.Resources.GetDimension(Resource.Dimension.small_padding_side)));
+            int spaceBetweenSideAndItem = ((int) ResourceContext.Resources.GetDimension(Resource.Dimension.regular_padding_side));
+            int spaceBetweenItemAndItem = ((int)ResourceContext.Resources.GetDimension(Resource.Dimension.small_padding_side));
             // Caps the case type width so it cannot push the delivery date off the row; measured
             // against the full display width, not the parent.
             int maxWidth = ((int)DeviceDisplay.MainDisplayInfo.Width - spaceBetweenSideAndItem - spaceBetweenItemAndItem);
