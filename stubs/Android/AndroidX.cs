@@ -20,8 +20,6 @@ namespace AndroidX.RecyclerView.Widget
     {
         public const int NoPosition = -1;
         public const int ScrollStateIdle = 0;
-        public const int ScrollStateDragging = 1;
-        public const int ScrollStateSettling = 2;
         public const int Horizontal = 0;
         public const int Vertical = 1;
 
@@ -70,23 +68,17 @@ namespace AndroidX.RecyclerView.Widget
         }
 
         internal override int? StackOrientation => (_layout as LinearLayoutManager)?.Orientation ?? 1;
-        public int ScrollState { get; private set; }
-        public bool HasFixedSize { get; private set; }
-        public ItemAnimator Animator { get; private set; }
-        public IReadOnlyList<ItemDecoration> ItemDecorations => _decorations;
-        public int ItemDecorationCount => _decorations.Count;
+        private int ScrollState { get; set; }
 
         public Adapter GetAdapter() => _adapter;
 
         public virtual void SetAdapter(Adapter adapter)
         {
-            if (_adapter != null) { _adapter.UnregisterAdapterDataObserver(_observer); _adapter.OnDetachedFromRecyclerView(this); }
+            _adapter?.UnregisterAdapterDataObserver(_observer);
             _adapter = adapter;
-            if (_adapter != null) { _adapter.RegisterAdapterDataObserver(_observer); _adapter.OnAttachedToRecyclerView(this); }
+            _adapter?.RegisterAdapterDataObserver(_observer);
             Rebind();
         }
-
-        public LayoutManager GetLayoutManager() => _layout;
 
         public void SetLayoutManager(LayoutManager layout)
         {
@@ -95,13 +87,9 @@ namespace AndroidX.RecyclerView.Widget
             Rebind();
         }
 
-        public void SetItemAnimator(ItemAnimator animator) => Animator = animator;
-        public void SetHasFixedSize(bool hasFixedSize) => HasFixedSize = hasFixedSize;
+        public void SetItemAnimator(ItemAnimator animator) { }
         public void AddItemDecoration(ItemDecoration decor) => _decorations.Add(decor);
-        public void RemoveItemDecoration(ItemDecoration decor) => _decorations.Remove(decor);
         public void AddOnScrollListener(OnScrollListener listener) => _scrollListeners.Add(listener);
-        public void RemoveOnScrollListener(OnScrollListener listener) => _scrollListeners.Remove(listener);
-        public void ClearOnScrollListeners() => _scrollListeners.Clear();
 
         public void ScrollToPosition(int position)
         {
@@ -111,12 +99,10 @@ namespace AndroidX.RecyclerView.Widget
 
         public void SmoothScrollToPosition(int position)
         {
-            SetScrollState(ScrollStateSettling);
+            SetScrollState(2);
             ScrollToPosition(position);
             SetScrollState(ScrollStateIdle);
         }
-
-        public void SmoothScrollBy(int dx, int dy) => ScrollBy(dx, dy);
 
         private void SetScrollState(int state)
         {
@@ -126,13 +112,7 @@ namespace AndroidX.RecyclerView.Widget
 
         public ViewHolder GetChildViewHolder(View child) => _holders.FirstOrDefault(h => h.ItemView == child);
         public int GetChildAdapterPosition(View child) => GetChildViewHolder(child)?.AdapterPosition ?? NoPosition;
-        public int GetChildLayoutPosition(View child) => GetChildAdapterPosition(child);
         public ViewHolder FindViewHolderForAdapterPosition(int position) => _holders.FirstOrDefault(h => h.AdapterPosition == position);
-        public ViewHolder FindViewHolderForLayoutPosition(int position) => FindViewHolderForAdapterPosition(position);
-        public View FindChildViewUnder(float x, float y) => null;
-
-        /// <summary>The holders now bound, in adapter order.</summary>
-        public IReadOnlyList<ViewHolder> BoundHolders => _holders;
 
         /// <summary>Binds a holder per item: holders of the same view type are reused, others created.</summary>
         internal void Rebind()
@@ -163,7 +143,6 @@ namespace AndroidX.RecyclerView.Widget
                 AddView(holder.ItemView);
                 _holders.Add(holder);
             }
-            foreach (var h in old) { _adapter.OnViewRecycled(h); h.Unbind(); }
         }
 
         internal void RebindItem(int position, IList<Java.Lang.Object> payloads)
@@ -187,10 +166,6 @@ namespace AndroidX.RecyclerView.Widget
             public virtual int GetItemViewType(int position) => 0;
             public virtual long GetItemId(int position) => -1;
             public bool HasStableIds { get; set; }
-            public bool HasObservers => _observers.Count > 0;
-            public virtual void OnViewRecycled(Java.Lang.Object holder) { }
-            public virtual void OnAttachedToRecyclerView(RecyclerView recyclerView) { }
-            public virtual void OnDetachedFromRecyclerView(RecyclerView recyclerView) { }
 
             internal void BindViewHolder(ViewHolder holder, int position, IList<Java.Lang.Object> payloads)
                 => OnBindViewHolder(holder, position, payloads ?? new List<Java.Lang.Object>());
@@ -209,7 +184,6 @@ namespace AndroidX.RecyclerView.Widget
             public void NotifyItemRangeInserted(int positionStart, int itemCount) => Tell(o => o.OnItemRangeInserted(positionStart, itemCount));
             public void NotifyItemRemoved(int position) => Tell(o => o.OnItemRangeRemoved(position, 1));
             public void NotifyItemRangeRemoved(int positionStart, int itemCount) => Tell(o => o.OnItemRangeRemoved(positionStart, itemCount));
-            public void NotifyItemMoved(int fromPosition, int toPosition) => Tell(o => o.OnItemRangeMoved(fromPosition, toPosition, 1));
         }
 
         public abstract class ViewHolder : Java.Lang.Object
@@ -225,14 +199,7 @@ namespace AndroidX.RecyclerView.Widget
             internal int Position { get; set; } = NoPosition;
             internal RecyclerView Owner { get; set; }
             public int AdapterPosition => Position;
-            public int LayoutPosition => Position;
-            public int BindingAdapterPosition => Position;
-            public int AbsoluteAdapterPosition => Position;
-            public int OldPosition => NoPosition;
             public int ItemViewType { get; internal set; }
-            public long ItemId => Owner?.GetAdapter()?.GetItemId(Position) ?? -1;
-            public bool IsRecyclable { get; set; } = true;
-            public void SetIsRecyclable(bool recyclable) => IsRecyclable = recyclable;
             internal void Unbind() { Position = NoPosition; Owner = null; }
         }
 
@@ -243,11 +210,6 @@ namespace AndroidX.RecyclerView.Widget
             public int ChildCount => RecyclerView?.ChildCount ?? 0;
             public int ItemCount => RecyclerView?.GetAdapter()?.ItemCount ?? 0;
             public View GetChildAt(int index) => RecyclerView?.GetChildAt(index);
-            public View FindViewByPosition(int position) => RecyclerView?.FindViewHolderForAdapterPosition(position)?.ItemView;
-            public int GetPosition(View view) => RecyclerView?.GetChildAdapterPosition(view) ?? NoPosition;
-            public virtual bool CanScrollVertically() => false;
-            public virtual bool CanScrollHorizontally() => false;
-            public void ScrollToPosition(int position) => RecyclerView?.ScrollToPosition(position);
         }
 
         public class State : Java.Lang.Object
@@ -259,7 +221,6 @@ namespace AndroidX.RecyclerView.Widget
         {
             public virtual void GetItemOffsets(Rect outRect, View view, RecyclerView parent, State state) { }
             public virtual void OnDraw(Canvas c, RecyclerView parent, State state) { }
-            public virtual void OnDrawOver(Canvas c, RecyclerView parent, State state) { }
         }
 
         public abstract class ItemAnimator : Java.Lang.Object { }
@@ -277,26 +238,12 @@ namespace AndroidX.RecyclerView.Widget
         public const int Vertical = 1;
 
         public LinearLayoutManager(Context context) : this(context, Vertical, false) { }
-        public LinearLayoutManager(Context context, int orientation, bool reverseLayout) { Orientation = orientation; ReverseLayout = reverseLayout; }
+        public LinearLayoutManager(Context context, int orientation, bool reverseLayout) { Orientation = orientation; }
 
         public int Orientation { get; set; }
-        public bool ReverseLayout { get; set; }
-        public bool StackFromEnd { get; set; }
-        public override bool CanScrollVertically() => Orientation == Vertical;
-        public override bool CanScrollHorizontally() => Orientation == Horizontal;
 
         public int FindFirstVisibleItemPosition() => ItemCount == 0 ? RecyclerView.NoPosition : Math.Min(FirstPosition, ItemCount - 1);
-        public int FindFirstCompletelyVisibleItemPosition() => FindFirstVisibleItemPosition();
         public int FindLastVisibleItemPosition() => ItemCount - 1;
-        public int FindLastCompletelyVisibleItemPosition() => ItemCount - 1;
-        public void ScrollToPositionWithOffset(int position, int offset) => ScrollToPosition(position);
-    }
-
-    public class GridLayoutManager : LinearLayoutManager
-    {
-        public GridLayoutManager(Context context, int spanCount) : base(context) { SpanCount = spanCount; }
-        public GridLayoutManager(Context context, int spanCount, int orientation, bool reverseLayout) : base(context, orientation, reverseLayout) { SpanCount = spanCount; }
-        public int SpanCount { get; set; }
     }
 
     public class DividerItemDecoration : RecyclerView.ItemDecoration
@@ -307,17 +254,14 @@ namespace AndroidX.RecyclerView.Widget
         public DividerItemDecoration(Context context, int orientation) { Orientation = orientation; }
         public int Orientation { get; }
         public Drawable Drawable { get; set; }
-        public void SetDrawable(Drawable drawable) => Drawable = drawable;
     }
 
     public class DefaultItemAnimator : RecyclerView.ItemAnimator { }
 
+    /// <summary>Snaps scrolled items into place; nothing scrolls by touch here.</summary>
     public abstract class SnapHelper : RecyclerView.OnScrollListener
     {
-        public RecyclerView AttachedTo { get; private set; }
-        public void AttachToRecyclerView(RecyclerView recyclerView) => AttachedTo = recyclerView;
-        public virtual View FindSnapView(RecyclerView.LayoutManager layoutManager)
-            => layoutManager is LinearLayoutManager l ? l.FindViewByPosition(l.FindFirstVisibleItemPosition()) : null;
+        public void AttachToRecyclerView(RecyclerView recyclerView) { }
     }
 
     public class LinearSnapHelper : SnapHelper { }
@@ -331,19 +275,6 @@ namespace AndroidX.AppCompat.Widget
         public AppCompatTextView(Context context) : base(context) { }
         public AppCompatTextView(Context context, IAttributeSet attrs) : base(context, attrs) { }
         public AppCompatTextView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
-    }
-
-    public class AppCompatEditText : EditText
-    {
-        public AppCompatEditText(Context context) : base(context) { }
-        public AppCompatEditText(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public AppCompatEditText(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
-    }
-
-    public class AppCompatButton : Button
-    {
-        public AppCompatButton(Context context) : base(context) { }
-        public AppCompatButton(Context context, IAttributeSet attrs) : base(context, attrs) { }
     }
 
     public class AppCompatImageView : ImageView
@@ -365,8 +296,6 @@ namespace AndroidX.AppCompat.Widget
         public SwitchCompat(Context context) : base(context) { }
         public SwitchCompat(Context context, IAttributeSet attrs) : base(context, attrs) { }
         public SwitchCompat(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
-        public ColorStateList ThumbTintList { get; set; }
-        public ColorStateList TrackTintList { get; set; }
     }
 }
 
@@ -379,11 +308,7 @@ namespace AndroidX.CardView.Widget
         public CardView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
 
         public float Radius { get; set; }
-        public float CardElevation { get; set; }
         public ColorStateList CardBackgroundColor { get; set; }
-        public bool UseCompatPadding { get; set; }
-        public void SetCardBackgroundColor(Color color) => CardBackgroundColor = ColorStateList.ValueOf(color);
-        public void SetCardBackgroundColor(int color) => CardBackgroundColor = ColorStateList.ValueOf(new Color(color));
     }
 }
 
@@ -408,7 +333,6 @@ namespace AndroidX.ConstraintLayout.Widget
     /// <summary>Constraints between views by id; ApplyTo keeps them on the layout (nothing is laid out).</summary>
     public class ConstraintSet : Java.Lang.Object
     {
-        public const int ParentId = 0;
         public const int Left = 1, Right = 2, Top = 3, Bottom = 4, Baseline = 5, Start = 6, End = 7;
 
         private readonly List<(int StartId, int StartSide, int EndId, int EndSide, int Margin)> _connections = new List<(int, int, int, int, int)>();
@@ -426,8 +350,6 @@ namespace AndroidX.ConstraintLayout.Widget
         public void Clear(int viewId) => _connections.RemoveAll(c => c.StartId == viewId);
         public void Clear(int viewId, int anchor) => _connections.RemoveAll(c => c.StartId == viewId && c.StartSide == anchor);
         public void ApplyTo(ConstraintLayout constraintLayout) { }
-        public void ConstrainWidth(int viewId, int width) { }
-        public void ConstrainHeight(int viewId, int height) { }
     }
 }
 
@@ -458,7 +380,6 @@ namespace AndroidX.DrawerLayout.Widget
     {
         public const int LockModeUnlocked = 0;
         public const int LockModeLockedClosed = 1;
-        public const int LockModeLockedOpen = 2;
 
         private readonly HashSet<View> _open = new HashSet<View>();
 
@@ -466,11 +387,8 @@ namespace AndroidX.DrawerLayout.Widget
         public DrawerLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
         public DrawerLayout(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle) { }
 
-        public int LockMode { get; private set; }
+        private int LockMode { get; set; }
         public bool IsOpen => _open.Count > 0;
-
-        public event EventHandler<DrawerOpenedEventArgs> DrawerOpened;
-        public event EventHandler<DrawerClosedEventArgs> DrawerClosed;
 
         private View Drawer => Enumerable.Range(1, Math.Max(0, ChildCount - 1)).Select(GetChildAt).LastOrDefault() ?? GetChildAt(0);
 
@@ -479,16 +397,13 @@ namespace AndroidX.DrawerLayout.Widget
         public void OpenDrawer(View drawerView)
         {
             if (drawerView == null || LockMode == LockModeLockedClosed || !_open.Add(drawerView)) return;
-            DrawerOpened?.Invoke(this, new DrawerOpenedEventArgs(drawerView));
         }
         public void OpenDrawer(int gravity) => Open();
         public void CloseDrawer(View drawerView)
         {
             if (drawerView == null || !_open.Remove(drawerView)) return;
-            DrawerClosed?.Invoke(this, new DrawerClosedEventArgs(drawerView));
         }
         public void CloseDrawer(int gravity) => Close();
-        public void CloseDrawers() => Close();
         public bool IsDrawerOpen(View drawer) => _open.Contains(drawer);
         public bool IsDrawerOpen(int drawerGravity) => IsOpen;
         public void SetDrawerLockMode(int lockMode)
@@ -497,17 +412,6 @@ namespace AndroidX.DrawerLayout.Widget
             if (lockMode == LockModeLockedClosed) Close();
         }
 
-        public class DrawerOpenedEventArgs : EventArgs
-        {
-            public DrawerOpenedEventArgs(View drawerView) { DrawerView = drawerView; }
-            public View DrawerView { get; }
-        }
-
-        public class DrawerClosedEventArgs : EventArgs
-        {
-            public DrawerClosedEventArgs(View drawerView) { DrawerView = drawerView; }
-            public View DrawerView { get; }
-        }
     }
 }
 
@@ -521,14 +425,7 @@ namespace AndroidX.SwipeRefreshLayout.Widget
         public event EventHandler Refresh;
         public bool Refreshing { get; set; }
         public void SetColorSchemeResources(params int[] colorResIds) { }
-        public void SetColorSchemeColors(params int[] colors) { }
 
-        /// <summary>The start's pull-down: refreshing starts and the Refresh listeners run.</summary>
-        public void PullToRefresh()
-        {
-            Refreshing = true;
-            Refresh?.Invoke(this, EventArgs.Empty);
-        }
     }
 }
 
@@ -536,7 +433,6 @@ namespace AndroidX.ViewPager.Widget
 {
     public abstract class PagerAdapter : Java.Lang.Object
     {
-        public const int PositionUnchanged = -1;
         public const int PositionNone = -2;
 
         internal ViewPager Pager { get; set; }
@@ -547,12 +443,7 @@ namespace AndroidX.ViewPager.Widget
             => throw new Java.Lang.RuntimeException("Required method instantiateItem was not overridden");
         public virtual void DestroyItem(ViewGroup container, int position, Java.Lang.Object @object)
             => throw new Java.Lang.RuntimeException("Required method destroyItem was not overridden");
-        public virtual int GetItemPosition(Java.Lang.Object @object) => PositionUnchanged;
-        public virtual void StartUpdate(ViewGroup container) { }
-        public virtual void FinishUpdate(ViewGroup container) { }
-        public virtual void SetPrimaryItem(ViewGroup container, int position, Java.Lang.Object @object) { }
-        public virtual string GetPageTitle(int position) => null;
-        public virtual float GetPageWidth(int position) => 1f;
+        public virtual int GetItemPosition(Java.Lang.Object @object) => -1;
         public virtual void NotifyDataSetChanged() => Pager?.DataSetChanged();
     }
 
@@ -602,9 +493,6 @@ namespace AndroidX.ViewPager.Widget
 
         private readonly Dictionary<int, Java.Lang.Object> _items = new Dictionary<int, Java.Lang.Object>();
 
-        /// <summary>The page objects made so far by position (the current one and its neighbours).</summary>
-        public IReadOnlyDictionary<int, Java.Lang.Object> Items => _items;
-
         internal void DataSetChanged()
         {
             foreach (var p in _items.ToList())
@@ -624,7 +512,6 @@ namespace AndroidX.ViewPager.Widget
         internal void Populate()
         {
             if (_adapter == null) return;
-            _adapter.StartUpdate(this);
             var from = Math.Max(0, _current - OffscreenPageLimit);
             var to = Math.Min(_adapter.Count - 1, _current + OffscreenPageLimit);
             foreach (var p in _items.Where(p => p.Key < from || p.Key > to).ToList())
@@ -634,8 +521,7 @@ namespace AndroidX.ViewPager.Widget
             }
             for (var i = from; i <= to; i++)
                 if (!_items.ContainsKey(i)) _items[i] = _adapter.InstantiateItem(this, i);
-            if (_items.TryGetValue(_current, out var current)) _adapter.SetPrimaryItem(this, _current, current);
-            _adapter.FinishUpdate(this);
+            _items.TryGetValue(_current, out var current);
             for (var i = 0; i < ChildCount; i++)
             {
                 var child = GetChildAt(i);
@@ -653,18 +539,10 @@ namespace AndroidX.ViewPager.Widget
 
 namespace AndroidX.Core.Widget
 {
-    public class NestedScrollView : FrameLayout
-    {
-        public NestedScrollView(Context context) : base(context) { }
-        public NestedScrollView(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public void SmoothScrollTo(int x, int y) => ScrollTo(x, y);
-    }
-
     public static class TextViewCompat
     {
         public static void SetTextAppearance(TextView textView, int resId) => textView.SetTextAppearance(resId);
         public static void SetAutoSizeTextTypeUniformWithPresetSizes(TextView textView, int[] presetSizes, int unit) { }
-        public static void SetAutoSizeTextTypeWithDefaults(TextView textView, int autoSizeTextType) { }
     }
 }
 
@@ -680,8 +558,6 @@ namespace AndroidX.Core.Content
 
     public static class PermissionChecker
     {
-        public const int PermissionGranted = 0;
-        public const int PermissionDenied = -1;
         public static int CheckSelfPermission(Context context, string permission) => (int)context.CheckSelfPermission(permission);
     }
 
@@ -698,8 +574,6 @@ namespace AndroidX.Core.App
     {
         public static void RequestPermissions(Android.App.Activity activity, string[] permissions, int requestCode)
             => activity.RequestPermissions(permissions, requestCode);
-
-        public static bool ShouldShowRequestPermissionRationale(Android.App.Activity activity, string permission) => false;
 
         public interface IOnRequestPermissionsResultCallback : IJavaObject
         {
@@ -721,7 +595,6 @@ namespace AndroidX.Core.View
     public static class ViewCompat
     {
         public static WindowInsetsCompat GetRootWindowInsets(Android.Views.View view) => view.IsAttachedToWindow ? new WindowInsetsCompat() : null;
-        public static void SetElevation(Android.Views.View view, float elevation) => view.Elevation = elevation;
     }
 
     /// <summary>System bar insets: a 24dp status bar and a 48dp navigation bar at density 2.</summary>
@@ -732,9 +605,6 @@ namespace AndroidX.Core.View
         public static class Type
         {
             public static int SystemBars() => 7;
-            public static int StatusBars() => 1;
-            public static int NavigationBars() => 2;
-            public static int Ime() => 8;
         }
     }
 }

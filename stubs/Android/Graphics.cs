@@ -17,33 +17,13 @@ namespace Android.Graphics
         private readonly uint _argb;
 
         public Color(int argb) { _argb = unchecked((uint)argb); }
-        public Color(int r, int g, int b) : this(r, g, b, 255) { }
-        public Color(int r, int g, int b, int a) { _argb = (uint)((a & 255) << 24 | (r & 255) << 16 | (g & 255) << 8 | (b & 255)); }
-        public Color(byte r, byte g, byte b, byte a) : this((int)r, g, b, a) { }
-
-        public byte A => (byte)(_argb >> 24);
-        public byte R => (byte)(_argb >> 16);
-        public byte G => (byte)(_argb >> 8);
-        public byte B => (byte)_argb;
 
         public static Color Black => new Color(unchecked((int)0xFF000000));
         public static Color White => new Color(unchecked((int)0xFFFFFFFF));
         public static Color Red => new Color(unchecked((int)0xFFFF0000));
-        public static Color Green => new Color(unchecked((int)0xFF00FF00));
-        public static Color Blue => new Color(unchecked((int)0xFF0000FF));
-        public static Color Gray => new Color(unchecked((int)0xFF888888));
-        public static Color LightGray => new Color(unchecked((int)0xFFCCCCCC));
-        public static Color DarkGray => new Color(unchecked((int)0xFF444444));
-        public static Color Yellow => new Color(unchecked((int)0xFFFFFF00));
         public static Color Transparent => new Color(0);
 
         public int ToArgb() => unchecked((int)_argb);
-        public static int Argb(int alpha, int red, int green, int blue) => new Color(red, green, blue, alpha).ToArgb();
-        public static int Rgb(int red, int green, int blue) => new Color(red, green, blue).ToArgb();
-        public static int GetAlphaComponent(int color) => (color >> 24) & 255;
-        public static int GetRedComponent(int color) => (color >> 16) & 255;
-        public static int GetGreenComponent(int color) => (color >> 8) & 255;
-        public static int GetBlueComponent(int color) => color & 255;
 
         /// <summary>#RGB, #ARGB, #RRGGBB or #AARRGGBB.</summary>
         public static Color ParseColor(string colorString)
@@ -79,23 +59,14 @@ namespace Android.Graphics
 
         public string Family { get; }
         public TypefaceStyle Style { get; }
-        public bool IsBold => (Style & TypefaceStyle.Bold) != 0;
 
-        public static Typeface Default { get; } = new Typeface("sans-serif", TypefaceStyle.Normal);
-        public static Typeface DefaultBold { get; } = new Typeface("sans-serif", TypefaceStyle.Bold);
         public static Typeface SansSerif { get; } = new Typeface("sans-serif", TypefaceStyle.Normal);
         public static Typeface Serif { get; } = new Typeface("serif", TypefaceStyle.Normal);
         public static Typeface Monospace { get; } = new Typeface("monospace", TypefaceStyle.Normal);
 
-        public static Typeface Create(Typeface family, TypefaceStyle style) => new Typeface(family?.Family ?? "sans-serif", style);
-        public static Typeface Create(string familyName, TypefaceStyle style) => new Typeface(familyName, style);
-        public static Typeface CreateFromAsset(AssetManager mgr, string path) => new Typeface(path, TypefaceStyle.Normal);
-        public static Typeface CreateFromFile(string path) => new Typeface(path, TypefaceStyle.Normal);
         internal static Typeface FromResource(string name) => new Typeface(name, TypefaceStyle.Normal);
         public override string ToString() => Family;
     }
-
-    public class AssetManager : Java.Lang.Object { }
 
     public class Bitmap : Java.Lang.Object
     {
@@ -109,21 +80,10 @@ namespace Android.Graphics
 
         public int Width { get; }
         public int Height { get; }
-        public bool IsRecycled { get; private set; }
-        public bool HasAlpha => true;
-        public bool IsMutable => true;
-        public int Density { get; set; } = 320;
-        public int ByteCount => Width * Height * 4;
-        public int RowBytes => Width * 4;
 
+        public int ByteCount => Width * Height * 4;
         public Config GetConfig() => _config;
-        public void Recycle() => IsRecycled = true;
-        public int GetPixel(int x, int y) => 0;
-        public void SetPixel(int x, int y, int color) { }
-        public void GetPixels(int[] pixels, int offset, int stride, int x, int y, int width, int height) { }
-        public Bitmap Copy(Config config, bool isMutable) => new Bitmap(Width, Height, config);
-        public void EraseColor(int c) { }
-        public void SetHasAlpha(bool hasAlpha) { }
+        public void Recycle() { }
 
         public static Bitmap CreateBitmap(int width, int height, Config config) => new Bitmap(width, height, config);
         public static Bitmap CreateBitmap(Bitmap src) => new Bitmap(src.Width, src.Height, src._config);
@@ -146,6 +106,8 @@ namespace Android.Graphics
 
         public static Bitmap CreateScaledBitmap(Bitmap src, int dstWidth, int dstHeight, bool filter) => new Bitmap(dstWidth, dstHeight, src._config);
 
+        public Task<bool> CompressAsync(CompressFormat format, int quality, Stream stream) => Task.FromResult(Compress(format, quality, stream));
+
         /// <summary>Writes a blank PNG of the bitmap's size (whatever the format asked for).</summary>
         public bool Compress(CompressFormat format, int quality, Stream stream)
         {
@@ -153,8 +115,6 @@ namespace Android.Graphics
             stream.Write(png, 0, png.Length);
             return true;
         }
-
-        public Task<bool> CompressAsync(CompressFormat format, int quality, Stream stream) => Task.FromResult(Compress(format, quality, stream));
 
         internal static byte[] EncodePng(int width, int height)
         {
@@ -219,8 +179,6 @@ namespace Android.Graphics
             private readonly string _name;
             private Config(string name) { _name = name; }
             public static Config Argb8888 { get; } = new Config("ARGB_8888");
-            public static Config Rgb565 { get; } = new Config("RGB_565");
-            public static Config Alpha8 { get; } = new Config("ALPHA_8");
             public override string ToString() => _name;
         }
 
@@ -230,7 +188,6 @@ namespace Android.Graphics
             private CompressFormat(string name) { _name = name; }
             public static CompressFormat Jpeg { get; } = new CompressFormat("JPEG");
             public static CompressFormat Png { get; } = new CompressFormat("PNG");
-            public static CompressFormat Webp { get; } = new CompressFormat("WEBP");
             public override string ToString() => _name;
         }
     }
@@ -244,12 +201,8 @@ namespace Android.Graphics
             public int InSampleSize { get; set; } = 1;
             public int InDensity { get; set; }
             public int InTargetDensity { get; set; }
-            public bool InScaled { get; set; } = true;
-            public bool InMutable { get; set; }
-            public Bitmap.Config InPreferredConfig { get; set; }
             public int OutWidth { get; set; } = -1;
             public int OutHeight { get; set; } = -1;
-            public string OutMimeType { get; set; }
         }
 
         public static Bitmap DecodeByteArray(byte[] data, int offset, int length) => DecodeByteArray(data, offset, length, null);
@@ -264,22 +217,10 @@ namespace Android.Graphics
         public static Task<Bitmap> DecodeByteArrayAsync(byte[] data, int offset, int length) => Task.FromResult(DecodeByteArray(data, offset, length));
         public static Task<Bitmap> DecodeByteArrayAsync(byte[] data, int offset, int length, Options opts) => Task.FromResult(DecodeByteArray(data, offset, length, opts));
 
-        public static Bitmap DecodeFile(string pathName) => DecodeFile(pathName, null);
         public static Bitmap DecodeFile(string pathName, Options opts) => File.Exists(pathName) ? Decode(File.ReadAllBytes(pathName), opts) : null;
 
-        public static Bitmap DecodeFileDescriptor(Java.IO.FileDescriptor fd) => DecodeFileDescriptor(fd, null, null);
         public static Bitmap DecodeFileDescriptor(Java.IO.FileDescriptor fd, Rect outPadding, Options opts) => DecodeFile(fd.Path, opts);
 
-        public static Bitmap DecodeStream(Stream stream) => DecodeStream(stream, null, null);
-        public static Bitmap DecodeStream(Stream stream, Rect outPadding, Options opts)
-        {
-            using var ms = new MemoryStream();
-            stream.CopyTo(ms);
-            return Decode(ms.ToArray(), opts);
-        }
-
-        /// <summary>Drawable resources are blank placeholders here: a 48x48 image.</summary>
-        public static Bitmap DecodeResource(Resources res, int id) => DecodeResource(res, id, null);
         public static Bitmap DecodeResource(Resources res, int id, Options opts)
         {
             res.GetDrawable(id, null);
@@ -292,10 +233,10 @@ namespace Android.Graphics
             var sample = Math.Max(1, opts?.InSampleSize ?? 1);
             if (opts != null)
             {
-                opts.OutWidth = w / sample; opts.OutHeight = h / sample; opts.OutMimeType = mime;
+                opts.OutWidth = w / sample; opts.OutHeight = h / sample;
                 if (opts.InJustDecodeBounds) return null;
             }
-            return Bitmap.CreateBitmap(Math.Max(1, w / sample), Math.Max(1, h / sample), opts?.InPreferredConfig ?? Bitmap.Config.Argb8888);
+            return Bitmap.CreateBitmap(Math.Max(1, w / sample), Math.Max(1, h / sample), Bitmap.Config.Argb8888);
         }
 
         internal static bool TryReadSize(byte[] d, out int width, out int height, out string mime)
@@ -333,70 +274,33 @@ namespace Android.Graphics
 
     public class Canvas : Java.Lang.Object
     {
-        public Canvas() { }
-        public Canvas(Bitmap bitmap) { Bitmap = bitmap; }
+        public Canvas(Bitmap bitmap) { }
 
-        public Bitmap Bitmap { get; private set; }
-        public int Width => Bitmap?.Width ?? 0;
-        public int Height => Bitmap?.Height ?? 0;
-
-        public void SetBitmap(Bitmap bitmap) => Bitmap = bitmap;
         public void DrawBitmap(Bitmap bitmap, float left, float top, Paint paint) { }
         public void DrawBitmap(Bitmap bitmap, Matrix matrix, Paint paint) { }
         public void DrawBitmap(Bitmap bitmap, Rect src, Rect dst, Paint paint) { }
-        public void DrawBitmap(Bitmap bitmap, Rect src, RectF dst, Paint paint) { }
         public void DrawCircle(float cx, float cy, float radius, Paint paint) { }
         public void DrawColor(Color color) { }
         public void DrawColor(Color color, PorterDuff.Mode mode) { }
-        public void DrawColor(int color, PorterDuff.Mode mode) { }
         public void DrawPath(Path path, Paint paint) { }
-        public void DrawRect(Rect r, Paint paint) { }
-        public void DrawRect(RectF r, Paint paint) { }
-        public void DrawRect(float left, float top, float right, float bottom, Paint paint) { }
-        public void DrawRoundRect(RectF rect, float rx, float ry, Paint paint) { }
-        public void DrawLine(float startX, float startY, float stopX, float stopY, Paint paint) { }
-        public void DrawText(string text, float x, float y, Paint paint) { }
-        public void DrawPaint(Paint paint) { }
-        public int Save() => 1;
-        public void Restore() { }
-        public void Translate(float dx, float dy) { }
-        public void Scale(float sx, float sy) { }
-        public void Rotate(float degrees) { }
-        public void Rotate(float degrees, float px, float py) { }
-        public bool ClipRect(Rect rect) => true;
-        public bool ClipPath(Path path) => true;
     }
 
     public class Paint : Java.Lang.Object
     {
         public Paint() { }
-        public Paint(PaintFlags flags) { AntiAlias = (flags & PaintFlags.AntiAlias) != 0; }
 
         public bool AntiAlias { get; set; }
         public bool Dither { get; set; }
-        public bool FilterBitmap { get; set; }
         public Color Color { get; set; } = Color.Black;
         public int Alpha { get; set; } = 255;
         public float StrokeWidth { get; set; }
-        public Join StrokeJoin { get; set; } = Join.Miter;
-        public Cap StrokeCap { get; set; } = Cap.Butt;
-        public float TextSize { get; set; } = 12f;
-        public Typeface Typeface { get; private set; }
-        public Style PaintStyle { get; private set; } = Style.Fill;
-        public Xfermode Xfermode { get; private set; }
-        public ColorFilter ColorFilter { get; private set; }
+        public Join StrokeJoin { get; set; }
+        private Style _style;
+        private Xfermode _xfermode;
 
-        public void SetStyle(Style style) => PaintStyle = style;
-        public Xfermode SetXfermode(Xfermode xfermode) => Xfermode = xfermode;
-        public Typeface SetTypeface(Typeface typeface) => Typeface = typeface;
-        public ColorFilter SetColorFilter(ColorFilter filter) => ColorFilter = filter;
+        public void SetStyle(Style style) => _style = style;
+        public Xfermode SetXfermode(Xfermode xfermode) => _xfermode = xfermode;
         public void SetShadowLayer(float radius, float dx, float dy, Color shadowColor) { }
-        public void SetARGB(int a, int r, int g, int b) => Color = new Color(r, g, b, a);
-        public float MeasureText(string text) => (text?.Length ?? 0) * TextSize * 0.55f;
-        public void GetTextBounds(string text, int start, int end, Rect bounds) => bounds.Set(0, 0, (int)MeasureText(text.Substring(start, end - start)), (int)TextSize);
-
-        [Flags]
-        public enum PaintFlags { AntiAlias = 1, FilterBitmap = 2, Dither = 4 }
 
         public sealed class Style : Java.Lang.Object
         {
@@ -404,7 +308,6 @@ namespace Android.Graphics
             private Style(string name) { _name = name; }
             public static Style Fill { get; } = new Style("FILL");
             public static Style Stroke { get; } = new Style("STROKE");
-            public static Style FillAndStroke { get; } = new Style("FILL_AND_STROKE");
             public override string ToString() => _name;
         }
 
@@ -412,19 +315,7 @@ namespace Android.Graphics
         {
             private readonly string _name;
             private Join(string name) { _name = name; }
-            public static Join Miter { get; } = new Join("MITER");
             public static Join Round { get; } = new Join("ROUND");
-            public static Join Bevel { get; } = new Join("BEVEL");
-            public override string ToString() => _name;
-        }
-
-        public sealed class Cap : Java.Lang.Object
-        {
-            private readonly string _name;
-            private Cap(string name) { _name = name; }
-            public static Cap Butt { get; } = new Cap("BUTT");
-            public static Cap Round { get; } = new Cap("ROUND");
-            public static Cap Square { get; } = new Cap("SQUARE");
             public override string ToString() => _name;
         }
     }
@@ -436,13 +327,7 @@ namespace Android.Graphics
             private readonly string _name;
             private Mode(string name) { _name = name; }
             public static Mode Clear { get; } = new Mode("CLEAR");
-            public static Mode Src { get; } = new Mode("SRC");
             public static Mode SrcIn { get; } = new Mode("SRC_IN");
-            public static Mode SrcOver { get; } = new Mode("SRC_OVER");
-            public static Mode SrcAtop { get; } = new Mode("SRC_ATOP");
-            public static Mode DstIn { get; } = new Mode("DST_IN");
-            public static Mode DstOut { get; } = new Mode("DST_OUT");
-            public static Mode Multiply { get; } = new Mode("MULTIPLY");
             public override string ToString() => _name;
         }
     }
@@ -464,31 +349,13 @@ namespace Android.Graphics
         public PorterDuff.Mode Mode { get; }
     }
 
-    public class ColorMatrixColorFilter : ColorFilter
-    {
-        public ColorMatrixColorFilter(ColorMatrix matrix) { Matrix = matrix; }
-        public ColorMatrixColorFilter(float[] array) { Matrix = new ColorMatrix(array); }
-        public ColorMatrix Matrix { get; }
-    }
-
-    public class ColorMatrix : Java.Lang.Object
-    {
-        public ColorMatrix() { Array = new float[] { 1, 0, 0, 0, 0, 0, 1, 0, 0, 0, 0, 0, 1, 0, 0, 0, 0, 0, 1, 0 }; }
-        public ColorMatrix(float[] src) { Array = (float[])src.Clone(); }
-        public float[] Array { get; private set; }
-        public void Set(float[] src) => Array = (float[])src.Clone();
-        public void SetSaturation(float sat)
-        {
-            float invSat = 1 - sat, r = 0.213f * invSat, g = 0.715f * invSat, b = 0.072f * invSat;
-            Array = new[] { r + sat, g, b, 0, 0, r, g + sat, b, 0, 0, r, g, b + sat, 0, 0, 0, 0, 0, 1, 0 };
-        }
-    }
+    /// <summary>Named by the app (an alias) and not used further.</summary>
+    public class ColorMatrix : Java.Lang.Object { }
 
     public class Rect : Java.Lang.Object
     {
         public Rect() { }
         public Rect(int left, int top, int right, int bottom) { Set(left, top, right, bottom); }
-        public Rect(Rect r) { Set(r.Left, r.Top, r.Right, r.Bottom); }
 
         public int Left { get; set; }
         public int Top { get; set; }
@@ -497,13 +364,8 @@ namespace Android.Graphics
 
         public int Width() => Right - Left;
         public int Height() => Bottom - Top;
-        public int CenterX() => (Left + Right) / 2;
-        public int CenterY() => (Top + Bottom) / 2;
-        public bool IsEmpty => Left >= Right || Top >= Bottom;
         public void Set(int left, int top, int right, int bottom) { Left = left; Top = top; Right = right; Bottom = bottom; }
         public void Offset(int dx, int dy) { Left += dx; Right += dx; Top += dy; Bottom += dy; }
-        public void Inset(int dx, int dy) { Left += dx; Right -= dx; Top += dy; Bottom -= dy; }
-        public bool Contains(int x, int y) => x >= Left && x < Right && y >= Top && y < Bottom;
         public override string ToString() => $"Rect({Left}, {Top} - {Right}, {Bottom})";
     }
 
@@ -549,12 +411,12 @@ namespace Android.Graphics
     /// <summary>A 3x3 affine matrix (values in Android's order: MscaleX, MskewX, MtransX, MskewY, MscaleY, MtransY, ...).</summary>
     public class Matrix : Java.Lang.Object
     {
-        public const int MscaleX = 0, MskewX = 1, MtransX = 2, MskewY = 3, MscaleY = 4, MtransY = 5, Mpersp0 = 6, Mpersp1 = 7, Mpersp2 = 8;
+
+        public const int MtransX = 2;
 
         private float[] _v = Identity();
 
         public Matrix() { }
-        public Matrix(Matrix src) { if (src != null) _v = (float[])src._v.Clone(); }
 
         private static float[] Identity() => new float[] { 1, 0, 0, 0, 1, 0, 0, 0, 1 };
 
@@ -575,24 +437,11 @@ namespace Android.Graphics
             return new[] { c, -s, px - c * px + s * py, s, c, py - s * px - c * py, 0, 0, 1 };
         }
 
-        public bool IsIdentity => Array.TrueForAll(new[] { 0, 1, 2, 3, 4, 5, 6, 7, 8 }, i => _v[i] == Identity()[i]);
-        public void Reset() => _v = Identity();
-        public void Set(Matrix src) => _v = src == null ? Identity() : (float[])src._v.Clone();
         public void GetValues(float[] values) => Array.Copy(_v, values, 9);
-        public void SetValues(float[] values) => Array.Copy(values, _v, 9);
         public void SetScale(float sx, float sy) => _v = Scale(sx, sy, 0, 0);
         public void SetScale(float sx, float sy, float px, float py) => _v = Scale(sx, sy, px, py);
-        public void SetRotate(float degrees) => _v = Rotation(degrees, 0, 0);
-        public void SetRotate(float degrees, float px, float py) => _v = Rotation(degrees, px, py);
-        public void SetTranslate(float dx, float dy) => _v = new[] { 1, 0, dx, 0, 1, dy, 0, 0, 1f };
-        public bool PostScale(float sx, float sy) { _v = Multiply(Scale(sx, sy, 0, 0), _v); return true; }
-        public bool PostScale(float sx, float sy, float px, float py) { _v = Multiply(Scale(sx, sy, px, py), _v); return true; }
         public bool PostRotate(float degrees) { _v = Multiply(Rotation(degrees, 0, 0), _v); return true; }
         public bool PostRotate(float degrees, float px, float py) { _v = Multiply(Rotation(degrees, px, py), _v); return true; }
-        public bool PostTranslate(float dx, float dy) { _v = Multiply(new[] { 1, 0, dx, 0, 1, dy, 0, 0, 1f }, _v); return true; }
-        public bool PreScale(float sx, float sy) { _v = Multiply(_v, Scale(sx, sy, 0, 0)); return true; }
-        public bool PreTranslate(float dx, float dy) { _v = Multiply(_v, new[] { 1, 0, dx, 0, 1, dy, 0, 0, 1f }); return true; }
-        public bool PreRotate(float degrees) { _v = Multiply(_v, Rotation(degrees, 0, 0)); return true; }
 
         public void MapPoints(float[] pts)
         {
@@ -604,14 +453,6 @@ namespace Android.Graphics
             }
         }
 
-        public bool Invert(Matrix inverse)
-        {
-            float a = _v[0], b = _v[1], c = _v[2], d = _v[3], e = _v[4], f = _v[5];
-            var det = a * e - b * d;
-            if (det == 0) return false;
-            inverse._v = new[] { e / det, -b / det, (b * f - c * e) / det, -d / det, a / det, (c * d - a * f) / det, 0, 0, 1 };
-            return true;
-        }
     }
 
     /// <summary>A path keeps the points it was given.</summary>
@@ -620,18 +461,10 @@ namespace Android.Graphics
         private readonly List<PointF> _points = new List<PointF>();
 
         public Path() { }
-        public Path(Path src) { _points.AddRange(src._points); }
 
-        public IReadOnlyList<PointF> Points => _points;
-        public bool IsEmpty => _points.Count == 0;
         public void MoveTo(float x, float y) => _points.Add(new PointF(x, y));
         public void LineTo(float x, float y) => _points.Add(new PointF(x, y));
-        public void QuadTo(float x1, float y1, float x2, float y2) => _points.Add(new PointF(x2, y2));
-        public void CubicTo(float x1, float y1, float x2, float y2, float x3, float y3) => _points.Add(new PointF(x3, y3));
-        public void Close() { }
         public void Reset() => _points.Clear();
-        public void Rewind() => _points.Clear();
-        public void AddCircle(float x, float y, float radius, Direction dir) => _points.Add(new PointF(x, y));
 
         public void Transform(Matrix matrix)
         {
@@ -642,22 +475,11 @@ namespace Android.Graphics
                 p.Set(pts[0], pts[1]);
             }
         }
-
-        public sealed class Direction : Java.Lang.Object
-        {
-            private Direction() { }
-            public static Direction Cw { get; } = new Direction();
-            public static Direction Ccw { get; } = new Direction();
-        }
     }
 
     public class SurfaceTexture : Java.Lang.Object
     {
-        public SurfaceTexture(int texName) { TextureName = texName; }
-        public int TextureName { get; }
-        public void SetDefaultBufferSize(int width, int height) { }
-        public void UpdateTexImage() { }
-        public void Release() { }
+        public SurfaceTexture(int texName) { }
     }
 }
 
@@ -681,10 +503,7 @@ namespace Android.Graphics.Drawables
         public void SetBounds(int left, int top, int right, int bottom) => Bounds = new Rect(left, top, right, bottom);
         public void SetColorFilter(Color color, PorterDuff.Mode mode) => ColorFilter = new PorterDuffColorFilter(color, mode);
         public void SetColorFilter(ColorFilter colorFilter) => ColorFilter = colorFilter;
-        public void ClearColorFilter() => ColorFilter = null;
         public void SetTint(int tintColor) => Tint = tintColor;
-        public void SetTintList(ColorStateList tint) => Tint = tint?.DefaultColor;
-        public Drawable Mutate() => this;
         public virtual void Draw(Canvas canvas) { }
         public override string ToString() => ResourceId != 0 && ResourceTable.TryName(ResourceId, out _, out var n) ? "@drawable/" + n : GetType().Name;
     }
@@ -692,7 +511,6 @@ namespace Android.Graphics.Drawables
     public class BitmapDrawable : Drawable
     {
         public BitmapDrawable(Resources res, Bitmap bitmap) { Bitmap = bitmap; }
-        public BitmapDrawable(Bitmap bitmap) { Bitmap = bitmap; }
         public Bitmap Bitmap { get; }
         public override int IntrinsicWidth => Bitmap?.Width ?? -1;
         public override int IntrinsicHeight => Bitmap?.Height ?? -1;
@@ -701,7 +519,6 @@ namespace Android.Graphics.Drawables
     public class ColorDrawable : Drawable
     {
         public ColorDrawable(Color color) { Color = color; }
-        public ColorDrawable(int color) { Color = new Color(color); }
         public Color Color { get; set; }
     }
 
@@ -715,11 +532,9 @@ namespace Android.Graphics.Drawables
 
         public void SetShape(ShapeType shape) => Shape = shape;
         public void SetCornerRadius(float radius) => CornerRadius = radius;
-        public void SetCornerRadii(float[] radii) { }
-        public void SetColor(int argb) => FillColor = argb;
+        public void SetColor(int argb) => SetColor(new Color(argb));
         public void SetColor(Color color) => FillColor = color.ToArgb();
         public void SetStroke(int width, Color color) { StrokeWidth = width; StrokeColor = color.ToArgb(); }
-        public void SetStroke(int width, int color) { StrokeWidth = width; StrokeColor = color; }
     }
 
     public class ShapeDrawable : Drawable
@@ -734,8 +549,6 @@ namespace Android.Graphics.Drawables
     {
         private readonly Drawable[] _layers;
         public LayerDrawable(Drawable[] layers) { _layers = layers; }
-        public int NumberOfLayers => _layers.Length;
-        public Drawable GetDrawable(int index) => _layers[index];
         public void SetLayerInset(int index, int l, int t, int r, int b) { }
     }
 }
@@ -746,9 +559,7 @@ namespace Android.Graphics.Drawables.Shapes
 
     public class RoundRectShape : Shape
     {
-        public RoundRectShape(float[] outerRadii, RectF inset, float[] innerRadii) { OuterRadii = outerRadii; }
-        public float[] OuterRadii { get; }
+        public RoundRectShape(float[] outerRadii, RectF inset, float[] innerRadii) { }
     }
-
-    public class OvalShape : Shape { }
 }
+

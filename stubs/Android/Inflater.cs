@@ -35,8 +35,6 @@ namespace Android.Views
         public static LayoutInflater From(Context context)
             => context is Activity activity ? activity.LayoutInflater : new LayoutInflater(context);
 
-        public LayoutInflater CloneInContext(Context newContext) => new LayoutInflater(newContext, _fragments);
-
         public View Inflate(int resource, ViewGroup root) => Inflate(resource, root, root != null);
 
         public View Inflate(int resource, ViewGroup root, bool attachToRoot)
@@ -58,7 +56,6 @@ namespace Android.Views
                 else if (lp != null) view.LayoutParameters = lp;
                 else view.LayoutParameters ??= new ViewGroup.MarginLayoutParams(Size(element, "layout_width"), Size(element, "layout_height"));
                 AddChildren(element, view, pending);
-                view.FinishInflate();
                 result = root != null && attachToRoot ? root : view;
             }
             foreach (var f in pending) f.Host.CompleteLayoutFragment(f);
@@ -83,13 +80,11 @@ namespace Android.Views
                     var sized = Android(child, "layout_width") != null ? child : included;
                     group.AddView(view, LayoutParamsOf(sized, group));
                     AddChildren(included, view, pending);
-                    view.FinishInflate();
-                    continue;
+                        continue;
                 }
                 var made = Create(child, group, pending);
                 if (made.Parent == null) group.AddView(made, LayoutParamsOf(child, group));
                 AddChildren(child, made, pending);
-                made.FinishInflate();
             }
         }
 
@@ -161,8 +156,6 @@ namespace Android.Views
             if (enabled != null) view.Enabled = bool.Parse(enabled);
             var clickable = attrs.Android("clickable");
             if (clickable != null) view.Clickable = bool.Parse(clickable);
-            var description = attrs.Android("contentDescription");
-            if (description != null) view.ContentDescription = Text(description);
             if (view is TextView tv)
             {
                 var text = attrs.Android("text");
@@ -196,8 +189,6 @@ namespace Android.Views
                     Dimension(element, "layout_marginRight") ?? Dimension(element, "layout_marginEnd") ?? all ?? 0,
                     Dimension(element, "layout_marginBottom") ?? all ?? 0);
             }
-            if (lp is LinearLayout.LayoutParams l && Android(element, "layout_weight") is string weight)
-                l.Weight = float.Parse(weight, System.Globalization.CultureInfo.InvariantCulture);
             return lp;
         }
 

@@ -35,13 +35,8 @@ namespace Google.Android.Material.Shape
 
             private Builder Set(int i, CornerFamily family, float size) { _model.Families[i] = family; _model.Corners[i] = size; return this; }
             public Builder SetAllCornerSizes(float size) { for (var i = 0; i < 4; i++) _model.Corners[i] = size; return this; }
-            public Builder SetAllCorners(CornerFamily family, float size) { for (var i = 0; i < 4; i++) Set(i, family, size); return this; }
             public Builder SetTopLeftCorner(CornerFamily family, float size) => Set(0, family, size);
             public Builder SetTopRightCorner(CornerFamily family, float size) => Set(1, family, size);
-            public Builder SetBottomRightCorner(CornerFamily family, float size) => Set(2, family, size);
-            public Builder SetBottomLeftCorner(CornerFamily family, float size) => Set(3, family, size);
-            public Builder SetTopLeftCornerSize(float size) { _model.Corners[0] = size; return this; }
-            public Builder SetTopRightCornerSize(float size) { _model.Corners[1] = size; return this; }
             public Builder SetBottomRightCornerSize(float size) { _model.Corners[2] = size; return this; }
             public Builder SetBottomLeftCornerSize(float size) { _model.Corners[3] = size; return this; }
             public ShapeAppearanceModel Build() => _model;
@@ -59,8 +54,6 @@ namespace Google.Android.Material.Card
 
         public int StrokeColor { get; set; }
         public int StrokeWidth { get; set; }
-        public bool Checkable { get; set; }
-        public bool Checked { get; set; }
         public Google.Android.Material.Shape.ShapeAppearanceModel ShapeAppearanceModel { get; set; } = new Google.Android.Material.Shape.ShapeAppearanceModel();
     }
 }
@@ -93,15 +86,11 @@ namespace Google.Android.Material.BottomSheet
 {
     public class BottomSheetBehavior : AndroidX.CoordinatorLayout.Widget.CoordinatorLayout.Behavior
     {
-        public const int StateExpanded = 3, StateCollapsed = 4, StateHidden = 5;
 
         private static readonly System.Runtime.CompilerServices.ConditionalWeakTable<View, BottomSheetBehavior> Behaviors
             = new System.Runtime.CompilerServices.ConditionalWeakTable<View, BottomSheetBehavior>();
 
         public int PeekHeight { get; set; }
-        public int State { get; set; } = StateCollapsed;
-        public bool Hideable { get; set; }
-        public bool Draggable { get; set; } = true;
 
         /// <summary>The behaviour of the view (one per view, kept while the view lives).</summary>
         public static BottomSheetBehavior From(View view) => Behaviors.GetValue(view, _ => new BottomSheetBehavior());
@@ -113,8 +102,7 @@ namespace Firebase
     public sealed class FirebaseApp : Java.Lang.Object
     {
         private FirebaseApp() { }
-        public static FirebaseApp Instance { get; private set; }
-        public static FirebaseApp InitializeApp(Context context) => Instance ??= new FirebaseApp();
+        public static FirebaseApp InitializeApp(Context context) => new FirebaseApp();
     }
 }
 
@@ -127,7 +115,6 @@ namespace Firebase.Messaging
         private FirebaseMessaging() { }
 
         public static FirebaseMessaging Instance { get; } = new FirebaseMessaging();
-        public bool AutoInitEnabled { get; set; } = true;
 
         public Task<Java.Lang.Object> GetToken()
         {
@@ -149,21 +136,13 @@ namespace Firebase.Messaging
 
         public virtual void OnNewToken(string token) { }
         public virtual void OnMessageReceived(RemoteMessage message) { }
-        public virtual void OnDeletedMessages() { }
     }
 
     public class RemoteMessage : Java.Lang.Object
     {
         public RemoteMessage(IDictionary<string, string> data) { Data = data; }
         public IDictionary<string, string> Data { get; }
-        public string MessageId { get; set; }
-        public Notification GetNotification() => null;
 
-        public class Notification : Java.Lang.Object
-        {
-            public string Title { get; set; }
-            public string Body { get; set; }
-        }
     }
 }
 
@@ -200,13 +179,12 @@ namespace Javax.Microedition.Khronos.Egl
         bool EglMakeCurrent(EGLDisplay display, EGLSurface draw, EGLSurface read, EGLContext context);
         bool EglSwapBuffers(EGLDisplay display, EGLSurface surface);
         bool EglTerminate(EGLDisplay display);
-        int EglGetError();
     }
 
     public static class EGL10
     {
-        public const int EglSuccess = 0x3000, EglAlphaSize = 0x3021, EglBlueSize = 0x3022, EglGreenSize = 0x3023, EglRedSize = 0x3024,
-            EglDepthSize = 0x3025, EglStencilSize = 0x3026, EglNone = 0x3038, EglRenderableType = 0x3040, EglDraw = 0x3059, EglRead = 0x305A;
+        public const int EglAlphaSize = 0x3021, EglBlueSize = 0x3022, EglGreenSize = 0x3023, EglRedSize = 0x3024,
+            EglDepthSize = 0x3025, EglStencilSize = 0x3026, EglNone = 0x3038, EglRenderableType = 0x3040, EglDraw = 0x3059;
         public static Java.Lang.Object EglDefaultDisplay { get; } = new Java.Lang.Object();
         public static EGLContext EglNoContext { get; } = new EGLContext();
         public static EGLDisplay EglNoDisplay { get; } = new EGLDisplay();
@@ -241,7 +219,6 @@ namespace Javax.Microedition.Khronos.Egl
         public bool EglMakeCurrent(EGLDisplay display, EGLSurface draw, EGLSurface read, EGLContext context) { _current = context; _draw = draw; return true; }
         public bool EglSwapBuffers(EGLDisplay display, EGLSurface surface) => true;
         public bool EglTerminate(EGLDisplay display) => true;
-        public int EglGetError() => EGL10.EglSuccess;
     }
 }
 
@@ -266,7 +243,7 @@ namespace Microsoft.AppCenter.Crashes
 
 namespace AndroidSwipeLayout
 {
-    /// <summary>A row whose surface (its last child) swipes aside to show the bottom view (its first child).</summary>
+    /// <summary>A row whose surface (its last child) swipes aside to show the views under it; nothing swipes here.</summary>
     public class SwipeLayout : FrameLayout
     {
         public SwipeLayout(Context context) : base(context) { }
@@ -274,29 +251,12 @@ namespace AndroidSwipeLayout
         public SwipeLayout(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle) { }
 
         public event EventHandler<OpeningEventArgs> Opening;
-        public event EventHandler<CloseEventArgs> Close_;
 
         public bool ClickToClose { get; set; }
-        public bool SwipeEnabled { get; set; } = true;
-        public bool IsOpen { get; private set; }
         public View SurfaceView => GetChildAt(ChildCount - 1);
-        public View BottomView => ChildCount > 1 ? GetChildAt(0) : null;
 
-        public void Open() => Open(true);
-        public void Open(bool smooth)
-        {
-            if (IsOpen) return;
-            Opening?.Invoke(this, new OpeningEventArgs(this));
-            IsOpen = true;
-        }
-
-        public void Close() => Close(true);
-        public void Close(bool smooth)
-        {
-            if (!IsOpen) return;
-            IsOpen = false;
-            Close_?.Invoke(this, new CloseEventArgs(this));
-        }
+        public void Close() { }
+        public void Close(bool smooth) { }
 
         public class OpeningEventArgs : EventArgs
         {
@@ -304,11 +264,6 @@ namespace AndroidSwipeLayout
             public SwipeLayout Layout { get; }
         }
 
-        public class CloseEventArgs : EventArgs
-        {
-            public CloseEventArgs(SwipeLayout layout) { Layout = layout; }
-            public SwipeLayout Layout { get; }
-        }
     }
 }
 

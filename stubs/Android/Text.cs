@@ -7,7 +7,6 @@ using Android.Runtime;
 namespace Android.Text
 {
     public interface IEditable : Java.Lang.ICharSequence { }
-    public interface ISpannable : Java.Lang.ICharSequence { }
     public interface INoCopySpan : IJavaObject { }
 
     public interface ITextWatcher : INoCopySpan
@@ -19,14 +18,7 @@ namespace Android.Text
 
     public enum SpanTypes { ExclusiveExclusive = 33, ExclusiveInclusive = 34, InclusiveExclusive = 17, InclusiveInclusive = 18 }
 
-    [Flags]
-    public enum InputTypes
-    {
-        Null = 0, ClassText = 1, ClassNumber = 2, ClassPhone = 3, TextVariationEmailAddress = 32,
-        TextVariationPassword = 128, TextVariationVisiblePassword = 144, TextFlagCapSentences = 16384, TextFlagNoSuggestions = 524288,
-    }
-
-    public class SpannableString : Java.Lang.Object, ISpannable
+    public class SpannableString : Java.Lang.Object, Java.Lang.ICharSequence
     {
         private readonly string _text;
         private readonly List<(Java.Lang.Object What, int Start, int End)> _spans = new List<(Java.Lang.Object, int, int)>();
@@ -44,12 +36,10 @@ namespace Android.Text
             _spans.Add((what, start, end));
         }
 
-        public void RemoveSpan(Java.Lang.Object what) => _spans.RemoveAll(s => s.What == what);
-        public IReadOnlyList<(Java.Lang.Object What, int Start, int End)> Spans => _spans;
         public override string ToString() => _text;
     }
 
-    public class SpannableStringBuilder : SpannableString, IEditable
+    internal class SpannableStringBuilder : SpannableString, IEditable
     {
         public SpannableStringBuilder(string text) : base(text) { }
     }
@@ -58,29 +48,16 @@ namespace Android.Text
     {
         public TextChangedEventArgs(string text, int start, int before, int after)
         {
-            Text = text; Start = start; BeforeCount = before; AfterCount = after;
+            Text = text;
         }
         public IEnumerable<char> Text { get; }
-        public int Start { get; }
-        public int BeforeCount { get; }
-        public int AfterCount { get; }
-    }
-
-    public class AfterTextChangedEventArgs : EventArgs
-    {
-        public AfterTextChangedEventArgs(IEditable editable) { Editable = editable; }
-        public IEditable Editable { get; }
     }
 
     public static class TextUtils
     {
         public static bool IsEmpty(string str) => string.IsNullOrEmpty(str);
-        public static bool IsEmpty(Java.Lang.ICharSequence str) => str == null || str.Length() == 0;
-
-        public enum TruncateAt { Start = 0, Middle = 1, End = 2, Marquee = 3 }
     }
 
-    public class TextPaint : Paint { }
 }
 
 namespace Android.Text.Style
@@ -89,30 +66,14 @@ namespace Android.Text.Style
 
     public class ForegroundColorSpan : CharacterStyle
     {
-        public ForegroundColorSpan(Color color) { ForegroundColor = color.ToArgb(); }
-        public ForegroundColorSpan(int color) { ForegroundColor = color; }
-        public int ForegroundColor { get; }
+        public ForegroundColorSpan(Color color) { }
     }
 
     public class TypefaceSpan : CharacterStyle
     {
-        public TypefaceSpan(Typeface typeface) { Typeface = typeface; }
-        public TypefaceSpan(string family) { Family = family; }
-        public Typeface Typeface { get; }
-        public string Family { get; }
+        public TypefaceSpan(Typeface typeface) { }
     }
 
     public class UnderlineSpan : CharacterStyle { }
 
-    public class StyleSpan : CharacterStyle
-    {
-        public StyleSpan(TypefaceStyle style) { Style = style; }
-        public TypefaceStyle Style { get; }
-    }
-
-    public class AbsoluteSizeSpan : CharacterStyle
-    {
-        public AbsoluteSizeSpan(int size, bool dip) { Size = size; }
-        public int Size { get; }
-    }
 }

@@ -63,8 +63,7 @@ namespace Android.Util
         public float ScaledDensity { get; set; } = 2f;
         public int WidthPixels { get; set; } = 1080;
         public int HeightPixels { get; set; } = 2160;
-        public float Xdpi { get; set; } = 320f;
-        public float Ydpi { get; set; } = 320f;
+        internal float Xdpi { get; set; } = 320f;
     }
 
     public enum DisplayMetricsDensity { Low = 120, Medium = 160, High = 240, Xhigh = 320, Xxhigh = 480, Xxxhigh = 640 }
@@ -92,14 +91,6 @@ namespace Android.Util
         public abstract Java.Lang.Object Get(Java.Lang.Object @object);
         public virtual void Set(Java.Lang.Object @object, Java.Lang.Object value) { }
     }
-
-    public static class Log
-    {
-        public static int Debug(string tag, string msg) { Console.Error.WriteLine($"D/{tag}: {msg}"); return 0; }
-        public static int Info(string tag, string msg) { Console.Error.WriteLine($"I/{tag}: {msg}"); return 0; }
-        public static int Warn(string tag, string msg) { Console.Error.WriteLine($"W/{tag}: {msg}"); return 0; }
-        public static int Error(string tag, string msg) { Console.Error.WriteLine($"E/{tag}: {msg}"); return 0; }
-    }
 }
 
 namespace Android.Views.InputMethods
@@ -110,16 +101,12 @@ namespace Android.Views.InputMethods
     [Flags]
     public enum HideSoftInputFlags { None = 0, ImplicitOnly = 1, NotAlways = 2 }
 
-    public enum ImeAction { Unspecified = 0, None = 1, Go = 2, Search = 3, Send = 4, Next = 5, Done = 6 }
-
     /// <summary>The soft keyboard: it only remembers whether it is shown and for which view.</summary>
     public class InputMethodManager : Java.Lang.Object
     {
-        public View ShownFor { get; private set; }
-        public bool IsAcceptingText => ShownFor != null;
+        private View ShownFor { get; set; }
 
         public bool ShowSoftInput(View view, ShowFlags flags) { ShownFor = view; return true; }
         public bool HideSoftInputFromWindow(IBinder windowToken, HideSoftInputFlags flags) { ShownFor = null; return true; }
-        public void ToggleSoftInput(ShowFlags showFlags, HideSoftInputFlags hideFlags) { }
     }
 }

@@ -21,7 +21,6 @@ namespace Android.Views
 
     public enum MeasureSpecMode { Unspecified = 0, AtMost = -2147483648, Exactly = 1073741824 }
 
-    public enum ScrollAxis { None = 0, Horizontal = 1, Vertical = 2 }
 
     [Flags]
     public enum GravityFlags
@@ -45,8 +44,6 @@ namespace Android.Views
         TranslucentNavigation = 0x8000000, DrawsSystemBarBackgrounds = int.MinValue,
     }
 
-    [Flags]
-    public enum SystemUiFlags { Visible = 0, LowProfile = 1, HideNavigation = 2, Fullscreen = 4, LayoutStable = 256, LayoutFullscreen = 1024, LightStatusBar = 8192, ImmersiveSticky = 4096 }
 
     public enum MotionEventActions
     {
@@ -58,26 +55,11 @@ namespace Android.Views
 
     public enum Keycode { Unknown = 0, Back = 4, Enter = 66, Del = 67, Search = 84 }
 
-    public interface IViewParent : IJavaObject
-    {
-        IViewParent Parent { get; }
-        void RequestLayout();
-    }
+    public interface IViewParent : IJavaObject { }
 
-    public interface IViewManager : IJavaObject
-    {
-        void AddView(View view, ViewGroup.LayoutParams @params);
-        void RemoveView(View view);
-    }
-
-    public interface IWindowManager : IViewManager
+    public interface IWindowManager : IJavaObject
     {
         Display DefaultDisplay { get; }
-    }
-
-    public interface IMenuItem : IJavaObject
-    {
-        int ItemId { get; }
     }
 
     public class View : Java.Lang.Object
@@ -100,16 +82,11 @@ namespace Android.Views
         public static Property Y { get; } = new FloatViewProperty("y", v => v.GetY(), (v, f) => v.SetY(f));
         public static Property ScaleXs { get; } = new FloatViewProperty("scaleX", v => v.ScaleX, (v, f) => v.ScaleX = f);
         public static Property ScaleYs { get; } = new FloatViewProperty("scaleY", v => v.ScaleY, (v, f) => v.ScaleY = f);
-        public static Property TranslationXs { get; } = new FloatViewProperty("translationX", v => v.TranslationX, (v, f) => v.TranslationX = f);
-        public static Property TranslationYs { get; } = new FloatViewProperty("translationY", v => v.TranslationY, (v, f) => v.TranslationY = f);
-        public static Property Alphas { get; } = new FloatViewProperty("alpha", v => v.Alpha, (v, f) => v.Alpha = f);
-        public static Property Rotations { get; } = new FloatViewProperty("rotation", v => v.Rotation, (v, f) => v.Rotation = f);
 
         public Context Context { get; }
         public Resources Resources => Context?.Resources;
         public virtual int Id { get; set; } = -1;
         public Java.Lang.Object Tag { get; set; }
-        public string ContentDescription { get; set; }
 
         public virtual ViewStates Visibility
         {
@@ -124,17 +101,9 @@ namespace Android.Views
 
         public virtual bool Enabled { get; set; } = true;
         public virtual bool Selected { get; set; }
-        public virtual bool Activated { get; set; }
-        public virtual bool Pressed { get; set; }
         public bool Clickable { get; set; }
-        public bool LongClickable { get; set; }
-        public bool Focusable { get; set; }
-        public bool FocusableInTouchMode { get; set; }
-        public bool HapticFeedbackEnabled { get; set; }
-        public bool SoundEffectsEnabled { get; set; }
         public bool NestedScrollingEnabled { get; set; }
-        public bool ClipToOutline { get; set; }
-        public bool IsFocused { get; private set; }
+        private bool IsFocused { get; set; }
         public bool HasFocus => IsFocused;
         public bool IsShown
         {
@@ -145,24 +114,17 @@ namespace Android.Views
                 return true;
             }
         }
-        public bool IsAttachedToWindow => RootView is Window.DecorViewFrame;
-        public bool IsLaidOut => _sizeSet;
-        public SystemUiFlags SystemUiVisibility { get; set; }
+        internal bool IsAttachedToWindow => RootView is Window.DecorViewFrame;
 
         public float Alpha { get; set; } = 1f;
         public float Elevation { get; set; }
         public float Rotation { get; set; }
-        public float RotationX { get; set; }
-        public float RotationY { get; set; }
         public float ScaleX { get; set; } = 1f;
         public float ScaleY { get; set; } = 1f;
         public float PivotX { get; set; }
         public float PivotY { get; set; }
         public float TranslationX { get; set; }
         public float TranslationY { get; set; }
-        public float TranslationZ { get; set; }
-        public int ScrollX { get; set; }
-        public int ScrollY { get; set; }
 
         public float GetX() => Left + TranslationX;
         public float GetY() => Top + TranslationY;
@@ -191,22 +153,18 @@ namespace Android.Views
             while (v.Parent is View p) v = p;
             if (v is Window.DecorViewFrame decor && decor.Dirty && !decor.InLayout) decor.LayOut();
         }
-        public int MinimumWidth { get; set; }
-        public int MinimumHeight { get; set; }
+        internal int MinimumWidth { get; set; }
+        internal int MinimumHeight { get; set; }
 
         public int PaddingLeft { get; private set; }
         public int PaddingTop { get; private set; }
         public int PaddingRight { get; private set; }
         public int PaddingBottom { get; private set; }
-        public int PaddingStart => PaddingLeft;
-        public int PaddingEnd => PaddingRight;
 
         public void SetPadding(int left, int top, int right, int bottom)
         {
             PaddingLeft = left; PaddingTop = top; PaddingRight = right; PaddingBottom = bottom;
         }
-
-        public void SetPaddingRelative(int start, int top, int end, int bottom) => SetPadding(start, top, end, bottom);
 
         private ViewGroup.LayoutParams _layoutParameters;
 
@@ -227,11 +185,9 @@ namespace Android.Views
         }
 
         public virtual Drawable Background { get; set; }
-        public ColorStateList BackgroundTintList { get; set; }
         public void SetBackgroundColor(Color color) => Background = new ColorDrawable(color);
         public void SetBackgroundResource(int resid) => Background = resid == 0 ? null : Context.Resources.GetDrawable(resid, null);
         public void SetBackgroundDrawable(Drawable background) => Background = background;
-        public void SetBackground(Drawable background) => Background = background;
 
         public Android.Views.Animations.Animation Animation { get; private set; }
         private ViewTreeObserver _observer;
@@ -251,16 +207,14 @@ namespace Android.Views
         public Handler Handler { get; } = new Handler();
 
         public event EventHandler Click;
-        public event EventHandler<LongClickEventArgs> LongClick;
         public event EventHandler<TouchEventArgs> Touch;
         public event EventHandler<FocusChangeEventArgs> FocusChange;
         public event EventHandler<ScrollChangeEventArgs> ScrollChange;
-        public event EventHandler<LayoutChangeEventArgs> LayoutChange;
 
         public void SetOnClickListener(IOnClickListener l) { _clickListener = l; Clickable = true; }
         public void SetOnTouchListener(IOnTouchListener l) => _touchListener = l;
         public void SetOnApplyWindowInsetsListener(IOnApplyWindowInsetsListener listener) => _insetsListener = listener;
-        public bool HasOnClickListeners => Click != null || _clickListener != null;
+        internal bool HasOnClickListeners => Click != null || _clickListener != null;
 
         /// <summary>Calls the click listeners (as a tap on the view does).</summary>
         public virtual bool PerformClick()
@@ -268,15 +222,8 @@ namespace Android.Views
             var handled = false;
             if (_clickListener != null) { _clickListener.OnClick(this); handled = true; }
             if (Click != null) { Click(this, EventArgs.Empty); handled = true; }
+            if (!handled && Parent is Widget.AdapterView list) handled = list.TapRow(this);
             return handled;
-        }
-
-        public virtual bool PerformLongClick()
-        {
-            if (LongClick == null) return false;
-            var e = new LongClickEventArgs(true);
-            LongClick(this, e);
-            return e.Handled;
         }
 
         /// <summary>Hands a touch to the touch listeners, then to OnTouchEvent.</summary>
@@ -298,9 +245,6 @@ namespace Android.Views
             return Clickable;
         }
 
-        public WindowInsets DispatchApplyWindowInsets(WindowInsets insets)
-            => _insetsListener != null ? _insetsListener.OnApplyWindowInsets(this, insets) : insets;
-
         public bool RequestFocus()
         {
             if (IsFocused) return true;
@@ -316,28 +260,13 @@ namespace Android.Views
             FocusChange?.Invoke(this, new FocusChangeEventArgs(true, false));
         }
 
-        protected void RaiseScrollChange(int x, int y, int oldX, int oldY)
-            => ScrollChange?.Invoke(this, new ScrollChangeEventArgs(this, x, y, oldX, oldY));
-
-        public virtual void ScrollTo(int x, int y)
-        {
-            int ox = ScrollX, oy = ScrollY;
-            ScrollX = x; ScrollY = y;
-            OnScrollChanged(x, y, ox, oy);
-            RaiseScrollChange(x, y, ox, oy);
-        }
-
-        public void ScrollBy(int x, int y) => ScrollTo(ScrollX + x, ScrollY + y);
         public virtual bool CanScrollVertically(int direction) => false;
-        public virtual bool CanScrollHorizontally(int direction) => false;
         protected virtual void OnScrollChanged(int l, int t, int oldl, int oldt) { }
         protected virtual bool OverScrollBy(int deltaX, int deltaY, int scrollX, int scrollY, int scrollRangeX, int scrollRangeY, int maxOverScrollX, int maxOverScrollY, bool isTouchEvent) => false;
 
         public View FindViewById(int id) => FindViewTraversal(id);
         public T FindViewById<T>(int id) where T : View => (T)FindViewTraversal(id);
         protected internal virtual View FindViewTraversal(int id) => id == Id && id != -1 ? this : null;
-        public View FindViewWithTag(Java.Lang.Object tag) => FindViewWithTagTraversal(tag);
-        protected internal virtual View FindViewWithTagTraversal(Java.Lang.Object tag) => Equals(Tag, tag) ? this : null;
 
         public static int GenerateViewId() => Interlocked.Increment(ref _nextGeneratedId) | 0x0A000000;
 
@@ -347,9 +276,6 @@ namespace Android.Views
         public bool PostDelayed(Action action, long delayMillis) => Handler.PostDelayed(action, delayMillis);
 
         public virtual void Invalidate() { }
-        public void PostInvalidate() => Invalidate();
-        public virtual void RequestLayout() => MarkLayoutDirty();
-        public void ForceLayout() { }
         public void BringToFront() => (Parent as ViewGroup)?.BringChildToFront(this);
         public void SetLayerType(LayerType layerType, Paint paint) => LayerType = layerType;
         public LayerType LayerType { get; private set; }
@@ -373,7 +299,7 @@ namespace Android.Views
             _measuredHeight = measuredHeight;
         }
 
-        public static int GetDefaultSize(int size, int measureSpec)
+        internal static int GetDefaultSize(int size, int measureSpec)
         {
             var mode = MeasureSpec.GetMode(measureSpec);
             var specSize = MeasureSpec.GetSize(measureSpec);
@@ -388,15 +314,10 @@ namespace Android.Views
             _sizeSet = true;
             if (changed && (ow != Width || oh != Height)) OnSizeChanged(Width, Height, ow, oh);
             OnLayout(changed, l, t, r, b);
-            if (changed) LayoutChange?.Invoke(this, new LayoutChangeEventArgs(l, t, r, b));
         }
 
         protected virtual void OnLayout(bool changed, int left, int top, int right, int bottom) { }
         protected virtual void OnSizeChanged(int w, int h, int oldw, int oldh) { }
-        protected virtual void OnAttachedToWindow() { }
-        protected virtual void OnDetachedFromWindow() { }
-        protected virtual void OnFinishInflate() { }
-        internal void FinishInflate() => OnFinishInflate();
 
         public bool GetGlobalVisibleRect(Rect r)
         {
@@ -418,14 +339,6 @@ namespace Android.Views
             outRect.Set(0, 0, m.WidthPixels, m.HeightPixels);
         }
 
-        public void GetLocationOnScreen(int[] location)
-        {
-            var (x, y) = LocationOnScreen();
-            location[0] = x; location[1] = y;
-        }
-
-        public void GetLocationInWindow(int[] location) => GetLocationOnScreen(location);
-
         private (int, int) LocationOnScreen()
         {
             float x = 0, y = 0;
@@ -439,7 +352,6 @@ namespace Android.Views
             animation?.RunOn(this);
         }
 
-        public void ClearAnimation() => Animation = null;
         public ViewPropertyAnimator Animate() => new ViewPropertyAnimator(this);
 
         public override string ToString()
@@ -450,15 +362,7 @@ namespace Android.Views
 
         public interface IOnClickListener : IJavaObject { void OnClick(View v); }
         public interface IOnTouchListener : IJavaObject { bool OnTouch(View v, MotionEvent e); }
-        public interface IOnLongClickListener : IJavaObject { bool OnLongClick(View v); }
         public interface IOnApplyWindowInsetsListener : IJavaObject { WindowInsets OnApplyWindowInsets(View v, WindowInsets insets); }
-        public interface IOnFocusChangeListener : IJavaObject { void OnFocusChange(View v, bool hasFocus); }
-
-        public class LongClickEventArgs : EventArgs
-        {
-            public LongClickEventArgs(bool handled) { Handled = handled; }
-            public bool Handled { get; set; }
-        }
 
         public class TouchEventArgs : EventArgs
         {
@@ -474,33 +378,14 @@ namespace Android.Views
             public bool HasFocus { get; }
         }
 
-        public class ScrollChangeEventArgs : EventArgs
-        {
-            public ScrollChangeEventArgs(View v, int scrollX, int scrollY, int oldScrollX, int oldScrollY)
-            {
-                V = v; ScrollX = scrollX; ScrollY = scrollY; OldScrollX = oldScrollX; OldScrollY = oldScrollY;
-            }
-            public View V { get; }
-            public int ScrollX { get; }
-            public int ScrollY { get; }
-            public int OldScrollX { get; }
-            public int OldScrollY { get; }
-        }
-
-        public class LayoutChangeEventArgs : EventArgs
-        {
-            public LayoutChangeEventArgs(int left, int top, int right, int bottom) { Left = left; Top = top; Right = right; Bottom = bottom; }
-            public int Left { get; }
-            public int Top { get; }
-            public int Right { get; }
-            public int Bottom { get; }
-        }
+        /// <summary>Raised by scrolling, which views here don't do.</summary>
+        public class ScrollChangeEventArgs : EventArgs { }
 
         public static class MeasureSpec
         {
             public static int MakeMeasureSpec(int size, [GeneratedEnum] MeasureSpecMode mode) => (size & 0x3FFFFFFF) | (int)mode;
-            public static MeasureSpecMode GetMode(int measureSpec) => (MeasureSpecMode)(measureSpec & unchecked((int)0xC0000000));
-            public static int GetSize(int measureSpec) => measureSpec & 0x3FFFFFFF;
+            internal static MeasureSpecMode GetMode(int measureSpec) => (MeasureSpecMode)(measureSpec & unchecked((int)0xC0000000));
+            internal static int GetSize(int measureSpec) => measureSpec & 0x3FFFFFFF;
         }
 
         private sealed class FloatViewProperty : Property
@@ -515,7 +400,7 @@ namespace Android.Views
 
     public sealed class IBinder : Java.Lang.Object { }
 
-    public class ViewGroup : View, IViewParent, IViewManager
+    public class ViewGroup : View, IViewParent
     {
         private readonly List<View> _children = new List<View>();
 
@@ -526,15 +411,11 @@ namespace Android.Views
         protected ViewGroup(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
         public int ChildCount => _children.Count;
-        public bool ClipChildren { get; set; } = true;
-        public bool ClipToPadding { get; set; } = true;
-        public DescendantFocusability DescendantFocusability { get; set; }
+        private bool ClipChildren { get; set; } = true;
+        private bool ClipToPadding { get; set; } = true;
         public void SetClipToPadding(bool clipToPadding) => ClipToPadding = clipToPadding;
-        public void SetClipChildren(bool clipChildren) => ClipChildren = clipChildren;
-        IViewParent IViewParent.Parent => Parent;
 
         public View GetChildAt(int index) => index >= 0 && index < _children.Count ? _children[index] : null;
-        public int IndexOfChild(View child) => _children.IndexOf(child);
 
         public void AddView(View child) => AddView(child, -1);
         public void AddView(View child, int index) => AddView(child, index, child.LayoutParameters ?? GenerateDefaultLayoutParams());
@@ -550,7 +431,6 @@ namespace Android.Views
             else _children.Insert(index, child);
             child.MoveObserverTo(RootView);
             MarkLayoutDirty();
-            OnViewAdded(child);
         }
 
         public virtual void RemoveView(View view)
@@ -558,25 +438,17 @@ namespace Android.Views
             if (!_children.Remove(view)) return;
             view.Parent = null;
             MarkLayoutDirty();
-            OnViewRemoved(view);
         }
-
-        public void RemoveViewAt(int index) => RemoveView(GetChildAt(index));
 
         public virtual void RemoveAllViews()
         {
             foreach (var c in _children.ToList()) RemoveView(c);
         }
 
-        public void RemoveAllViewsInLayout() => RemoveAllViews();
-
         internal void BringChildToFront(View child)
         {
             if (_children.Remove(child)) _children.Add(child);
         }
-
-        public virtual void OnViewAdded(View child) { }
-        public virtual void OnViewRemoved(View child) { }
 
         protected internal override View FindViewTraversal(int id)
         {
@@ -584,17 +456,6 @@ namespace Android.Views
             foreach (var c in _children)
             {
                 var v = c.FindViewTraversal(id);
-                if (v != null) return v;
-            }
-            return null;
-        }
-
-        protected internal override View FindViewWithTagTraversal(Java.Lang.Object tag)
-        {
-            if (Equals(Tag, tag)) return this;
-            foreach (var c in _children)
-            {
-                var v = c.FindViewWithTagTraversal(tag);
                 if (v != null) return v;
             }
             return null;
@@ -680,7 +541,6 @@ namespace Android.Views
         public class LayoutParams : Java.Lang.Object
         {
             public const int MatchParent = -1;
-            public const int FillParent = -1;
             public const int WrapContent = -2;
 
             public LayoutParams(int width, int height) { Width = width; Height = height; }
@@ -705,8 +565,6 @@ namespace Android.Views
             public int TopMargin { get; set; }
             public int RightMargin { get; set; }
             public int BottomMargin { get; set; }
-            public int MarginStart { get => LeftMargin; set => LeftMargin = value; }
-            public int MarginEnd { get => RightMargin; set => RightMargin = value; }
 
             public void SetMargins(int left, int top, int right, int bottom)
             {
@@ -723,7 +581,6 @@ namespace Android.Views
         }
     }
 
-    public enum DescendantFocusability { BeforeDescendants = 131072, AfterDescendants = 262144, BlockDescendants = 393216 }
 
     /// <summary>Global-layout listeners of a view tree; they run when a screen is resumed or a fragment transaction is committed.</summary>
     public sealed class ViewTreeObserver : Java.Lang.Object
@@ -741,7 +598,6 @@ namespace Android.Views
 
         public void AddOnGlobalLayoutListener(IOnGlobalLayoutListener listener) { lock (_listeners) _listeners.Add(listener); }
         public void RemoveOnGlobalLayoutListener(IOnGlobalLayoutListener victim) { lock (_listeners) _listeners.Remove(victim); }
-        public void RemoveGlobalOnLayoutListener(IOnGlobalLayoutListener victim) => RemoveOnGlobalLayoutListener(victim);
 
         internal void Merge(ViewTreeObserver other)
         {
@@ -752,7 +608,7 @@ namespace Android.Views
             }
         }
 
-        public void DispatchOnGlobalLayout()
+        internal void DispatchOnGlobalLayout()
         {
             IOnGlobalLayoutListener[] listeners;
             EventHandler[] handlers;
@@ -771,9 +627,7 @@ namespace Android.Views
     public class ContextThemeWrapper : ContextWrapper
     {
         public ContextThemeWrapper() : base(null) { }
-        public ContextThemeWrapper(Context @base, int themeResId) : base(@base) { }
         protected ContextThemeWrapper(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
-        public void SetTheme(int resid) { }
     }
 
     /// <summary>The window of an activity or dialog: a decor frame holding the content (android:id/content).</summary>
@@ -798,26 +652,21 @@ namespace Android.Views
             }
         }
 
-        public WindowManagerLayoutParams Attributes { get; set; } = new WindowManagerLayoutParams();
-        public WindowManagerFlags Flags => Attributes.Flags;
-        public SoftInput SoftInputMode { get; private set; }
-        public Color StatusBarColor { get; private set; }
-        public Color NavigationBarColor { get; set; }
-        public Drawable BackgroundDrawable { get; private set; }
-        public GravityFlags Gravity { get; private set; }
+        internal WindowManagerLayoutParams Attributes { get; } = new WindowManagerLayoutParams();
+                internal SoftInput SoftInputMode { get; private set; }
+        internal Color StatusBarColor { get; private set; }
+        internal Drawable BackgroundDrawable { get; private set; }
+        internal GravityFlags Gravity { get; private set; }
 
         public void AddFlags(WindowManagerFlags flags) => Attributes.Flags |= flags;
         public void ClearFlags(WindowManagerFlags flags) => Attributes.Flags &= ~flags;
-        public void SetFlags(WindowManagerFlags flags, WindowManagerFlags mask) => Attributes.Flags = (Attributes.Flags & ~mask) | (flags & mask);
         public void SetSoftInputMode(SoftInput mode) => SoftInputMode = mode;
         public void SetStatusBarColor(Color color) => StatusBarColor = color;
-        public void SetNavigationBarColor(Color color) => NavigationBarColor = color;
         public void SetLayout(int width, int height) { Attributes.Width = width; Attributes.Height = height; Decor.Dirty = true; }
         public void SetGravity(GravityFlags gravity) => Gravity = gravity;
         public void SetBackgroundDrawable(Drawable drawable) => BackgroundDrawable = drawable;
         public void SetBackgroundDrawableResource(int resId) => BackgroundDrawable = new Drawable { ResourceId = resId };
         public void SetWindowAnimations(int resId) { }
-        public void SetDimAmount(float amount) => Attributes.DimAmount = amount;
         public View FindViewById(int id) => Decor.FindViewById(id);
         public T FindViewById<T>(int id) where T : View => (T)Decor.FindViewById(id);
 
@@ -849,19 +698,12 @@ namespace Android.Views
     public class WindowManagerLayoutParams : ViewGroup.LayoutParams
     {
         public WindowManagerLayoutParams() : base(MatchParent, MatchParent) { }
-        public WindowManagerFlags Flags { get; set; }
-        public GravityFlags Gravity { get; set; }
-        public float DimAmount { get; set; }
-        public int X { get; set; }
-        public int Y { get; set; }
-        public SoftInput SoftInputMode { get; set; }
+        internal WindowManagerFlags Flags { get; set; }
     }
 
     internal sealed class WindowManagerImpl : Java.Lang.Object, IWindowManager
     {
         public Display DefaultDisplay { get; } = new Display();
-        public void AddView(View view, ViewGroup.LayoutParams @params) { }
-        public void RemoveView(View view) { }
     }
 
     public class Display : Java.Lang.Object
@@ -873,19 +715,14 @@ namespace Android.Views
         }
 
         public void GetRealSize(Point outSize) => GetSize(outSize);
-        public void GetMetrics(DisplayMetrics outMetrics) { }
-        public SurfaceOrientation Rotation => SurfaceOrientation.Rotation0;
     }
 
-    public enum SurfaceOrientation { Rotation0 = 0, Rotation90 = 1, Rotation180 = 2, Rotation270 = 3 }
 
     public class WindowInsets : Java.Lang.Object
     {
         public WindowInsets(int top, int bottom) { SystemWindowInsetTop = top; SystemWindowInsetBottom = bottom; }
         public int SystemWindowInsetTop { get; }
         public int SystemWindowInsetBottom { get; }
-        public int SystemWindowInsetLeft => 0;
-        public int SystemWindowInsetRight => 0;
     }
 
     /// <summary>A touch at a point (the start builds these for taps).</summary>
@@ -895,21 +732,14 @@ namespace Android.Views
 
         private MotionEvent(MotionEventActions action, float[] xs, float[] ys, long time)
         {
-            Action = action; _xs = xs; _ys = ys; EventTime = time; DownTime = time;
+            Action = action; _xs = xs; _ys = ys;
         }
 
         public static MotionEvent Obtain(long downTime, long eventTime, MotionEventActions action, float x, float y, int metaState)
             => new MotionEvent(action, new[] { x }, new[] { y }, eventTime);
 
-        /// <summary>A touch of several pointers at once (xs[i], ys[i]).</summary>
-        public static MotionEvent Obtain(long eventTime, MotionEventActions action, float[] xs, float[] ys)
-            => new MotionEvent(action, (float[])xs.Clone(), (float[])ys.Clone(), eventTime);
-
         public MotionEventActions Action { get; }
         public MotionEventActions ActionMasked => (MotionEventActions)((int)Action & 0xff);
-        public int ActionIndex => ((int)Action >> 8) & 0xff;
-        public long EventTime { get; }
-        public long DownTime { get; }
         public int PointerCount => _xs.Length;
         public int HistorySize => 0;
         public float RawX => _xs[0];
@@ -918,9 +748,6 @@ namespace Android.Views
         public float GetY() => _ys[0];
         public float GetX(int pointerIndex) => _xs[pointerIndex];
         public float GetY(int pointerIndex) => _ys[pointerIndex];
-        public float GetRawX(int pointerIndex) => _xs[pointerIndex];
-        public float GetRawY(int pointerIndex) => _ys[pointerIndex];
-        public int GetPointerId(int pointerIndex) => pointerIndex;
         public float GetHistoricalX(int pos) => _xs[0];
         public float GetHistoricalY(int pos) => _ys[0];
         public float GetHistoricalX(int pointerIndex, int pos) => _xs[pointerIndex];
@@ -939,7 +766,6 @@ namespace Android.Views
     {
         private readonly View _view;
         private readonly List<Action> _changes = new List<Action>();
-        private Action _end;
 
         internal ViewPropertyAnimator(View view) { _view = view; }
 
@@ -952,25 +778,19 @@ namespace Android.Views
         public ViewPropertyAnimator ScaleY(float value) { _changes.Add(() => _view.ScaleY = value); return this; }
         public ViewPropertyAnimator Rotation(float value) { _changes.Add(() => _view.Rotation = value); return this; }
         public ViewPropertyAnimator SetDuration(long duration) => this;
-        public ViewPropertyAnimator SetStartDelay(long delay) => this;
         public ViewPropertyAnimator SetInterpolator(ITimeInterpolator interpolator) => this;
-        public ViewPropertyAnimator WithEndAction(Action action) { _end = action; return this; }
 
         /// <summary>Animations end at once: the view takes the final values.</summary>
         public void Start()
         {
             foreach (var c in _changes) c();
             _changes.Clear();
-            _end?.Invoke();
         }
 
         public void Cancel() => _changes.Clear();
     }
 
-    public interface ITimeInterpolator : IJavaObject
-    {
-        float GetInterpolation(float input);
-    }
+    public interface ITimeInterpolator : IJavaObject { }
 
     /// <summary>Calls the frame callback once per posted frame, at once (like Handler.Post).</summary>
     public sealed class Choreographer : Java.Lang.Object
@@ -979,8 +799,6 @@ namespace Android.Views
         public static Choreographer Instance { get; } = new Choreographer();
 
         public void PostFrameCallback(IFrameCallback callback) => callback.DoFrame(DateTime.UtcNow.Ticks * 100);
-        public void PostFrameCallbackDelayed(IFrameCallback callback, long delayMillis) => new Handler().PostDelayed(() => callback.DoFrame(DateTime.UtcNow.Ticks * 100), delayMillis);
-        public void RemoveFrameCallback(IFrameCallback callback) { }
 
         public interface IFrameCallback : IJavaObject { void DoFrame(long frameTimeNanos); }
     }
@@ -1052,9 +870,7 @@ namespace Android.Views
         public ScaleGestureDetector(Context context, IOnScaleGestureListener listener) { _listener = listener; }
 
         public float ScaleFactor { get; private set; } = 1f;
-        public float FocusX { get; private set; }
-        public float FocusY { get; private set; }
-        public bool IsInProgress { get; private set; }
+        private bool IsInProgress { get; set; }
 
         public bool OnTouchEvent(MotionEvent e)
         {
@@ -1067,7 +883,6 @@ namespace Android.Views
             }
             float dx = e.GetX(1) - e.GetX(0), dy = e.GetY(1) - e.GetY(0);
             var span = (float)Math.Sqrt(dx * dx + dy * dy);
-            FocusX = (e.GetX(0) + e.GetX(1)) / 2; FocusY = (e.GetY(0) + e.GetY(1)) / 2;
             if (!IsInProgress)
             {
                 _previousSpan = span;
@@ -1105,10 +920,8 @@ namespace Android.Views
         public TextureView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
 
         public SurfaceTexture SurfaceTexture { get; private set; }
-        public bool IsAvailable => SurfaceTexture != null;
         public Bitmap Bitmap => Bitmap.CreateBitmap(Math.Max(1, Width), Math.Max(1, Height), Bitmap.Config.Argb8888);
-        public bool Opaque { get; private set; } = true;
-        public void SetOpaque(bool opaque) => Opaque = opaque;
+        public void SetOpaque(bool opaque) { }
 
         public ISurfaceTextureListener SurfaceTextureListener
         {

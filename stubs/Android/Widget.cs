@@ -38,10 +38,7 @@ namespace Android.Widget
         public TextView(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr, defStyleRes) { }
         protected TextView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
-        public event EventHandler<TextChangedEventArgs> BeforeTextChanged;
         public event EventHandler<TextChangedEventArgs> TextChanged;
-        public event EventHandler<AfterTextChangedEventArgs> AfterTextChanged;
-        public event EventHandler<EditorActionEventArgs> EditorAction;
 
         /// <summary>Setting the text tells the text watchers and raises the text-change events.</summary>
         public virtual string Text
@@ -52,7 +49,6 @@ namespace Android.Widget
                 var old = _text;
                 var text = value ?? string.Empty;
                 foreach (var w in _watchers.ToList()) w.BeforeTextChanged(new Java.Lang.String(old), 0, old.Length, text.Length);
-                BeforeTextChanged?.Invoke(this, new TextChangedEventArgs(old, 0, old.Length, text.Length));
                 _text = text;
                 TextFormatted = null;
                 MarkLayoutDirty();
@@ -60,30 +56,19 @@ namespace Android.Widget
                 TextChanged?.Invoke(this, new TextChangedEventArgs(text, 0, old.Length, text.Length));
                 var editable = new SpannableStringBuilder(text);
                 foreach (var w in _watchers.ToList()) w.AfterTextChanged(editable);
-                AfterTextChanged?.Invoke(this, new AfterTextChangedEventArgs(editable));
             }
         }
 
-        public Java.Lang.ICharSequence TextFormatted { get; private set; }
+        private Java.Lang.ICharSequence TextFormatted { get; set; }
         public string Hint { get; set; }
         public float TextSize { get; set; } = 28f;
         public Typeface Typeface { get; set; }
         public GravityFlags Gravity { get; set; }
-        public int CurrentTextColor { get; private set; } = Color.Black.ToArgb();
-        public ColorStateList TextColors => ColorStateList.ValueOf(new Color(CurrentTextColor));
-        public int MaxLines { get; set; } = int.MaxValue;
-        public int MaxWidth { get; private set; }
-        public int LineCount => Math.Max(1, _text.Split('\n').Length);
-        public TextUtils.TruncateAt Ellipsize { get; set; }
-        public Text.InputTypes InputType { get; set; }
-        public ImeAction ImeOptions { get; set; }
-        public PaintFlags PaintFlags { get; set; }
-        public float LetterSpacing { get; set; }
-        public bool AllCaps { get; private set; }
-        public bool IsSingleLine { get; private set; }
-        public IEditable EditableText => new SpannableStringBuilder(_text);
-        public TextPaint Paint { get; } = new TextPaint();
-        public int SelectionStart { get; private set; }
+        internal int CurrentTextColor { get; private set; } = Color.Black.ToArgb();
+        private int MaxLines { get; set; } = int.MaxValue;
+        private int MaxWidth { get; set; }
+        private int LineCount => Math.Max(1, _text.Split('\n').Length);
+        private bool IsSingleLine { get; set; }
 
         public void SetText(string text, BufferType type) => Text = text;
         public void SetText(int resid) => Text = Context.Resources.GetString(resid);
@@ -92,7 +77,6 @@ namespace Android.Widget
             Text = text?.ToString();
             TextFormatted = text;
         }
-        public void SetText(char[] text, int start, int len) => Text = new string(text, start, len);
         public void SetTextColor(Color color) => CurrentTextColor = color.ToArgb();
         public void SetTextColor(ColorStateList colors) => CurrentTextColor = colors.DefaultColor;
         public void SetTextSize(ComplexUnitType unit, float size) => TextSize = TypedValue.ApplyDimension(unit, size, Context.Resources.DisplayMetrics);
@@ -100,28 +84,11 @@ namespace Android.Widget
         public void SetTypeface(Typeface tf) => Typeface = tf;
         public void SetMaxWidth(int maxPixels) => MaxWidth = maxPixels;
         public void SetWidth(int pixels) { MinimumWidth = pixels; MaxWidth = pixels; }
-        public void SetHeight(int pixels) => MinimumHeight = pixels;
-        public void SetMinWidth(int minPixels) => MinimumWidth = minPixels;
-        public void SetMaxLines(int maxLines) => MaxLines = maxLines;
-        public void SetLines(int lines) => MaxLines = lines;
         public void SetSingleLine() => SetSingleLine(true);
         public void SetSingleLine(bool singleLine) { IsSingleLine = singleLine; if (singleLine) MaxLines = 1; }
-        public void SetAllCaps(bool allCaps) => AllCaps = allCaps;
-        public void SetLineSpacing(float add, float mult) { }
-        public void SetHintTextColor(Color color) { }
-        public void SetCompoundDrawablesWithIntrinsicBounds(int left, int top, int right, int bottom) { }
-        public void SetCompoundDrawablesWithIntrinsicBounds(Drawable left, Drawable top, Drawable right, Drawable bottom) { }
-        public void SetTextAppearance(int resId) { }
-        public void SetAutoSizeTextTypeUniformWithConfiguration(int min, int max, int step, int unit) { }
+        internal void SetTextAppearance(int resId) { }
         public void AddTextChangedListener(ITextWatcher watcher) => _watchers.Add(watcher);
-        public void RemoveTextChangedListener(ITextWatcher watcher) => _watchers.Remove(watcher);
         public virtual bool OnKeyPreIme([GeneratedEnum] Keycode keyCode, KeyEvent e) => false;
-
-        /// <summary>The start's "press enter" on a field: the editor-action listeners get the field's IME action.</summary>
-        public void OnEditorAction(ImeAction actionCode)
-        {
-            EditorAction?.Invoke(this, new EditorActionEventArgs(false, actionCode, null));
-        }
 
         internal override int DesiredWidth => (int)(_text.Split('\n').Max(l => l.Length) * TextSize * 0.55f) + PaddingLeft + PaddingRight;
         internal override int DesiredHeight => Math.Max(base.DesiredHeight, (int)(LineCount * TextSize * 1.2f) + PaddingTop + PaddingBottom);
@@ -130,34 +97,15 @@ namespace Android.Widget
 
         public enum BufferType { Normal = 0, Spannable = 1, Editable = 2 }
 
-        public class EditorActionEventArgs : EventArgs
-        {
-            public EditorActionEventArgs(bool handled, ImeAction actionId, KeyEvent e) { Handled = handled; ActionId = actionId; Event = e; }
-            public bool Handled { get; set; }
-            public ImeAction ActionId { get; }
-            public KeyEvent Event { get; }
-        }
     }
-
-    [Flags]
-    public enum PaintFlags { UnderlineText = 8, StrikeThruText = 16, AntiAlias = 1 }
 
     public class EditText : TextView
     {
-        public EditText(Context context) : base(context) { Focusable = true; }
-        public EditText(Context context, IAttributeSet attrs) : base(context, attrs) { Focusable = true; }
-        public EditText(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { Focusable = true; }
+        public EditText(Context context) : base(context) { }
+        public EditText(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        public EditText(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
         protected EditText(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
-        public void SetSelection(int index) { }
-        public void SetSelection(int start, int stop) { }
-        public void SelectAll() { }
-    }
-
-    public class AutoCompleteTextView : EditText
-    {
-        public AutoCompleteTextView(Context context) : base(context) { }
-        public AutoCompleteTextView(Context context, IAttributeSet attrs) : base(context, attrs) { }
     }
 
     public class Button : TextView
@@ -207,33 +155,11 @@ namespace Android.Widget
         }
     }
 
-    public class CheckBox : CompoundButton
-    {
-        public CheckBox(Context context) : base(context) { }
-        public CheckBox(Context context, IAttributeSet attrs) : base(context, attrs) { }
-    }
-
-    public class RadioButton : CompoundButton
-    {
-        public RadioButton(Context context) : base(context) { }
-        public RadioButton(Context context, IAttributeSet attrs) : base(context, attrs) { }
-    }
-
     public class Switch : CompoundButton
     {
         public Switch(Context context) : base(context) { }
         public Switch(Context context, IAttributeSet attrs) : base(context, attrs) { }
         public Switch(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
-        public Drawable ThumbDrawable { get; set; }
-        public Drawable TrackDrawable { get; set; }
-    }
-
-    public class ToggleButton : CompoundButton
-    {
-        public ToggleButton(Context context) : base(context) { }
-        public ToggleButton(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public string TextOn { get; set; }
-        public string TextOff { get; set; }
     }
 
     public class ImageView : View
@@ -248,22 +174,14 @@ namespace Android.Widget
 
         public Drawable Drawable => _drawable;
         public Matrix ImageMatrix { get; set; } = new Matrix();
-        public ScaleType ScaleTypeValue { get; private set; } = ScaleType.FitCenter;
-        public ColorStateList ImageTintList { get; set; }
-        public bool AdjustViewBounds { get; set; }
-        public ColorFilter ColorFilter { get; private set; }
+        private ScaleType ScaleTypeValue { get; set; } = ScaleType.FitCenter;
+        private ColorFilter ColorFilter { get; set; }
 
         public virtual void SetImageBitmap(Bitmap bm) => SetImageDrawable(bm == null ? null : new BitmapDrawable(Resources, bm));
         public virtual void SetImageDrawable(Drawable drawable) { _drawable = drawable; Invalidate(); }
         public virtual void SetImageResource(int resId) => SetImageDrawable(resId == 0 ? null : Context.Resources.GetDrawable(resId, null));
-        public void SetImageURI(Net.Uri uri) => SetImageDrawable(new Drawable());
         public void SetScaleType(ScaleType scaleType) => ScaleTypeValue = scaleType;
         public void SetColorFilter(Color color, PorterDuff.Mode mode) => ColorFilter = new PorterDuffColorFilter(color, mode);
-        public void SetColorFilter(Color color) => SetColorFilter(color, PorterDuff.Mode.SrcAtop);
-        public void SetColorFilter(ColorFilter cf) => ColorFilter = cf;
-        public void ClearColorFilter() => ColorFilter = null;
-        public void SetImageMatrix(Matrix matrix) => ImageMatrix = matrix;
-        public void SetAdjustViewBounds(bool adjustViewBounds) => AdjustViewBounds = adjustViewBounds;
 
         internal override int DesiredWidth => Math.Max(base.DesiredWidth, _drawable?.IntrinsicWidth ?? 0);
         internal override int DesiredHeight => Math.Max(base.DesiredHeight, _drawable?.IntrinsicHeight ?? 0);
@@ -272,12 +190,8 @@ namespace Android.Widget
         {
             private readonly string _name;
             private ScaleType(string name) { _name = name; }
-            public static ScaleType Center { get; } = new ScaleType("CENTER");
             public static ScaleType CenterCrop { get; } = new ScaleType("CENTER_CROP");
-            public static ScaleType CenterInside { get; } = new ScaleType("CENTER_INSIDE");
             public static ScaleType FitCenter { get; } = new ScaleType("FIT_CENTER");
-            public static ScaleType FitXy { get; } = new ScaleType("FIT_XY");
-            public static ScaleType Matrix { get; } = new ScaleType("MATRIX");
             public override string ToString() => _name;
         }
     }
@@ -310,76 +224,35 @@ namespace Android.Widget
             }
         }
 
-        public int Max { get; set; } = 100;
-        public int Min { get; set; }
-        public bool Indeterminate { get; set; }
+        internal int Max { get; set; } = 100;
+        internal int Min { get; set; }
         public Drawable IndeterminateDrawable { get; set; } = new Drawable();
         public Drawable ProgressDrawable { get; set; } = new Drawable();
-        public ColorStateList ProgressTintList { get; set; }
-        public void SetProgress(int progress, bool animate) => Progress = progress;
 
         internal virtual void OnProgressChanged(int progress, bool fromUser) { }
     }
 
-    public class AbsSeekBar : ProgressBar
-    {
-        public AbsSeekBar(Context context) : base(context) { }
-        public AbsSeekBar(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public AbsSeekBar(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
-
-        public Drawable Thumb { get; private set; }
-        public int ThumbOffset { get; set; }
-        public void SetThumb(Drawable thumb) => Thumb = thumb;
-    }
-
-    public class SeekBar : AbsSeekBar
+    public class SeekBar : ProgressBar
     {
         public SeekBar(Context context) : base(context) { }
         public SeekBar(Context context, IAttributeSet attrs) : base(context, attrs) { }
         public SeekBar(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
 
         public event EventHandler<ProgressChangedEventArgs> ProgressChanged;
-        public event EventHandler<StartTrackingTouchEventArgs> StartTrackingTouch;
-        public event EventHandler<StopTrackingTouchEventArgs> StopTrackingTouch;
+
+        private Drawable _thumb;
+        public int ThumbOffset { get; set; }
+        public void SetThumb(Drawable thumb) => _thumb = thumb;
 
         internal override void OnProgressChanged(int progress, bool fromUser)
-            => ProgressChanged?.Invoke(this, new ProgressChangedEventArgs(this, progress, fromUser));
-
-        /// <summary>The start's drag of the thumb: tracking starts, the progress moves (from the user), tracking stops.</summary>
-        public void SlideTo(int progress)
-        {
-            StartTrackingTouch?.Invoke(this, new StartTrackingTouchEventArgs(this));
-            var old = Progress;
-            Progress = progress;
-            if (old == Progress) OnProgressChanged(Progress, true);
-            StopTrackingTouch?.Invoke(this, new StopTrackingTouchEventArgs(this));
-        }
+            => ProgressChanged?.Invoke(this, new ProgressChangedEventArgs(this, progress));
 
         public class ProgressChangedEventArgs : EventArgs
         {
-            public ProgressChangedEventArgs(SeekBar seekBar, int progress, bool fromUser) { SeekBar = seekBar; Progress = progress; FromUser = fromUser; }
+            public ProgressChangedEventArgs(SeekBar seekBar, int progress) { SeekBar = seekBar; Progress = progress; }
             public SeekBar SeekBar { get; }
             public int Progress { get; }
-            public bool FromUser { get; }
         }
-
-        public class StartTrackingTouchEventArgs : EventArgs
-        {
-            public StartTrackingTouchEventArgs(SeekBar seekBar) { SeekBar = seekBar; }
-            public SeekBar SeekBar { get; }
-        }
-
-        public class StopTrackingTouchEventArgs : EventArgs
-        {
-            public StopTrackingTouchEventArgs(SeekBar seekBar) { SeekBar = seekBar; }
-            public SeekBar SeekBar { get; }
-        }
-    }
-
-    public class Space : View
-    {
-        public Space(Context context) : base(context) { }
-        public Space(Context context, IAttributeSet attrs) : base(context, attrs) { }
     }
 
     public class FrameLayout : ViewGroup
@@ -389,8 +262,6 @@ namespace Android.Widget
         public FrameLayout(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
         public FrameLayout(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr, defStyleRes) { }
         protected FrameLayout(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
-
-        public Drawable Foreground { get; set; }
 
         internal override ViewGroup.LayoutParams GenerateLayoutParams(int width, int height) => new LayoutParams(width, height);
 
@@ -403,24 +274,6 @@ namespace Android.Widget
         }
     }
 
-    public class ScrollView : FrameLayout
-    {
-        public ScrollView(Context context) : base(context) { }
-        public ScrollView(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public ScrollView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
-        public void SmoothScrollTo(int x, int y) => ScrollTo(x, y);
-        public bool FullScroll(FocusSearchDirection direction) => true;
-    }
-
-    public enum FocusSearchDirection { Up = 33, Down = 130, Left = 17, Right = 66 }
-
-    public class HorizontalScrollView : FrameLayout
-    {
-        public HorizontalScrollView(Context context) : base(context) { }
-        public HorizontalScrollView(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public void SmoothScrollTo(int x, int y) => ScrollTo(x, y);
-    }
-
     public class LinearLayout : ViewGroup
     {
         public LinearLayout(Context context) : base(context) { }
@@ -431,7 +284,6 @@ namespace Android.Widget
 
         public Orientation Orientation { get; set; }
         internal override int? StackOrientation => (int)Orientation;
-        public float WeightSum { get; set; }
         public GravityFlags Gravity { get; set; }
         public void SetGravity(GravityFlags gravity) => Gravity = gravity;
 
@@ -440,17 +292,9 @@ namespace Android.Widget
         public new class LayoutParams : MarginLayoutParams
         {
             public LayoutParams(int width, int height) : base(width, height) { }
-            public LayoutParams(int width, int height, float weight) : base(width, height) { Weight = weight; }
             public LayoutParams(ViewGroup.LayoutParams source) : base(source) { }
-            public float Weight { get; set; }
             public GravityFlags Gravity { get; set; }
         }
-    }
-
-    public class RadioGroup : LinearLayout
-    {
-        public RadioGroup(Context context) : base(context) { }
-        public RadioGroup(Context context, IAttributeSet attrs) : base(context, attrs) { }
     }
 
     public class RelativeLayout : ViewGroup
@@ -509,9 +353,7 @@ namespace Android.Widget
             public void AddRule(LayoutRules verb) => _rules[verb] = -1;
             public void AddRule(LayoutRules verb, int subject) => _rules[verb] = subject;
             public void RemoveRule(LayoutRules verb) => _rules.Remove(verb);
-            public int GetRule(LayoutRules verb) => _rules.TryGetValue(verb, out var v) ? v : 0;
-            public int[] GetRules() => Enum.GetValues(typeof(LayoutRules)).Cast<LayoutRules>().Distinct().Select(GetRule).ToArray();
-            public bool AlignWithParent { get; set; }
+            internal int GetRule(LayoutRules verb) => _rules.TryGetValue(verb, out var v) ? v : 0;
         }
     }
 
@@ -526,8 +368,15 @@ namespace Android.Widget
         public int FirstVisiblePosition => 0;
         public int LastVisiblePosition => ChildCount - 1;
 
-        /// <summary>A tap on the row at the position.</summary>
-        public bool PerformItemClick(View view, int position, long id)
+        /// <summary>A tap on one of the rows (its own click listeners had none to take it).</summary>
+        internal virtual bool TapRow(View row)
+        {
+            var position = 0;
+            while (position < ChildCount && GetChildAt(position) != row) position++;
+            return PerformItemClick(row, position, position);
+        }
+
+        internal bool PerformItemClick(View view, int position, long id)
         {
             if (ItemClick == null) return false;
             ItemClick(this, new ItemClickEventArgs(this, view, position, id));
@@ -544,9 +393,7 @@ namespace Android.Widget
         }
     }
 
-    public interface IListAdapter : IAdapter { }
-
-    public interface IAdapter : IJavaObject
+    public interface IListAdapter : IJavaObject
     {
         int Count { get; }
         Java.Lang.Object GetItem(int position);
@@ -568,14 +415,10 @@ namespace Android.Widget
         public abstract long GetItemId(int position);
         public abstract View GetView(int position, View convertView, ViewGroup parent);
         public virtual bool HasStableIds => false;
-        public virtual int ViewTypeCount => 1;
-        public virtual int GetItemViewType(int position) => 0;
-        public virtual bool IsEmpty => Count == 0;
 
         public void RegisterDataSetObserver(Database.DataSetObserver observer) => _observers.Add(observer);
         public void UnregisterDataSetObserver(Database.DataSetObserver observer) => _observers.Remove(observer);
         public virtual void NotifyDataSetChanged() { foreach (var o in _observers.ToList()) o.OnChanged(); }
-        public void NotifyDataSetInvalidated() { foreach (var o in _observers.ToList()) o.OnInvalidated(); }
     }
 
     public abstract class BaseAdapter<T> : BaseAdapter
@@ -598,8 +441,6 @@ namespace Android.Widget
         public ListView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { _observer = new Observer(this); }
 
         public Drawable Divider { get; set; }
-        public int DividerHeight { get; set; }
-        public int HeaderViewsCount => _headers.Count;
 
         public IListAdapter Adapter
         {
@@ -615,6 +456,14 @@ namespace Android.Widget
 
         public void AddHeaderView(View v) { _headers.Add(v); Populate(); }
 
+        internal override bool TapRow(View row)
+        {
+            var index = 0;
+            while (index < ChildCount && GetChildAt(index) != row) index++;
+            var position = index - _headers.Count;
+            return PerformItemClick(row, index, position >= 0 && _adapter != null ? _adapter.GetItemId(position) : -1);
+        }
+
         internal void Populate()
         {
             var old = Enumerable.Range(0, ChildCount).Select(GetChildAt).Where(c => !_headers.Contains(c)).ToList();
@@ -629,10 +478,6 @@ namespace Android.Widget
                 AddView(row);
             }
         }
-
-        /// <summary>A tap on the row of adapter position <paramref name="position"/>.</summary>
-        public bool TapItem(int position)
-            => PerformItemClick(GetChildAt(position + _headers.Count), position + _headers.Count, _adapter?.GetItemId(position) ?? position);
 
         private sealed class Observer : Database.DataSetObserver
         {
@@ -655,11 +500,10 @@ namespace Android.Widget
         public string Text { get; private set; }
         public ToastLength Duration { get; set; }
         public View View { get; set; }
-        public bool IsCancelled { get; private set; }
+        private bool IsCancelled { get; set; }
 
         public static Toast MakeText(Context context, string text, ToastLength duration) => new Toast(context) { Text = text, Duration = duration };
         public static Toast MakeText(Context context, int resId, ToastLength duration) => MakeText(context, context.GetString(resId), duration);
-        public void SetText(string text) => Text = text;
         public void SetGravity(GravityFlags gravity, int xOffset, int yOffset) { }
         public void Show() { lock (ShownToasts) ShownToasts.Add(this); }
         public void Cancel() => IsCancelled = true;
@@ -677,11 +521,6 @@ namespace Android.Widget
         public ExpandableListView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { _groupsObserver = new Observer(this); }
         protected ExpandableListView(IntPtr javaReference, JniHandleOwnership transfer) : this((Context)null) { }
 
-        public event EventHandler<GroupClickEventArgs> GroupClick;
-        public event EventHandler<ChildClickEventArgs> ChildClick;
-
-        public IExpandableListAdapter ExpandableListAdapter => _expandableAdapter;
-
         public void SetAdapter(IExpandableListAdapter adapter)
         {
             _expandableAdapter?.UnregisterDataSetObserver(_groupsObserver);
@@ -691,34 +530,15 @@ namespace Android.Widget
         }
 
         public void SetGroupIndicator(Drawable groupIndicator) { }
-        public void SetChildDivider(Drawable childDivider) { }
-        public bool IsGroupExpanded(int groupPosition) => _expanded.Contains(groupPosition);
-        public bool ExpandGroup(int groupPosition) { var r = _expanded.Add(groupPosition); Rebuild(); return r; }
-        public bool CollapseGroup(int groupPosition) { var r = _expanded.Remove(groupPosition); Rebuild(); return r; }
-
-        /// <summary>A tap on a group row: the GroupClick listeners, else the group expands or collapses.</summary>
-        public bool TapGroup(int groupPosition)
-        {
-            var e = new GroupClickEventArgs(this, null, groupPosition, _expandableAdapter.GetGroupId(groupPosition));
-            GroupClick?.Invoke(this, e);
-            if (GroupClick != null && e.Handled) return true;
-            return IsGroupExpanded(groupPosition) ? CollapseGroup(groupPosition) : ExpandGroup(groupPosition);
-        }
-
-        public bool TapChild(int groupPosition, int childPosition)
-        {
-            var e = new ChildClickEventArgs(this, null, groupPosition, childPosition, _expandableAdapter.GetChildId(groupPosition, childPosition));
-            ChildClick?.Invoke(this, e);
-            return e.Handled;
-        }
 
         private void Rebuild()
         {
             RemoveAllViews();
+            _groupRows.Clear();
             if (_expandableAdapter == null) return;
             for (var g = 0; g < _expandableAdapter.GroupCount; g++)
             {
-                AddRow(_expandableAdapter.GetGroupView(g, _expanded.Contains(g), null, this));
+                AddRow(_expandableAdapter.GetGroupView(g, _expanded.Contains(g), null, this), g);
                 if (!_expanded.Contains(g)) continue;
                 var count = _expandableAdapter.GetChildrenCount(g);
                 for (var c = 0; c < count; c++)
@@ -726,10 +546,22 @@ namespace Android.Widget
             }
         }
 
-        private void AddRow(View row)
+        private readonly Dictionary<View, int> _groupRows = new Dictionary<View, int>();
+
+        private void AddRow(View row, int group = -1)
         {
             if (row.Parent is ViewGroup p) p.RemoveView(row);
             AddView(row);
+            if (group >= 0) _groupRows[row] = group;
+        }
+
+        /// <summary>A tap on a group row expands or collapses the group.</summary>
+        internal override bool TapRow(View row)
+        {
+            if (!_groupRows.TryGetValue(row, out var group)) return false;
+            if (!_expanded.Remove(group)) _expanded.Add(group);
+            Rebuild();
+            return true;
         }
 
         private sealed class Observer : Database.DataSetObserver
@@ -739,28 +571,6 @@ namespace Android.Widget
             public override void OnChanged() => _list.Rebuild();
         }
 
-        public class GroupClickEventArgs : EventArgs
-        {
-            public GroupClickEventArgs(ExpandableListView parent, View clickedView, int groupPosition, long id)
-            { Parent = parent; ClickedView = clickedView; GroupPosition = groupPosition; Id = id; Handled = true; }
-            public ExpandableListView Parent { get; }
-            public View ClickedView { get; }
-            public int GroupPosition { get; }
-            public long Id { get; }
-            public bool Handled { get; set; }
-        }
-
-        public class ChildClickEventArgs : EventArgs
-        {
-            public ChildClickEventArgs(ExpandableListView parent, View clickedView, int groupPosition, int childPosition, long id)
-            { Parent = parent; ClickedView = clickedView; GroupPosition = groupPosition; ChildPosition = childPosition; Id = id; Handled = true; }
-            public ExpandableListView Parent { get; }
-            public View ClickedView { get; }
-            public int GroupPosition { get; }
-            public int ChildPosition { get; }
-            public long Id { get; }
-            public bool Handled { get; set; }
-        }
     }
 
     public interface IExpandableListAdapter : IJavaObject
@@ -796,12 +606,10 @@ namespace Android.Widget
         public abstract View GetGroupView(int groupPosition, bool isExpanded, View convertView, ViewGroup parent);
         public abstract View GetChildView(int groupPosition, int childPosition, bool isLastChild, View convertView, ViewGroup parent);
         public abstract bool IsChildSelectable(int groupPosition, int childPosition);
-        public virtual bool IsEmpty => GroupCount == 0;
 
         public void RegisterDataSetObserver(Database.DataSetObserver observer) => _observers.Add(observer);
         public void UnregisterDataSetObserver(Database.DataSetObserver observer) => _observers.Remove(observer);
         public virtual void NotifyDataSetChanged() { foreach (var o in _observers.ToList()) o.OnChanged(); }
-        public virtual void NotifyDataSetInvalidated() { foreach (var o in _observers.ToList()) o.OnInvalidated(); }
     }
 }
 
@@ -810,6 +618,5 @@ namespace Android.Database
     public abstract class DataSetObserver : Java.Lang.Object
     {
         public virtual void OnChanged() { }
-        public virtual void OnInvalidated() { }
     }
 }
