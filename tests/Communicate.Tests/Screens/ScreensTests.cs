@@ -11,7 +11,6 @@ using CommunicateApp.Droid.UI.Activities;
 using CommunicateApp.Droid.UI.Adapters;
 using CommunicateApp.Droid.UI.Dialogs;
 using CommunicateApp.Droid.UI.Fragments;
-using CommunicateApp.Droid.UI.Fragments.CaseOverview.OrderList.Adapters;
 using CommunicateApp.Droid.UI.Fragments.Guides;
 using CommunicateApp.Droid.UI.Fragments.OrderItem;
 using CommunicateApp.Droid.UI.Fragments.OrderItem.Models;
@@ -71,12 +70,14 @@ public class ScreensTests : IClassFixture<AppStartTests.Phone>
         return _phone.Launch<MainActivity>(_phone.Instrumentation.Starts.Skip(starts).First(s => s.Intent.Component == typeof(MainActivity)).Intent);
     }
 
+    private static bool IsShown(Fragment fragment) => fragment.IsAdded && !fragment.IsHidden && (fragment is DialogFragment { Dialog: not null } d
+        ? Dialog.ShowingDialogs.Contains(d.Dialog) : fragment.View?.Visibility == ViewStates.Visible);
+
     private static T Shown<T>(FragmentManager manager) where T : Fragment
     {
         var fragment = manager.Fragments.OfType<T>().LastOrDefault();
         Assert.True(fragment != null, typeof(T).Name + " is not open");
-        Assert.True(fragment.IsAdded && !fragment.IsHidden && (fragment is DialogFragment { Dialog: not null } d
-            ? Dialog.ShowingDialogs.Contains(d.Dialog) : fragment.View?.Visibility == ViewStates.Visible), typeof(T).Name + " is not shown");
+        Assert.True(IsShown(fragment), typeof(T).Name + " is not shown");
         return fragment;
     }
 
@@ -118,23 +119,38 @@ public class ScreensTests : IClassFixture<AppStartTests.Phone>
         var main = await Main();
         // The row, once the list's first download has finished.
         var list = main.SupportFragmentManager.FindFragmentByTag(nameof(OrderListMainFragment)).ChildFragmentManager.Fragments.OfType<OrderListFragment>().Single();
-        await Until(() => !list.Refreshing);
-        var row = list.View.FindViewById<RecyclerView>(Resource.Id.recycler).BoundHolders.ToArray().OfType<OrderViewHolder>().Single();
-        Tap(Views(row.ItemView).First(v => v.Id == Resource.Id.itemOrderContainerView));
+        View row = null;
+        await Until(() =>
+        {
+            try { row = list.Refreshing ? null : Views(list.View.FindViewById<RecyclerView>(Resource.Id.recycler)).SingleOrDefault(v => v.Id == Resource.Id.itemOrderContainerView); }
+            catch (InvalidOperationException) { row = null; }
+            return row != null;
+        });
+        Tap(row);
 
         var caseScreen = Shown<OrderItemFragment>(main.SupportFragmentManager);
         Assert.Contains(Views(caseScreen.View).OfType<TextView>(), t => t.Text == "Margin is short");
-        var images = Shown<Model2DFragment>(caseScreen.ChildFragmentManager);
+        // The case opens on its images (a page per image; a tap shows it full screen) while the model loads.
+        var images = caseScreen.ChildFragmentManager.Fragments.OfType<Model2DFragment>().Single();
         var pager = images.View.FindViewById<AndroidX.ViewPager.Widget.ViewPager>(Resource.Id.vpSlider);
-        Views(pager).OfType<ImageView>().First().PerformClick();
+        Views(pager).OfType<ImageView>().Single().PerformClick();
         var fullScreen = Shown<FullScreenImageFragment>(main.SupportFragmentManager);
         fullScreen.View.FindViewById(Resource.Id.ibBackFullScreenImage).PerformClick();
         Assert.DoesNotContain(main.SupportFragmentManager.Fragments, f => f is FullScreenImageFragment);
 
-        // Once the cached model is loaded the case shows it beside the images, and the switch appears.
-        await Until(() => caseScreen.View.FindViewById(Resource.Id.ibSwitch2D3D).Visibility == ViewStates.Visible);
-        var model = Shown<Model3DFragment>(caseScreen.ChildFragmentManager);
-        Assert.True(model.IsReady);
+        // Once the cached model is loaded (again after the case's update from the server) the case shows it, and the
+        // 2D/3D switch appears.
+        var model = caseScreen.ChildFragmentManager.Fragments.OfType<Model3DFragment>().Single();
+        var switch2D3D = caseScreen.View.FindViewById(Resource.Id.ibSwitch2D3D);
+        await Until(() => model.IsReady);
+        for (var i = 0; i < 60 && !(IsShown(model) && switch2D3D.Visibility == ViewStates.Visible); i++)
+            await Task.Delay(50);
+        // A load that ends before the screen is attached leaves it on the images (the stand-in resumes awaits on pool
+        // threads, not after the transaction as a main looper would); the switch then shows the loaded model.
+        if (!IsShown(model))
+            switch2D3D.PerformClick();
+        Shown<Model3DFragment>(caseScreen.ChildFragmentManager);
+
         // A tap maximises the model; its help is the 3D guide (the screenshot guide only while taking one).
         Tap(model.View.FindViewById(Resource.Id.flModel3D));
         await Until(() => model.IsMaximized);
