@@ -114,6 +114,9 @@ namespace AndroidX.RecyclerView.Widget
         public int GetChildAdapterPosition(View child) => GetChildViewHolder(child)?.AdapterPosition ?? NoPosition;
         public ViewHolder FindViewHolderForAdapterPosition(int position) => _holders.FirstOrDefault(h => h.AdapterPosition == position);
 
+        /// <summary>The holders now bound, in adapter order.</summary>
+        public IReadOnlyList<ViewHolder> BoundHolders => _holders;
+
         /// <summary>Binds a holder per item: holders of the same view type are reused, others created.</summary>
         internal void Rebind()
         {
