@@ -239,17 +239,18 @@ namespace Android.App
         /// <summary>Fragments follow the activity through these (FragmentActivity).</summary>
         internal virtual void DispatchState(int state) { }
 
-        internal void PerformCreate(Bundle b) { OnCreate(b); DispatchState(1); }
-        internal void PerformPostCreate(Bundle b) => OnPostCreate(b);
-        internal void PerformStart() { OnStart(); DispatchState(3); }
-        internal void PerformRestart() => OnRestart();
-        internal void PerformResume() { OnResume(); DispatchState(4); Window.DecorView.ViewTreeObserver.DispatchOnGlobalLayout(); }
-        internal void PerformPause() { DispatchState(3); OnPause(); }
-        internal void PerformStop() { DispatchState(2); OnStop(); }
-        internal void PerformDestroy() { DispatchState(0); OnDestroy(); IsDestroyed = true; }
-        internal void PerformNewIntent(Intent intent) => OnNewIntent(intent);
+        internal void PerformCreate(Bundle b) { Handler.RunDue(); OnCreate(b); DispatchState(1); }
+        internal void PerformPostCreate(Bundle b) { Handler.RunDue(); OnPostCreate(b); }
+        internal void PerformStart() { Handler.RunDue(); OnStart(); DispatchState(3); }
+        internal void PerformRestart() { Handler.RunDue(); OnRestart(); }
+        internal void PerformResume() { Handler.RunDue(); OnResume(); DispatchState(4); Window.DecorView.ViewTreeObserver.DispatchOnGlobalLayout(); }
+        internal void PerformPause() { Handler.RunDue(); DispatchState(3); OnPause(); }
+        internal void PerformStop() { Handler.RunDue(); DispatchState(2); OnStop(); }
+        internal void PerformDestroy() { Handler.RunDue(); DispatchState(0); OnDestroy(); IsDestroyed = true; }
+        internal void PerformNewIntent(Intent intent) { Handler.RunDue(); OnNewIntent(intent); }
         internal void PerformActivityResult(int requestCode, Result resultCode, Intent data)
         {
+            Handler.RunDue();
             if (this is AndroidX.Core.App.ComponentActivity c && c.DeliverLauncherResult(requestCode, resultCode, data)) return;
             OnActivityResult(requestCode, resultCode, data);
         }
@@ -257,20 +258,10 @@ namespace Android.App
 
     public class Service : ContextWrapper
     {
-        public Service() : base(null) { }
-        public Service(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
+        /// <summary>A service runs in the process's application.</summary>
+        public Service() : base(Android.App.Application.Context) { }
 
-        public Application Application { get; private set; }
-
-        /// <summary>Lets the start bind a service to the running application.</summary>
-        public void AttachTo(Application application)
-        {
-            Application = application;
-            AttachBase(application);
-        }
-
-        public virtual void OnCreate() { }
-        public virtual void OnDestroy() { }
+        public Application Application => Android.App.Application.Context as Application;
     }
 
     /// <summary>The app posts no notifications of its own here (pushes arrive through FirebaseService), so there is nothing to cancel.</summary>

@@ -558,12 +558,6 @@ namespace AndroidX.Activity.Result.Contract
 
 namespace AndroidX.AppCompat.App
 {
-    public class AppCompatActivity : AndroidX.Fragment.App.FragmentActivity
-    {
-        public AppCompatActivity() { }
-        protected AppCompatActivity(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
-    }
-
     public static class AppCompatDelegate
     {
         public const int ModeNightNo = 1;

@@ -369,22 +369,7 @@ namespace Android.Graphics
         public override string ToString() => $"Rect({Left}, {Top} - {Right}, {Bottom})";
     }
 
-    public class RectF : Java.Lang.Object
-    {
-        public RectF() { }
-        public RectF(float left, float top, float right, float bottom) { Left = left; Top = top; Right = right; Bottom = bottom; }
-        public RectF(Rect r) : this(r.Left, r.Top, r.Right, r.Bottom) { }
-        public float Left { get; set; }
-        public float Top { get; set; }
-        public float Right { get; set; }
-        public float Bottom { get; set; }
-        public float Width() => Right - Left;
-        public float Height() => Bottom - Top;
-        public float CenterX() => (Left + Right) / 2;
-        public float CenterY() => (Top + Bottom) / 2;
-        public bool Contains(float x, float y) => x >= Left && x < Right && y >= Top && y < Bottom;
-        public void Set(float left, float top, float right, float bottom) { Left = left; Top = top; Right = right; Bottom = bottom; }
-    }
+    public class RectF : Java.Lang.Object { }
 
     public class Point : Java.Lang.Object
     {

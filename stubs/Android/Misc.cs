@@ -132,7 +132,6 @@ namespace Firebase.Messaging
     public class FirebaseMessagingService : Android.App.Service
     {
         public FirebaseMessagingService() { }
-        protected FirebaseMessagingService(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
         public virtual void OnNewToken(string token) { }
         public virtual void OnMessageReceived(RemoteMessage message) { }

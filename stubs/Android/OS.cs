@@ -17,7 +17,7 @@ namespace Android.OS
         public Bundle(Bundle other) { if (other != null) PutAll(other); }
 
         public bool IsEmpty => _values.Count == 0;
-        public bool ContainsKey(string key) => _values.ContainsKey(key);
+        internal bool ContainsKey(string key) => _values.ContainsKey(key);
         public void Remove(string key) => _values.Remove(key);
         public void Clear() => _values.Clear();
         internal void PutAll(Bundle bundle) { foreach (var p in bundle._values) _values[p.Key] = p.Value; }
@@ -29,8 +29,8 @@ namespace Android.OS
         public void PutInt(string key, int value) => _values[key] = value;
         public void PutLong(string key, long value) => _values[key] = value;
         public void PutBoolean(string key, bool value) => _values[key] = value;
-        public void PutIntArray(string key, int[] value) => _values[key] = value;
-        public void PutStringArray(string key, string[] value) => _values[key] = value;
+        internal void PutIntArray(string key, int[] value) => _values[key] = value;
+        internal void PutStringArray(string key, string[] value) => _values[key] = value;
         internal void PutParcelable(string key, IParcelable value) => _values[key] = value;
 
         public string GetString(string key) => Read<string>(key, null);
@@ -51,19 +51,47 @@ namespace Android.OS
     /// </summary>
     public class Handler : Java.Lang.Object
     {
+        private static readonly List<(DateTime Due, Action Action)> Delayed = new List<(DateTime, Action)>();
+        [ThreadStatic] private static bool _running;
+
         public bool Post(Action action) { action(); return true; }
 
         public bool PostDelayed(Action action, long delayMillis)
         {
             var main = System.Threading.SynchronizationContext.Current;
-            Task.Delay(TimeSpan.FromMilliseconds(Math.Max(0, delayMillis))).ContinueWith(_ =>
+            if (main != null)
             {
-                if (main != null) main.Post(state => action(), null);
-                else action();
-            });
+                Task.Delay(TimeSpan.FromMilliseconds(Math.Max(0, delayMillis))).ContinueWith(_ => main.Post(state => action(), null));
+                return true;
+            }
+            lock (Delayed) Delayed.Add((DateTime.UtcNow.AddMilliseconds(delayMillis), action));
             return true;
         }
 
+        /// <summary>
+        /// Without a main-thread context the caller's thread is the main thread: delayed actions whose time has come run
+        /// when it next drives the app (a tap, typing, a lifecycle call), never alongside it.
+        /// </summary>
+        internal static void RunDue()
+        {
+            if (_running) return;
+            _running = true;
+            try
+            {
+                while (true)
+                {
+                    Action next = null;
+                    lock (Delayed)
+                    {
+                        var i = Delayed.FindIndex(d => d.Due <= DateTime.UtcNow);
+                        if (i >= 0) { next = Delayed[i].Action; Delayed.RemoveAt(i); }
+                    }
+                    if (next == null) return;
+                    next();
+                }
+            }
+            finally { _running = false; }
+        }
     }
 
     public static class Build

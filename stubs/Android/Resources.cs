@@ -357,8 +357,8 @@ namespace Android.Content.Res
     public class ColorStateList : Java.Lang.Object
     {
         private ColorStateList(Color color) { DefaultColor = color.ToArgb(); }
-        public int DefaultColor { get; }
-        public static ColorStateList ValueOf(Color color) => new ColorStateList(color);
+        internal int DefaultColor { get; }
+        internal static ColorStateList ValueOf(Color color) => new ColorStateList(color);
     }
 
     public class AssetFileDescriptor : Java.Lang.Object

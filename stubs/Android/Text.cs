@@ -27,7 +27,6 @@ namespace Android.Text
         public SpannableString(Java.Lang.ICharSequence source) { _text = source?.ToString() ?? string.Empty; }
 
         public int Length() => _text.Length;
-        public char CharAt(int index) => _text[index];
 
         public void SetSpan(Java.Lang.Object what, int start, int end, SpanTypes flags)
         {

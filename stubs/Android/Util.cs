@@ -11,13 +11,7 @@ namespace Android.Util
 {
     public interface IAttributeSet : IJavaObject
     {
-        int AttributeCount { get; }
-        string GetAttributeName(int index);
-        string GetAttributeValue(int index);
         string GetAttributeValue(string namespaceUri, string name);
-        int GetAttributeResourceValue(string namespaceUri, string attribute, int defaultValue);
-        int GetAttributeIntValue(string namespaceUri, string attribute, int defaultValue);
-        bool GetAttributeBooleanValue(string namespaceUri, string attribute, bool defaultValue);
     }
 
     /// <summary>The attributes of one layout element.</summary>
@@ -32,9 +26,6 @@ namespace Android.Util
         }
 
         public XElement Element { get; }
-        public int AttributeCount => _attributes.Length;
-        public string GetAttributeName(int index) => _attributes[index].Name.LocalName;
-        public string GetAttributeValue(int index) => _attributes[index].Value;
 
         /// <summary>A null namespace matches the name in any namespace.</summary>
         public string GetAttributeValue(string namespaceUri, string name)
@@ -42,17 +33,6 @@ namespace Android.Util
 
         public string Android(string name) => GetAttributeValue(Views.LayoutInflater.AndroidNs, name);
 
-        public int GetAttributeResourceValue(string namespaceUri, string attribute, int defaultValue)
-        {
-            var v = GetAttributeValue(namespaceUri, attribute);
-            return v == null ? defaultValue : ResourceTable.IdOfReference(v);
-        }
-
-        public int GetAttributeIntValue(string namespaceUri, string attribute, int defaultValue)
-            => int.TryParse(GetAttributeValue(namespaceUri, attribute), out var i) ? i : defaultValue;
-
-        public bool GetAttributeBooleanValue(string namespaceUri, string attribute, bool defaultValue)
-            => bool.TryParse(GetAttributeValue(namespaceUri, attribute), out var b) ? b : defaultValue;
     }
 
     /// <summary>The screen: 1080 x 2160 pixels at density 2.</summary>

@@ -219,6 +219,7 @@ namespace Android.Views
         /// <summary>Calls the click listeners (as a tap on the view does).</summary>
         public virtual bool PerformClick()
         {
+            Android.OS.Handler.RunDue();
             var handled = false;
             if (_clickListener != null) { _clickListener.OnClick(this); handled = true; }
             if (Click != null) { Click(this, EventArgs.Empty); handled = true; }
@@ -229,6 +230,7 @@ namespace Android.Views
         /// <summary>Hands a touch to the touch listeners, then to OnTouchEvent.</summary>
         public virtual bool DispatchTouchEvent(MotionEvent e)
         {
+            Android.OS.Handler.RunDue();
             if (_touchListener != null && Enabled && _touchListener.OnTouch(this, e)) return true;
             if (Touch != null)
             {

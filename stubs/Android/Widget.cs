@@ -46,6 +46,7 @@ namespace Android.Widget
             get => _text;
             set
             {
+                Android.OS.Handler.RunDue();
                 var old = _text;
                 var text = value ?? string.Empty;
                 foreach (var w in _watchers.ToList()) w.BeforeTextChanged(new Java.Lang.String(old), 0, old.Length, text.Length);
@@ -174,7 +175,7 @@ namespace Android.Widget
 
         public Drawable Drawable => _drawable;
         public Matrix ImageMatrix { get; set; } = new Matrix();
-        private ScaleType ScaleTypeValue { get; set; } = ScaleType.FitCenter;
+        private ScaleType ScaleTypeValue { get; set; }
         private ColorFilter ColorFilter { get; set; }
 
         public virtual void SetImageBitmap(Bitmap bm) => SetImageDrawable(bm == null ? null : new BitmapDrawable(Resources, bm));
@@ -191,7 +192,6 @@ namespace Android.Widget
             private readonly string _name;
             private ScaleType(string name) { _name = name; }
             public static ScaleType CenterCrop { get; } = new ScaleType("CENTER_CROP");
-            public static ScaleType FitCenter { get; } = new ScaleType("FIT_CENTER");
             public override string ToString() => _name;
         }
     }
