@@ -267,9 +267,11 @@ public sealed class Device
             line.Append(" (disabled)");
         screen.AppendLine(line.ToString());
 
+        // A drawer's views after the first are its drawers, off screen while closed.
         if (view is ViewGroup group)
             for (var i = 0; i < group.ChildCount; i++)
-                Print(group.GetChildAt(i), depth + 1, screen);
+                if (!(group is AndroidX.DrawerLayout.Widget.DrawerLayout drawers) || i == 0 || drawers.IsDrawerOpen(group.GetChildAt(i)))
+                    Print(group.GetChildAt(i), depth + 1, screen);
     }
 
     private string Name(int id)
