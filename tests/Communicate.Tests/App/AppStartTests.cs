@@ -160,4 +160,30 @@ public class AppStartTests : IClassFixture<AppStartTests.Phone>
             _phone.PointAtServer();
         }
     }
+
+    [Fact]
+    public async Task MainActivityBuildsItsMenuAndShowsTheCaseList()
+    {
+        UserManager.Instance.StartLogin(true);
+        await Until(() => UserManager.Instance.IsAuthenticated);
+
+        var main = _phone.Launch<MainActivity>();
+        try
+        {
+            var menu = main.FindViewById<RecyclerView>(Resource.Id.menu_recycler_view);
+            Assert.Equal(4, menu.GetAdapter().ItemCount);
+            Assert.Equal("Demo Doctor", main.FindViewById<TextView>(Resource.Id.name).Text);
+            var fragments = main.SupportFragmentManager;
+            Assert.False(fragments.FindFragmentByTag(nameof(OrderListMainFragment)).IsHidden);
+            Assert.True(fragments.FindFragmentByTag("CreatePatientFragment").IsHidden);
+            Assert.True(fragments.FindFragmentByTag("SettingsFragment").IsHidden);
+        }
+        finally
+        {
+            await UserManager.Instance.FinishLogout();
+            _phone.Instrumentation.CallActivityOnPause(main);
+            _phone.Instrumentation.CallActivityOnStop(main);
+            _phone.Instrumentation.CallActivityOnDestroy(main);
+        }
+    }
 }
