@@ -40,12 +40,14 @@ public class ScreensTests : IClassFixture<AppStartTests.Phone>
 
     public ScreensTests(AppStartTests.Phone phone) => _phone = phone;
 
-    private static async Task Until(Func<bool> condition)
+    /// <summary>Waits for the app; with a <paramref name="screen"/> a touch on it lets the work the app posted for later run.</summary>
+    private static async Task Until(Func<bool> condition, View screen = null)
     {
         for (var waited = 0; !condition(); waited += 50)
         {
             Assert.True(waited < 20000, "timed out");
             await Task.Delay(50);
+            screen?.DispatchTouchEvent(MotionEvent.Obtain(0, 0, MotionEventActions.Move, 0, 0, 0));
         }
     }
 
@@ -153,12 +155,12 @@ public class ScreensTests : IClassFixture<AppStartTests.Phone>
 
         // A tap maximises the model; its help is the 3D guide (the screenshot guide only while taking one).
         Tap(model.View.FindViewById(Resource.Id.flModel3D));
-        await Until(() => model.IsMaximized);
+        await Until(() => model.IsMaximized, caseScreen.View);
         model.View.FindViewById(Resource.Id.ibHelp).PerformClick();
         Assert.Equal(GuideType.Model3D, Shown<HelpCenterFragment>(main.SupportFragmentManager).GuideType);
         main.OnBackPressed();
         main.OnBackPressed();
-        await Until(() => !model.IsMaximized);
+        await Until(() => !model.IsMaximized, caseScreen.View);
 
         // The comment's image button offers the 3D screenshot, which leads to the image editor and its guide.
         caseScreen.View.FindViewById(Resource.Id.buttonAddComment)?.PerformClick();
@@ -167,7 +169,7 @@ public class ScreensTests : IClassFixture<AppStartTests.Phone>
         Assert.Equal(("3D model", "Take picture", "Import photo"), (attachment.Dialog.FindViewById<Button>(Resource.Id.takeScreenshot).Text,
             attachment.Dialog.FindViewById<Button>(Resource.Id.takePhoto).Text, attachment.Dialog.FindViewById<Button>(Resource.Id.importPhoto).Text));
         attachment.Dialog.FindViewById(Resource.Id.takeScreenshot).PerformClick();
-        await Until(() => model.IsMaximized);
+        await Until(() => model.IsMaximized, caseScreen.View);
         model.View.FindViewById(Resource.Id.ibHelp).PerformClick();
         Assert.Equal(GuideType.Screenshot, Shown<HelpCenterFragment>(main.SupportFragmentManager).GuideType);
         main.OnBackPressed();
