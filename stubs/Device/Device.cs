@@ -74,6 +74,10 @@ public sealed class Device
                 if (Find(parts[1]) is TextView field)
                     field.Text = parts.Length > 2 ? parts[2] : string.Empty;
                 break;
+            case "pull" when parts.Length > 1:
+                if (Find(parts[1]) is AndroidX.SwipeRefreshLayout.Widget.SwipeRefreshLayout list)
+                    list.PullToRefresh();
+                break;
             case "back":
                 if (Dialog.ShowingDialogs.LastOrDefault() is Dialog dialog)
                     dialog.Cancel();
@@ -84,7 +88,7 @@ public sealed class Device
                 Quit = true;
                 break;
             default:
-                Console.WriteLine("commands: show | tap <idname> | type <idname> <text> | back | quit");
+                Console.WriteLine("commands: show | tap <idname> | type <idname> <text> | pull <idname> | back | quit");
                 break;
         }
     }
@@ -247,10 +251,21 @@ public sealed class Device
     {
         var id = _application.Resources.GetIdentifier(idName, "id", _application.PackageName);
         var root = Dialog.ShowingDialogs.LastOrDefault()?.Window.DecorView ?? Top?.Window.DecorView;
-        var view = id == 0 ? null : root?.FindViewById(id);
+        // A view the screen prints with a system id (a dialog's button1) is found by that name.
+        var view = id == 0 ? (root == null ? null : Named(root, idName)) : root?.FindViewById(id);
         if (view == null)
             Console.WriteLine($"no view '{idName}' on the screen");
         return view;
+    }
+
+    private View Named(View view, string idName)
+    {
+        if (view.Id > 0 && Name(view.Id) == idName)
+            return view;
+        for (var i = 0; view is ViewGroup group && i < group.ChildCount; i++)
+            if (Named(group.GetChildAt(i), idName) is View found)
+                return found;
+        return null;
     }
 
     private void Print(View view, int depth, StringBuilder screen)

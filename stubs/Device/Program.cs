@@ -15,7 +15,7 @@ public static class Program
 {
     private const string Usage =
         "usage: Communicate.Device <server address, e.g. http://127.0.0.1:5080> [--seed <seed file>] [--data <folder>]\n" +
-        "commands: show | tap <idname> | type <idname> <text> | back | quit";
+        "commands: show | tap <idname> | type <idname> <text> | pull <idname> | back | quit";
 
     public static DeviceSynchronizationContext MainContext { get; } = new DeviceSynchronizationContext();
 

@@ -187,6 +187,9 @@ namespace CommunicateApp.Droid.UI.Fragments.CaseOverview.OrderList.Adapters
         public void AddCaseToGroup(Case newCase)
         {
             _semaphoreSlimTableViewUpdate.Wait();
+            // Released however the update ends, so a failed one does not hold up the next.
+            try
+            {
 
             // Cases are grouped by month of last change; the header shows "MMMM yyyy", or "today"
             // for the current day's group.
@@ -226,8 +229,11 @@ namespace CommunicateApp.Droid.UI.Fragments.CaseOverview.OrderList.Adapters
             }
 
             SetSelectedCaseIfNeed();
-
+            }
+            finally
+            {
             _semaphoreSlimTableViewUpdate.Release();
+            }
         }
 
         private void RefreshItemCells(int index) 

@@ -1,0 +1,157 @@
+using System.Diagnostics;
+using System.Text;
+using Communicate.Server;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Http;
+using Microsoft.Extensions.DependencyInjection;
+using Xunit;
+
+namespace Communicate.Tests.EndToEnd;
+
+/// <summary>
+/// One run of the app from the start: the server stand-in on a free loopback port with the seed the
+/// test writes, and stubs/Device (the start, its own process) pointed at it, driven by typed commands
+/// and read from what it prints.
+/// </summary>
+public sealed class AppRun : IAsyncDisposable
+{
+    public const string Clinic = "6f1c2a4e-0d2b-4c35-9a55-1d0c5a7e0a01";
+    public const string Group = "c7d8e9f0-1a2b-4c3d-9e4f-5a6b7c8d9e01", Company = "b0a1c3d5-7e9f-4a2b-8c4d-2e6f8a0b1c01";
+    public const string Maria = "a1b2c3d4-0001-4e5f-8a9b-0c1d2e3f4a01", Peter = "a1b2c3d4-0002-4e5f-8a9b-0c1d2e3f4a02";
+
+    /// <summary>A clinic doctor and the demo user in a treatment group with a design to review since today and a case received three days ago.</summary>
+    private const string Seed = $$"""
+        { "clients": [ { "id": "Communicate.App.Android.Production", "secret": "YOUR_PRODUCTION_CLIENT_SECRET" } ],
+          "signInUser": "{{Clinic}}", "regions": [ { "id": 1, "countries": [ "DK" ] } ],
+          "users": [
+            { "id": "{{Clinic}}", "firstName": "Anna", "lastName": "Berg", "email": "anna@clinic.example", "roles": [ "Clinic" ], "regionId": "eu", "companyId": "{{Company}}" },
+            { "id": "6f1c2a4e-0d2b-4c35-9a55-1d0c5a7e0a03", "firstName": "Demo", "lastName": "Doctor", "email": "demo@clinic.example", "roles": [ "Clinic" ], "regionId": "eu", "companyId": "{{Company}}", "showcaseUser": "communicate" } ],
+          "companies": [ { "id": "{{Company}}", "name": "Harbour Dental Clinic", "country": "DK", "roles": [ "Clinic" ] } ],
+          "treatmentGroups": [ { "id": "{{Group}}", "companyId": "{{Company}}", "members": [ "{{Clinic}}", "6f1c2a4e-0d2b-4c35-9a55-1d0c5a7e0a03" ] } ],
+          "cases": [
+            { "id": "{{Maria}}", "regionId": 1, "treatmentGroups": [ "{{Group}}" ], "patientName": "Maria Jensen", "created": "now-3d", "updatedOn": "now", "state": "Designed", "stateFlag": "Sent" },
+            { "id": "{{Peter}}", "regionId": 1, "treatmentGroups": [ "{{Group}}" ], "patientName": "Peter Nielsen", "created": "now-9d", "updatedOn": "now-3d", "state": "Scanned", "stateFlag": "Received" } ] }
+        """;
+
+    private readonly string _folder = Directory.CreateTempSubdirectory("communicate-e2e").FullName;
+    private readonly StringBuilder _output = new();
+    private int _read;
+    private Process _device;
+
+    public WebApplication Server { get; private set; }
+    public Store Store => Server.Services.GetRequiredService<Store>();
+    /// <summary>Every request the server was sent, as "METHOD /path?query".</summary>
+    public List<string> Requests { get; } = new();
+
+    /// <summary>Starts the server (arrange adds to it before it starts), then the start against it, up to the login screen.</summary>
+    public static async Task<AppRun> StartAsync(Action<WebApplication> arrange = null)
+    {
+        var run = new AppRun();
+        var seedFile = Path.Combine(run._folder, "seed.json");
+        File.WriteAllText(seedFile, Seed);
+        run.Server = Program.Build(new[] { "--urls", "http://127.0.0.1:0", "--seed", seedFile });
+        run.Server.Use((context, next) =>
+        {
+            lock (run.Requests)
+                run.Requests.Add($"{context.Request.Method} {context.Request.Path}{context.Request.QueryString}");
+            return next(context);
+        });
+        arrange?.Invoke(run.Server);
+        await run.Server.StartAsync();
+
+        var start = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
+        foreach (var argument in new[] { Path.Combine(AppContext.BaseDirectory, "Communicate.Device.dll"), Program.Addresses(run.Server).Single(), "--data", Path.Combine(run._folder, "device") })
+            start.ArgumentList.Add(argument);
+        run._device = Process.Start(start);
+        DataReceivedEventHandler keep = (sender, e) => { lock (run._output) run._output.AppendLine(e.Data); };
+        run._device.OutputDataReceived += keep;
+        run._device.ErrorDataReceived += keep;
+        run._device.BeginOutputReadLine();
+        run._device.BeginErrorReadLine();
+        run.Expect("CommunicateAuthActivity");
+        return run;
+    }
+
+    /// <summary>The requests made to the server that start with this text.</summary>
+    public List<string> Sent(string start)
+    {
+        lock (Requests)
+            return Requests.Where(r => r.StartsWith(start, StringComparison.Ordinal)).ToList();
+    }
+
+    /// <summary>Types a command to the start (show, tap, type, pull, back).</summary>
+    public AppRun Send(string command)
+    {
+        _device.StandardInput.WriteLine(command);
+        _device.StandardInput.Flush();
+        return this;
+    }
+
+    /// <summary>Waits until the output after the last expected text shows this text; returns that output.</summary>
+    public string Expect(string text, int seconds = 60)
+    {
+        var until = DateTime.UtcNow.AddSeconds(seconds);
+        while (true)
+        {
+            lock (_output)
+            {
+                var output = _output.ToString(_read, _output.Length - _read);
+                var at = output.IndexOf(text, StringComparison.Ordinal);
+                if (at >= 0)
+                {
+                    _read += at + text.Length;
+                    return output.Substring(0, at + text.Length);
+                }
+
+                if (DateTime.UtcNow > until || _device.HasExited)
+                    Assert.Fail($"the start did not show \"{text}\"; it printed:\n{output}");
+            }
+
+            Thread.Sleep(50);
+        }
+    }
+
+    /// <summary>Prints the screen until it shows the text (work the app started may still be running); returns it.</summary>
+    public string Screen(string text)
+    {
+        for (var tries = 0; ; tries++)
+        {
+            int from;
+            lock (_output)
+                from = _output.Length;
+            Send("show");
+            Thread.Sleep(500);
+            lock (_output)
+            {
+                var output = _output.ToString(from, _output.Length - from);
+                if (output.Contains(text, StringComparison.Ordinal) || tries == 60)
+                {
+                    _read = _output.Length;
+                    Assert.Contains(text, output);
+                    return output;
+                }
+            }
+        }
+    }
+
+    /// <summary>Tap sign-in on the login screen: the browser sign-in runs and MainActivity opens.</summary>
+    public AppRun SignIn()
+    {
+        Send("tap login_button").Expect("started MainActivity");
+        return this;
+    }
+
+    public async ValueTask DisposeAsync()
+    {
+        if (!_device.HasExited)
+        {
+            Send("quit");
+            if (!_device.WaitForExit(5000))
+                _device.Kill(true);
+        }
+
+        await Server.StopAsync();
+        await Server.DisposeAsync();
+        Directory.Delete(_folder, true);
+    }
+}

@@ -1,0 +1,99 @@
+using System.Globalization;
+using System.Text.RegularExpressions;
+using Communicate.Server;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.WebUtilities;
+using Microsoft.Extensions.DependencyInjection;
+using Xunit;
+
+namespace Communicate.Tests.EndToEnd;
+
+/// <summary>
+/// The app's jobs from the start: stubs/Device runs the app in its own process against the server stand-in the
+/// test starts, driven by the commands a person types and checked on what it prints and what the server was sent.
+/// </summary>
+public class EndToEndTests
+{
+    [Fact]
+    public async Task SignInFollowsTheBrowserAndOpensTheMainScreenWithTheUsersCompanyGroupsAndConnections()
+    {
+        await using var run = await AppRun.StartAsync();
+        run.Send("tap login_button");
+        Assert.Contains("> browser opens http://127.0.0.1:", run.Expect("> started MainActivity"));
+        Assert.Contains("#name \"Anna Berg\"", run.Screen("#company \"Harbour Dental Clinic\""));
+        foreach (var call in new[] { "GET /connect/authorize?client_id=Communicate.App.Android.Production&", "POST /connect/token",
+            $"GET /api/users/{AppRun.Clinic}", $"GET /api/companies/{AppRun.Company}", $"GET /api/companies/current/users/{AppRun.Clinic}/treatmentgroups?",
+            $"GET /api/connections?treatmentGroupId={AppRun.Group}", $"GET /api/regions/treatmentgroups/{AppRun.Group}" })
+            Assert.NotEmpty(run.Sent(call));
+    }
+
+    [Fact]
+    public async Task DemoSignInTakesTheShowcaseUsersTokenFromTheProxyWithoutTheBrowser()
+    {
+        await using var run = await AppRun.StartAsync();
+        run.Send("tap demo_button").Expect("> started MainActivity");
+        Assert.Contains("#name \"Demo Doctor\"", run.Screen("\"Peter Nielsen\""));
+        Assert.Single(run.Sent("GET /showcase/token?code=YOUR_PRODUCTION_CLIENT_SECRET&showcaseUser=communicate"));
+        Assert.Empty(run.Sent("GET /connect/authorize"));
+    }
+
+    [Fact]
+    public async Task CaseListShowsTheSeededCasesByMonthAndPullToRefreshFetchesOnlyWhatChanged()
+    {
+        await using var run = await AppRun.StartAsync();
+        run.SignIn();
+        var month = DateTime.Now.AddDays(-3).ToString("MMMM yyyy", CultureInfo.GetCultureInfo("en")).ToUpperInvariant();
+        Assert.Matches(new Regex($"\"TODAY\".*\"Maria Jensen\".*\"Design in review\".*\"{month}\".*\"Peter Nielsen\".*\"Received\"", RegexOptions.Singleline),
+            run.Screen("\"Peter Nielsen\""));
+
+        // Changed a second ago: the app asks for the changes up to the current whole second.
+        var added = Guid.NewGuid().ToString();
+        lock (run.Store.Lock)
+            run.Store.AddCase(new SeedCase { Id = new Guid(added), RegionId = 1, TreatmentGroups = { new Guid(AppRun.Group) }, PatientName = "Karen Holm",
+                Created = DateTime.UtcNow.AddSeconds(-1), UpdatedOn = DateTime.UtcNow.AddSeconds(-1), State = "Scanned", StateFlag = "Sent" }, new());
+        run.Send("pull refresher");
+        Assert.Matches(new Regex($"\"TODAY\".*\"Karen Holm\".*\"{month}\"", RegexOptions.Singleline), run.Screen("\"Karen Holm\""));
+        Assert.Equal(2, run.Sent("GET /regional/1/updatedcases?").Count);
+        var fetched = run.Sent("GET /regional/1/cases/").Select(r => r.Split('/')).Where(r => r.Length == 5).Select(r => r[4]);
+        Assert.Equal(new[] { AppRun.Maria, AppRun.Peter, added }.Order(), fetched.Order());
+    }
+
+    [Fact]
+    public async Task SignInWithACodeTheServerNeverIssuedShowsTheLoginError()
+    {
+        // The browser comes back to the app with a code other than the one the server gave.
+        await using var run = await AppRun.StartAsync(arrange: server => server.Use((context, next) =>
+        {
+            context.Response.OnStarting(() =>
+            {
+                var location = context.Response.Headers.Location.ToString();
+                if (location.Contains("code="))
+                    context.Response.Headers.Location = Regex.Replace(location, "code=[^&]+", "code=wrong");
+                return Task.CompletedTask;
+            });
+            return next(context);
+        }));
+        run.Send("tap login_button");
+        var output = run.Expect("Sign-in failed");
+        Assert.DoesNotContain("started MainActivity", output);
+        Assert.Single(run.Sent("POST /connect/token"));
+        Assert.Empty(run.Sent("GET /api/users/"));
+        Assert.Contains("#login_button \"Sign in\"", run.Screen("#login_button"));
+    }
+
+    [Fact]
+    public async Task LogOutFromTheMenuEndsTheSessionAtTheServerAndReturnsToTheLoginScreen()
+    {
+        await using var run = await AppRun.StartAsync();
+        run.SignIn();
+        run.Send("tap logout").Screen("== dialog");
+        run.Send("tap button1").Expect("> finished MainActivity");
+        Assert.Contains("#login_button \"Sign in\"", run.Screen("#login_button"));
+
+        var endSession = new Uri("http://server" + run.Sent("GET /connect/endsession?").Single().Substring(4));
+        var query = QueryHelpers.ParseQuery(endSession.Query);
+        Assert.Equal("https://mobileapps.vendor.example/android/communicate/logout", query["post_logout_redirect_uri"]);
+        Assert.Equal(AppRun.Clinic, run.Server.Services.GetRequiredService<Tokens>().Validate(query["id_token_hint"])?.FindFirst("sub")?.Value);
+    }
+}
