@@ -429,6 +429,12 @@ namespace AndroidX.SwipeRefreshLayout.Widget
         public bool Refreshing { get; set; }
         public void SetColorSchemeResources(params int[] colorResIds) { }
 
+        /// <summary>The start's pull-down (stubs/Device `pull`): refreshing starts and the Refresh listeners run.</summary>
+        public void PullToRefresh()
+        {
+            Refreshing = true;
+            Refresh?.Invoke(this, EventArgs.Empty);
+        }
     }
 }
 

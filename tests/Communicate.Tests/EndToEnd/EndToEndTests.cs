@@ -21,7 +21,7 @@ public class EndToEndTests
         await using var run = await AppRun.StartAsync();
         run.Send("tap login_button");
         Assert.Contains("> browser opens http://127.0.0.1:", run.Expect("> started MainActivity"));
-        Assert.Contains("#name \"Anna Berg\"", run.Screen("#company \"Harbour Dental Clinic\""));
+        Assert.Contains("#name \"Anna Berg\"", run.Send("tap menuButton").Screen("#company \"Harbour Dental Clinic\""));
         foreach (var call in new[] { "GET /connect/authorize?client_id=Communicate.App.Android.Production&", "POST /connect/token",
             $"GET /api/users/{AppRun.Clinic}", $"GET /api/companies/{AppRun.Company}", $"GET /api/companies/current/users/{AppRun.Clinic}/treatmentgroups?",
             $"GET /api/connections?treatmentGroupId={AppRun.Group}", $"GET /api/regions/treatmentgroups/{AppRun.Group}" })
@@ -33,7 +33,8 @@ public class EndToEndTests
     {
         await using var run = await AppRun.StartAsync();
         run.Send("tap demo_button").Expect("> started MainActivity");
-        Assert.Contains("#name \"Demo Doctor\"", run.Screen("\"Peter Nielsen\""));
+        run.Screen("\"Peter Nielsen\"");
+        Assert.Contains("#name \"Demo Doctor\"", run.Send("tap menuButton").Screen("#company \"Harbour Dental Clinic\""));
         Assert.Single(run.Sent("GET /showcase/token?code=YOUR_PRODUCTION_CLIENT_SECRET&showcaseUser=communicate"));
         Assert.Empty(run.Sent("GET /connect/authorize"));
     }
@@ -87,7 +88,7 @@ public class EndToEndTests
     {
         await using var run = await AppRun.StartAsync();
         run.SignIn();
-        run.Send("tap logout").Screen("== dialog");
+        run.Send("tap menuButton").Send("tap logout").Screen("== dialog");
         run.Send("tap button1").Expect("> finished MainActivity");
         Assert.Contains("#login_button \"Sign in\"", run.Screen("#login_button"));
 
