@@ -54,10 +54,13 @@ public static class Program
                 var command = line;
                 context.Post(_ => device.Command(command), null);
                 if (command.Trim() == "quit")
-                    return;
+                    break;
             }
 
             context.Post(_ => device.Command("quit"), null);
+            // An app stuck on its main thread never reads the quit; the device is switched off then.
+            Thread.Sleep(3000);
+            Environment.Exit(0);
         }) { IsBackground = true };
         reader.Start();
 
