@@ -15,7 +15,7 @@ namespace CommunicateApp.Droid.Helpers
         public static Intent CameraIntent(Context context)
         {
             Intent intent = new Intent(MediaStore.ActionImageCapture);
-            Uri fileUri = FileProvider.GetUriForFile(context, context.ApplicationContext.PackageName + ".provider", ImageHelpers.CreateTempFile(context));
+            Uri fileUri = FileProvider.GetUriForFile(context, context.ApplicationContext.PackageName + ".provider", ImageHelpers.CreateTempAttachmentFile(context));
             intent.PutExtra(MediaStore.ExtraOutput, fileUri);
             // The camera app needs read access to the content URI to write the captured image.
             intent.AddFlags(ActivityFlags.GrantReadUriPermission);

@@ -194,7 +194,7 @@ public class ScreensTests : IClassFixture<AppStartTests.Phone>
         var settings = Shown<SettingsFragment>(main.SupportFragmentManager);
 
         Row(settings.View, Resource.Id.option_recycler, "Show cases of the last").PerformClick();
-        Shown<CutoffFragment>(main.SupportFragmentManager);
+        Shown<CommunicateApp.Droid.UI.Fragments.Settings.CutoffFragment>(main.SupportFragmentManager);
         main.OnBackPressed();
         Row(settings.View, Resource.Id.option_recycler, "Language").PerformClick();
         Shown<LanguageSettingsFragment>(main.SupportFragmentManager);

@@ -5,9 +5,8 @@ using Android.Views;
 using Android.Widget;
 using LanlaZa.Mobile.Droid.Shared.Adapters;
 using LanlaZa.Mobile.Managers;
-using LanlaZa.Mobile.Managers.Models;
+using LanlaZa.Mobile.DataStructures.Settings;
 using CommunicateApp.Droid.UI.Fragments.OrderList;
-using LanlaZa.Communicate.UserService.Client;
 
 namespace CommunicateApp.Droid.UI.Dialogs
 {
@@ -49,7 +48,7 @@ namespace CommunicateApp.Droid.UI.Dialogs
             var view = Activity.LayoutInflater.Inflate(Arguments.GetInt("body"), null, false);
             _listView = view.FindViewById<ListView>(Arguments.GetInt("listLayout"));
 
-            _selectAdapter = new CustomSelectAdapter(Activity, Resource.Layout.select_row_item_custom);
+            _selectAdapter = new CustomSelectAdapter(Activity, Resource.Array.CutoffsArray);
             _selectAdapter.SelectedItem = CutOffConverters.CutoffDateToInt(UserSettingsManager.Instance.Cutoff);
             // Remembered so closing the dialog only reloads when the selection actually changed.
             _previousPosition = _selectAdapter.SelectedItem;

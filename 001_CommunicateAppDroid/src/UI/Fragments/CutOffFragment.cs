@@ -7,7 +7,8 @@ using LanlaZa.Mobile.Droid.Shared.Adapters;
 using LanlaZa.Mobile.Droid.Shared.Dialogs;
 using LanlaZa.Mobile.Droid.Shared.UI.Fragments;
 using LanlaZa.Mobile.Managers;
-using LanlaZa.Mobile.Managers.Models;
+using LanlaZa.Mobile.DataStructures.Settings;
+using CommunicateApp.Droid.UI.Fragments.Settings;
 
 namespace CommunicateApp.Droid.UI.Fragments
 {

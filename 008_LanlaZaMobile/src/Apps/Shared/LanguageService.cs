@@ -13,7 +13,9 @@ namespace LanlaZa.Mobile.Apps.Shared
     public enum LanguageType
     {
         Default,
-        Custom
+        Custom,
+        // The device's language, as LanguageSettingsActivity names Default.
+        Device = Default
     }
 
     public interface ILanguageService

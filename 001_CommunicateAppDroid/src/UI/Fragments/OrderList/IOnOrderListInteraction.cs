@@ -1,4 +1,4 @@
-using LanlaZa.Mobile.Managers.Models.Case;
+using LanlaZa.Mobile.DataStructures.Case;
 
 namespace CommunicateApp.Droid.UI.Fragments.OrderList
 {
