@@ -59,7 +59,7 @@ public sealed class AppRun : IAsyncDisposable
         arrange?.Invoke(run.Server);
         await run.Server.StartAsync();
 
-        var start = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
+        var start = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
         foreach (var argument in new[] { Path.Combine(AppContext.BaseDirectory, "Communicate.Device.dll"), Program.Addresses(run.Server).Single(), "--data", Path.Combine(run._folder, "device") })
             start.ArgumentList.Add(argument);
         run._device = Process.Start(start);

@@ -12,7 +12,9 @@ namespace Communicate.Tests.EndToEnd;
 /// <summary>
 /// The app's jobs from the start: stubs/Device runs the app in its own process against the server stand-in the
 /// test starts, driven by the commands a person types and checked on what it prints and what the server was sent.
+/// The device processes run on their own, after the in-process tests, so they do not slow those down.
 /// </summary>
+[Collection("EndToEnd")]
 public class EndToEndTests
 {
     [Fact]
@@ -98,3 +100,6 @@ public class EndToEndTests
         Assert.Equal(AppRun.Clinic, run.Server.Services.GetRequiredService<Tokens>().Validate(query["id_token_hint"])?.FindFirst("sub")?.Value);
     }
 }
+
+[CollectionDefinition("EndToEnd", DisableParallelization = true)]
+public class EndToEndCollection { }
