@@ -239,20 +239,24 @@ namespace Android.App
         /// <summary>Fragments follow the activity through these (FragmentActivity).</summary>
         internal virtual void DispatchState(int state) { }
 
-        internal void PerformCreate(Bundle b) { Handler.RunDue(); OnCreate(b); DispatchState(1); }
-        internal void PerformPostCreate(Bundle b) { Handler.RunDue(); OnPostCreate(b); }
-        internal void PerformStart() { Handler.RunDue(); OnStart(); DispatchState(3); }
-        internal void PerformRestart() { Handler.RunDue(); OnRestart(); }
-        internal void PerformResume() { Handler.RunDue(); OnResume(); DispatchState(4); Window.DecorView.ViewTreeObserver.DispatchOnGlobalLayout(); }
-        internal void PerformPause() { Handler.RunDue(); DispatchState(3); OnPause(); }
-        internal void PerformStop() { Handler.RunDue(); DispatchState(2); OnStop(); }
-        internal void PerformDestroy() { Handler.RunDue(); DispatchState(0); OnDestroy(); IsDestroyed = true; }
-        internal void PerformNewIntent(Intent intent) { Handler.RunDue(); OnNewIntent(intent); }
+        internal void PerformCreate(Bundle b) { Handler.Enter(); try { OnCreate(b); DispatchState(1); } finally { Handler.Exit(); } }
+        internal void PerformPostCreate(Bundle b) { Handler.Enter(); try { OnPostCreate(b); } finally { Handler.Exit(); } }
+        internal void PerformStart() { Handler.Enter(); try { OnStart(); DispatchState(3); } finally { Handler.Exit(); } }
+        internal void PerformRestart() { Handler.Enter(); try { OnRestart(); } finally { Handler.Exit(); } }
+        internal void PerformResume() { Handler.Enter(); try { OnResume(); DispatchState(4); Window.DecorView.ViewTreeObserver.DispatchOnGlobalLayout(); } finally { Handler.Exit(); } }
+        internal void PerformPause() { Handler.Enter(); try { DispatchState(3); OnPause(); } finally { Handler.Exit(); } }
+        internal void PerformStop() { Handler.Enter(); try { DispatchState(2); OnStop(); } finally { Handler.Exit(); } }
+        internal void PerformDestroy() { Handler.Enter(); try { DispatchState(0); OnDestroy(); IsDestroyed = true; } finally { Handler.Exit(); } }
+        internal void PerformNewIntent(Intent intent) { Handler.Enter(); try { OnNewIntent(intent); } finally { Handler.Exit(); } }
         internal void PerformActivityResult(int requestCode, Result resultCode, Intent data)
         {
-            Handler.RunDue();
-            if (this is AndroidX.Core.App.ComponentActivity c && c.DeliverLauncherResult(requestCode, resultCode, data)) return;
-            OnActivityResult(requestCode, resultCode, data);
+            Handler.Enter();
+            try
+            {
+                if (this is AndroidX.Core.App.ComponentActivity c && c.DeliverLauncherResult(requestCode, resultCode, data)) return;
+                OnActivityResult(requestCode, resultCode, data);
+            }
+            finally { Handler.Exit(); }
         }
     }
 

@@ -266,7 +266,13 @@ namespace AndroidX.Fragment.App
 
         public Fragment FindFragmentByTag(string tag) => _added.LastOrDefault(f => f.Tag == tag);
 
+        /// <summary>Pops once the current main-thread work returns (pops are asynchronous), at once outside such work.</summary>
         public void PopBackStack()
+        {
+            if (!Android.OS.Handler.AfterCurrentWork(PopNow)) PopNow();
+        }
+
+        internal void PopNow()
         {
             if (_backStack.Count == 0) return;
             var ops = _backStack[_backStack.Count - 1];
@@ -463,7 +469,7 @@ namespace AndroidX.Fragment.App
 
         public override void OnBackPressed()
         {
-            if (SupportFragmentManager.BackStackEntryCount > 0) SupportFragmentManager.PopBackStack();
+            if (SupportFragmentManager.BackStackEntryCount > 0) SupportFragmentManager.PopNow();
             else base.OnBackPressed();
         }
 

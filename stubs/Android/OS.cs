@@ -68,6 +68,39 @@ namespace Android.OS
             return true;
         }
 
+        [ThreadStatic] private static int _depth;
+        [ThreadStatic] private static List<Action> _afterWork;
+
+        /// <summary>Work for the main thread (a tap, a touch, a lifecycle call) runs between Enter and Exit.</summary>
+        internal static void Enter()
+        {
+            if (_depth++ == 0) RunDue();
+        }
+
+        /// <summary>When the outermost piece of main-thread work ends, what it asked to run afterwards runs.</summary>
+        internal static void Exit()
+        {
+            if (_depth > 1) { _depth--; return; }
+            try
+            {
+                while (_afterWork != null && _afterWork.Count > 0)
+                {
+                    var next = _afterWork[0];
+                    _afterWork.RemoveAt(0);
+                    next();
+                }
+            }
+            finally { _depth--; }
+        }
+
+        /// <summary>Runs the action once the current main-thread work returns; false when there is none running.</summary>
+        internal static bool AfterCurrentWork(Action action)
+        {
+            if (_depth == 0) return false;
+            (_afterWork ??= new List<Action>()).Add(action);
+            return true;
+        }
+
         /// <summary>
         /// Without a main-thread context the caller's thread is the main thread: delayed actions whose time has come run
         /// when it next drives the app (a tap, typing, a lifecycle call), never alongside it.

@@ -219,26 +219,34 @@ namespace Android.Views
         /// <summary>Calls the click listeners (as a tap on the view does).</summary>
         public virtual bool PerformClick()
         {
-            Android.OS.Handler.RunDue();
-            var handled = false;
-            if (_clickListener != null) { _clickListener.OnClick(this); handled = true; }
-            if (Click != null) { Click(this, EventArgs.Empty); handled = true; }
-            if (!handled && Parent is Widget.AdapterView list) handled = list.TapRow(this);
-            return handled;
+            Android.OS.Handler.Enter();
+            try
+            {
+                var handled = false;
+                if (_clickListener != null) { _clickListener.OnClick(this); handled = true; }
+                if (Click != null) { Click(this, EventArgs.Empty); handled = true; }
+                if (!handled && Parent is Widget.AdapterView list) handled = list.TapRow(this);
+                return handled;
+            }
+            finally { Android.OS.Handler.Exit(); }
         }
 
         /// <summary>Hands a touch to the touch listeners, then to OnTouchEvent.</summary>
         public virtual bool DispatchTouchEvent(MotionEvent e)
         {
-            Android.OS.Handler.RunDue();
-            if (_touchListener != null && Enabled && _touchListener.OnTouch(this, e)) return true;
-            if (Touch != null)
+            Android.OS.Handler.Enter();
+            try
             {
-                var args = new TouchEventArgs(true, e);
-                Touch(this, args);
-                if (args.Handled) return true;
+                if (_touchListener != null && Enabled && _touchListener.OnTouch(this, e)) return true;
+                if (Touch != null)
+                {
+                    var args = new TouchEventArgs(true, e);
+                    Touch(this, args);
+                    if (args.Handled) return true;
+                }
+                return OnTouchEvent(e);
             }
-            return OnTouchEvent(e);
+            finally { Android.OS.Handler.Exit(); }
         }
 
         public virtual bool OnTouchEvent(MotionEvent e)
