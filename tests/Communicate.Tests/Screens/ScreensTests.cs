@@ -234,4 +234,32 @@ public class ScreensTests : IClassFixture<AppStartTests.Phone>
         main.FindViewById(Resource.Id.logout).PerformClick();
         ShowingDialog(main.GetString(Resource.String.logout_Title)).Cancel();
     }
+
+    [Fact]
+    public async Task OnATabletSettingsAndHelpOpenAsFormSheetsAndACaseBesideTheList()
+    {
+        _phone.Instrumentation.Configuration.SmallestScreenWidthDp = 800;
+        try
+        {
+            var main = await Main();
+            main.FindViewById(Resource.Id.menuButton).PerformClick();
+            Row(main.Window.DecorView, Resource.Id.menu_recycler_view, "Settings").PerformClick();
+            Assert.True(Shown<SettingsFragment>(main.SupportFragmentManager).IsPopover);
+            main.OnBackPressed();
+            main.FindViewById(Resource.Id.menuButton).PerformClick();
+            Row(main.Window.DecorView, Resource.Id.menu_recycler_view, "Help center").PerformClick();
+            Assert.True(Shown<HelpCenterFragment>(main.SupportFragmentManager).IsPopover);
+            main.OnBackPressed();
+
+            var caseList = main.SupportFragmentManager.FindFragmentByTag(nameof(OrderListMainFragment));
+            var list = caseList.ChildFragmentManager.Fragments.OfType<OrderListFragment>().Single();
+            await Until(() => !list.Refreshing);
+            list.OpenCaseDetail(CaseId);
+            Shown<OrderItemFragment>(caseList.ChildFragmentManager);
+        }
+        finally
+        {
+            _phone.Instrumentation.Configuration.SmallestScreenWidthDp = 540;
+        }
+    }
 }
