@@ -1,3 +1,4 @@
+// Part of the start (stubs/Device), which plays Android's part on this machine: not the app's code.
 using System;
 using System.Collections.Concurrent;
 using System.Threading;
