@@ -31,7 +31,7 @@ public class SeedUser
     public List<string> Roles { get; set; } = new();
     public string RegionId { get; set; }
     public Guid? CompanyId { get; set; }
-    /// <summary>The showcase name ("communicate", "my3shape") the demo proxy signs in as this user.</summary>
+    /// <summary>The showcase name (e.g. "communicate") the demo proxy signs in as this user.</summary>
     public string ShowcaseUser { get; set; }
     public string FullName => FirstName + " " + LastName;
 }
