@@ -920,7 +920,7 @@ namespace Android.Views
         }
     }
 
-    /// <summary>A view showing a SurfaceTexture; the texture is made at once and the listener told it is available.</summary>
+    /// <summary>A view showing a SurfaceTexture; the texture is made at once and the listener told it is available once the current work returns.</summary>
     public class TextureView : View
     {
         private ISurfaceTextureListener _listener;
@@ -941,7 +941,9 @@ namespace Android.Views
                 _listener = value;
                 if (value == null) return;
                 SurfaceTexture ??= new SurfaceTexture(0);
-                value.OnSurfaceTextureAvailable(SurfaceTexture, Math.Max(1, Width), Math.Max(1, Height));
+                // As on a device, the surface comes with the first frame after the current work (a transaction, a resume).
+                Action available = () => value.OnSurfaceTextureAvailable(SurfaceTexture, Math.Max(1, Width), Math.Max(1, Height));
+                if (!Android.OS.Handler.AfterCurrentWork(available)) available();
             }
         }
 
