@@ -450,7 +450,8 @@ namespace AndroidX.Fragment.App
         {
             if (_committed) throw new Java.Lang.IllegalStateException("commit already called");
             _committed = true;
-            _manager.Execute(_ops, _addToBackStack);
+            Android.OS.Handler.Enter();
+            try { _manager.Execute(_ops, _addToBackStack); } finally { Android.OS.Handler.Exit(); }
             return _addToBackStack ? _manager.BackStackEntryCount - 1 : -1;
         }
 
