@@ -59,13 +59,28 @@ namespace Android.App
         public bool FinishRequested { get; internal set; }
     }
 
+    /// <summary>A runtime permission prompt the app raised (RequestPermissions), on screen until the user answers it.</summary>
+    public sealed class PermissionPrompt
+    {
+        internal PermissionPrompt(Activity activity, string[] permissions, int requestCode)
+        {
+            Activity = activity; Permissions = permissions; RequestCode = requestCode;
+        }
+
+        public Activity Activity { get; }
+        public string[] Permissions { get; }
+        public int RequestCode { get; }
+    }
+
     /// <summary>
     /// Plays the system's part: makes the application and activities and runs their lifecycle methods; records the
-    /// activity starts the app asks for (<see cref="Starts"/>).
+    /// activity starts the app asks for (<see cref="Starts"/>) and the permission prompts it raises (<see cref="Prompts"/>).
     /// </summary>
     public class Instrumentation
     {
         private readonly List<ActivityStart> _starts = new List<ActivityStart>();
+        private readonly List<PermissionPrompt> _prompts = new List<PermissionPrompt>();
+        private readonly HashSet<string> _granted = new HashSet<string>();
         private AppContextImpl _baseContext;
 
         public Instrumentation() : this("communicate.app", null) { }
@@ -99,6 +114,32 @@ namespace Android.App
         internal void RecordStart(Context source, Intent intent, int requestCode)
         {
             lock (_starts) _starts.Add(new ActivityStart(source, intent, requestCode));
+        }
+
+        /// <summary>Permission prompts on screen, oldest first.</summary>
+        public IReadOnlyList<PermissionPrompt> Prompts { get { lock (_prompts) return _prompts.ToList(); } }
+
+        internal bool IsGranted(string permission) { lock (_granted) return _granted.Contains(permission); }
+
+        internal void Prompt(Activity activity, string[] permissions, int requestCode)
+        {
+            lock (_prompts) _prompts.Add(new PermissionPrompt(activity, permissions, requestCode));
+        }
+
+        /// <summary>The user's answer to the newest prompt: its permissions are granted or stay denied, and its activity gets the result.</summary>
+        public PermissionPrompt AnswerPrompt(bool grant)
+        {
+            PermissionPrompt prompt;
+            lock (_prompts)
+            {
+                prompt = _prompts.LastOrDefault();
+                if (prompt == null) return null;
+                _prompts.Remove(prompt);
+            }
+            if (grant) lock (_granted) _granted.UnionWith(prompt.Permissions);
+            prompt.Activity.PerformRequestPermissionsResult(prompt.RequestCode, prompt.Permissions,
+                prompt.Permissions.Select(p => IsGranted(p) ? Permission.Granted : Permission.Denied).ToArray());
+            return prompt;
         }
 
         internal void RecordFinish(Context source, int requestCode)
@@ -216,8 +257,12 @@ namespace Android.App
         public void SetResult(Result resultCode) => ResultCode = resultCode;
         public void SetResult(Result resultCode, Intent data) { ResultCode = resultCode; ResultData = data; }
 
+        /// <summary>Permissions already granted answer at once; others prompt the user (Instrumentation.Prompts).</summary>
         public virtual void RequestPermissions(string[] permissions, int requestCode)
-            => OnRequestPermissionsResult(requestCode, permissions, permissions.Select(p => CheckSelfPermission(p)).ToArray());
+        {
+            if (permissions.Any(p => CheckSelfPermission(p) != Permission.Granted)) _instrumentation.Prompt(this, permissions, requestCode);
+            else OnRequestPermissionsResult(requestCode, permissions, permissions.Select(p => CheckSelfPermission(p)).ToArray());
+        }
 
         protected virtual void OnCreate(Bundle savedInstanceState) { }
         protected virtual void OnPostCreate(Bundle savedInstanceState) { }
@@ -248,16 +293,8 @@ namespace Android.App
         internal void PerformStop() { Handler.Enter(); try { DispatchState(2); OnStop(); } finally { Handler.Exit(); } }
         internal void PerformDestroy() { Handler.Enter(); try { DispatchState(0); OnDestroy(); IsDestroyed = true; } finally { Handler.Exit(); } }
         internal void PerformNewIntent(Intent intent) { Handler.Enter(); try { OnNewIntent(intent); } finally { Handler.Exit(); } }
-        internal void PerformActivityResult(int requestCode, Result resultCode, Intent data)
-        {
-            Handler.Enter();
-            try
-            {
-                if (this is AndroidX.Core.App.ComponentActivity c && c.DeliverLauncherResult(requestCode, resultCode, data)) return;
-                OnActivityResult(requestCode, resultCode, data);
-            }
-            finally { Handler.Exit(); }
-        }
+        internal void PerformActivityResult(int requestCode, Result resultCode, Intent data) { Handler.Enter(); try { OnActivityResult(requestCode, resultCode, data); } finally { Handler.Exit(); } }
+        internal void PerformRequestPermissionsResult(int requestCode, string[] permissions, Permission[] grantResults) { Handler.Enter(); try { OnRequestPermissionsResult(requestCode, permissions, grantResults); } finally { Handler.Exit(); } }
     }
 
     public class Service : ContextWrapper
@@ -268,11 +305,14 @@ namespace Android.App
         public Application Application => Android.App.Application.Context as Application;
     }
 
-    /// <summary>The app posts no notifications of its own here (pushes arrive through FirebaseService), so there is nothing to cancel.</summary>
+    /// <summary>
+    /// The app posts no notifications of its own here (pushes arrive through FirebaseService), so there is nothing to cancel;
+    /// notifications are enabled while POST_NOTIFICATIONS is granted (Android 13).
+    /// </summary>
     public class NotificationManager : Java.Lang.Object
     {
         public void CancelAll() { }
-        public bool AreNotificationsEnabled() => true;
+        public bool AreNotificationsEnabled() => Application.Context.CheckSelfPermission(Android.Manifest.Permission.PostNotifications) == Permission.Granted;
     }
 
     /// <summary>A window of content over the activity; while shown it is in <see cref="ShowingDialogs"/> for the start.</summary>

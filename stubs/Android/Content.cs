@@ -41,8 +41,8 @@ namespace Android.Content
         public abstract void StartActivity(Intent intent);
         public abstract Context CreateConfigurationContext(Configuration overrideConfiguration);
 
-        /// <summary>Every permission the app asks for is granted on this machine.</summary>
-        public virtual Permission CheckSelfPermission(string permission) => Permission.Granted;
+        /// <summary>Runtime permissions answer from what the user granted (nothing at install, as on Android 13).</summary>
+        public abstract Permission CheckSelfPermission(string permission);
 
         public string GetString(int resId) => Resources.GetString(resId);
         public string GetString(int resId, params Java.Lang.Object[] formatArgs) => Resources.GetString(resId, formatArgs);
@@ -85,6 +85,7 @@ namespace Android.Content
         internal override Java.IO.File FilesDir => Base.FilesDir;
         public override Resources.Theme Theme => Base.Theme;
         public override Java.Lang.Object GetSystemService(string name) => Base.GetSystemService(name);
+        public override Permission CheckSelfPermission(string permission) => Base.CheckSelfPermission(permission);
         public override void StartActivity(Intent intent) => Base.StartActivity(intent);
         public override Context CreateConfigurationContext(Configuration overrideConfiguration)
             => Base.CreateConfigurationContext(overrideConfiguration);
@@ -111,6 +112,7 @@ namespace Android.Content
         public override Java.IO.File CacheDir => Folder("cache");
         internal override Java.IO.File FilesDir => Folder("files");
         public override Java.Lang.Object GetSystemService(string name) => _services.TryGetValue(name, out var s) ? s : null;
+        public override Permission CheckSelfPermission(string permission) => _instrumentation.IsGranted(permission) ? Permission.Granted : Permission.Denied;
         public override void StartActivity(Intent intent) => _instrumentation.RecordStart(this, intent, -1);
         public override Context CreateConfigurationContext(Configuration overrideConfiguration)
             => new AppContextImpl(_instrumentation, new Resources(overrideConfiguration), _services) { Application = Application };
@@ -166,6 +168,7 @@ namespace Android.Content
         public Intent PutExtra(string name, int value) { Ensure().PutInt(name, value); return this; }
         public Intent PutExtra(string name, bool value) { Ensure().PutBoolean(name, value); return this; }
         public Intent PutExtra(string name, string[] value) { Ensure().PutStringArray(name, value); return this; }
+        public Intent PutExtra(string name, int[] value) { Ensure().PutIntArray(name, value); return this; }
         public Intent PutExtra(string name, IParcelable value) { Ensure().PutParcelable(name, value); return this; }
         public Intent PutExtras(Bundle extras) { Ensure().PutAll(extras); return this; }
         public bool HasExtra(string name) => Extras?.ContainsKey(name) ?? false;

@@ -506,19 +506,31 @@ namespace AndroidX.Core.App
         private readonly Dictionary<int, Action<Result, Intent>> _results = new Dictionary<int, Action<Result, Intent>>();
         private int _nextRequestCode = 0xF000;
 
+        private const string RequestPermissionsAction = "androidx.activity.result.contract.action.REQUEST_PERMISSIONS";
+        private const string ExtraPermissions = "androidx.activity.result.contract.extra.PERMISSIONS";
+
+        /// <summary>A launcher's start; the permissions contract's intent is a permission request instead (as ActivityResultRegistry does).</summary>
         internal void StartForResult(Intent intent, Action<Result, Intent> onResult)
         {
             var code = _nextRequestCode++;
             _results[code] = onResult;
-            StartActivityForResult(intent, code);
+            if (intent.Action == RequestPermissionsAction) RequestPermissions(intent.Extras.GetStringArray(ExtraPermissions), code);
+            else StartActivityForResult(intent, code);
         }
 
-        /// <summary>Results of launcher starts go to their launcher; others to OnActivityResult.</summary>
-        internal bool DeliverLauncherResult(int requestCode, Result resultCode, Intent data)
+        /// <summary>Results of launcher starts go to their launcher; others on to the activity's own handling.</summary>
+        protected override void OnActivityResult(int requestCode, [GeneratedEnum] Result resultCode, Intent data)
         {
-            if (!_results.Remove(requestCode, out var onResult)) return false;
-            onResult(resultCode, data);
-            return true;
+            if (_results.Remove(requestCode, out var onResult)) onResult(resultCode, data);
+            else base.OnActivityResult(requestCode, resultCode, data);
+        }
+
+        public override void OnRequestPermissionsResult(int requestCode, string[] permissions, [GeneratedEnum] Permission[] grantResults)
+        {
+            if (_results.Remove(requestCode, out var onResult))
+                onResult(Result.Ok, new Intent().PutExtra(ExtraPermissions, permissions)
+                    .PutExtra("androidx.activity.result.contract.extra.PERMISSION_GRANT_RESULTS", grantResults.Select(r => (int)r).ToArray()));
+            else base.OnRequestPermissionsResult(requestCode, permissions, grantResults);
         }
     }
 }

@@ -1,5 +1,6 @@
 // Stand-in for Google.Android.Material, Firebase (messaging), Javax.Microedition.Khronos.Egl, Microsoft.AppCenter,
-// AndroidSwipeLayout, Android.Media.ExifInterface and Android.Renderscripts: they keep values and do nothing else.
+// AndroidSwipeLayout, Android.Media.ExifInterface and Android.Renderscripts: they keep values and do nothing else, but
+// Firebase hands the messages and tokens the start delivers to the app's messaging service.
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -127,6 +128,8 @@ namespace Firebase.Messaging
             lock (this) _token = null;
             return Task.FromResult<Java.Lang.Object>(null);
         }
+
+        internal void Renew(string token) { lock (this) _token = token; }
     }
 
     public class FirebaseMessagingService : Android.App.Service
@@ -135,6 +138,23 @@ namespace Firebase.Messaging
 
         public virtual void OnNewToken(string token) { }
         public virtual void OnMessageReceived(RemoteMessage message) { }
+
+        /// <summary>
+        /// What Firebase does with an intent the system hands its service: a new registration token (NEW_TOKEN, extra
+        /// "token") becomes the install's token and goes to OnNewToken; a message (RECEIVE) goes to OnMessageReceived with
+        /// its data.
+        /// </summary>
+        public void HandleIntent(Intent intent)
+        {
+            if (intent.Action != "com.google.firebase.messaging.NEW_TOKEN")
+            {
+                OnMessageReceived(new RemoteMessage(intent.Extras.Strings()));
+                return;
+            }
+            var token = intent.Extras.GetString("token");
+            FirebaseMessaging.Instance.Renew(token);
+            OnNewToken(token);
+        }
     }
 
     public class RemoteMessage : Java.Lang.Object

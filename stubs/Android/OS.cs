@@ -22,6 +22,7 @@ namespace Android.OS
         public void Clear() => _values.Clear();
         internal void PutAll(Bundle bundle) { foreach (var p in bundle._values) _values[p.Key] = p.Value; }
         public object Get(string key) => _values.TryGetValue(key, out var v) ? v : null;
+        internal IDictionary<string, string> Strings() => _values.Where(v => v.Value is string).ToDictionary(v => v.Key, v => (string)v.Value);
 
         private T Read<T>(string key, T defaultValue) => _values.TryGetValue(key, out var v) && v is T t ? t : defaultValue;
 

@@ -1,31 +1,40 @@
 // Part of the start (stubs/Device), which plays Android's part on this machine: not the app's code.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Reflection;
 using System.Text;
+using System.Threading.Tasks;
 using Android.App;
 using Android.Content;
 using Android.Runtime;
 using Android.Views;
 using Android.Widget;
+using AndroidX.Lifecycle;
 using CommunicateApp.Droid;
+using Firebase.Messaging;
 using Microsoft.Maui.ApplicationModel;
 
 namespace Communicate.Device;
 
 /// <summary>
 /// The activity stack and the system's answers to what the app asks for: activity starts and
-/// finishes, browser pages, and intents for the activity whose filter takes their address.
+/// finishes, browser pages, and intents for the activity whose filter takes their address; the
+/// other apps (camera, gallery, browser) that answer starts for a result, permission prompts,
+/// Firebase's messages, the notification tap, and leaving and returning to the app.
 /// </summary>
 public sealed class Device
 {
     private readonly Instrumentation _instrumentation;
     private readonly List<Entry> _stack = new();
     private readonly HttpClient _browser = new(new HttpClientHandler { AllowAutoRedirect = false });
+    private readonly HashSet<PermissionPrompt> _prompted = new();
     private Application _application;
     private int _toastsShown;
+    private ActivityStart _waiting;
+    private bool _background;
 
     private sealed record Entry(Activity Activity, Activity Caller, int RequestCode);
 
@@ -50,10 +59,17 @@ public sealed class Device
         _instrumentation.CallApplicationOnCreate(_application);
         pointAtServer();
 
+        var intent = LaunchIntent();
+        Start(intent.Component, intent, null, -1);
+        ProcessLifecycleOwner.Get().Lifecycle.Move(Lifecycle.State.Resumed);
+    }
+
+    /// <summary>The intent the launcher starts the app with: its main launcher activity.</summary>
+    private Intent LaunchIntent()
+    {
         var launcher = AppActivities().First(t => t.GetCustomAttribute<ActivityAttribute>().MainLauncher);
         var intent = new Intent(_application, launcher) { Action = Intent.ActionMain };
-        intent.AddCategory(Intent.CategoryLauncher);
-        Start(launcher, intent, null, -1);
+        return intent.AddCategory(Intent.CategoryLauncher);
     }
 
     public void Command(string line)
@@ -79,6 +95,31 @@ public sealed class Device
                 if (Find(parts[1]) is AndroidX.SwipeRefreshLayout.Widget.SwipeRefreshLayout list)
                     list.PullToRefresh();
                 break;
+            case "back" when _waiting != null:
+            case "result" when parts.Length > 1 && _waiting != null:
+                Answer(parts[0] == "result" && parts[1] == "ok", parts.Length > 2 ? parts[2] : null);
+                break;
+            case "back" when _instrumentation.Prompts.Count > 0:
+            case "permission" when parts.Length > 1:
+                AnswerPrompt(parts[0] == "permission" && parts[1] == "grant");
+                break;
+            case "push" when parts.Length > 1:
+                Messaging().HandleIntent(new Intent("com.google.android.c2dm.intent.RECEIVE").PutExtra("UpdateForCaseId", parts[1]));
+                break;
+            case "token" when parts.Length > 1:
+                Messaging().HandleIntent(new Intent("com.google.firebase.messaging.NEW_TOKEN").PutExtra("token", parts[1]));
+                break;
+            case "notification" when parts.Length > 1:
+                Notify(parts[1]);
+                break;
+            case "home" when !_background && Top != null:
+                Leave(Top);
+                ProcessLifecycleOwner.Get().Lifecycle.Move(Lifecycle.State.Created);
+                _background = true;
+                break;
+            case "return" when _background:
+                Return();
+                break;
             case "back":
                 if (Dialog.ShowingDialogs.LastOrDefault() is Dialog dialog)
                     dialog.Cancel();
@@ -89,7 +130,7 @@ public sealed class Device
                 Quit = true;
                 break;
             default:
-                Console.WriteLine("commands: show | tap <idname> | type <idname> <text> | pull <idname> | back | quit");
+                Console.WriteLine("commands: show | tap <idname> | type <idname> <text> | pull <idname> | back | result ok [<file>]|cancel | permission grant|deny | push <caseId> | token <value> | notification <caseId> | home | return | quit");
                 break;
         }
     }
@@ -107,6 +148,11 @@ public sealed class Device
             Print(dialog.Window.DecorView, 0, screen);
         }
 
+        foreach (var prompt in _instrumentation.Prompts)
+            screen.AppendLine($"== permission prompt: {string.Join(", ", prompt.Permissions)}");
+        if (_waiting != null)
+            screen.AppendLine($"== {_waiting.Intent.Action} {_waiting.Intent.Type ?? _waiting.Intent.DataString} (waits for a result)");
+
         Console.Write(screen.ToString());
     }
 
@@ -121,8 +167,18 @@ public sealed class Device
         {
             if (start.Intent.Component != null)
                 Start(start.Intent.Component, start.Intent, start.Source as Activity, start.RequestCode);
+            else if (start.RequestCode >= 0 && start.Source is Activity caller)
+                Await(start, caller);
             else if (start.Intent.Action == Intent.ActionView && start.Intent.Data != null)
                 Console.WriteLine($"> browser: {start.Intent.Data}");
+            else
+                Console.WriteLine($"> no activity takes {start.Intent}");
+        }
+
+        foreach (var prompt in _instrumentation.Prompts.Where(_prompted.Add))
+        {
+            prompt.Activity.OnWindowFocusChanged(false);
+            Console.WriteLine($"> permission prompt: {string.Join(", ", prompt.Permissions)} (permission grant | permission deny)");
         }
 
         foreach (var entry in _stack.Where(e => e.Activity.IsFinishing).Reverse().ToList())
@@ -157,7 +213,7 @@ public sealed class Device
         _instrumentation.CallActivityOnStart(activity);
         _instrumentation.CallActivityOnPostCreate(activity, null);
         _instrumentation.CallActivityOnResume(activity);
-        activity.OnWindowFocusChanged(true);
+        Focus(activity);
         if (previous != null)
             _instrumentation.CallActivityOnStop(previous);
         Console.WriteLine($"> started {type.Name}");
@@ -167,23 +223,129 @@ public sealed class Device
     {
         var wasTop = entry.Activity == Top;
         _stack.Remove(entry);
-        if (wasTop)
+        // In the background the activities are stopped already.
+        if (wasTop && !_background)
             _instrumentation.CallActivityOnPause(entry.Activity);
-        _instrumentation.CallActivityOnStop(entry.Activity);
+        if (!_background)
+            _instrumentation.CallActivityOnStop(entry.Activity);
         _instrumentation.CallActivityOnDestroy(entry.Activity);
         Console.WriteLine($"> finished {entry.Activity.GetType().Name}");
 
         if (entry.Caller != null && entry.RequestCode >= 0 && _stack.Any(e => e.Activity == entry.Caller))
             _instrumentation.CallActivityOnActivityResult(entry.Caller, entry.RequestCode, entry.Activity.ResultCode, entry.Activity.ResultData);
 
-        if (wasTop && Top != null)
-        {
-            _instrumentation.CallActivityOnRestart(Top);
-            _instrumentation.CallActivityOnStart(Top);
-            _instrumentation.CallActivityOnResume(Top);
-            Top.OnWindowFocusChanged(true);
-        }
+        if (wasTop && Top != null && !_background)
+            Enter(Top);
     }
+
+    /// <summary>The activity's window is covered (by another app, or the home screen): it loses focus, pauses and stops.</summary>
+    private void Leave(Activity activity)
+    {
+        activity.OnWindowFocusChanged(false);
+        _instrumentation.CallActivityOnPause(activity);
+        _instrumentation.CallActivityOnStop(activity);
+    }
+
+    /// <summary>The activity's window is shown again: it restarts, starts, resumes and gets focus.</summary>
+    private void Enter(Activity activity)
+    {
+        _instrumentation.CallActivityOnRestart(activity);
+        _instrumentation.CallActivityOnStart(activity);
+        _instrumentation.CallActivityOnResume(activity);
+        Focus(activity);
+    }
+
+    /// <summary>A window gets focus unless a permission prompt is over it.</summary>
+    private void Focus(Activity activity)
+    {
+        if (_instrumentation.Prompts.All(p => p.Activity != activity))
+            activity.OnWindowFocusChanged(true);
+    }
+
+    /// <summary>The app comes back from the background: the process is in the foreground and its top activity shown.</summary>
+    private void Return()
+    {
+        _background = false;
+        ProcessLifecycleOwner.Get().Lifecycle.Move(Lifecycle.State.Resumed);
+        Enter(Top);
+    }
+
+    private void AnswerPrompt(bool grant)
+    {
+        var prompt = _instrumentation.AnswerPrompt(grant);
+        if (prompt == null)
+            Console.WriteLine("no permission prompt on the screen");
+        else if (prompt.Activity == Top)
+            Focus(Top);
+    }
+
+    /// <summary>
+    /// A start for a result that no activity of the app takes is another app's (the camera, the
+    /// gallery, the browser): it covers the caller until the user answers.
+    /// </summary>
+    private void Await(ActivityStart start, Activity caller)
+    {
+        _waiting = start;
+        Leave(caller);
+        Console.WriteLine($"> {start.Intent.Action} {start.Intent.Type ?? start.Intent.DataString} waits for a result (result ok [<file>] | result cancel)");
+    }
+
+    /// <summary>
+    /// The other app's answer: the camera writes the file to the address it was given, the gallery
+    /// hands the file's address, the browser loads the page up to the address of the app it comes
+    /// back to; a cancel is Canceled. The caller gets the result and is shown again.
+    /// </summary>
+    private async void Answer(bool ok, string file)
+    {
+        var start = _waiting;
+        var intent = start.Intent;
+        Intent data = null;
+        try
+        {
+            if (ok && intent.Action == Android.Provider.MediaStore.ActionImageCapture)
+                File.Copy(file, ((Android.Net.Uri)intent.Extras.Get(Android.Provider.MediaStore.ExtraOutput)).Path, true);
+            else if (ok && intent.Type?.StartsWith("image/") == true)
+                data = new Intent { Data = Android.Net.Uri.FromFile(new Java.IO.File(Path.GetFullPath(file))) };
+            else if (ok && intent.Data != null)
+                ok = (data = await Follow(new Uri(intent.DataString)) is Uri back ? new Intent(Intent.ActionView, Android.Net.Uri.Parse(back.ToString())) : null) != null;
+        }
+        catch (Exception e) when (e is IOException || e is ArgumentException)
+        {
+            Console.WriteLine($"> {e.Message}");
+            return;
+        }
+
+        _waiting = null;
+        var caller = (Activity)start.Source;
+        _instrumentation.CallActivityOnActivityResult(caller, start.RequestCode, ok ? Result.Ok : Result.Canceled, data);
+        Enter(caller);
+    }
+
+    /// <summary>
+    /// A tap on the system notification of a message: the launcher activity's intent with the
+    /// message's data and clear-top, so the activities above a running launcher activity finish and
+    /// it gets the intent; the app comes to the front first.
+    /// </summary>
+    private void Notify(string caseId)
+    {
+        var intent = LaunchIntent().AddFlags(ActivityFlags.ClearTop).PutExtra("UpdateForCaseId", caseId);
+        var running = _stack.FirstOrDefault(e => e.Activity.GetType() == intent.Component);
+        if (running == null)
+        {
+            Start(intent.Component, intent, null, -1);
+            return;
+        }
+
+        foreach (var entry in _stack.SkipWhile(e => e != running).Skip(1).Reverse().ToList())
+            Finish(entry);
+        if (_background)
+            Return();
+        _instrumentation.CallActivityOnNewIntent(running.Activity, intent);
+    }
+
+    /// <summary>The app's Firebase messaging service (its filter takes MESSAGING_EVENT), made as the system makes a service.</summary>
+    private static FirebaseMessagingService Messaging() => (FirebaseMessagingService)Activator.CreateInstance(typeof(MyApplication).Assembly.GetTypes().First(t =>
+        t.GetCustomAttribute<ServiceAttribute>() != null && t.GetCustomAttributes<IntentFilterAttribute>().Any(f => f.Actions.Contains("com.google.firebase.MESSAGING_EVENT"))));
 
     private void OnFinishRequested(Context source, int requestCode)
     {
@@ -198,18 +360,25 @@ public sealed class Device
     private async void FollowBrowser(Uri address)
     {
         Console.WriteLine($"> browser opens {address}");
+        if (await Follow(address) is Uri redirect)
+            Deliver(redirect);
+    }
+
+    /// <summary>Loads the page and follows its redirects up to an address an app activity's filter takes, and returns it.</summary>
+    private async Task<Uri> Follow(Uri address)
+    {
         try
         {
             for (var hops = 0; hops < 10; hops++)
             {
-                if (Deliver(address))
-                    return;
+                if (Target(address) != null)
+                    return address;
 
                 using var response = await _browser.GetAsync(address);
                 if (response.Headers.Location == null)
                 {
                     Console.WriteLine($"> browser shows {address} ({(int)response.StatusCode})");
-                    return;
+                    return null;
                 }
 
                 address = response.Headers.Location.IsAbsoluteUri
@@ -221,18 +390,19 @@ public sealed class Device
         {
             Console.WriteLine($"> browser failed: {e.Message}");
         }
+
+        return null;
     }
 
-    private bool Deliver(Uri address)
-    {
-        var target = AppActivities().FirstOrDefault(t => t.GetCustomAttributes<IntentFilterAttribute>().Any(f =>
-            f.Actions.Contains(Intent.ActionView) &&
-            string.Equals(f.DataScheme, address.Scheme, StringComparison.OrdinalIgnoreCase) &&
-            string.Equals(f.DataHost, address.Host, StringComparison.OrdinalIgnoreCase) &&
-            (f.DataPath == null || f.DataPath == address.AbsolutePath)));
-        if (target == null)
-            return false;
+    private static Type Target(Uri address) => AppActivities().FirstOrDefault(t => t.GetCustomAttributes<IntentFilterAttribute>().Any(f =>
+        f.Actions.Contains(Intent.ActionView) &&
+        string.Equals(f.DataScheme, address.Scheme, StringComparison.OrdinalIgnoreCase) &&
+        string.Equals(f.DataHost, address.Host, StringComparison.OrdinalIgnoreCase) &&
+        (f.DataPath == null || f.DataPath == address.AbsolutePath)));
 
+    private void Deliver(Uri address)
+    {
+        var target = Target(address);
         var intent = new Intent(Intent.ActionView, Android.Net.Uri.Parse(address.ToString()));
         intent.AddCategory(Intent.CategoryBrowsable);
         Console.WriteLine($"> redirect {address.GetLeftPart(UriPartial.Path)} to {target.Name}");
@@ -242,7 +412,6 @@ public sealed class Device
         else
             Start(target, intent, null, -1);
         ActOnRequests();
-        return true;
     }
 
     private static IEnumerable<Type> AppActivities() => typeof(MyApplication).Assembly.GetTypes()

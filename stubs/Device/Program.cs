@@ -1,7 +1,8 @@
 // The start of the app on this machine. It plays Android's part and no more: it builds MyApplication and
 // runs OnCreate through Instrumentation, starts the launcher activity, follows the browser sign-in to the
 // server the app is pointed at and hands the redirect back to the activity whose intent filter takes it,
-// starts the activities the app asks for, and lets a person use the screen with typed commands.
+// starts the activities the app asks for, and lets a person use the screen with typed commands and play the
+// system's events (other apps' answers, permission prompts, push messages, notification taps, leaving and returning).
 using System;
 using System.IO;
 using System.Threading;
@@ -15,7 +16,7 @@ public static class Program
 {
     private const string Usage =
         "usage: Communicate.Device <server address, e.g. http://127.0.0.1:5080> [--seed <seed file>] [--data <folder>]\n" +
-        "commands: show | tap <idname> | type <idname> <text> | pull <idname> | back | quit";
+        "commands: show | tap <idname> | type <idname> <text> | pull <idname> | back | result ok [<file>]|cancel | permission grant|deny | push <caseId> | token <value> | notification <caseId> | home | return | quit";
 
     public static DeviceSynchronizationContext MainContext { get; } = new DeviceSynchronizationContext();
 

@@ -218,6 +218,7 @@ public class ScreensTests : IClassFixture<AppStartTests.Phone>
         var buttons = Views(ShowingDialog("Add attachment").Window.DecorView).OfType<Button>().ToList();
         Assert.Equal(new[] { "Choose from gallery", "Take picture", "Cancel" }, buttons.Select(b => b.Text));
         buttons[1].PerformClick();
+        _phone.Instrumentation.AnswerPrompt(true); // the camera permission, granted
         Assert.Equal(Android.Provider.MediaStore.ActionImageCapture, _phone.Instrumentation.Starts.Skip(starts).Single().Intent.Action);
 
         main.FindViewById(Resource.Id.filtersButton).PerformClick();

@@ -1,3 +1,4 @@
+using Android.Content;
 using Microsoft.Maui.ApplicationModel;
 using LanlaZa.Mobile.DataStructures.User;
 using LanlaZa.Mobile.HttpHandling.Authentication;
@@ -14,24 +15,28 @@ namespace LanlaZa.Mobile.Droid.Shared.AppSetup
     {
         private readonly UserManager _userManager;
         private readonly IAuthenticationSettings _authenticationSettings;
+        private readonly ICurrentActivityContainer _currentActivityContainer;
         private readonly UserType _restrictedUserType;
         private IAuthenticator _authenticator;
 
         /// <summary>
-        /// The browser opens over the current activity by itself, so the container is not kept.
+        /// The container gives the activity the re-login's sign-in page opens over.
         /// </summary>
         public AuthFlow(UserManager userManager, IAuthenticationSettings authenticationSettings,
             ICurrentActivityContainer currentActivityContainer, UserType restrictedUserType)
         {
             _userManager = userManager;
             _authenticationSettings = authenticationSettings;
+            _currentActivityContainer = currentActivityContainer;
             _restrictedUserType = restrictedUserType;
         }
 
         /// <summary>
-        /// No silent sign-in is set up for the browser flow, so a re-login ends the session.
+        /// A re-login unlocks the session: the sign-in page opens over the current activity for a
+        /// result (request code 101, which MainActivity takes); signing in there comes back Ok,
+        /// leaving it Canceled.
         /// </summary>
-        public bool UnlockSupported => false;
+        public bool UnlockSupported => true;
 
         /// <summary>
         /// Built once per flow from the endpoints and client set in the settings when it is first
@@ -51,7 +56,8 @@ namespace LanlaZa.Mobile.Droid.Shared.AppSetup
 
         public void StartLoginFlow(string uri) => OpenBrowser(uri);
 
-        public void StartReLoginFlow(string uri) => OpenBrowser(uri);
+        public void StartReLoginFlow(string uri) =>
+            _currentActivityContainer.CurrentActivity.StartActivityForResult(new Intent(Intent.ActionView, Android.Net.Uri.Parse(uri)), 101);
 
         public void StartExpirationFlow(string uri) => OpenBrowser(uri);
 

@@ -131,7 +131,8 @@ namespace LanlaZa.Mobile.Droid.Shared.UI.ThreeD
 
     public void Render(bool forceUpdate = false)
     {
-      if (_isFinished)
+      // Nothing is drawn before a start has made the context and surface (a resume may come first).
+      if (_isFinished || !_isInitialized)
       {
         return;
       }
@@ -142,7 +143,7 @@ namespace LanlaZa.Mobile.Droid.Shared.UI.ThreeD
       }
 
       // Only rebinds when another context or surface is current, so repeated frames skip the EGL
-      // call; this needs the context and surface made by a prior start.
+      // call.
       if (!_context.Equals(_egl.EglGetCurrentContext()) ||
           !_surface.Equals(_egl.EglGetCurrentSurface(EGL10.EglDraw)))
       {
