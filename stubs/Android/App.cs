@@ -90,6 +90,7 @@ namespace Android.App
             PackageName = packageName;
             DataDirectory = dataDirectory ?? System.IO.Path.Combine(System.IO.Path.GetTempPath(), "android-data", packageName);
             Directory.CreateDirectory(DataDirectory);
+            if (File.Exists(GrantsFile)) _granted.UnionWith(File.ReadAllLines(GrantsFile));
         }
 
         public string PackageName { get; }
@@ -119,6 +120,9 @@ namespace Android.App
         /// <summary>Permission prompts on screen, oldest first.</summary>
         public IReadOnlyList<PermissionPrompt> Prompts { get { lock (_prompts) return _prompts.ToList(); } }
 
+        /// <summary>Grants stay with the app's data, as they stay with an installed app.</summary>
+        private string GrantsFile => System.IO.Path.Combine(DataDirectory, "granted-permissions");
+
         internal bool IsGranted(string permission) { lock (_granted) return _granted.Contains(permission); }
 
         internal void Prompt(Activity activity, string[] permissions, int requestCode)
@@ -136,7 +140,7 @@ namespace Android.App
                 if (prompt == null) return null;
                 _prompts.Remove(prompt);
             }
-            if (grant) lock (_granted) _granted.UnionWith(prompt.Permissions);
+            if (grant) lock (_granted) { _granted.UnionWith(prompt.Permissions); File.WriteAllLines(GrantsFile, _granted); }
             prompt.Activity.PerformRequestPermissionsResult(prompt.RequestCode, prompt.Permissions,
                 prompt.Permissions.Select(p => IsGranted(p) ? Permission.Granted : Permission.Denied).ToArray());
             return prompt;
