@@ -468,6 +468,16 @@ namespace AndroidX.ViewPager.Widget
         public event EventHandler<PageSelectedEventArgs> PageSelected;
         public int OffscreenPageLimit { get; set; } = 1;
 
+        private float _downX;
+
+        /// <summary>A horizontal drag past the touch slop turns to the next page (to the left) or the previous one.</summary>
+        public override bool OnTouchEvent(MotionEvent e)
+        {
+            if (e.ActionMasked == MotionEventActions.Down) _downX = e.RawX;
+            else if (e.ActionMasked == MotionEventActions.Up && Math.Abs(e.RawX - _downX) > 16) SetCurrentItem(_current + (e.RawX < _downX ? 1 : -1), true);
+            return true;
+        }
+
         public PagerAdapter Adapter
         {
             get => _adapter;

@@ -234,7 +234,12 @@ namespace Android.App
         public virtual void OnWindowFocusChanged(bool hasFocus) { }
         public virtual void OnUserInteraction() { }
         public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, [GeneratedEnum] Permission[] grantResults) { }
-        public virtual bool DispatchTouchEvent(MotionEvent ev) { OnUserInteraction(); return false; }
+        /// <summary>A touch's down is the user's interaction; the start hands the touch itself to the view under the finger.</summary>
+        public virtual bool DispatchTouchEvent(MotionEvent ev)
+        {
+            if (ev.ActionMasked == MotionEventActions.Down) OnUserInteraction();
+            return false;
+        }
 
         /// <summary>Fragments follow the activity through these (FragmentActivity).</summary>
         internal virtual void DispatchState(int state) { }

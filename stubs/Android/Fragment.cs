@@ -145,6 +145,7 @@ namespace AndroidX.Fragment.App
                         break;
                     case Created:
                         _childFragmentManager?.DispatchState(Initializing);
+                        _childFragmentManager = null;
                         OnDestroy();
                         State = Initializing;
                         Lifecycle.Move(AndroidX.Lifecycle.Lifecycle.State.Destroyed);
@@ -281,11 +282,15 @@ namespace AndroidX.Fragment.App
             Activity?.Window.DecorView.ViewTreeObserver.DispatchOnGlobalLayout();
         }
 
+        /// <summary>The fragments follow the host up (each as far as it may go) and down; a destroyed host's fragments are detached.</summary>
         internal void DispatchState(int state)
         {
+            var down = state < _state;
             _state = state;
-            if (state == Fragment.Initializing) IsDestroyed = true;
-            foreach (var f in _added.ToList()) MoveFragment(f, Target(f));
+            foreach (var f in _added.ToList()) MoveFragment(f, down ? Math.Min(f.State, state) : Target(f));
+            if (state != Fragment.Initializing) return;
+            IsDestroyed = true;
+            foreach (var f in _added) f.Host = null;
         }
 
         private int Target(Fragment f)
@@ -301,7 +306,7 @@ namespace AndroidX.Fragment.App
                 ?? throw new Java.Lang.IllegalArgumentException($"No view found for id 0x{f.ContainerId:x} for fragment {f}");
         }
 
-        private void MoveFragment(Fragment f, int target) => f.MoveToState(target, f.State < Fragment.ViewCreated ? Container(f) : null);
+        private void MoveFragment(Fragment f, int target) => f.MoveToState(target, f.State < Fragment.ViewCreated && target >= Fragment.ViewCreated ? Container(f) : null);
 
         internal void ExecutePending()
         {

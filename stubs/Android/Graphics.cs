@@ -365,6 +365,9 @@ namespace Android.Graphics
         public int Width() => Right - Left;
         public int Height() => Bottom - Top;
         public void Set(int left, int top, int right, int bottom) { Left = left; Top = top; Right = right; Bottom = bottom; }
+        public int CenterX() => (Left + Right) / 2;
+        public int CenterY() => (Top + Bottom) / 2;
+        public bool Contains(int x, int y) => x >= Left && x < Right && y >= Top && y < Bottom;
         public void Offset(int dx, int dy) { Left += dx; Right += dx; Top += dy; Bottom += dy; }
         public override string ToString() => $"Rect({Left}, {Top} - {Right}, {Bottom})";
     }

@@ -46,15 +46,26 @@ namespace Android.OS
     }
 
     /// <summary>
-    /// Runs what is posted to it: Post at once, PostDelayed after the delay on the poster's synchronization context
-    /// (the start's main thread) if it has one.
+    /// Runs what is posted to it: Post once the current main-thread work returns (at once outside such work), PostDelayed
+    /// after the delay on the poster's synchronization context (the start's main thread) if it has one.
     /// </summary>
     public class Handler : Java.Lang.Object
     {
         private static readonly List<(DateTime Due, Action Action)> Delayed = new List<(DateTime, Action)>();
         [ThreadStatic] private static bool _running;
 
-        public bool Post(Action action) { action(); return true; }
+        public bool Post(Action action)
+        {
+            if (!AfterCurrentWork(action)) action();
+            return true;
+        }
+
+        /// <summary>One message of the main thread's loop (the start's): what it posts runs when it returns.</summary>
+        public static void Dispatch(Action work)
+        {
+            Enter();
+            try { work(); } finally { Exit(); }
+        }
 
         public bool PostDelayed(Action action, long delayMillis)
         {

@@ -238,7 +238,7 @@ namespace Android.Views
             try
             {
                 if (_touchListener != null && Enabled && _touchListener.OnTouch(this, e)) return true;
-                if (Touch != null)
+                if (Touch != null && Enabled)
                 {
                     var args = new TouchEventArgs(true, e);
                     Touch(this, args);
@@ -249,10 +249,12 @@ namespace Android.Views
             finally { Android.OS.Handler.Exit(); }
         }
 
+        /// <summary>A clickable view takes the touch (a disabled one without acting); its up is a click.</summary>
         public virtual bool OnTouchEvent(MotionEvent e)
         {
-            if (e.Action == MotionEventActions.Up && Enabled && (Clickable || HasOnClickListeners)) return PerformClick();
-            return Clickable;
+            var clickable = Clickable || HasOnClickListeners;
+            if (e.Action == MotionEventActions.Up && Enabled && clickable) PerformClick();
+            return clickable;
         }
 
         public bool RequestFocus()
@@ -272,7 +274,16 @@ namespace Android.Views
 
         public virtual bool CanScrollVertically(int direction) => false;
         protected virtual void OnScrollChanged(int l, int t, int oldl, int oldt) { }
-        protected virtual bool OverScrollBy(int deltaX, int deltaY, int scrollX, int scrollY, int scrollRangeX, int scrollRangeY, int maxOverScrollX, int maxOverScrollY, bool isTouchEvent) => false;
+
+        /// <summary>Scrolls by the delta, kept within the range and the overscroll allowed past each end; true when it was clamped.</summary>
+        protected virtual bool OverScrollBy(int deltaX, int deltaY, int scrollX, int scrollY, int scrollRangeX, int scrollRangeY, int maxOverScrollX, int maxOverScrollY, bool isTouchEvent)
+        {
+            var newY = Math.Max(-maxOverScrollY, Math.Min(scrollY + deltaY, scrollRangeY + maxOverScrollY));
+            OnOverScrolled(scrollX, newY, false, newY != scrollY + deltaY);
+            return newY != scrollY + deltaY;
+        }
+
+        protected virtual void OnOverScrolled(int scrollX, int scrollY, bool clampedX, bool clampedY) { }
 
         public View FindViewById(int id) => FindViewTraversal(id);
         public T FindViewById<T>(int id) where T : View => (T)FindViewTraversal(id);
@@ -742,13 +753,18 @@ namespace Android.Views
 
         private MotionEvent(MotionEventActions action, float[] xs, float[] ys, long time)
         {
-            Action = action; _xs = xs; _ys = ys;
+            Action = action; _xs = xs; _ys = ys; EventTime = time;
         }
 
         public static MotionEvent Obtain(long downTime, long eventTime, MotionEventActions action, float x, float y, int metaState)
             => new MotionEvent(action, new[] { x }, new[] { y }, eventTime);
 
+        /// <summary>A touch of several fingers at once (the start's pinch), one x and y per finger.</summary>
+        public static MotionEvent Obtain(long eventTime, MotionEventActions action, float[] xs, float[] ys)
+            => new MotionEvent(action, xs, ys, eventTime);
+
         public MotionEventActions Action { get; }
+        public long EventTime { get; }
         public MotionEventActions ActionMasked => (MotionEventActions)((int)Action & 0xff);
         public int PointerCount => _xs.Length;
         public int HistorySize => 0;
@@ -813,31 +829,76 @@ namespace Android.Views
         public interface IFrameCallback : IJavaObject { void DoFrame(long frameTimeNanos); }
     }
 
-    /// <summary>Hands a single Up touch to the listener as a single tap; other gestures are not recognised.</summary>
+    /// <summary>
+    /// Recognises taps, double taps and drags as Android does: a touch that stays within the touch slop is a tap, confirmed
+    /// once no second tap follows within the double-tap timeout; a second tap within it is a double tap; a move past the
+    /// slop is a scroll and no tap.
+    /// </summary>
     public class GestureDetector : Java.Lang.Object
     {
+        private const int TouchSlop = 16, DoubleTapTimeout = 300;
         private readonly IOnGestureListener _listener;
-        private MotionEvent _down;
+        private readonly IOnDoubleTapListener _doubleTapListener;
+        private MotionEvent _down, _last, _previousUp;
+        private bool _inTapRegion, _doubleTapping, _stillDown, _deferConfirm, _confirmPending;
+        private int _downs;
 
-        public GestureDetector(Context context, IOnGestureListener listener) { _listener = listener; }
-        public GestureDetector(IOnGestureListener listener) { _listener = listener; }
+        public GestureDetector(Context context, IOnGestureListener listener) : this(listener) { }
+        public GestureDetector(IOnGestureListener listener) { _listener = listener; _doubleTapListener = listener as IOnDoubleTapListener; }
 
         public bool OnTouchEvent(MotionEvent e)
         {
+            var handled = false;
             switch (e.ActionMasked)
             {
                 case MotionEventActions.Down:
-                    _down = e;
-                    return _listener.OnDown(e);
+                    var hadTap = _confirmPending;
+                    _confirmPending = false;
+                    var down = ++_downs;
+                    if (_doubleTapListener != null && hadTap && _down != null && _previousUp != null && e.EventTime - _previousUp.EventTime <= DoubleTapTimeout)
+                    {
+                        _doubleTapping = true;
+                        handled |= _doubleTapListener.OnDoubleTap(_down);
+                        handled |= _doubleTapListener.OnDoubleTapEvent(e);
+                    }
+                    else if (_doubleTapListener != null)
+                    {
+                        _confirmPending = true;
+                        new Android.OS.Handler().PostDelayed(() => Confirm(down), DoubleTapTimeout);
+                    }
+                    _down = _last = e;
+                    _inTapRegion = _stillDown = true;
+                    _deferConfirm = false;
+                    return handled | _listener.OnDown(e);
                 case MotionEventActions.Move when _down != null:
-                    return _listener.OnScroll(_down, e, _down.GetX() - e.GetX(), _down.GetY() - e.GetY());
-                case MotionEventActions.Up:
-                    var handled = _listener.OnSingleTapUp(e);
-                    if (_listener is IOnDoubleTapListener d) handled |= d.OnSingleTapConfirmed(e);
-                    _down = null;
+                    if (_doubleTapping) return _doubleTapListener.OnDoubleTapEvent(e);
+                    float dx = e.GetX() - _down.GetX(), dy = e.GetY() - _down.GetY();
+                    if (_inTapRegion && dx * dx + dy * dy > TouchSlop * TouchSlop) { _inTapRegion = false; _confirmPending = false; }
+                    if (!_inTapRegion) handled = _listener.OnScroll(_down, e, _last.GetX() - e.GetX(), _last.GetY() - e.GetY());
+                    _last = e;
+                    return handled;
+                case MotionEventActions.Up when _down != null:
+                    _stillDown = false;
+                    if (_doubleTapping) handled = _doubleTapListener.OnDoubleTapEvent(e);
+                    else if (_inTapRegion)
+                    {
+                        handled = _listener.OnSingleTapUp(e);
+                        if (_deferConfirm) handled |= _doubleTapListener.OnSingleTapConfirmed(e);
+                    }
+                    _doubleTapping = _deferConfirm = false;
+                    _previousUp = e;
                     return handled;
             }
             return false;
+        }
+
+        /// <summary>The double-tap timeout has passed without a second tap: the tap is confirmed (at its up if still down).</summary>
+        private void Confirm(int down)
+        {
+            if (down != _downs || !_confirmPending) return;
+            _confirmPending = false;
+            if (_stillDown) _deferConfirm = true;
+            else _doubleTapListener.OnSingleTapConfirmed(_down);
         }
 
         public interface IOnGestureListener : IJavaObject

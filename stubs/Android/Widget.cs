@@ -217,11 +217,16 @@ namespace Android.Widget
             get => _progress;
             set
             {
-                var p = Math.Max(Min, Math.Min(Max, value));
-                if (p == _progress) return;
-                _progress = p;
-                OnProgressChanged(p, false);
+                SetProgress(value, false);
             }
+        }
+
+        internal void SetProgress(int value, bool fromUser)
+        {
+            var p = Math.Max(Min, Math.Min(Max, value));
+            if (p == _progress) return;
+            _progress = p;
+            OnProgressChanged(p, fromUser);
         }
 
         internal int Max { get; set; } = 100;
@@ -245,13 +250,24 @@ namespace Android.Widget
         public void SetThumb(Drawable thumb) => _thumb = thumb;
 
         internal override void OnProgressChanged(int progress, bool fromUser)
-            => ProgressChanged?.Invoke(this, new ProgressChangedEventArgs(this, progress));
+            => ProgressChanged?.Invoke(this, new ProgressChangedEventArgs(this, progress, fromUser));
+
+        /// <summary>The thumb follows the finger along the bar: the progress where it touches, from the user.</summary>
+        public override bool OnTouchEvent(MotionEvent e)
+        {
+            var bar = new Rect();
+            GetGlobalVisibleRect(bar);
+            var width = bar.Width() - PaddingLeft - PaddingRight;
+            if (Enabled && width > 0) SetProgress(Min + (int)Math.Round((e.RawX - bar.Left - PaddingLeft) * (Max - Min) / width), true);
+            return true;
+        }
 
         public class ProgressChangedEventArgs : EventArgs
         {
-            public ProgressChangedEventArgs(SeekBar seekBar, int progress) { SeekBar = seekBar; Progress = progress; }
+            public ProgressChangedEventArgs(SeekBar seekBar, int progress, bool fromUser) { SeekBar = seekBar; Progress = progress; FromUser = fromUser; }
             public SeekBar SeekBar { get; }
             public int Progress { get; }
+            public bool FromUser { get; }
         }
     }
 
@@ -368,6 +384,19 @@ namespace Android.Widget
         public int FirstVisiblePosition => 0;
         public int LastVisiblePosition => ChildCount - 1;
 
+        private MotionEvent _down;
+
+        /// <summary>The list takes the touches its rows don't: a tap (no drag past the touch slop) is on the row under it.</summary>
+        public override bool OnTouchEvent(MotionEvent e)
+        {
+            if (e.ActionMasked == MotionEventActions.Down) _down = e;
+            if (e.ActionMasked != MotionEventActions.Up || _down == null || Math.Abs(e.RawX - _down.RawX) + Math.Abs(e.RawY - _down.RawY) > 16) return true;
+            var rect = new Rect();
+            for (var i = 0; i < ChildCount; i++)
+                if (GetChildAt(i).GetGlobalVisibleRect(rect) && rect.Contains((int)e.RawX, (int)e.RawY)) TapRow(GetChildAt(i));
+            return true;
+        }
+
         /// <summary>A tap on one of the rows (its own click listeners had none to take it).</summary>
         internal virtual bool TapRow(View row)
         {
@@ -455,6 +484,42 @@ namespace Android.Widget
         }
 
         public void AddHeaderView(View v) { _headers.Add(v); Populate(); }
+
+        private float _lastY;
+        private int _scrollY;
+
+        /// <summary>
+        /// A drag down at the top pulls the list past it (OverScrollBy as a touch); on release it springs back to 0 in
+        /// steps (OverScrollBy as a fling). Rows take taps as in any list.
+        /// </summary>
+        public override bool OnTouchEvent(MotionEvent e)
+        {
+            if (e.ActionMasked == MotionEventActions.Move && !CanScrollVertically(-1))
+                OverScrollBy(0, (int)(_lastY - e.RawY), 0, _scrollY, 0, 0, 0, 0, true);
+            else if (e.ActionMasked == MotionEventActions.Up)
+                for (var frame = 0; frame < 100 && _scrollY < 0; frame++) OverScrollBy(0, Math.Min(-_scrollY, 20), 0, _scrollY, 0, 0, 0, 0, false);
+            _lastY = e.RawY;
+            return base.OnTouchEvent(e);
+        }
+
+        protected override void OnOverScrolled(int scrollX, int scrollY, bool clampedX, bool clampedY)
+        {
+            if (scrollY == _scrollY) return;
+            OnScrollChanged(scrollX, scrollY, scrollX, _scrollY);
+            _scrollY = scrollY;
+        }
+
+        /// <summary>The start's pull past the top (stubs/Device `overscroll`): a drag down by the pixels, then the release.</summary>
+        public void Overscroll(int pixels)
+        {
+            var rect = new Rect();
+            GetGlobalVisibleRect(rect);
+            var time = System.Environment.TickCount64;
+            DispatchTouchEvent(MotionEvent.Obtain(time, time, MotionEventActions.Down, rect.CenterX(), rect.Top, 0));
+            for (var step = 1; step <= 10; step++)
+                DispatchTouchEvent(MotionEvent.Obtain(time, time + step * 16, MotionEventActions.Move, rect.CenterX(), rect.Top + pixels * step / 10, 0));
+            DispatchTouchEvent(MotionEvent.Obtain(time, time + 176, MotionEventActions.Up, rect.CenterX(), rect.Top + pixels, 0));
+        }
 
         internal override bool TapRow(View row)
         {

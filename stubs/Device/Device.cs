@@ -1,6 +1,7 @@
 // Part of the start (stubs/Device), which plays Android's part on this machine: not the app's code.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Net.Http;
 using System.Reflection;
@@ -58,26 +59,53 @@ public sealed class Device
 
     public void Command(string line)
     {
-        var parts = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
-        if (parts.Length == 0)
+        var words = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        if (words.Length == 0)
             return;
 
-        switch (parts[0])
+        // A view is named by its id and, where several show, its place among them from 1 (`tap tvName 3`); a gesture's
+        // value (text, direction, percent, factor, page, pixels) comes last.
+        var takesValue = words[0] is "type" or "swipe" or "slide" or "pinch" or "page" or "overscroll";
+        var nth = words.Length > (takesValue ? 3 : 2) && int.TryParse(words[2], out var n) ? n : 1;
+        var rest = string.Join(' ', words.Skip(words.Length > (takesValue ? 3 : 2) && int.TryParse(words[2], out _) ? 3 : 2));
+        var view = words.Length > 1 && words[0] is not ("show" or "back" or "quit") ? Find(words[1], nth) : null;
+        var touched = Dialog.ShowingDialogs.Count == 0 ? Top : null;
+        switch (words[0])
         {
             case "show":
                 Show();
                 break;
-            case "tap" when parts.Length > 1:
-                if (Find(parts[1]) is View view)
-                    view.PerformClick();
+            case "tap" when view != null:
+                Gestures.Tap(touched, view);
                 break;
-            case "type" when parts.Length > 1:
-                if (Find(parts[1]) is TextView field)
-                    field.Text = parts.Length > 2 ? parts[2] : string.Empty;
+            case "doubletap" when view != null:
+                Gestures.DoubleTap(touched, view);
                 break;
-            case "pull" when parts.Length > 1:
-                if (Find(parts[1]) is AndroidX.SwipeRefreshLayout.Widget.SwipeRefreshLayout list)
-                    list.PullToRefresh();
+            case "swipe" when view != null && (rest == "left" || rest == "right"):
+                Gestures.Swipe(touched, view, rest == "left");
+                break;
+            case "slide" when view is SeekBar && int.TryParse(rest, out var percent):
+                Gestures.Slide(touched, view, percent);
+                break;
+            case "pinch" when view != null && float.TryParse(rest, NumberStyles.Float, CultureInfo.InvariantCulture, out var factor):
+                Gestures.Pinch(touched, view, factor);
+                break;
+            case "page" when view is AndroidX.ViewPager.Widget.ViewPager pager && int.TryParse(rest, out var page):
+                for (var turned = pager.CurrentItem; pager.CurrentItem != page - 1; turned = pager.CurrentItem)
+                {
+                    Gestures.Swipe(touched, pager, pager.CurrentItem < page - 1);
+                    if (pager.CurrentItem == turned)
+                        break;
+                }
+                break;
+            case "overscroll" when view is ListView list && int.TryParse(rest, out var pixels):
+                list.Overscroll(pixels);
+                break;
+            case "type" when view is TextView field:
+                field.Text = rest;
+                break;
+            case "pull" when view is AndroidX.SwipeRefreshLayout.Widget.SwipeRefreshLayout refresher:
+                refresher.PullToRefresh();
                 break;
             case "back":
                 if (Dialog.ShowingDialogs.LastOrDefault() is Dialog dialog)
@@ -89,7 +117,8 @@ public sealed class Device
                 Quit = true;
                 break;
             default:
-                Console.WriteLine("commands: show | tap <idname> | type <idname> <text> | pull <idname> | back | quit");
+                if (view != null || words.Length == 1)
+                    Console.WriteLine(Program.Commands);
                 break;
         }
     }
@@ -248,46 +277,50 @@ public sealed class Device
     private static IEnumerable<Type> AppActivities() => typeof(MyApplication).Assembly.GetTypes()
         .Where(t => typeof(Activity).IsAssignableFrom(t) && t.GetCustomAttribute<ActivityAttribute>() != null);
 
-    private View Find(string idName)
+    /// <summary>The n-th view with that id name on the top screen, or on the dialog over it, among those it shows.</summary>
+    private View Find(string idName, int nth)
     {
-        var id = _application.Resources.GetIdentifier(idName, "id", _application.PackageName);
         var root = Dialog.ShowingDialogs.LastOrDefault()?.Window.DecorView ?? Top?.Window.DecorView;
-        // A view the screen prints with a system id (a dialog's button1) is found by that name.
-        var view = id == 0 ? (root == null ? null : Named(root, idName)) : root?.FindViewById(id);
+        var view = root == null ? null : Shown(root, 0).Select(v => v.View).Where(v => v.Id > 0 && Name(v.Id) == idName).Skip(nth - 1).FirstOrDefault();
         if (view == null)
-            Console.WriteLine($"no view '{idName}' on the screen");
+            Console.WriteLine($"no view '{idName}'{(nth > 1 ? " " + nth : string.Empty)} on the screen");
         return view;
     }
 
-    private View Named(View view, string idName)
-    {
-        if (view.Id > 0 && Name(view.Id) == idName)
-            return view;
-        for (var i = 0; view is ViewGroup group && i < group.ChildCount; i++)
-            if (Named(group.GetChildAt(i), idName) is View found)
-                return found;
-        return null;
-    }
-
-    private void Print(View view, int depth, StringBuilder screen)
+    /// <summary>The views the screen shows, in drawing order, with their depth: visible ones, and of a drawer layout its content and open drawers.</summary>
+    private static IEnumerable<(View View, int Depth)> Shown(View view, int depth)
     {
         if (view.Visibility != ViewStates.Visible)
-            return;
+            yield break;
 
-        var line = new StringBuilder(new string(' ', depth * 2)).Append(view.GetType().Name);
-        if (view.Id > 0 && Name(view.Id) is string name)
-            line.Append(" #").Append(name);
-        if (view is TextView text && !string.IsNullOrEmpty(text.Text))
-            line.Append(" \"").Append(text.Text).Append('"');
-        if (!view.Enabled)
-            line.Append(" (disabled)");
-        screen.AppendLine(line.ToString());
+        yield return (view, depth);
+        for (var i = 0; view is ViewGroup group && i < group.ChildCount; i++)
+            if (!(group is AndroidX.DrawerLayout.Widget.DrawerLayout drawers) || i == 0 || drawers.IsDrawerOpen(group.GetChildAt(i)))
+                foreach (var shown in Shown(group.GetChildAt(i), depth + 1))
+                    yield return shown;
+    }
 
-        // A drawer's views after the first are its drawers, off screen while closed.
-        if (view is ViewGroup group)
-            for (var i = 0; i < group.ChildCount; i++)
-                if (!(group is AndroidX.DrawerLayout.Widget.DrawerLayout drawers) || i == 0 || drawers.IsDrawerOpen(group.GetChildAt(i)))
-                    Print(group.GetChildAt(i), depth + 1, screen);
+    private void Print(View root, int indent, StringBuilder screen)
+    {
+        foreach (var (view, depth) in Shown(root, indent))
+        {
+            var line = new StringBuilder(new string(' ', depth * 2)).Append(view.GetType().Name);
+            if (view.Id > 0 && Name(view.Id) is string name)
+                line.Append(" #").Append(name);
+            if (view is TextView text && !string.IsNullOrEmpty(text.Text))
+                line.Append(" \"").Append(text.Text).Append('"');
+            if (view is CompoundButton toggle)
+                line.Append(toggle.Checked ? " [on]" : " [off]");
+            if (view is SeekBar slider)
+                line.Append(" [").Append(slider.Progress).Append("%]");
+            if (view.ScaleX != 1f)
+                line.Append(" (zoom ").Append(view.ScaleX.ToString("0.0", CultureInfo.InvariantCulture)).Append(')');
+            if (view is TextureView && Silk.NET.OpenGLES.GL.LastFrame is string frame)
+                line.Append(" {").Append(frame).Append('}');
+            if (!view.Enabled)
+                line.Append(" (disabled)");
+            screen.AppendLine(line.ToString());
+        }
     }
 
     private string Name(int id)

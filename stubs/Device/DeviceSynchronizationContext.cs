@@ -23,7 +23,7 @@ public sealed class DeviceSynchronizationContext : SynchronizationContext
         {
             try
             {
-                item.Callback(item.State);
+                Android.OS.Handler.Dispatch(() => item.Callback(item.State));
                 device.ActOnRequests();
             }
             catch (Exception e)

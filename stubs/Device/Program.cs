@@ -13,9 +13,10 @@ namespace Communicate.Device;
 
 public static class Program
 {
+    public const string Commands = "commands: show | tap <id> [n] | doubletap <id> [n] | type <id> [n] <text> | swipe <id> [n] left|right | slide <id> [n] <percent> | pinch <id> [n] <factor> | page <id> [n] <page> | overscroll <id> [n] <pixels> | pull <id> [n] | back | quit";
+
     private const string Usage =
-        "usage: Communicate.Device <server address, e.g. http://127.0.0.1:5080> [--seed <seed file>] [--data <folder>]\n" +
-        "commands: show | tap <idname> | type <idname> <text> | pull <idname> | back | quit";
+        "usage: Communicate.Device <server address, e.g. http://127.0.0.1:5080> [--seed <seed file>] [--data <folder>]\n" + Commands;
 
     public static DeviceSynchronizationContext MainContext { get; } = new DeviceSynchronizationContext();
 

@@ -1,8 +1,10 @@
 // Stand-in for Silk.NET.OpenGLES's GL API: the calls and enum values the 3D code makes. No GPU is
 // reached and nothing is drawn; buffers, textures, shaders and programs get fresh names and
-// uniforms stable locations, so the code that creates and binds them runs as on a device.
+// uniforms stable locations, so the code that creates and binds them runs as on a device. What a
+// frame would draw (each model's opacity and the camera) is kept for the start to print.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using Silk.NET.Core.Contexts;
 
 namespace Silk.NET.OpenGLES
@@ -51,6 +53,14 @@ namespace Silk.NET.OpenGLES
     {
         private uint _lastName;
         private readonly Dictionary<(uint Program, string Name), int> _uniforms = new Dictionary<(uint, string), int>();
+        private readonly Dictionary<int, float[]> _values = new Dictionary<int, float[]>();
+        private readonly List<string> _drawn = new List<string>();
+        private uint _program;
+
+        /// <summary>What the last frame drew: each model's opacity, and the camera's view matrix.</summary>
+        public static string LastFrame { get; private set; }
+
+        private float[] Value(string name) => _uniforms.TryGetValue((_program, name), out var location) && _values.TryGetValue(location, out var value) ? value : new float[0];
 
         public static GL GetApi(INativeContext context)
         {
@@ -89,6 +99,8 @@ namespace Silk.NET.OpenGLES
 
         public unsafe void DrawElements(PrimitiveType mode, uint count, DrawElementsType type, void* indices)
         {
+            _drawn.Add(string.Join(" ", Array.ConvertAll(Value("u_opacity"), v => v.ToString("0.00", CultureInfo.InvariantCulture))));
+            LastFrame = $"drew {_drawn.Count}: opacity {string.Join(", ", _drawn)}; camera {string.Join(" ", Array.ConvertAll(Value("u_view"), v => v.ToString("0.00", CultureInfo.InvariantCulture)))}";
         }
 
         public void Flush()
@@ -105,6 +117,8 @@ namespace Silk.NET.OpenGLES
 
         public void Clear(uint mask)
         {
+            _drawn.Clear();
+            LastFrame = "drew nothing";
         }
 
         public void Enable(GLEnum cap)
@@ -159,6 +173,7 @@ namespace Silk.NET.OpenGLES
 
         public void UseProgram(uint program)
         {
+            _program = program;
         }
 
         public void DeleteProgram(uint program)
@@ -174,10 +189,12 @@ namespace Silk.NET.OpenGLES
 
         public void UniformMatrix4(int location, uint count, bool transpose, ReadOnlySpan<float> value)
         {
+            _values[location] = value.ToArray();
         }
 
         public void Uniform1(int location, float v0)
         {
+            _values[location] = new[] { v0 };
         }
 
         public void Uniform1(int location, int v0)
