@@ -244,6 +244,7 @@ namespace AndroidX.Fragment.App
         private readonly List<List<FragmentTransaction.Op>> _backStack = new List<List<FragmentTransaction.Op>>();
         private readonly List<(List<FragmentTransaction.Op>, bool)> _pending = new List<(List<FragmentTransaction.Op>, bool)>();
         private int _state;
+        private int _pops;
 
         private readonly FragmentActivity _activity;
 
@@ -270,7 +271,8 @@ namespace AndroidX.Fragment.App
         /// <summary>Pops once the current main-thread work returns (pops are asynchronous), at once outside such work.</summary>
         public void PopBackStack()
         {
-            if (!Android.OS.Handler.AfterCurrentWork(PopNow)) PopNow();
+            _pops++;
+            if (!Android.OS.Handler.AfterCurrentWork(() => { _pops--; PopNow(); })) { _pops--; PopNow(); }
         }
 
         internal void PopNow()
@@ -342,6 +344,8 @@ namespace AndroidX.Fragment.App
                 _pending.Add((ops, addToBackStack));
                 return;
             }
+            // Commits and pops run in the order they were asked for: a commit after a pending pop waits for it.
+            if (_pops > 0 && Android.OS.Handler.AfterCurrentWork(() => Execute(ops, addToBackStack))) return;
             foreach (var op in ops) Do(op);
             if (addToBackStack) _backStack.Add(ops);
             Activity?.Window.DecorView.ViewTreeObserver.DispatchOnGlobalLayout();

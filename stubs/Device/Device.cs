@@ -336,7 +336,15 @@ public sealed class Device
             else if (ok && intent.Type?.StartsWith("image/") == true)
                 data = new Intent { Data = Android.Net.Uri.FromFile(new Java.IO.File(Path.GetFullPath(file))) };
             else if (ok && intent.Data != null)
-                ok = (data = await Follow(new Uri(intent.DataString)) is Uri back ? new Intent(Intent.ActionView, Android.Net.Uri.Parse(back.ToString())) : null) != null;
+            {
+                var back = await Follow(new Uri(intent.DataString));
+                ok = back != null;
+                if (ok)
+                {
+                    Console.WriteLine($"> browser comes back with {back.GetLeftPart(UriPartial.Path)}");
+                    data = new Intent(Intent.ActionView, Android.Net.Uri.Parse(back.ToString()));
+                }
+            }
         }
         catch (Exception e) when (e is IOException || e is ArgumentException)
         {

@@ -111,8 +111,8 @@ public sealed class AppRun : IAsyncDisposable
         }
     }
 
-    /// <summary>Prints the screen until it shows the text (work the app started may still be running); returns it.</summary>
-    public string Screen(string text)
+    /// <summary>Prints the screen until it shows the text, and is as <paramref name="until"/> asks (work the app started may still be running); returns it.</summary>
+    public string Screen(string text, Func<string, bool> until = null)
     {
         for (var tries = 0; ; tries++)
         {
@@ -124,20 +124,22 @@ public sealed class AppRun : IAsyncDisposable
             lock (_output)
             {
                 var output = _output.ToString(from, _output.Length - from);
-                if (output.Contains(text, StringComparison.Ordinal) || tries == 60)
+                if (output.Contains(text, StringComparison.Ordinal) && (until == null || until(output)) || tries == 60)
                 {
                     _read = _output.Length;
                     Assert.Contains(text, output);
+                    Assert.True(until == null || until(output), "the screen did not come to what the test waits for:\n" + output);
                     return output;
                 }
             }
         }
     }
 
-    /// <summary>Tap sign-in on the login screen: the browser sign-in runs and MainActivity opens.</summary>
+    /// <summary>Tap sign-in on the login screen: the browser sign-in runs, MainActivity opens and is allowed the notifications it asks for.</summary>
     public AppRun SignIn()
     {
-        Send("tap login_button").Expect("started MainActivity");
+        Send("tap login_button").Expect("> permission prompt: android.permission.POST_NOTIFICATIONS");
+        Send("permission grant");
         return this;
     }
 

@@ -99,6 +99,98 @@ public class EndToEndTests
         Assert.Equal("https://mobileapps.vendor.example/android/communicate/logout", query["post_logout_redirect_uri"]);
         Assert.Equal(AppRun.Clinic, run.Server.Services.GetRequiredService<Tokens>().Validate(query["id_token_hint"])?.FindFirst("sub")?.Value);
     }
+
+    /// <summary>A photo of that width: a PNG whose header (what the Bitmap stand-in reads) says so.</summary>
+    private static string Photo(int width)
+    {
+        var png = File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "Resources", "drawable", "dent.png"));
+        png[19] = (byte)width;
+        var file = Path.Combine(Path.GetTempPath(), $"communicate-photo-{width}.png");
+        File.WriteAllBytes(file, png);
+        return file;
+    }
+
+    private static bool Until(Func<bool> condition, Store store) => SpinWait.SpinUntil(() => { lock (store.Lock) return condition(); }, 30000);
+
+    [Fact]
+    public async Task ACommentTakesACameraPhotoOnceThePermissionIsGrantedAndAGalleryImage()
+    {
+        await using var run = await AppRun.StartAsync();
+        run.SignIn().Screen("\"Maria Jensen\"");
+        run.Send("tap itemOrderContainerView").Screen("#buttonAddComment");
+        run.Send("tap buttonAddComment").Send("tap buttonAddImage").Send("tap takePhoto");
+        run.Expect("> permission prompt: android.permission.CAMERA");
+        run.Send("permission deny").Expect("> toast Permission was denied.");
+        run.Send("tap buttonAddImage").Send("tap takePhoto").Send("permission grant").Expect("IMAGE_CAPTURE  waits for a result");
+        run.Send($"result ok {Photo(20)}").Send("tap ibOkEditImage").Send("tap buttonAddImage").Send("tap importPhoto").Expect("PICK image/* waits for a result");
+        run.Send($"result ok {Photo(30)}").Send("tap ibOkEditImage").Screen("#previewImage", screen => Regex.Matches(screen, "#previewImage").Count == 2);
+        run.Send("type commentInput Margin photos").Send("tap buttonSend");
+        Assert.True(Until(() => run.Store.Cases[new Guid(AppRun.Maria)].Case.Comments.Any(c => c.ShortComment == "Margin photos" && c.Attachments.Count == 2), run.Store));
+    }
+
+    [Fact]
+    public async Task APatientCaseCreatedFromTwoGalleryPhotosComesBackInTheList()
+    {
+        await using var run = await AppRun.StartAsync();
+        // Once the first-time help has opened over the list.
+        run.SignIn().Screen("#guideTitle");
+        run.Send("tap menuButton").Send("tap tvName 2").Send("tap addAttachmentRelativeLayout").Send("tap button1").Expect("waits for a result");
+        run.Send($"result ok {Photo(20)}").Screen("#frame_layout_container");
+        run.Send("tap frame_layout_container").Send("tap button1").Expect("waits for a result");
+        run.Send($"result ok {Photo(30)}").Screen("#iv_info_image", screen => Regex.Matches(screen, "#iv_info_image").Count == 2);
+        run.Send("type etText 1 Karen").Send("type etText 2 Holm").Send("tap patientCreateButton");
+        run.Screen("#navigateToCasesButton");
+        run.Send("tap navigateToCasesButton").Screen("\"Karen Holm\"");
+        lock (run.Store.Lock)
+            Assert.Equal(2, run.Store.Cases.Values.Single(c => c.Case.PatientName == "Karen Holm").Case.Attachments.Count);
+    }
+
+    [Fact]
+    public async Task APushShowsItsCaseToGoToOnceNotificationsAreAllowedAndANewTokenReachesThePushSubscription()
+    {
+        await using var run = await AppRun.StartAsync();
+        run.SignIn().Screen("\"Peter Nielsen\"");
+        run.Send("token device-token-2");
+        Assert.True(Until(() => run.Store.Subscriptions.GetValueOrDefault(new Guid(AppRun.Clinic)) == "device-token-2", run.Store));
+        run.Send($"push {AppRun.Peter}").Screen("The case of Peter Nielsen was updated.");
+        run.Send("tap button1").Screen("#titleTexview \"Peter Nielsen\"");
+    }
+
+    /// <summary>While the re-login's sign-in page waits, the lock screen covers the app; signing in there lifts it. Returns the screen then.</summary>
+    private static string Unlock(AppRun run)
+    {
+        Assert.Contains("#lock_screen", run.Screen("waits for a result"));
+        run.Send("result ok").Expect("> browser comes back with https://mobileapps.vendor.example/android/communicate/auth");
+        return run.Screen("== MainActivity", screen => !screen.Contains("#lock_screen"));
+    }
+
+    [Fact]
+    public async Task ReturningToTheAppLocksItUntilTheReLoginAndBackingOutOfTheReLoginSignsOut()
+    {
+        await using (var run = await AppRun.StartAsync())
+        {
+            run.SignIn().Screen("\"Peter Nielsen\"");
+            Assert.Contains("\"Peter Nielsen\"", Unlock(run.Send("home").Send("return")));
+            Assert.Equal(2, run.Sent("GET /connect/authorize").Count);
+        }
+
+        await using (var run = await AppRun.StartAsync())
+        {
+            run.SignIn();
+            run.Send("home").Send("return").Expect("waits for a result");
+            run.Send("back").Expect("> finished MainActivity");
+            Assert.Contains("#login_button", run.Screen("#login_button"));
+        }
+    }
+
+    [Fact]
+    public async Task ANotificationTapInTheBackgroundOpensItsCaseAfterTheUnlock()
+    {
+        await using var run = await AppRun.StartAsync();
+        run.SignIn().Screen("\"Peter Nielsen\"");
+        Unlock(run.Send("home").Send($"notification {AppRun.Peter}"));
+        run.Screen("#titleTexview \"Peter Nielsen\"");
+    }
 }
 
 [CollectionDefinition("EndToEnd", DisableParallelization = true)]
