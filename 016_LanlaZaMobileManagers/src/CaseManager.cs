@@ -351,6 +351,8 @@ namespace LanlaZa.Mobile.Managers
                 ImageDiskStorage?.DeleteFromDisk();
                 this.CommentHandler.ClearPendingCommentQueue();
             }
+            // With the cases gone, the next download starts again from the cut-off.
+            LatestModifiedCaseTicks = 0;
         }
 
         public bool ResourceExists(string filename, string caseId)

@@ -10,6 +10,7 @@ using CommunicateApp.Droid.UI.Fragments.OrderList;
 using LanlaZa.Mobile.DataStructures.Settings;
 using LanlaZa.Mobile.Managers;
 using Microsoft.AspNetCore.Builder;
+using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Storage;
 using Xunit;
@@ -24,6 +25,7 @@ namespace Communicate.Tests.App;
 public class AppStartTests : IClassFixture<AppStartTests.Phone>
 {
     private const string Clinic = "6f1c2a4e-0d2b-4c35-9a55-1d0c5a7e0a01", Company = "b0a1c3d5-7e9f-4a2b-8c4d-2e6f8a0b1c01";
+    public const string Group = "c7d8e9f0-1a2b-4c3d-9e4f-5a6b7c8d9e01";
     private readonly Phone _phone;
 
     public AppStartTests(Phone phone) => _phone = phone;
@@ -35,6 +37,7 @@ public class AppStartTests : IClassFixture<AppStartTests.Phone>
 
         public string Address { get; private set; }
         public Instrumentation Instrumentation { get; private set; }
+        public Store Store => _server.Services.GetRequiredService<Store>();
 
         public async Task InitializeAsync()
         {
@@ -45,7 +48,7 @@ public class AppStartTests : IClassFixture<AppStartTests.Phone>
                 { "id": "{{Clinic}}", "firstName": "Anna", "lastName": "Berg", "email": "anna@clinic.example", "roles": [ "Clinic" ], "regionId": "eu", "companyId": "{{Company}}" },
                 { "id": "6f1c2a4e-0d2b-4c35-9a55-1d0c5a7e0a03", "firstName": "Demo", "lastName": "Doctor", "email": "demo@clinic.example", "roles": [ "Clinic" ], "regionId": "eu", "companyId": "{{Company}}", "showcaseUser": "communicate" } ],
               "companies": [ { "id": "{{Company}}", "name": "Harbour Dental Clinic", "country": "DK", "roles": [ "Clinic" ] } ],
-              "treatmentGroups": [ { "id": "c7d8e9f0-1a2b-4c3d-9e4f-5a6b7c8d9e01", "companyId": "{{Company}}", "name": "Harbour Dental Clinic",
+              "treatmentGroups": [ { "id": "{{Group}}", "companyId": "{{Company}}", "name": "Harbour Dental Clinic",
                 "members": [ "{{Clinic}}", "6f1c2a4e-0d2b-4c35-9a55-1d0c5a7e0a03" ] } ],
               "cases": [] }
             """);

@@ -1,8 +1,11 @@
+using System.Reflection;
+using System.Text;
 using Android.App;
 using Android.Views;
 using Android.Widget;
 using AndroidX.Fragment.App;
 using AndroidX.RecyclerView.Widget;
+using Communicate.Server;
 using Communicate.Tests.App;
 using Communicate.Tests.Managers;
 using Communicate.Tests.ThreeD;
@@ -21,7 +24,11 @@ using LanlaZa.Mobile.DataStructures.Case;
 using LanlaZa.Mobile.DataStructures.Model;
 using LanlaZa.Mobile.Droid.Shared.Dialogs;
 using LanlaZa.Mobile.Droid.Shared.UI.Fragments;
+using LanlaZa.Communicate.MetaDataService.Dto;
 using LanlaZa.Mobile.Managers;
+using LanlaZa.Mobile.ThreeD.Handlers;
+using LanlaZa.Mobile.ThreeD.ThreeDHandlers;
+using Silk.NET.Maths;
 using Xunit;
 using Fragment = AndroidX.Fragment.App.Fragment;
 
@@ -51,9 +58,30 @@ public class ScreensTests : IClassFixture<AppStartTests.Phone>
         }
     }
 
-    /// <summary>Signs the clinic user in through the browser and starts the main screen the app asks for.</summary>
-    private async Task<MainActivity> Main()
+    /// <summary>A case of the clinic's group changed days ago, with a crown design (the test model file), for the server.</summary>
+    private static SeedCase ServerCase(string patient, int daysAgo) => new()
     {
+        Id = Guid.NewGuid(), RegionId = 1, TreatmentGroups = { new Guid(AppStartTests.Group) }, PatientName = patient, State = "Designed",
+        StateFlag = "Sent", Created = DateTime.UtcNow.AddDays(-daysAgo), UpdatedOn = DateTime.UtcNow.AddDays(-daysAgo),
+        Designs = new() { new Design { Id = Guid.NewGuid(), Type = "Crown", FileType = "dcm" } }
+    };
+
+    /// <summary>
+    /// With just these cases on the server, signs the clinic user in through the browser and starts the main screen
+    /// the app asks for.
+    /// </summary>
+    private async Task<MainActivity> Main(params SeedCase[] onServer)
+    {
+        lock (_phone.Store.Lock)
+        {
+            _phone.Store.Cases.Clear();
+            foreach (var serverCase in onServer)
+            {
+                _phone.Store.Files[serverCase.Designs[0].Id] = Encoding.UTF8.GetBytes(DcmModelFileTests.ModelXml("CA", DcmModelFileTests.Strip32));
+                _phone.Store.AddCase(serverCase, new());
+            }
+        }
+
         if (UserManager.Instance.IsAuthenticated)
             await UserManager.Instance.FinishLogout();
         var auth = _phone.Launch<CommunicateAuthActivity>();
@@ -89,6 +117,33 @@ public class ScreensTests : IClassFixture<AppStartTests.Phone>
     private static View Row(View root, int recyclerId, string title) =>
         Views(root.FindViewById<RecyclerView>(recyclerId)).OfType<TextView>().First(t => t.Text == title).Parent as View;
 
+    /// <summary>Waits until the case list's download has finished and it shows a row that matches.</summary>
+    private static async Task<View> CaseRow(MainActivity main, Func<IEnumerable<View>, View> match)
+    {
+        var list = main.SupportFragmentManager.FindFragmentByTag(nameof(OrderListMainFragment)).ChildFragmentManager.Fragments.OfType<OrderListFragment>().Single();
+        View row = null;
+        await Until(() =>
+        {
+            try { row = list.Refreshing ? null : match(Views(list.View.FindViewById<RecyclerView>(Resource.Id.recycler)).Where(v => v.Id == Resource.Id.itemOrderContainerView)); }
+            catch (InvalidOperationException) { row = null; }
+            return row != null;
+        });
+        return row;
+    }
+
+    private static string Patient(View row) => row.FindViewById<TextView>(Resource.Id.patientNameTextView).Text;
+
+    /// <summary>Waits until the case list shows just these patients.</summary>
+    private static Task ListShows(MainActivity main, params string[] patients) =>
+        CaseRow(main, rows => rows.Select(Patient).Order().SequenceEqual(patients) ? rows.FirstOrDefault() : null);
+
+    /// <summary>Taps the patient's row once the list's download has finished; returns the case screen.</summary>
+    private static async Task<OrderItemFragment> OpenCase(MainActivity main, string patient)
+    {
+        Tap(await CaseRow(main, rows => rows.FirstOrDefault(r => Patient(r) == patient)));
+        return Shown<OrderItemFragment>(main.SupportFragmentManager);
+    }
+
     private static void Tap(View view)
     {
         view.DispatchTouchEvent(MotionEvent.Obtain(0, 0, MotionEventActions.Down, 1, 1, 0));
@@ -119,18 +174,7 @@ public class ScreensTests : IClassFixture<AppStartTests.Phone>
     public async Task CaseTapOpensTheCaseWithItsCommentsImagesModelAndImageEditor()
     {
         var main = await Main();
-        // The row, once the list's first download has finished.
-        var list = main.SupportFragmentManager.FindFragmentByTag(nameof(OrderListMainFragment)).ChildFragmentManager.Fragments.OfType<OrderListFragment>().Single();
-        View row = null;
-        await Until(() =>
-        {
-            try { row = list.Refreshing ? null : Views(list.View.FindViewById<RecyclerView>(Resource.Id.recycler)).SingleOrDefault(v => v.Id == Resource.Id.itemOrderContainerView); }
-            catch (InvalidOperationException) { row = null; }
-            return row != null;
-        });
-        Tap(row);
-
-        var caseScreen = Shown<OrderItemFragment>(main.SupportFragmentManager);
+        var caseScreen = await OpenCase(main, "Ann Lee");
         Assert.Contains(Views(caseScreen.View).OfType<TextView>(), t => t.Text == "Margin is short");
         // The case opens on its images (a page per image; a tap shows it full screen) while the model loads.
         var images = caseScreen.ChildFragmentManager.Fragments.OfType<Model2DFragment>().Single();
@@ -153,9 +197,11 @@ public class ScreensTests : IClassFixture<AppStartTests.Phone>
             switch2D3D.PerformClick();
         Shown<Model3DFragment>(caseScreen.ChildFragmentManager);
 
-        // A tap maximises the model; its help is the 3D guide (the screenshot guide only while taking one).
+        // A tap maximises the model, which stays on screen; its help is the 3D guide (the screenshot guide only while
+        // taking one).
         Tap(model.View.FindViewById(Resource.Id.flModel3D));
         await Until(() => model.IsMaximized, caseScreen.View);
+        Assert.True(model.View.IsShown);
         model.View.FindViewById(Resource.Id.ibHelp).PerformClick();
         Assert.Equal(GuideType.Model3D, Shown<HelpCenterFragment>(main.SupportFragmentManager).GuideType);
         main.OnBackPressed();
@@ -186,16 +232,34 @@ public class ScreensTests : IClassFixture<AppStartTests.Phone>
     }
 
     [Fact]
-    public async Task SettingsRowsOpenCutoffLanguageAndNotificationScreensAndClearTheCache()
+    public async Task ACaseFromTheServerOpensWithItsModelVisibleAndFramedAndNoError()
     {
-        var main = await Main();
+        var maria = ServerCase("Maria Jensen", 2);
+        var main = await Main(maria);
+        var toasts = Toast.Shown.Count;
+        var caseScreen = await OpenCase(main, "Maria Jensen");
+        var model = caseScreen.ChildFragmentManager.Fragments.OfType<Model3DFragment>().Single();
+        // Once the model is loaded (the 2D/3D switch shows) no error was shown; the model is drawn opaque.
+        await Until(() => caseScreen.View.FindViewById(Resource.Id.ibSwitch2D3D).Visibility == ViewStates.Visible, caseScreen.View);
+        Assert.Empty(Toast.Shown.Skip(toasts).Select(t => Views(t.View).OfType<TextView>().First().Text));
+
+        var handler = (ModelHandler)typeof(Model3DFragment).GetField("_modelHandler", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(model);
+        Assert.Equal(1f, handler.CurrentOpacity(maria.Designs[0].Id.ToString()));
+        // The camera looks at the middle of the model's bounds.
+        var camera = ((Renderer)handler.Renderer).Camera;
+        var centre = Vector4D.Transform(new Vector4D<float>(0.5f, 0.5f, 0.25f, 1), camera.View * camera.Projection);
+        Assert.Equal((0f, 0f), (MathF.Round(centre.X / centre.W, 3), MathF.Round(centre.Y / centre.W, 3)));
+    }
+
+    [Fact]
+    public async Task SettingsRowsOpenTheirScreensClearingTheCacheBringsBackTheCasesAndAShorterCutoffDropsOlderOnes()
+    {
+        var main = await Main(ServerCase("Maria Jensen", 3), ServerCase("Peter Nielsen", 5), ServerCase("Sofie Larsen", 12));
+        await ListShows(main, "Ann Lee", "Maria Jensen", "Peter Nielsen", "Sofie Larsen");
         main.FindViewById(Resource.Id.menuButton).PerformClick();
         Row(main.Window.DecorView, Resource.Id.menu_recycler_view, "Settings").PerformClick();
         var settings = Shown<SettingsFragment>(main.SupportFragmentManager);
 
-        Row(settings.View, Resource.Id.option_recycler, "Show cases of the last").PerformClick();
-        Shown<CommunicateApp.Droid.UI.Fragments.Settings.CutoffFragment>(main.SupportFragmentManager);
-        main.OnBackPressed();
         Row(settings.View, Resource.Id.option_recycler, "Language").PerformClick();
         Shown<LanguageSettingsFragment>(main.SupportFragmentManager);
         main.OnBackPressed();
@@ -203,8 +267,17 @@ public class ScreensTests : IClassFixture<AppStartTests.Phone>
         Shown<NotificationSettingsFragment>(main.SupportFragmentManager);
         main.OnBackPressed();
 
+        // Clearing the cache brings back every case of the server inside the cut-off (the app's own is gone), not
+        // just those changed since the last download.
         Row(settings.View, Resource.Id.option_recycler, "Clear cache").PerformClick();
-        await Until(() => CaseManager.Instance.Cases.Count == 0);
+        await ListShows(main, "Maria Jensen", "Peter Nielsen", "Sofie Larsen");
+
+        // A week's cut-off drops the case of 12 days ago.
+        Row(settings.View, Resource.Id.option_recycler, "Show cases of the last").PerformClick();
+        var cutoff = Shown<CommunicateApp.Droid.UI.Fragments.Settings.CutoffFragment>(main.SupportFragmentManager);
+        Row(cutoff.View, Resource.Id.sync_option_recycler, "1 week").PerformClick();
+        main.OnBackPressed();
+        await ListShows(main, "Maria Jensen", "Peter Nielsen");
     }
 
     [Fact]

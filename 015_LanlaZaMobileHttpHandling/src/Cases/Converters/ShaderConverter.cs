@@ -131,11 +131,10 @@ namespace LanlaZa.Mobile.HttpHandling.Cases.Converters
                     renderInfo.Opacity = 0.0f;
                     return renderInfo;
                 // Any type not listed, including values added to ModelType later, is drawn with
-                // TexturedSmooth at opacity 0, so it stays invisible until it is given its own
-                // case.
+                // TexturedSmooth at full opacity.
                 default:
                     renderInfo.ShaderType = MaterialShaderType.TexturedSmooth;
-                    renderInfo.Opacity = 0.0f;
+                    renderInfo.Opacity = 1.0f;
                     return renderInfo;
             }
         }

@@ -441,7 +441,7 @@ namespace CommunicateApp.Droid.UI.Fragments.OrderItem
             {
                 UpdateUIOnModelLoadingStart();
 
-                var loadingError = await _model3DFragment.LoadModels(tempOrder, UpdateProgress, _cancellationTokenSource);
+                var loadingError = !await _model3DFragment.LoadModels(tempOrder, UpdateProgress, _cancellationTokenSource);
                 // A reported loading error shows a message, but the success path below still runs
                 // unless the load was cancelled or the view is hidden.
                 if (loadingError)
@@ -745,6 +745,9 @@ namespace CommunicateApp.Droid.UI.Fragments.OrderItem
             // Group indicator and divider are removed so the rows draw their own look.
             _comments.SetGroupIndicator(null);
             _comments.Divider = null;
+            // A pull this far past the top (the trigger distance of the case list's pull to
+            // refresh) updates the case once the list springs back.
+            _comments.MaxYOverscrollDistance = (int)MetricsHelper.ConvertDpToPx(Context, 64);
             var order = _caseManager.GetCaseById(CaseId);
             // Without a local order there is no adapter and no touch listener. Code that uses the
             // adapter checks it for null.

@@ -160,8 +160,13 @@ namespace CommunicateApp.Droid.UI.Fragments.Settings
                         _cutoffFragment.Show(Activity, Activity.IsTablet(), FragmentTransition.Replace);
                         break;
 
+                    case SettingsStates.CutoffChanged:
+                        // With the watermark reset, this drops older cases and fetches from the cut-off.
+                        OnCutoffChangedAction.DownloadOrders(DownloadType.All);
+                        break;
+
                     case SettingsStates.CacheCleanup:
-                        // Cache cleanup empties local orders, then fetches only new ones again.
+                        // Cache cleanup empties local orders and the watermark, then fetches them again.
                         OnCutoffChangedAction.Clear();
                         OnCutoffChangedAction.DownloadOrders(DownloadType.NewOnly);
                         break;
