@@ -252,6 +252,26 @@ public class ScreensTests : IClassFixture<AppStartTests.Phone>
     }
 
     [Fact]
+    public async Task PullingTheCommentsPastTheTopBringsTheCommentAddedOnTheServer()
+    {
+        Comment Lab(string text) => new() { Id = Guid.NewGuid(), ShortComment = text, Author = "Lab", Timestamp = DateTime.UtcNow, Attachments = new List<Attachment>() };
+        var maria = ServerCase("Maria Jensen", 2);
+        maria.Comments = new() { Lab("The crown design is ready") };
+        var caseScreen = await OpenCase(await Main(maria), "Maria Jensen");
+        // Once the update the case started on opening is done (its spinner gone), the lab comments on the server (a
+        // second ago: the app asks for the changes up to the current whole second).
+        await Until(() => caseScreen.View.FindViewById(Resource.Id.progressBarRefresh).Visibility != ViewStates.Visible, caseScreen.View);
+        var comment = Lab("Contacts are lighter now");
+        lock (_phone.Store.Lock)
+            _phone.Store.AddUpdate(_phone.Store.Cases[maria.Id], change => change.Comments.Add(comment)).UpdatedTime -= TimeSpan.FromSeconds(1);
+        maria.Comments.Insert(0, comment);
+
+        var comments = caseScreen.View.FindViewById<ListView>(Resource.Id.comments);
+        comments.Overscroll(300);
+        await Until(() => Views(comments).OfType<TextView>().Any(t => t.Text == comment.ShortComment), caseScreen.View);
+    }
+
+    [Fact]
     public async Task SettingsRowsOpenTheirScreensClearingTheCacheBringsBackTheCasesAndAShorterCutoffDropsOlderOnes()
     {
         var main = await Main(ServerCase("Maria Jensen", 3), ServerCase("Peter Nielsen", 5), ServerCase("Sofie Larsen", 12));
