@@ -470,11 +470,21 @@ namespace AndroidX.ViewPager.Widget
 
         private float _downX;
 
+        /// <summary>A page fills the pager.</summary>
+        protected override LayoutParams GenerateDefaultLayoutParams() => GenerateLayoutParams(LayoutParams.MatchParent, LayoutParams.MatchParent);
+
+        /// <summary>The pager takes a drag from its page once it passes the touch slop sideways.</summary>
+        public override bool OnInterceptTouchEvent(MotionEvent e)
+        {
+            if (e.ActionMasked == MotionEventActions.Down) _downX = e.RawX;
+            return e.ActionMasked == MotionEventActions.Move && Math.Abs(e.RawX - _downX) > 16;
+        }
+
         /// <summary>A horizontal drag past the touch slop turns to the next page (to the left) or the previous one.</summary>
         public override bool OnTouchEvent(MotionEvent e)
         {
-            if (e.ActionMasked == MotionEventActions.Down) _downX = e.RawX;
-            else if (e.ActionMasked == MotionEventActions.Up && Math.Abs(e.RawX - _downX) > 16) SetCurrentItem(_current + (e.RawX < _downX ? 1 : -1), true);
+            OnInterceptTouchEvent(e);
+            if (e.ActionMasked == MotionEventActions.Up && Math.Abs(e.RawX - _downX) > 16) SetCurrentItem(_current + (e.RawX < _downX ? 1 : -1), true);
             return true;
         }
 

@@ -235,16 +235,37 @@ namespace Android.Views
         public virtual bool DispatchTouchEvent(MotionEvent e)
         {
             Android.OS.Handler.Enter();
+            try { return DispatchToSelf(e); }
+            finally { Android.OS.Handler.Exit(); }
+        }
+
+        internal bool DispatchToSelf(MotionEvent e)
+        {
+            if (_touchListener != null && Enabled && _touchListener.OnTouch(this, e)) return true;
+            if (Touch != null && Enabled)
+            {
+                var args = new TouchEventArgs(true, e);
+                Touch(this, args);
+                if (args.Handled) return true;
+            }
+            return OnTouchEvent(e);
+        }
+
+        /// <summary>
+        /// The start's finger on the view (stubs/Device): the gesture goes to the view, or while it takes no down, to its
+        /// nearest parent that does (that parent's own handling, as when none of its children under the finger took it).
+        /// </summary>
+        public static void PlayGesture(View view, params MotionEvent[] gesture)
+        {
+            Android.OS.Handler.Enter();
             try
             {
-                if (_touchListener != null && Enabled && _touchListener.OnTouch(this, e)) return true;
-                if (Touch != null && Enabled)
-                {
-                    var args = new TouchEventArgs(true, e);
-                    Touch(this, args);
-                    if (args.Handled) return true;
-                }
-                return OnTouchEvent(e);
+                var target = view;
+                var taken = view.DispatchTouchEvent(gesture[0]);
+                while (!taken && (target = target.Parent as View) != null) taken = target.DispatchToSelf(gesture[0]);
+                foreach (var e in gesture.Skip(1))
+                    if (target == view) view.DispatchTouchEvent(e);
+                    else target?.DispatchToSelf(e);
             }
             finally { Android.OS.Handler.Exit(); }
         }
@@ -469,6 +490,42 @@ namespace Android.Views
         internal void BringChildToFront(View child)
         {
             if (_children.Remove(child)) _children.Add(child);
+        }
+
+        private View _touchTarget;
+
+        public virtual bool OnInterceptTouchEvent(MotionEvent e) => false;
+
+        /// <summary>
+        /// A touch goes to the child under it that takes the down (the last drawn first), unless the group intercepts it
+        /// (the child then gets a cancel and the group the rest); with no such child, to the group itself.
+        /// </summary>
+        public override bool DispatchTouchEvent(MotionEvent e)
+        {
+            Android.OS.Handler.Enter();
+            try
+            {
+                if (e.ActionMasked == MotionEventActions.Down)
+                {
+                    _touchTarget = null;
+                    var rect = new Rect();
+                    var intercepted = OnInterceptTouchEvent(e);
+                    for (var i = ChildCount - 1; i >= 0 && _touchTarget == null && !intercepted; i--)
+                        if (GetChildAt(i).Visibility == ViewStates.Visible && GetChildAt(i).GetGlobalVisibleRect(rect) && rect.Contains((int)e.RawX, (int)e.RawY)
+                            && GetChildAt(i).DispatchTouchEvent(e)) _touchTarget = GetChildAt(i);
+                }
+                else if (_touchTarget != null && OnInterceptTouchEvent(e))
+                {
+                    _touchTarget.DispatchTouchEvent(MotionEvent.Obtain(e.EventTime, MotionEventActions.Cancel, new[] { e.RawX }, new[] { e.RawY }));
+                    _touchTarget = null;
+                    return true;
+                }
+                if (_touchTarget == null) return DispatchToSelf(e);
+                var handled = _touchTarget.DispatchTouchEvent(e);
+                if (e.ActionMasked == MotionEventActions.Up || e.ActionMasked == MotionEventActions.Cancel) _touchTarget = null;
+                return handled;
+            }
+            finally { Android.OS.Handler.Exit(); }
         }
 
         protected internal override View FindViewTraversal(int id)

@@ -311,6 +311,8 @@ public sealed class Device
                 line.Append(" \"").Append(text.Text).Append('"');
             if (view is CompoundButton toggle)
                 line.Append(toggle.Checked ? " [on]" : " [off]");
+            if (view is AndroidX.ViewPager.Widget.ViewPager pager && pager.Adapter != null)
+                line.Append($" [page {pager.CurrentItem + 1}/{pager.Adapter.Count}]");
             if (view is SeekBar slider)
                 line.Append(" [").Append(slider.Progress).Append("%]");
             if (view.ScaleX != 1f)

@@ -20,16 +20,14 @@ internal static class Gestures
     public static void Touch(Activity activity, View view, long downTime, params PointF[] points)
     {
         var (x, y) = Centre(view);
-        var down = MotionEvent.Obtain(downTime, downTime, MotionEventActions.Down, x + points[0].X, y + points[0].Y, 0);
-        activity?.DispatchTouchEvent(down);
-        var target = view;
-        while (target != null && !target.DispatchTouchEvent(down))
-            target = target.Parent as View;
+        Play(activity, view, points.Select((p, i) => MotionEvent.Obtain(downTime, downTime + i * Frame, i == 0 ? MotionEventActions.Down : MotionEventActions.Move, x + p.X, y + p.Y, 0))
+            .Append(MotionEvent.Obtain(downTime, downTime + points.Length * Frame, MotionEventActions.Up, x + points[^1].X, y + points[^1].Y, 0)).ToArray());
+    }
 
-        var time = downTime;
-        foreach (var point in points.Skip(1))
-            target?.DispatchTouchEvent(MotionEvent.Obtain(downTime, time += Frame, MotionEventActions.Move, x + point.X, y + point.Y, 0));
-        target?.DispatchTouchEvent(MotionEvent.Obtain(downTime, time + Frame, MotionEventActions.Up, x + points[^1].X, y + points[^1].Y, 0));
+    private static void Play(Activity activity, View view, params MotionEvent[] gesture)
+    {
+        activity?.DispatchTouchEvent(gesture[0]);
+        View.PlayGesture(view, gesture);
     }
 
     public static void Tap(Activity activity, View view) => Touch(activity, view, Environment.TickCount64, new PointF());
@@ -59,15 +57,11 @@ internal static class Gestures
         var (x, y) = Centre(view);
         var time = Environment.TickCount64;
         const float span = 200;
-        MotionEvent Fingers(long at, MotionEventActions action, float s) => MotionEvent.Obtain(at, action, new[] { x - s / 2, x + s / 2 }, new[] { y, y });
-        var down = MotionEvent.Obtain(time, time, MotionEventActions.Down, x - span / 2, y, 0);
-        activity?.DispatchTouchEvent(down);
-        view.DispatchTouchEvent(down);
-        view.DispatchTouchEvent(Fingers(time += Frame, MotionEventActions.Pointer2Down, span));
-        for (var i = 1; i <= Steps; i++)
-            view.DispatchTouchEvent(Fingers(time += Frame, MotionEventActions.Move, span + span * (factor - 1) * i / Steps));
-        view.DispatchTouchEvent(Fingers(time += Frame, MotionEventActions.Pointer2Up, span * factor));
-        view.DispatchTouchEvent(MotionEvent.Obtain(time, time + Frame, MotionEventActions.Up, x - span * factor / 2, y, 0));
+        MotionEvent Fingers(int i, MotionEventActions action, float s) => MotionEvent.Obtain(time + i * Frame, action, new[] { x - s / 2, x + s / 2 }, new[] { y, y });
+        Play(activity, view, new[] { MotionEvent.Obtain(time, time, MotionEventActions.Down, x - span / 2, y, 0), Fingers(1, MotionEventActions.Pointer2Down, span) }
+            .Concat(Enumerable.Range(1, Steps).Select(i => Fingers(i + 1, MotionEventActions.Move, span + span * (factor - 1) * i / Steps)))
+            .Append(Fingers(Steps + 2, MotionEventActions.Pointer2Up, span * factor))
+            .Append(MotionEvent.Obtain(time, time + (Steps + 3) * Frame, MotionEventActions.Up, x - span * factor / 2, y, 0)).ToArray());
     }
 
     private static (float X, float Y) Centre(View view)

@@ -18,8 +18,12 @@ public sealed class AppRun : IAsyncDisposable
     public const string Clinic = "6f1c2a4e-0d2b-4c35-9a55-1d0c5a7e0a01";
     public const string Group = "c7d8e9f0-1a2b-4c3d-9e4f-5a6b7c8d9e01", Company = "b0a1c3d5-7e9f-4a2b-8c4d-2e6f8a0b1c01";
     public const string Maria = "a1b2c3d4-0001-4e5f-8a9b-0c1d2e3f4a01", Peter = "a1b2c3d4-0002-4e5f-8a9b-0c1d2e3f4a02";
+    private const string Lab = "c7d8e9f0-1a2b-4c3d-9e4f-5a6b7c8d9e02", Png = "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNk+M9QDwADhgGAWjR9awAAAABJRU5ErkJggg==";
 
-    /// <summary>A clinic doctor and the demo user in a treatment group with a design to review since today and a case received three days ago.</summary>
+    /// <summary>
+    /// A clinic doctor and the demo user in a treatment group connected to a lab, with the lab's crown design to review since
+    /// today (a comment, the model) and a case received three days ago (two photos).
+    /// </summary>
     private const string Seed = $$"""
         { "clients": [ { "id": "Communicate.App.Android.Production", "secret": "YOUR_PRODUCTION_CLIENT_SECRET" } ],
           "signInUser": "{{Clinic}}", "regions": [ { "id": 1, "countries": [ "DK" ] } ],
@@ -27,10 +31,16 @@ public sealed class AppRun : IAsyncDisposable
             { "id": "{{Clinic}}", "firstName": "Anna", "lastName": "Berg", "email": "anna@clinic.example", "roles": [ "Clinic" ], "regionId": "eu", "companyId": "{{Company}}" },
             { "id": "6f1c2a4e-0d2b-4c35-9a55-1d0c5a7e0a03", "firstName": "Demo", "lastName": "Doctor", "email": "demo@clinic.example", "roles": [ "Clinic" ], "regionId": "eu", "companyId": "{{Company}}", "showcaseUser": "communicate" } ],
           "companies": [ { "id": "{{Company}}", "name": "Harbour Dental Clinic", "country": "DK", "roles": [ "Clinic" ] } ],
-          "treatmentGroups": [ { "id": "{{Group}}", "companyId": "{{Company}}", "members": [ "{{Clinic}}", "6f1c2a4e-0d2b-4c35-9a55-1d0c5a7e0a03" ] } ],
+          "treatmentGroups": [ { "id": "{{Group}}", "companyId": "{{Company}}", "members": [ "{{Clinic}}", "6f1c2a4e-0d2b-4c35-9a55-1d0c5a7e0a03" ], "connections": [ "{{Lab}}" ] },
+            { "id": "{{Lab}}", "name": "Fjord Dental Lab", "connections": [ "{{Group}}" ] } ],
           "cases": [
-            { "id": "{{Maria}}", "regionId": 1, "treatmentGroups": [ "{{Group}}" ], "patientName": "Maria Jensen", "created": "now-3d", "updatedOn": "now", "state": "Designed", "stateFlag": "Sent" },
-            { "id": "{{Peter}}", "regionId": 1, "treatmentGroups": [ "{{Group}}" ], "patientName": "Peter Nielsen", "created": "now-9d", "updatedOn": "now-3d", "state": "Scanned", "stateFlag": "Received" } ] }
+            { "id": "{{Maria}}", "regionId": 1, "treatmentGroups": [ "{{Group}}", "{{Lab}}" ], "patientName": "Maria Jensen", "created": "now-3d", "updatedOn": "now", "state": "Designed", "stateFlag": "Sent",
+              "actors": [ { "id": "{{Lab}}", "roles": [ "Designer" ], "name": "Lars Holm" } ], "modelElements": [ { "restorations": [ { "restorationType": "Crown", "unn": "11" } ] } ],
+              "designs": [ { "id": "f0e1d2c3-0001-4b5a-9c8d-7e6f5a4b3c01", "type": "Crown", "fileType": "dcm" } ],
+              "comments": [ { "id": "d1e2f3a4-0001-4b5c-8d9e-0f1a2b3c4d01", "author": "Lars Holm", "timestamp": "now-1d", "importance": "Normal", "shortComment": "Margin is short on 11." } ] },
+            { "id": "{{Peter}}", "regionId": 1, "treatmentGroups": [ "{{Group}}" ], "patientName": "Peter Nielsen", "created": "now-9d", "updatedOn": "now-3d", "state": "Scanned", "stateFlag": "Received",
+              "attachments": [ { "id": "e5f6a7b8-0001-4c2d-9e3f-4a5b6c7d8e01", "name": "front.png", "fileType": "png", "created": "now-9d" }, { "id": "e5f6a7b8-0002-4c2d-9e3f-4a5b6c7d8e02", "name": "side.png", "fileType": "png", "created": "now-9d" } ] } ],
+          "files": [ { "id": "f0e1d2c3-0001-4b5a-9c8d-7e6f5a4b3c01", "path": "model.dcm" }, { "id": "e5f6a7b8-0001-4c2d-9e3f-4a5b6c7d8e01", "base64": "{{Png}}" }, { "id": "e5f6a7b8-0002-4c2d-9e3f-4a5b6c7d8e02", "base64": "{{Png}}" } ] }
         """;
 
     private readonly string _folder = Directory.CreateTempSubdirectory("communicate-e2e").FullName;
@@ -49,6 +59,7 @@ public sealed class AppRun : IAsyncDisposable
         var run = new AppRun();
         var seedFile = Path.Combine(run._folder, "seed.json");
         File.WriteAllText(seedFile, Seed);
+        File.WriteAllText(Path.Combine(run._folder, "model.dcm"), ThreeD.DcmModelFileTests.ModelXml("CA", ThreeD.DcmModelFileTests.Strip32));
         run.Server = Program.Build(new[] { "--urls", "http://127.0.0.1:0", "--seed", seedFile });
         run.Server.Use((context, next) =>
         {

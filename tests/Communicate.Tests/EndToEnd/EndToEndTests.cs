@@ -99,7 +99,35 @@ public class EndToEndTests
         Assert.Equal("https://mobileapps.vendor.example/android/communicate/logout", query["post_logout_redirect_uri"]);
         Assert.Equal(AppRun.Clinic, run.Server.Services.GetRequiredService<Tokens>().Validate(query["id_token_hint"])?.FindFirst("sub")?.Value);
     }
+
+    [Fact]
+    public async Task ACaseOpensFromTheListWithItsCommentAndItsPhotosTurnPageAndZoomFullScreen()
+    {
+        await using var run = await AppRun.StartAsync();
+        run.SignIn().Screen("\"Peter Nielsen\"");
+        run.Send("tap patientNameTextView 1");
+        Assert.Contains("#comment_text \"Margin is short on 11.\"", run.Screen("#titleTexview \"Maria Jensen\""));
+        run.Send("back").Send("tap patientNameTextView 2").Screen("#vpSlider [page 1/2]");
+        run.Send("page vpSlider 2").Screen("#vpSlider [page 2/2]");
+        run.Send("tap vpSlider").Send("pinch imageView 2").Screen("TouchImageView #imageView (zoom 2.0)");
+    }
+
+    [Fact]
+    public async Task TheConnectionFilterKeepsTheLabsCasesAndASwipedCaseStaysHiddenAfterAPull()
+    {
+        await using var run = await AppRun.StartAsync();
+        run.SignIn().Screen("\"Peter Nielsen\"");
+        run.Send("tap filtersButton").Screen("#viewProvider_Name \"Lars Holm\"");
+        run.Send("tap viewProvider_Root 3").Send("back");
+        Assert.DoesNotContain("Peter Nielsen", run.Screen("#filtersView"));
+        run.Send("tap filtersButton").Send("tap viewProvider_Root 3").Send("back").Screen("\"Peter Nielsen\"");
+
+        run.Send("swipe itemOrderContainerView 2 left").Send("tap action_button 2").Send("pull refresher");
+        Assert.DoesNotContain("Peter Nielsen", run.Screen("\"Maria Jensen\""));
+        Assert.Equal(2, run.Sent("GET /regional/1/updatedcases?").Count);
+    }
 }
+
 
 [CollectionDefinition("EndToEnd", DisableParallelization = true)]
 public class EndToEndCollection { }
