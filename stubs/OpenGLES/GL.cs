@@ -60,6 +60,8 @@ namespace Silk.NET.OpenGLES
         /// <summary>What the last frame drew: each model's opacity, and the camera's view matrix.</summary>
         public static string LastFrame { get; private set; }
 
+        private string Values(string name) => string.Join(" ", Array.ConvertAll(Value(name), v => ((float)Math.Round(v, 2) + 0f).ToString("0.00", CultureInfo.InvariantCulture)));
+
         private float[] Value(string name) => _uniforms.TryGetValue((_program, name), out var location) && _values.TryGetValue(location, out var value) ? value : new float[0];
 
         public static GL GetApi(INativeContext context)
@@ -99,8 +101,8 @@ namespace Silk.NET.OpenGLES
 
         public unsafe void DrawElements(PrimitiveType mode, uint count, DrawElementsType type, void* indices)
         {
-            _drawn.Add(string.Join(" ", Array.ConvertAll(Value("u_opacity"), v => v.ToString("0.00", CultureInfo.InvariantCulture))));
-            LastFrame = $"drew {_drawn.Count}: opacity {string.Join(", ", _drawn)}; camera {string.Join(" ", Array.ConvertAll(Value("u_view"), v => v.ToString("0.00", CultureInfo.InvariantCulture)))}";
+            _drawn.Add(Values("u_opacity"));
+            LastFrame = $"drew {_drawn.Count}: opacity {string.Join(", ", _drawn)}; camera {Values("u_view")}";
         }
 
         public void Flush()

@@ -126,8 +126,21 @@ public class EndToEndTests
         Assert.DoesNotContain("Peter Nielsen", run.Screen("\"Maria Jensen\""));
         Assert.Equal(2, run.Sent("GET /regional/1/updatedcases?").Count);
     }
-}
 
+    [Fact]
+    public async Task TheModelsSliderSetsItsOpacityAndADoubleTapResetsTheCameraADragTurned()
+    {
+        await using var run = await AppRun.StartAsync();
+        run.SignIn().Screen("\"Maria Jensen\"");
+        run.Send("tap patientNameTextView 1").Screen("{drew 1: opacity 1.00;");
+        run.Send("tap flModel3D").Screen("#ibSliders");
+        run.Send("tap ibSliders").Send("slide seekBar 40").Screen("{drew 1: opacity 0.40;");
+        // The camera's view matrix: a fitted camera looks straight at the model, turned it is rotated.
+        const string straight = "camera 1.00 0.00 0.00 0.00 0.00 1.00 0.00 0.00 0.00 0.00 1.00 0.00";
+        Assert.DoesNotContain(straight, run.Send("swipe flModel3D left").Screen("#glTextureView"));
+        Assert.Contains(straight, run.Send("doubletap flModel3D").Screen("#glTextureView"));
+    }
+}
 
 [CollectionDefinition("EndToEnd", DisableParallelization = true)]
 public class EndToEndCollection { }
