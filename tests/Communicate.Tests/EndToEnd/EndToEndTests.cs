@@ -100,6 +100,47 @@ public class EndToEndTests
         Assert.Equal(AppRun.Clinic, run.Server.Services.GetRequiredService<Tokens>().Validate(query["id_token_hint"])?.FindFirst("sub")?.Value);
     }
 
+    [Fact]
+    public async Task ACaseOpensFromTheListWithItsCommentAndItsPhotosTurnPageAndZoomFullScreen()
+    {
+        await using var run = await AppRun.StartAsync();
+        run.SignIn().Screen("\"Peter Nielsen\"");
+        run.Send("tap patientNameTextView 1");
+        Assert.Contains("#comment_text \"Margin is short on 11.\"", run.Screen("#titleTexview \"Maria Jensen\""));
+        run.Send("back").Send("tap patientNameTextView 2").Screen("#vpSlider [page 1/2]");
+        run.Send("page vpSlider 2").Screen("#vpSlider [page 2/2]");
+        run.Send("tap vpSlider").Send("pinch imageView 2").Screen("TouchImageView #imageView (zoom 2.0)");
+    }
+
+    [Fact]
+    public async Task TheConnectionFilterKeepsTheLabsCasesAndASwipedCaseStaysHiddenAfterAPull()
+    {
+        await using var run = await AppRun.StartAsync();
+        run.SignIn().Screen("\"Peter Nielsen\"");
+        run.Send("tap filtersButton").Screen("#viewProvider_Name \"Lars Holm\"");
+        run.Send("tap viewProvider_Root 3").Send("back");
+        Assert.DoesNotContain("Peter Nielsen", run.Screen("#filtersView"));
+        run.Send("tap filtersButton").Send("tap viewProvider_Root 3").Send("back").Screen("\"Peter Nielsen\"");
+
+        run.Send("swipe itemOrderContainerView 2 left").Send("tap action_button 2").Send("pull refresher");
+        Assert.DoesNotContain("Peter Nielsen", run.Screen("\"Maria Jensen\""));
+        Assert.Equal(2, run.Sent("GET /regional/1/updatedcases?").Count);
+    }
+
+    [Fact]
+    public async Task TheModelsSliderSetsItsOpacityAndADoubleTapResetsTheCameraADragTurned()
+    {
+        await using var run = await AppRun.StartAsync();
+        run.SignIn().Screen("\"Maria Jensen\"");
+        run.Send("tap patientNameTextView 1").Screen("{drew 1: opacity 1.00;");
+        run.Send("tap flModel3D").Screen("#ibSliders");
+        run.Send("tap ibSliders").Send("slide seekBar 40").Screen("{drew 1: opacity 0.40;");
+        // The camera's view matrix: a fitted camera looks straight at the model, turned it is rotated.
+        const string straight = "camera 1.00 0.00 0.00 0.00 0.00 1.00 0.00 0.00 0.00 0.00 1.00 0.00";
+        Assert.DoesNotContain(straight, run.Send("swipe flModel3D left").Screen("#glTextureView"));
+        Assert.Contains(straight, run.Send("doubletap flModel3D").Screen("#glTextureView"));
+    }
+
     /// <summary>A photo of that width: a PNG whose header (what the Bitmap stand-in reads) says so.</summary>
     private static string Photo(int width)
     {
