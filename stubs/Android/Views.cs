@@ -96,6 +96,7 @@ namespace Android.Views
                 if (_visibility == value) return;
                 _visibility = value;
                 MarkLayoutDirty();
+                if (value == ViewStates.Visible) TextureView.Frame();
             }
         }
 
@@ -473,6 +474,7 @@ namespace Android.Views
             else _children.Insert(index, child);
             child.MoveObserverTo(RootView);
             MarkLayoutDirty();
+            TextureView.Frame();
         }
 
         public virtual void RemoveView(View view)
@@ -1057,12 +1059,34 @@ namespace Android.Views
             set
             {
                 _listener = value;
-                if (value == null) return;
-                SurfaceTexture ??= new SurfaceTexture(0);
-                // As on a device, the surface comes with the first frame after the current work (a transaction, a resume).
-                Action available = () => value.OnSurfaceTextureAvailable(SurfaceTexture, Math.Max(1, Width), Math.Max(1, Height));
-                if (!Android.OS.Handler.AfterCurrentWork(available)) available();
+                if (value == null || SurfaceTexture != null) return;
+                lock (Waiting) Waiting.Add(this);
+                Frame();
             }
+        }
+
+        private static readonly List<TextureView> Waiting = new List<TextureView>();
+
+        /// <summary>
+        /// As on a device, a view's surface comes with the first frame that draws it: after the current work (a
+        /// transaction, a resume), once the view is shown in a window.
+        /// </summary>
+        internal static void Frame()
+        {
+            lock (Waiting) if (Waiting.Count == 0) return;
+            if (!Android.OS.Handler.AfterCurrentWork(Draw)) Draw();
+        }
+
+        private static void Draw()
+        {
+            List<TextureView> drawn;
+            lock (Waiting)
+            {
+                drawn = Waiting.Where(v => v.IsShown && v.IsAttachedToWindow).ToList();
+                Waiting.RemoveAll(drawn.Contains);
+            }
+            foreach (var view in drawn)
+                view._listener?.OnSurfaceTextureAvailable(view.SurfaceTexture = new SurfaceTexture(0), Math.Max(1, view.Width), Math.Max(1, view.Height));
         }
 
         public interface ISurfaceTextureListener : IJavaObject

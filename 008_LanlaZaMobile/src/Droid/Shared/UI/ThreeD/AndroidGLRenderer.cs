@@ -131,8 +131,7 @@ namespace LanlaZa.Mobile.Droid.Shared.UI.ThreeD
 
     public void Render(bool forceUpdate = false)
     {
-      // Nothing is drawn before a start has made the context and surface (a resume may come first).
-      if (_isFinished || !_isInitialized)
+      if (_isFinished)
       {
         return;
       }
@@ -143,7 +142,7 @@ namespace LanlaZa.Mobile.Droid.Shared.UI.ThreeD
       }
 
       // Only rebinds when another context or surface is current, so repeated frames skip the EGL
-      // call.
+      // call; this needs the context and surface made by a prior start.
       if (!_context.Equals(_egl.EglGetCurrentContext()) ||
           !_surface.Equals(_egl.EglGetCurrentSurface(EGL10.EglDraw)))
       {
