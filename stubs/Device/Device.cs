@@ -82,8 +82,9 @@ public sealed class Device
         // A view is named by its id and, where several show, its place among them from 1 (`tap tvName 3`); a gesture's
         // value (text, direction, percent, factor, page, pixels) comes last.
         var takesValue = words[0] is "type" or "swipe" or "slide" or "pinch" or "page" or "overscroll";
-        var nth = words.Length > (takesValue ? 3 : 2) && int.TryParse(words[2], out var n) ? n : 1;
-        var rest = string.Join(' ', words.Skip(words.Length > (takesValue ? 3 : 2) && int.TryParse(words[2], out _) ? 3 : 2));
+        var counted = words.Length > (takesValue ? 3 : 2) && int.TryParse(words[2], out _);
+        var nth = counted ? int.Parse(words[2]) : 1;
+        var rest = string.Join(' ', words.Skip(counted ? 3 : 2));
         var view = words.Length > 1 && words[0] is not ("show" or "back" or "quit" or "result" or "permission" or "push" or "token" or "notification") ? Find(words[1], nth) : null;
         var touched = Dialog.ShowingDialogs.Count == 0 ? Top : null;
         switch (words[0])
