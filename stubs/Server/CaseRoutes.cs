@@ -92,7 +92,7 @@ public static class CaseRoutes
                 }
 
                 var from = Time(query["from"]);
-                var to = Time(query["to"]);
+                var to = Until(query["to"]);
                 Guid? actor = Guid.TryParse(query["actorId"], out var a) ? a : null;
                 var page = int.TryParse(query["page"], out var p) ? p : 0;
                 var cases = store.Cases.Values
@@ -125,7 +125,7 @@ public static class CaseRoutes
                     return Error(403, ErrorCode.CaseAuthorization, "Not a member of the treatment group");
                 }
 
-                var to = Time(query["to"]) ?? DateTime.MaxValue;
+                var to = Until(query["to"]) ?? DateTime.MaxValue;
                 var root = Regional(context.Request, regionId);
                 return Program.Json(store.Cases.Values
                     .Where(c => c.Case.RegionId == regionId && c.Case.TreatmentGroups.Contains(group))
@@ -221,6 +221,10 @@ public static class CaseRoutes
     /// <summary>Times come as "s" format with no offset and mean UTC.</summary>
     private static DateTime? Time(string value) =>
         DateTime.TryParse(value, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal, out var time) ? time : null;
+
+    /// <summary>An end time written to whole seconds (as the app writes it) covers that whole second.</summary>
+    private static DateTime? Until(string value) =>
+        Time(value) is DateTime time && time.Ticks % TimeSpan.TicksPerSecond == 0 ? time.AddSeconds(1).AddTicks(-1) : Time(value);
 
     /// <summary>Errors of the regional service carry an ErrorResponse, which the client maps to its exceptions.</summary>
     private static IResult Error(int status, ErrorCode code, string message) =>

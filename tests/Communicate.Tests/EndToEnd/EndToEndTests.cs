@@ -181,8 +181,6 @@ public class EndToEndTests
         run.Send($"result ok {Photo(30)}").Screen("#iv_info_image", screen => Regex.Matches(screen, "#iv_info_image").Count == 2);
         run.Send("type etText 1 Karen").Send("type etText 2 Holm").Send("tap patientCreateButton");
         run.Screen("#navigateToCasesButton");
-        // The list asks for the changes up to the current whole second, so it goes back to the cases in the next one.
-        Thread.Sleep(1000);
         run.Send("tap navigateToCasesButton").Screen("\"Karen Holm\"");
         lock (run.Store.Lock)
             Assert.Equal(2, run.Store.Cases.Values.Single(c => c.Case.PatientName == "Karen Holm").Case.Attachments.Count);
