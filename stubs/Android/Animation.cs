@@ -159,7 +159,7 @@ namespace Android.Views.Animations
         internal float Alpha { get; set; } = 1f;
     }
 
-    /// <summary>A view animation: after its duration it applies its end state and raises AnimationEnd.</summary>
+    /// <summary>A view animation: after its duration it applies its end state and raises AnimationEnd, unless a newer one replaced it on the view.</summary>
     public class Animation : Java.Lang.Object
     {
 
@@ -186,7 +186,7 @@ namespace Android.Views.Animations
             if (RepeatCount == -1) return;
             view.PostDelayed(() =>
             {
-                if (HasEnded) return;
+                if (HasEnded || view.Animation != this) return;
                 ApplyTransformation(1f, new Transformation());
                 HasEnded = true;
                 AnimationEnd?.Invoke(this, new AnimationEndEventArgs(this));
