@@ -104,6 +104,34 @@ namespace AndroidX.RecyclerView.Widget
             SetScrollState(ScrollStateIdle);
         }
 
+        internal SnapHelper Snap { get; set; }
+        private bool Pages => _layout is LinearLayoutManager { Orientation: Horizontal } && Snap is PagerSnapHelper;
+        private float _downX, _lastX;
+
+        /// <summary>The page a paging list (horizontal, with a PagerSnapHelper) shows, from 0; null for other lists.</summary>
+        public int? CurrentPage => Pages ? ((LinearLayoutManager)_layout).FindFirstVisibleItemPosition() : null;
+
+        /// <summary>A paging list takes a drag from its items once it passes the touch slop sideways.</summary>
+        public override bool OnInterceptTouchEvent(MotionEvent e)
+        {
+            if (e.ActionMasked == MotionEventActions.Down) _downX = _lastX = e.RawX;
+            return Pages && e.ActionMasked == MotionEventActions.Move && Math.Abs(e.RawX - _downX) > 16;
+        }
+
+        /// <summary>A paging list scrolls with a sideways drag (dragging); on release its snap settles on the next page (a drag to the left) or the previous one, then it is idle.</summary>
+        public override bool OnTouchEvent(MotionEvent e)
+        {
+            if (!Pages) return base.OnTouchEvent(e);
+            if (OnInterceptTouchEvent(e) && ScrollState != 1) SetScrollState(1);
+            if (e.ActionMasked == MotionEventActions.Move && ScrollState == 1)
+            {
+                foreach (var l in _scrollListeners.ToList()) l.OnScrolled(this, (int)(_lastX - e.RawX), 0);
+                _lastX = e.RawX;
+            }
+            if (e.ActionMasked == MotionEventActions.Up && ScrollState == 1) SmoothScrollToPosition(_layout.FirstPosition + (e.RawX < _downX ? 1 : -1));
+            return true;
+        }
+
         private void SetScrollState(int state)
         {
             ScrollState = state;
@@ -261,10 +289,10 @@ namespace AndroidX.RecyclerView.Widget
 
     public class DefaultItemAnimator : RecyclerView.ItemAnimator { }
 
-    /// <summary>Snaps scrolled items into place; nothing scrolls by touch here.</summary>
+    /// <summary>Snaps scrolled items into place; a list with a PagerSnapHelper pages by a sideways drag (RecyclerView.OnTouchEvent).</summary>
     public abstract class SnapHelper : RecyclerView.OnScrollListener
     {
-        public void AttachToRecyclerView(RecyclerView recyclerView) { }
+        public void AttachToRecyclerView(RecyclerView recyclerView) { if (recyclerView != null) recyclerView.Snap = this; }
     }
 
     public class LinearSnapHelper : SnapHelper { }

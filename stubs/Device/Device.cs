@@ -107,11 +107,11 @@ public sealed class Device
             case "pinch" when view != null && float.TryParse(rest, NumberStyles.Float, CultureInfo.InvariantCulture, out var factor):
                 Gestures.Pinch(touched, view, factor);
                 break;
-            case "page" when view is AndroidX.ViewPager.Widget.ViewPager pager && int.TryParse(rest, out var page):
-                for (var turned = pager.CurrentItem; pager.CurrentItem != page - 1; turned = pager.CurrentItem)
+            case "page" when Page(view) != null && int.TryParse(rest, out var page):
+                for (var turned = Page(view); Page(view) != page - 1; turned = Page(view))
                 {
-                    Gestures.Swipe(touched, pager, pager.CurrentItem < page - 1);
-                    if (pager.CurrentItem == turned)
+                    Gestures.Swipe(touched, view, Page(view) < page - 1);
+                    if (Page(view) == turned)
                         break;
                 }
                 break;
@@ -465,6 +465,9 @@ public sealed class Device
         return view;
     }
 
+    /// <summary>The page a pager or a paging list shows, from 0; null for other views.</summary>
+    private static int? Page(View view) => view is AndroidX.ViewPager.Widget.ViewPager pager ? pager.CurrentItem : (view as AndroidX.RecyclerView.Widget.RecyclerView)?.CurrentPage;
+
     /// <summary>The views the screen shows, in drawing order, with their depth: visible ones, and of a drawer layout its content and open drawers.</summary>
     private static IEnumerable<(View View, int Depth)> Shown(View view, int depth)
     {
@@ -491,6 +494,8 @@ public sealed class Device
                 line.Append(toggle.Checked ? " [on]" : " [off]");
             if (view is AndroidX.ViewPager.Widget.ViewPager pager && pager.Adapter != null)
                 line.Append($" [page {pager.CurrentItem + 1}/{pager.Adapter.Count}]");
+            if (view is AndroidX.RecyclerView.Widget.RecyclerView { CurrentPage: int shown } pages && pages.GetAdapter()?.ItemCount > 0)
+                line.Append($" [page {shown + 1}/{pages.GetAdapter().ItemCount}]");
             if (view is SeekBar slider)
                 line.Append(" [").Append(slider.Progress).Append("%]");
             if (view.ScaleX != 1f)
