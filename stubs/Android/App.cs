@@ -157,6 +157,9 @@ namespace Android.App
         /// <summary>Raised when an activity calls FinishActivity(requestCode): the start finishes what it started with it.</summary>
         public event Action<Context, int> FinishRequested;
 
+        /// <summary>Set when an activity moves the app's task to the back (MoveTaskToBack): the start sends the app to the background.</summary>
+        public bool MovedToBack { get; set; }
+
         private AppContextImpl BaseContext => _baseContext ??= new AppContextImpl(this, new Resources(Configuration), new Dictionary<string, Java.Lang.Object>
         {
             [Context.NotificationService] = new NotificationManager(),
@@ -257,7 +260,7 @@ namespace Android.App
         public void StartActivity(Type type) => StartActivity(new Intent(this, type));
         public virtual void FinishActivity(int requestCode) => _instrumentation.RecordFinish(this, requestCode);
         public virtual void Finish() => IsFinishing = true;
-        public bool MoveTaskToBack(bool nonRoot) => true;
+        public bool MoveTaskToBack(bool nonRoot) { _instrumentation.MovedToBack = true; return true; }
         public void SetResult(Result resultCode) => ResultCode = resultCode;
         public void SetResult(Result resultCode, Intent data) { ResultCode = resultCode; ResultData = data; }
 

@@ -142,9 +142,7 @@ public sealed class Device
                 Notify(words[1]);
                 break;
             case "home" when !_background && Top != null:
-                Leave(Top);
-                ProcessLifecycleOwner.Get().Lifecycle.Move(Lifecycle.State.Created);
-                _background = true;
+                ToBackground();
                 break;
             case "return" when _background:
                 Return();
@@ -203,6 +201,13 @@ public sealed class Device
                 Console.WriteLine($"> browser: {start.Intent.Data}");
             else
                 Console.WriteLine($"> no activity takes {start.Intent}");
+        }
+
+        if (_instrumentation.MovedToBack)
+        {
+            _instrumentation.MovedToBack = false;
+            Console.WriteLine($"> {Top.GetType().Name} moves the app to the background");
+            ToBackground();
         }
 
         foreach (var prompt in _instrumentation.Prompts.Where(_prompted.Add))
@@ -290,6 +295,14 @@ public sealed class Device
     {
         if (_instrumentation.Prompts.All(p => p.Activity != activity))
             activity.OnWindowFocusChanged(true);
+    }
+
+    /// <summary>The app goes to the background (home, or its task moved to the back): its top activity is covered and the process stops.</summary>
+    private void ToBackground()
+    {
+        Leave(Top);
+        ProcessLifecycleOwner.Get().Lifecycle.Move(Lifecycle.State.Created);
+        _background = true;
     }
 
     /// <summary>The app comes back from the background: the process is in the foreground and its top activity shown.</summary>
