@@ -125,7 +125,7 @@ public sealed class Device
                 refresher.PullToRefresh();
                 break;
             case "back" when _waiting != null:
-            case "result" when words.Length > 1 && _waiting != null:
+            case "result" when words.Length > 1 && _waiting?.RequestCode >= 0:
                 Answer(words[0] == "result" && words[1] == "ok", rest);
                 break;
             case "back" when _instrumentation.Prompts.Count > 0:
@@ -179,7 +179,7 @@ public sealed class Device
         foreach (var prompt in _instrumentation.Prompts)
             screen.AppendLine($"== permission prompt: {string.Join(", ", prompt.Permissions)}");
         if (_waiting != null)
-            screen.AppendLine($"== {_waiting.Intent.Action} {_waiting.Intent.Type ?? _waiting.Intent.DataString} (waits for a result)");
+            screen.AppendLine($"== {_waiting.Intent.Action} {_waiting.Intent.Type ?? _waiting.Intent.DataString} ({(_waiting.RequestCode >= 0 ? "waits for a result" : "until back")})");
 
         Console.Write(screen.ToString());
     }
@@ -195,10 +195,8 @@ public sealed class Device
         {
             if (start.Intent.Component != null)
                 Start(start.Intent.Component, start.Intent, start.Source as Activity, start.RequestCode);
-            else if (start.RequestCode >= 0 && start.Source is Activity caller)
+            else if (start.Source is Activity caller && (start.RequestCode >= 0 || start.Intent.Action == Intent.ActionView && start.Intent.Data != null))
                 Await(start, caller);
-            else if (start.Intent.Action == Intent.ActionView && start.Intent.Data != null)
-                Console.WriteLine($"> browser: {start.Intent.Data}");
             else
                 Console.WriteLine($"> no activity takes {start.Intent}");
         }
@@ -324,19 +322,23 @@ public sealed class Device
 
     /// <summary>
     /// A start for a result that no activity of the app takes is another app's (the camera, the
-    /// gallery, the browser): it covers the caller until the user answers.
+    /// gallery, the browser): it covers the caller until the user answers; so does the browser a
+    /// plain VIEW of an address opens, until back.
     /// </summary>
     private void Await(ActivityStart start, Activity caller)
     {
         _waiting = start;
         Leave(caller);
-        Console.WriteLine($"> {start.Intent.Action} {start.Intent.Type ?? start.Intent.DataString} waits for a result (result ok [<file>] | result cancel)");
+        if (start.RequestCode >= 0)
+            Console.WriteLine($"> {start.Intent.Action} {start.Intent.Type ?? start.Intent.DataString} waits for a result (result ok [<file>] | result cancel)");
+        else
+            Console.WriteLine($"> {start.Intent.Action} {start.Intent.DataString} covers the app until back");
     }
 
     /// <summary>
     /// The other app's answer: the camera writes the file to the address it was given, the gallery
     /// hands the file's address, the browser loads the page up to the address of the app it comes
-    /// back to; a cancel is Canceled. The caller gets the result and is shown again.
+    /// back to; a cancel is Canceled. The caller gets the result (a plain start none) and is shown again.
     /// </summary>
     private async void Answer(bool ok, string file)
     {
@@ -368,7 +370,8 @@ public sealed class Device
 
         _waiting = null;
         var caller = (Activity)start.Source;
-        _instrumentation.CallActivityOnActivityResult(caller, start.RequestCode, ok ? Result.Ok : Result.Canceled, data);
+        if (start.RequestCode >= 0)
+            _instrumentation.CallActivityOnActivityResult(caller, start.RequestCode, ok ? Result.Ok : Result.Canceled, data);
         Enter(caller);
     }
 
