@@ -1,11 +1,12 @@
 // Stand-in for Microsoft.Maui.Essentials' Microsoft.Maui.ApplicationModel (MainThread, AppInfo, VersionTracking,
-// Browser) off a device: the caller's thread plays the main thread, the version is the start assembly's, and a
+// Browser) off a device: the caller's thread plays the main thread, the version is the app's manifest's, and a
 // browser opening is recorded for the start to follow.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Threading.Tasks;
+using System.Xml.Linq;
 using Microsoft.Maui.Storage;
 
 namespace Microsoft.Maui.ApplicationModel
@@ -30,13 +31,15 @@ namespace Microsoft.Maui.ApplicationModel
         public static Task InvokeOnMainThreadAsync(Func<Task> funcTask) => funcTask();
     }
 
+    /// <summary>The app's versionName and versionCode, from its AndroidManifest.xml beside the build output.</summary>
     public static class AppInfo
     {
-        private static Version AppVersion => (Assembly.GetEntryAssembly() ?? typeof(AppInfo).Assembly).GetName().Version;
+        private static readonly XNamespace Android = "http://schemas.android.com/apk/res/android";
+        private static readonly XElement Manifest = XDocument.Load(Path.Combine(AppContext.BaseDirectory, "AndroidManifest.xml")).Root;
 
-        public static string VersionString => AppVersion.ToString(3);
+        public static string VersionString => (string)Manifest.Attribute(Android + "versionName");
 
-        public static string BuildString => Math.Max(AppVersion.Revision, 0).ToString();
+        public static string BuildString => (string)Manifest.Attribute(Android + "versionCode");
     }
 
     /// <summary>
