@@ -8,7 +8,7 @@ using LanlaZa.Mobile.Apps.Shared.Models;
 namespace CommunicateApp.Droid.UI.Adapters
 {
     /// <summary>
-    /// One row per language; tapping a row reports its language.
+    /// One row per language; tapping a row marks it, unmarks the others and reports its language.
     /// </summary>
     public class LanguageSettingsAdapter : RecyclerView.Adapter
     {
@@ -32,7 +32,12 @@ namespace CommunicateApp.Droid.UI.Adapters
         public override RecyclerView.ViewHolder OnCreateViewHolder(ViewGroup parent, int viewType)
         {
             var holder = new LanguageSettingsViewHolder(LayoutInflater.From(parent.Context).Inflate(Resource.Layout.item_language, parent, false));
-            holder.ItemClicked += language => _onSelected?.Invoke(language);
+            holder.ItemClicked += language =>
+            {
+                foreach (var option in _languages)
+                    option.IsSelected = option == language;
+                _onSelected?.Invoke(language);
+            };
             return holder;
         }
 
