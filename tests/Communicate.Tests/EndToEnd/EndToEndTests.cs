@@ -1,3 +1,4 @@
+using System.Buffers.Binary;
 using System.Globalization;
 using System.Text.RegularExpressions;
 using Communicate.Server;
@@ -141,12 +142,13 @@ public class EndToEndTests
         Assert.Contains(straight, run.Send("doubletap flModel3D").Screen("#glTextureView"));
     }
 
-    /// <summary>A photo of that width: a PNG whose header (what the Bitmap stand-in reads) says so.</summary>
-    private static string Photo(int width)
+    /// <summary>A photo of that size: a PNG whose header (what the Bitmap stand-in reads) says so.</summary>
+    private static string Photo(int width, int height = 1)
     {
         var png = File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "Resources", "drawable", "dent.png"));
-        png[19] = (byte)width;
-        var file = Path.Combine(Path.GetTempPath(), $"communicate-photo-{width}.png");
+        BinaryPrimitives.WriteInt32BigEndian(png.AsSpan(16), width);
+        BinaryPrimitives.WriteInt32BigEndian(png.AsSpan(20), height);
+        var file = Path.Combine(Path.GetTempPath(), $"communicate-photo-{width}x{height}.png");
         File.WriteAllBytes(file, png);
         return file;
     }
@@ -163,10 +165,14 @@ public class EndToEndTests
         run.Expect("> permission prompt: android.permission.CAMERA");
         run.Send("permission deny").Expect("> toast Permission was denied.");
         run.Send("tap buttonAddImage").Send("tap takePhoto").Send("permission grant").Expect("IMAGE_CAPTURE  waits for a result");
-        run.Send($"result ok {Photo(20)}").Send("tap ibOkEditImage").Send("tap buttonAddImage").Send("tap importPhoto").Expect("PICK image/* waits for a result");
-        run.Send($"result ok {Photo(30)}").Send("tap ibOkEditImage").Screen("#previewImage", screen => Regex.Matches(screen, "#previewImage").Count == 2);
+        run.Send($"result ok {Photo(900, 1600)}").Send("tap ibOkEditImage").Send("tap buttonAddImage").Send("tap importPhoto").Expect("PICK image/* waits for a result");
+        run.Send($"result ok {Photo(420, 300)}").Send("tap ibOkEditImage").Screen("#previewImage", screen => Regex.Matches(screen, "#previewImage").Count == 2);
         run.Send("type commentInput Margin photos").Send("tap buttonSend");
         Assert.True(Until(() => run.Store.Cases[new Guid(AppRun.Maria)].Case.Comments.Any(c => c.ShortComment == "Margin photos" && c.Attachments.Count == 2), run.Store));
+        // The stored images keep the photos' proportions (width to height).
+        lock (run.Store.Lock)
+            Assert.Equal(new[] { 900.0 / 1600, 420.0 / 300 }, run.Store.Cases[new Guid(AppRun.Maria)].Case.Comments.Single(c => c.ShortComment == "Margin photos").Attachments
+                .Select(a => run.Store.Files[a.Id]).Select(png => 1.0 * BinaryPrimitives.ReadInt32BigEndian(png.AsSpan(16)) / BinaryPrimitives.ReadInt32BigEndian(png.AsSpan(20))));
     }
 
     [Fact]
@@ -231,6 +237,26 @@ public class EndToEndTests
         run.SignIn().Screen("\"Peter Nielsen\"");
         Unlock(run.Send("home").Send($"notification {AppRun.Peter}"));
         run.Screen("#titleTexview \"Peter Nielsen\"");
+    }
+
+    [Fact]
+    public async Task AScreenshotOfTheMaximisedModelDrawnOnAndGivenAnArrowIsSentAsAPngWithAComment()
+    {
+        await using var run = await AppRun.StartAsync();
+        run.SignIn().Screen("\"Maria Jensen\"");
+        run.Send("tap patientNameTextView 1").Screen("{drew 1: opacity 1.00;");
+        run.Send("tap flModel3D").Screen("#btnAddScreenshot");
+        run.Send("tap btnAddScreenshot").Screen("#ibScreenshot");
+        run.Send("tap ibScreenshot").Send("tap ibDrawingEditImage").Send("swipe drawingView left").Send("tap ibArrowEditImage").Send("tap ibAddArrow").Screen("RotaryArrowView");
+        run.Send("tap ibOkEditImage").Screen("#previewImage");
+        run.Send("type commentInput Screenshot of 11").Send("tap buttonSend");
+        Assert.True(Until(() => run.Store.Cases[new Guid(AppRun.Maria)].Case.Comments.Any(c => c.ShortComment == "Screenshot of 11" && c.Attachments.Count == 1), run.Store));
+        lock (run.Store.Lock)
+        {
+            var attachment = run.Store.Cases[new Guid(AppRun.Maria)].Case.Comments.Single(c => c.ShortComment == "Screenshot of 11").Attachments.Single();
+            Assert.Equal("png", attachment.FileType);
+            Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, run.Store.Files[attachment.Id].Take(4));
+        }
     }
 }
 
