@@ -28,7 +28,7 @@ namespace LanlaZa.Mobile.Managers
 
         public IReadOnlyList<Case> GetCases(bool includeHidden)
         {
-            return _cases.Where(c => includeHidden || !c.IsHidden).ToList();
+            return _cases.Where(c => includeHidden || !c.IsHidden).OrderByDescending(c => c.Modified).ToList();
         }
 
         public Case? GetCase(string caseId, bool includeHidden)

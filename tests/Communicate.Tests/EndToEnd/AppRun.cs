@@ -69,7 +69,20 @@ public sealed class AppRun : IAsyncDisposable
         });
         arrange?.Invoke(run.Server);
         await run.Server.StartAsync();
+        StartDevice(run);
+        return run;
+    }
 
+    /// <summary>Quits the start and starts it again on the same data folder, up to the login screen.</summary>
+    public AppRun Restart()
+    {
+        Send("quit")._device.WaitForExit();
+        StartDevice(this);
+        return this;
+    }
+
+    private static void StartDevice(AppRun run)
+    {
         var start = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
         foreach (var argument in new[] { Path.Combine(AppContext.BaseDirectory, "Communicate.Device.dll"), Program.Addresses(run.Server).Single(), "--data", Path.Combine(run._folder, "device") })
             start.ArgumentList.Add(argument);
@@ -80,7 +93,6 @@ public sealed class AppRun : IAsyncDisposable
         run._device.BeginOutputReadLine();
         run._device.BeginErrorReadLine();
         run.Expect("CommunicateAuthActivity");
-        return run;
     }
 
     /// <summary>The requests made to the server that start with this text.</summary>

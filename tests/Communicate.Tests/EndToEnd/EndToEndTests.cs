@@ -36,7 +36,10 @@ public class EndToEndTests
         await using var run = await AppRun.StartAsync();
         run.Send("tap demo_button").Expect("> started MainActivity");
         run.Screen("\"Peter Nielsen\"");
-        Assert.Contains("#name \"Demo Doctor\"", run.Send("tap menuButton").Screen("#company \"Harbour Dental Clinic\""));
+        // Leaving the app and coming back keeps the demo user in the case they had open.
+        run.Send("permission grant").Send("tap patientNameTextView 1").Screen("#titleTexview \"Maria Jensen\"");
+        run.Send("home").Send("return").Screen("#titleTexview \"Maria Jensen\"");
+        Assert.Contains("#name \"Demo Doctor\"", run.Send("back").Send("tap menuButton").Screen("#company \"Harbour Dental Clinic\""));
         Assert.Single(run.Sent("GET /showcase/token?code=YOUR_PRODUCTION_CLIENT_SECRET&showcaseUser=communicate"));
         Assert.Empty(run.Sent("GET /connect/authorize"));
     }
@@ -184,6 +187,8 @@ public class EndToEndTests
         run.Send("tap navigateToCasesButton").Screen("\"Karen Holm\"");
         lock (run.Store.Lock)
             Assert.Equal(2, run.Store.Cases.Values.Single(c => c.Case.PatientName == "Karen Holm").Case.Attachments.Count);
+        // The newest case, first in the list, opens with its photos.
+        Assert.Contains("#titleTexview \"Karen Holm\"", run.Send("tap patientNameTextView 1").Screen("#vpSlider [page 1/2]"));
     }
 
     [Fact]
@@ -231,6 +236,38 @@ public class EndToEndTests
         run.SignIn().Screen("\"Peter Nielsen\"");
         Unlock(run.Send("home").Send($"notification {AppRun.Peter}"));
         run.Screen("#titleTexview \"Peter Nielsen\"");
+    }
+
+    [Fact]
+    public async Task ARestartWithTheKeptDataFolderSignsInAgainAndReachesTheList()
+    {
+        await using var run = await AppRun.StartAsync();
+        run.SignIn().Screen("\"Peter Nielsen\"");
+        // Still authenticated, signing in again is the re-login's sign-in page.
+        run.Restart().Send("tap login_button").Expect("waits for a result");
+        run.Send("result ok").Expect("> started MainActivity");
+        run.Screen("\"Peter Nielsen\"");
+    }
+
+    [Fact]
+    public async Task APullThatAddsTodaysCaseListsTodayFirstAndACaseInProductionShowsItsState()
+    {
+        await using var run = await AppRun.StartAsync();
+        // No case of today at first: the lab's design review is gone and a case is in production at the lab.
+        lock (run.Store.Lock)
+        {
+            run.Store.Cases.Remove(new Guid(AppRun.Maria));
+            run.Store.AddCase(new SeedCase { Id = Guid.NewGuid(), RegionId = 1, TreatmentGroups = { new Guid(AppRun.Group) }, PatientName = "Ida Lund",
+                Created = DateTime.UtcNow.AddDays(-5), UpdatedOn = DateTime.UtcNow.AddDays(-5), State = "Scanned", StateFlag = "Approved" }, new());
+        }
+        run.SignIn();
+        Assert.Matches(new Regex("\"Ida Lund\".*\"In production\"", RegexOptions.Singleline), run.Screen("\"Ida Lund\""));
+
+        lock (run.Store.Lock)
+            run.Store.AddCase(new SeedCase { Id = Guid.NewGuid(), RegionId = 1, TreatmentGroups = { new Guid(AppRun.Group) }, PatientName = "Karen Holm",
+                Created = DateTime.UtcNow.AddSeconds(-1), UpdatedOn = DateTime.UtcNow.AddSeconds(-1), State = "Scanned", StateFlag = "Sent" }, new());
+        run.Send("pull refresher");
+        Assert.Matches(new Regex("\"TODAY\".*\"Karen Holm\".*\"Peter Nielsen\"", RegexOptions.Singleline), run.Screen("\"Karen Holm\""));
     }
 }
 

@@ -47,7 +47,7 @@ public class ManagersTests
         Assert.Equal(new[] { A, C, B }, Ids(cases.Cases.ToList().OrderByDate()));
         var group = new CaseItemGroup { Cases = cases.Cases.ToList() };
         Assert.True(group.RemoveCase(cases.GetCaseById(C).Value));
-        Assert.Equal(new[] { A, B }, Ids(group.Cases));
+        Assert.Equal(new[] { B, A }, Ids(group.Cases));
     }
 
     [Fact]

@@ -169,6 +169,7 @@ namespace CommunicateApp.Droid.Helpers.Cases
                        CaseState.SentFromClinic         => new Color(context.GetColor(Resource.Color.progressBarBackgroundColor)),
                        CaseState.Received               => new Color(context.GetColor(Resource.Color.progressBarBackgroundColor)),
                        CaseState.Cancelled              => new Color(context.GetColor(Resource.Color.redAttention)),
+                       CaseState.InProduction           => new Color(context.GetColor(Resource.Color.inProgressStatusColor)),
                        CaseState.PreparationsDesigned or CaseState.PreparationsDesignReceived => new Color(context.GetColor(Resource.Color.inProgressStatusColor)),
                        CaseState.PreparationsDesignApproved => new Color(context.GetColor(Resource.Color.progressBarBackgroundColor)),
                        CaseState.PreparationsDesignRejected => new Color(context.GetColor(Resource.Color.redAttention)),

@@ -30,7 +30,7 @@ namespace LanlaZa.Mobile.HttpHandling.Cases.Implementation
                 };
                 var files = attachments.Select(uri => new Attachment
                 {
-                    FileName = Path.GetFileName(uri.LocalPath),
+                    FileName = Path.GetFileName(uri.LocalPath) + ".jpg",
                     Content = File.OpenRead(uri.LocalPath)
                 }).ToArray();
                 try

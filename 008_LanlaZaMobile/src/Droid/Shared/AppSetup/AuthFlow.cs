@@ -33,7 +33,7 @@ namespace LanlaZa.Mobile.Droid.Shared.AppSetup
 
         /// <summary>
         /// A re-login unlocks the session: the sign-in page opens over the current activity for a
-        /// result (request code 101, which MainActivity takes); signing in there comes back Ok,
+        /// result (request code 101, which MainActivity and AuthActivity take); signing in there comes back Ok,
         /// leaving it Canceled.
         /// </summary>
         public bool UnlockSupported => true;

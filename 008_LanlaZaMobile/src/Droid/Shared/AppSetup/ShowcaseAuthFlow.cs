@@ -25,9 +25,9 @@ namespace LanlaZa.Mobile.Droid.Shared.AppSetup
         }
 
         /// <summary>
-        /// The demo user has nothing to unlock.
+        /// The demo user's re-login unlocks at once.
         /// </summary>
-        public bool UnlockSupported => false;
+        public bool UnlockSupported => true;
 
         /// <summary>
         /// ExternalOnly offers only the external showcase user, the one of this app; the proxy

@@ -10,8 +10,9 @@ namespace LanlaZa.Mobile.Droid.Shared.Dialogs
     public static class ExceptionMessageExtensions
     {
         /// <summary>
-        /// Turns a failure into the text shown to the user: cancellations, timeouts, a missing
-        /// connection and rejected sign-ins get their own texts, everything else the general one.
+        /// Turns a failure into the text shown to the user: cancellations, timeouts, a request that
+        /// got no answer and rejected sign-ins get their own texts, a message the app made itself (a
+        /// Java.Lang.Exception) is shown as it is, everything else gets the general one.
         /// </summary>
         public static string Parse(this Exception exception, Context context)
         {
@@ -21,12 +22,14 @@ namespace LanlaZa.Mobile.Droid.Shared.Dialogs
                 return strings.ServerRequestTimeoutLocalizedString;
             if (exception.IsCancelationType())
                 return strings.CanceledLocalizedString;
-            if (exception is HttpRequestException)
+            if (exception is HttpRequestException { StatusCode: null })
                 return strings.NoInternetLocalizedString;
             if (exception is InvalidCredentialException)
                 return strings.IncorrectUsernameOrPasswordString;
             if (exception is TokenException || exception is AuthenticationException)
                 return strings.AuthenticationFailedString;
+            if (exception.GetType() == typeof(Java.Lang.Exception))
+                return exception.Message;
 
             return strings.RequestFailedLocalizedString;
         }

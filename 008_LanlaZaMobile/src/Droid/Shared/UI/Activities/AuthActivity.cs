@@ -1,3 +1,4 @@
+using Android.App;
 using Android.Content;
 using Android.OS;
 using AndroidX.Fragment.App;
@@ -52,6 +53,14 @@ namespace LanlaZa.Mobile.Droid.Shared.UI.Activities
             base.OnNewIntent(intent);
 
             HandleRedirect(intent);
+        }
+
+        protected override void OnActivityResult(int requestCode, Result resultCode, Intent data)
+        {
+            base.OnActivityResult(requestCode, resultCode, data);
+            // Request code 101 carries the re-login result, as in MainActivity.
+            if (requestCode == 101)
+                _ = UserManager.FinishReLogin(resultCode == Result.Ok ? AuthResponse.Success : AuthResponse.Canceled);
         }
 
         public void OnPreLogin()
