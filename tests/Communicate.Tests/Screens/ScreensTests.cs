@@ -23,6 +23,7 @@ using LanlaZa.Mobile.DataStructures.Attachments;
 using LanlaZa.Mobile.DataStructures.Case;
 using LanlaZa.Mobile.DataStructures.Model;
 using LanlaZa.Mobile.Droid.Shared.Dialogs;
+using LanlaZa.Mobile.HttpHandling.Cases;
 using LanlaZa.Mobile.Droid.Shared.UI.Fragments;
 using LanlaZa.Communicate.MetaDataService.Dto;
 using LanlaZa.Mobile.Managers;
@@ -97,7 +98,13 @@ public class ScreensTests : IClassFixture<AppStartTests.Phone>
         File.WriteAllText(model, DcmModelFileTests.ModelXml("CA", DcmModelFileTests.Strip32));
         await CaseManager.Instance.AddResource(CaseId, model, @case.ModelElements.Single());
         CaseManager.Instance.AddCase(@case);
-        return _phone.Launch<MainActivity>(_phone.Instrumentation.Starts.Skip(starts).First(s => s.Intent.Component == typeof(MainActivity)).Intent);
+        var main = _phone.Launch<MainActivity>(_phone.Instrumentation.Starts.Skip(starts).First(s => s.Intent.Component == typeof(MainActivity)).Intent);
+        // The first download's list updates come on the thread it ends on: the screen is used once it has ended.
+        var download = (ICaseDownloader)typeof(OrderListMainFragment).GetField("_caseDownloader", BindingFlags.NonPublic | BindingFlags.Instance)
+            .GetValue(main.SupportFragmentManager.FindFragmentByTag(nameof(OrderListMainFragment)));
+        await Until(() => !download.InProgress);
+        await CaseRow(main, rows => rows.FirstOrDefault());
+        return main;
     }
 
     private static bool IsShown(Fragment fragment) => fragment.IsAdded && !fragment.IsHidden && (fragment is DialogFragment { Dialog: not null } d
