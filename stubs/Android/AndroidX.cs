@@ -115,7 +115,7 @@ namespace AndroidX.RecyclerView.Widget
         public override bool OnInterceptTouchEvent(MotionEvent e)
         {
             if (e.ActionMasked == MotionEventActions.Down) _downX = _lastX = e.RawX;
-            return Pages && e.ActionMasked == MotionEventActions.Move && Math.Abs(e.RawX - _downX) > 16;
+            return Pages && e.ActionMasked == MotionEventActions.Move && Math.Abs(e.RawX - _downX) > TouchSlop;
         }
 
         /// <summary>A paging list scrolls with a sideways drag (dragging); on release its snap settles on the next page (a drag to the left) or the previous one, then it is idle.</summary>
@@ -505,14 +505,14 @@ namespace AndroidX.ViewPager.Widget
         public override bool OnInterceptTouchEvent(MotionEvent e)
         {
             if (e.ActionMasked == MotionEventActions.Down) _downX = e.RawX;
-            return e.ActionMasked == MotionEventActions.Move && Math.Abs(e.RawX - _downX) > 16;
+            return e.ActionMasked == MotionEventActions.Move && Math.Abs(e.RawX - _downX) > TouchSlop;
         }
 
         /// <summary>A horizontal drag past the touch slop turns to the next page (to the left) or the previous one.</summary>
         public override bool OnTouchEvent(MotionEvent e)
         {
             OnInterceptTouchEvent(e);
-            if (e.ActionMasked == MotionEventActions.Up && Math.Abs(e.RawX - _downX) > 16) SetCurrentItem(_current + (e.RawX < _downX ? 1 : -1), true);
+            if (e.ActionMasked == MotionEventActions.Up && Math.Abs(e.RawX - _downX) > TouchSlop) SetCurrentItem(_current + (e.RawX < _downX ? 1 : -1), true);
             return true;
         }
 

@@ -64,6 +64,9 @@ namespace Android.Views
 
     public class View : Java.Lang.Object
     {
+        /// <summary>How far a finger may move (pixels) and still tap; a move past it is a drag.</summary>
+        internal const int TouchSlop = 16;
+
         private static int _nextGeneratedId = 1;
         private ViewStates _visibility = ViewStates.Visible;
         private IOnClickListener _clickListener;
@@ -895,7 +898,7 @@ namespace Android.Views
     /// </summary>
     public class GestureDetector : Java.Lang.Object
     {
-        private const int TouchSlop = 16, DoubleTapTimeout = 300;
+        private const int DoubleTapTimeout = 300;
         private readonly IOnGestureListener _listener;
         private readonly IOnDoubleTapListener _doubleTapListener;
         private MotionEvent _down, _last, _previousUp;
@@ -932,7 +935,7 @@ namespace Android.Views
                 case MotionEventActions.Move when _down != null:
                     if (_doubleTapping) return _doubleTapListener.OnDoubleTapEvent(e);
                     float dx = e.GetX() - _down.GetX(), dy = e.GetY() - _down.GetY();
-                    if (_inTapRegion && dx * dx + dy * dy > TouchSlop * TouchSlop) { _inTapRegion = false; _confirmPending = false; }
+                    if (_inTapRegion && dx * dx + dy * dy > View.TouchSlop * View.TouchSlop) { _inTapRegion = false; _confirmPending = false; }
                     if (!_inTapRegion) handled = _listener.OnScroll(_down, e, _last.GetX() - e.GetX(), _last.GetY() - e.GetY());
                     _last = e;
                     return handled;

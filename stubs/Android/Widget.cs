@@ -390,7 +390,7 @@ namespace Android.Widget
         public override bool OnTouchEvent(MotionEvent e)
         {
             if (e.ActionMasked == MotionEventActions.Down) _down = e;
-            if (e.ActionMasked != MotionEventActions.Up || _down == null || Math.Abs(e.RawX - _down.RawX) + Math.Abs(e.RawY - _down.RawY) > 16) return true;
+            if (e.ActionMasked != MotionEventActions.Up || _down == null || Math.Abs(e.RawX - _down.RawX) + Math.Abs(e.RawY - _down.RawY) > TouchSlop) return true;
             var rect = new Rect();
             for (var i = 0; i < ChildCount; i++)
                 if (GetChildAt(i).GetGlobalVisibleRect(rect) && rect.Contains((int)e.RawX, (int)e.RawY)) TapRow(GetChildAt(i));
