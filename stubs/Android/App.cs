@@ -251,7 +251,7 @@ namespace Android.App
             Window.ContentParent.AddView(view);
         }
 
-        public void RunOnUiThread(Action action) => action();
+        public void RunOnUiThread(Action action) => Handler.Dispatch(action);
 
         public override void StartActivity(Intent intent) => _instrumentation.RecordStart(this, intent, -1);
         public virtual void StartActivityForResult(Intent intent, int requestCode) => _instrumentation.RecordStart(this, intent, requestCode);

@@ -82,11 +82,15 @@ namespace Android.OS
 
         [ThreadStatic] private static int _depth;
         [ThreadStatic] private static List<Action> _afterWork;
+        private static readonly object MainThread = new object();
 
-        /// <summary>Work for the main thread (a tap, a touch, a lifecycle call) runs between Enter and Exit.</summary>
+        /// <summary>
+        /// Work for the main thread (a tap, a touch, a lifecycle call, what another thread hands to it) runs between Enter
+        /// and Exit, one piece at a time, whichever thread plays the main thread for it.
+        /// </summary>
         internal static void Enter()
         {
-            if (_depth++ == 0) RunDue();
+            if (_depth++ == 0) { System.Threading.Monitor.Enter(MainThread); RunDue(); }
         }
 
         /// <summary>When the outermost piece of main-thread work ends, what it asked to run afterwards runs.</summary>
@@ -102,7 +106,7 @@ namespace Android.OS
                     next();
                 }
             }
-            finally { _depth--; }
+            finally { if (--_depth == 0) System.Threading.Monitor.Exit(MainThread); }
         }
 
         /// <summary>Runs the action once the current main-thread work returns; false when there is none running.</summary>

@@ -1,6 +1,6 @@
 // Stand-in for Microsoft.Maui.Essentials' Microsoft.Maui.ApplicationModel (MainThread, AppInfo, VersionTracking,
-// Browser) off a device: the caller's thread plays the main thread, the version is the app's manifest's, and a
-// browser opening is recorded for the start to follow.
+// Browser) off a device: the caller's thread plays the main thread, one piece of main-thread work at a time (stubs/
+// Android's Handler), the version is the app's manifest's, and a browser opening is recorded for the start to follow.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -13,13 +13,13 @@ namespace Microsoft.Maui.ApplicationModel
 {
     public static class MainThread
     {
-        public static void BeginInvokeOnMainThread(Action action) => action();
+        public static void BeginInvokeOnMainThread(Action action) => Android.OS.Handler.Dispatch(action);
 
         public static Task InvokeOnMainThreadAsync(Action action)
         {
             try
             {
-                action();
+                Android.OS.Handler.Dispatch(action);
                 return Task.CompletedTask;
             }
             catch (Exception e)
@@ -28,7 +28,12 @@ namespace Microsoft.Maui.ApplicationModel
             }
         }
 
-        public static Task InvokeOnMainThreadAsync(Func<Task> funcTask) => funcTask();
+        public static Task InvokeOnMainThreadAsync(Func<Task> funcTask)
+        {
+            Task task = null;
+            Android.OS.Handler.Dispatch(() => task = funcTask());
+            return task;
+        }
     }
 
     /// <summary>The app's versionName and versionCode, from its AndroidManifest.xml beside the build output.</summary>
