@@ -25,6 +25,9 @@ namespace Android.App
     {
         private static Context _context;
 
+        /// <summary>The main thread's context: the start's loop sets it; without it Handler plays the main thread.</summary>
+        public static System.Threading.SynchronizationContext SynchronizationContext { get; set; }
+
         public Application() : base(null) { }
         public Application(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
 
@@ -251,7 +254,7 @@ namespace Android.App
             Window.ContentParent.AddView(view);
         }
 
-        public void RunOnUiThread(Action action) => Handler.Dispatch(action);
+        public void RunOnUiThread(Action action) => Handler.RunOnMainThread(action);
 
         public override void StartActivity(Intent intent) => _instrumentation.RecordStart(this, intent, -1);
         public virtual void StartActivityForResult(Intent intent, int requestCode) => _instrumentation.RecordStart(this, intent, requestCode);

@@ -82,15 +82,64 @@ namespace Android.OS
 
         [ThreadStatic] private static int _depth;
         [ThreadStatic] private static List<Action> _afterWork;
+        [ThreadStatic] private static System.Threading.SynchronizationContext _outer;
         private static readonly object MainThread = new object();
+        private static readonly PoolMainThread PoolMain = new PoolMainThread();
 
         /// <summary>
         /// Work for the main thread (a tap, a touch, a lifecycle call, what another thread hands to it) runs between Enter
-        /// and Exit, one piece at a time, whichever thread plays the main thread for it.
+        /// and Exit, one piece at a time, whichever thread plays the main thread for it; what it awaits comes back to the
+        /// main thread (the start's loop, else main-thread work on a pool thread).
         /// </summary>
         internal static void Enter()
         {
-            if (_depth++ == 0) { System.Threading.Monitor.Enter(MainThread); RunDue(); }
+            if (_depth++ == 0)
+            {
+                System.Threading.Monitor.Enter(MainThread);
+                _outer = System.Threading.SynchronizationContext.Current;
+                System.Threading.SynchronizationContext.SetSynchronizationContext(Android.App.Application.SynchronizationContext ?? PoolMain);
+                RunDue();
+            }
+        }
+
+        /// <summary>Runs the action on the main thread: at once when called there, else posted to it.</summary>
+        public static void RunOnMainThread(Action action)
+        {
+            if (_depth > 0) action();
+            else (Android.App.Application.SynchronizationContext ?? PoolMain).Post(_ => action(), null);
+        }
+
+        /// <summary>Without the start's loop, what is posted to the main thread runs in order, as main-thread work on a pool thread.</summary>
+        private sealed class PoolMainThread : System.Threading.SynchronizationContext
+        {
+            private readonly Queue<(System.Threading.SendOrPostCallback Callback, object State)> _queue = new Queue<(System.Threading.SendOrPostCallback, object)>();
+            private bool _draining;
+
+            public override void Post(System.Threading.SendOrPostCallback d, object state)
+            {
+                lock (_queue)
+                {
+                    _queue.Enqueue((d, state));
+                    if (_draining) return;
+                    _draining = true;
+                }
+                System.Threading.ThreadPool.QueueUserWorkItem(_ => Drain());
+            }
+
+            private void Drain()
+            {
+                while (true)
+                {
+                    (System.Threading.SendOrPostCallback Callback, object State) next;
+                    lock (_queue)
+                    {
+                        if (_queue.Count == 0) { _draining = false; return; }
+                        next = _queue.Dequeue();
+                    }
+                    try { Dispatch(() => next.Callback(next.State)); }
+                    catch (Exception e) { Console.Error.WriteLine($"! {e.GetType().Name}: {e.Message}"); }
+                }
+            }
         }
 
         /// <summary>When the outermost piece of main-thread work ends, what it asked to run afterwards runs.</summary>
@@ -106,7 +155,14 @@ namespace Android.OS
                     next();
                 }
             }
-            finally { if (--_depth == 0) System.Threading.Monitor.Exit(MainThread); }
+            finally
+            {
+                if (--_depth == 0)
+                {
+                    System.Threading.SynchronizationContext.SetSynchronizationContext(_outer);
+                    System.Threading.Monitor.Exit(MainThread);
+                }
+            }
         }
 
         /// <summary>Runs the action once the current main-thread work returns; false when there is none running.</summary>

@@ -43,6 +43,7 @@ public static class Program
         var device = new Device(dataFolder);
         var context = MainContext;
         SynchronizationContext.SetSynchronizationContext(context);
+        Android.App.Application.SynchronizationContext = context;
 
         device.Boot(() => UserSettingsManager.Instance.Update(Endpoints(server.ToString().TrimEnd('/'))));
         device.Show();

@@ -13,26 +13,23 @@ namespace Microsoft.Maui.ApplicationModel
 {
     public static class MainThread
     {
-        public static void BeginInvokeOnMainThread(Action action) => Android.OS.Handler.Dispatch(action);
+        public static void BeginInvokeOnMainThread(Action action) => Android.OS.Handler.RunOnMainThread(action);
 
-        public static Task InvokeOnMainThreadAsync(Action action)
+        public static Task InvokeOnMainThreadAsync(Action action) => InvokeOnMainThreadAsync(() =>
         {
-            try
-            {
-                Android.OS.Handler.Dispatch(action);
-                return Task.CompletedTask;
-            }
-            catch (Exception e)
-            {
-                return Task.FromException(e);
-            }
-        }
+            action();
+            return Task.CompletedTask;
+        });
 
         public static Task InvokeOnMainThreadAsync(Func<Task> funcTask)
         {
-            Task task = null;
-            Android.OS.Handler.Dispatch(() => task = funcTask());
-            return task;
+            var started = new TaskCompletionSource<Task>(TaskCreationOptions.RunContinuationsAsynchronously);
+            BeginInvokeOnMainThread(() =>
+            {
+                try { started.SetResult(funcTask()); }
+                catch (Exception e) { started.SetException(e); }
+            });
+            return started.Task.Unwrap();
         }
     }
 

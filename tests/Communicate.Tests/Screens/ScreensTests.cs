@@ -329,7 +329,8 @@ public class ScreensTests : IClassFixture<AppStartTests.Phone>
         Shown<LockScreenFragment>(main.SupportFragmentManager);
         main.ShowLockScreen(false);
 
-        main.OnUpdateForCaseReceived(CaseId);
+        main.OnUpdateForCaseReceived(CaseId); // as a push comes: from another thread, shown on the main thread
+        await Until(() => main.SupportFragmentManager.Fragments.OfType<PushNotificationDialog>().Any());
         Shown<PushNotificationDialog>(main.SupportFragmentManager);
 
         main.FindViewById(Resource.Id.logout).PerformClick();
