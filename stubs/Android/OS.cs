@@ -48,12 +48,10 @@ namespace Android.OS
 
     /// <summary>
     /// Runs what is posted to it: Post once the current main-thread work returns (at once outside such work), PostDelayed
-    /// after the delay on the poster's synchronization context (the start's main thread) if it has one.
+    /// on the main thread after the delay.
     /// </summary>
     public class Handler : Java.Lang.Object
     {
-        private static readonly List<(DateTime Due, Action Action)> Delayed = new List<(DateTime, Action)>();
-        [ThreadStatic] private static bool _running;
 
         public bool Post(Action action)
         {
@@ -70,13 +68,8 @@ namespace Android.OS
 
         public bool PostDelayed(Action action, long delayMillis)
         {
-            var main = System.Threading.SynchronizationContext.Current;
-            if (main != null)
-            {
-                Task.Delay(TimeSpan.FromMilliseconds(Math.Max(0, delayMillis))).ContinueWith(_ => main.Post(state => action(), null));
-                return true;
-            }
-            lock (Delayed) Delayed.Add((DateTime.UtcNow.AddMilliseconds(delayMillis), action));
+            var main = Android.App.Application.SynchronizationContext ?? PoolMain;
+            Task.Delay(TimeSpan.FromMilliseconds(Math.Max(0, delayMillis))).ContinueWith(_ => main.Post(state => action(), null));
             return true;
         }
 
@@ -98,7 +91,6 @@ namespace Android.OS
                 System.Threading.Monitor.Enter(MainThread);
                 _outer = System.Threading.SynchronizationContext.Current;
                 System.Threading.SynchronizationContext.SetSynchronizationContext(Android.App.Application.SynchronizationContext ?? PoolMain);
-                RunDue();
             }
         }
 
@@ -171,31 +163,6 @@ namespace Android.OS
             if (_depth == 0) return false;
             (_afterWork ??= new List<Action>()).Add(action);
             return true;
-        }
-
-        /// <summary>
-        /// Without a main-thread context the caller's thread is the main thread: delayed actions whose time has come run
-        /// when it next drives the app (a tap, typing, a lifecycle call), never alongside it.
-        /// </summary>
-        internal static void RunDue()
-        {
-            if (_running) return;
-            _running = true;
-            try
-            {
-                while (true)
-                {
-                    Action next = null;
-                    lock (Delayed)
-                    {
-                        var i = Delayed.FindIndex(d => d.Due <= DateTime.UtcNow);
-                        if (i >= 0) { next = Delayed[i].Action; Delayed.RemoveAt(i); }
-                    }
-                    if (next == null) return;
-                    next();
-                }
-            }
-            finally { _running = false; }
         }
     }
 

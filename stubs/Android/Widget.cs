@@ -46,7 +46,6 @@ namespace Android.Widget
             get => _text;
             set
             {
-                Android.OS.Handler.RunDue();
                 var old = _text;
                 var text = value ?? string.Empty;
                 foreach (var w in _watchers.ToList()) w.BeforeTextChanged(new Java.Lang.String(old), 0, old.Length, text.Length);

@@ -1,6 +1,6 @@
 // Stand-in for Microsoft.Maui.Essentials' Microsoft.Maui.ApplicationModel (MainThread, AppInfo, VersionTracking,
-// Browser) off a device: the caller's thread plays the main thread, one piece of main-thread work at a time (stubs/
-// Android's Handler), the version is the app's manifest's, and a browser opening is recorded for the start to follow.
+// Browser) off a device: the main thread is stubs/Android's (Handler.RunOnMainThread), the version is the app's
+// manifest's, and a browser opening is recorded for the start to follow.
 using System;
 using System.Collections.Generic;
 using System.IO;
