@@ -221,9 +221,15 @@ namespace Android.Graphics
 
         public static Bitmap DecodeFileDescriptor(Java.IO.FileDescriptor fd, Rect outPadding, Options opts) => DecodeFile(fd.Path, opts);
 
+        /// <summary>A drawable/ image is of density 160 and, unless asked otherwise, for the screen's density.</summary>
         public static Bitmap DecodeResource(Resources res, int id, Options opts)
         {
             res.GetDrawable(id, null);
+            if (opts != null)
+            {
+                opts.InDensity = (int)Android.Util.DisplayMetricsDensity.Medium;
+                if (opts.InTargetDensity == 0) opts.InTargetDensity = (int)res.DisplayMetrics.DensityDpi;
+            }
             return Decode(Bitmap.EncodePng(48, 48), opts);
         }
 

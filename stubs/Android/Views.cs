@@ -149,6 +149,7 @@ namespace Android.Views
         internal void MarkLayoutDirty()
         {
             if (RootView is Window.DecorViewFrame decor) decor.Dirty = true;
+            TextureView.Relayout();
         }
 
         private void EnsureLaidOut()
@@ -1043,10 +1044,14 @@ namespace Android.Views
         }
     }
 
-    /// <summary>A view showing a SurfaceTexture; the texture is made at once and the listener told it is available once the current work returns.</summary>
+    /// <summary>
+    /// A view showing a SurfaceTexture; the texture is made at once and the listener told it is available once the current
+    /// work returns, and told of each later change of the view's size after the layout that made it.
+    /// </summary>
     public class TextureView : View
     {
         private ISurfaceTextureListener _listener;
+        private (int Width, int Height) _surfaceSize;
 
         public TextureView(Context context) : base(context) { }
         public TextureView(Context context, IAttributeSet attrs) : base(context, attrs) { }
@@ -1069,6 +1074,10 @@ namespace Android.Views
         }
 
         private static readonly List<TextureView> Waiting = new List<TextureView>();
+        private static readonly List<TextureView> Surfaced = new List<TextureView>();
+        private static bool _relayoutPending;
+
+        private (int Width, int Height) Size => (Math.Max(1, Width), Math.Max(1, Height));
 
         /// <summary>
         /// As on a device, a view's surface comes with the first frame that draws it: after the current work (a
@@ -1080,16 +1089,38 @@ namespace Android.Views
             if (!Android.OS.Handler.AfterCurrentWork(Draw)) Draw();
         }
 
-        private static void Draw()
+        /// <summary>A change of the layout: while a surface is shown, the next frame (after the current work) lays the window out.</summary>
+        internal static void Relayout()
         {
-            List<TextureView> drawn;
             lock (Waiting)
             {
+                if (Surfaced.Count == 0 || _relayoutPending) return;
+                _relayoutPending = Android.OS.Handler.AfterCurrentWork(Draw);
+            }
+        }
+
+        private static void Draw()
+        {
+            List<TextureView> drawn, surfaced;
+            lock (Waiting)
+            {
+                _relayoutPending = false;
                 drawn = Waiting.Where(v => v.IsShown && v.IsAttachedToWindow).ToList();
                 Waiting.RemoveAll(drawn.Contains);
+                Surfaced.RemoveAll(v => !v.IsAttachedToWindow);
+                surfaced = Surfaced.ToList();
+                Surfaced.AddRange(drawn);
+            }
+            foreach (var view in surfaced.Where(v => v.IsShown && v.Size != v._surfaceSize))
+            {
+                view._surfaceSize = view.Size;
+                view._listener?.OnSurfaceTextureSizeChanged(view.SurfaceTexture, view.Size.Width, view.Size.Height);
             }
             foreach (var view in drawn)
-                view._listener?.OnSurfaceTextureAvailable(view.SurfaceTexture = new SurfaceTexture(0), Math.Max(1, view.Width), Math.Max(1, view.Height));
+            {
+                view._surfaceSize = view.Size;
+                view._listener?.OnSurfaceTextureAvailable(view.SurfaceTexture = new SurfaceTexture(0), view.Size.Width, view.Size.Height);
+            }
         }
 
         public interface ISurfaceTextureListener : IJavaObject

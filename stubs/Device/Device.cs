@@ -471,11 +471,11 @@ public sealed class Device
     private static IEnumerable<Type> AppActivities() => typeof(MyApplication).Assembly.GetTypes()
         .Where(t => typeof(Activity).IsAssignableFrom(t) && t.GetCustomAttribute<ActivityAttribute>() != null);
 
-    /// <summary>The n-th view with that id name on the top screen, or on the dialog over it, among those it shows.</summary>
+    /// <summary>The n-th view with that id name (or number, for an id set in code) on the top screen, or on the dialog over it, among those it shows.</summary>
     private View Find(string idName, int nth)
     {
         var root = Dialog.ShowingDialogs.LastOrDefault()?.Window.DecorView ?? Top?.Window.DecorView;
-        var view = root == null ? null : Shown(root, 0).Select(v => v.View).Where(v => v.Id > 0 && Name(v.Id) == idName).Skip(nth - 1).FirstOrDefault();
+        var view = root == null ? null : Shown(root, 0).Select(v => v.View).Where(v => v.Id > 0 && (Name(v.Id) ?? v.Id.ToString(CultureInfo.InvariantCulture)) == idName).Skip(nth - 1).FirstOrDefault();
         if (view == null)
             Console.WriteLine($"no view '{idName}'{(nth > 1 ? " " + nth : string.Empty)} on the screen");
         return view;
@@ -502,8 +502,8 @@ public sealed class Device
         foreach (var (view, depth) in Shown(root, indent))
         {
             var line = new StringBuilder(new string(' ', depth * 2)).Append(view.GetType().Name);
-            if (view.Id > 0 && Name(view.Id) is string name)
-                line.Append(" #").Append(name);
+            if (view.Id > 0)
+                line.Append(" #").Append(Name(view.Id) ?? view.Id.ToString(CultureInfo.InvariantCulture));
             if (view is TextView text && !string.IsNullOrEmpty(text.Text))
                 line.Append(" \"").Append(text.Text).Append('"');
             if (view is CompoundButton toggle)
@@ -516,6 +516,10 @@ public sealed class Device
                 line.Append(" [").Append(slider.Progress).Append("%]");
             if (view.ScaleX != 1f)
                 line.Append(" (zoom ").Append(view.ScaleX.ToString("0.0", CultureInfo.InvariantCulture)).Append(')');
+            if (view.TranslationX != 0f || view.TranslationY != 0f)
+                line.Append(" (moved ").Append(view.TranslationX.ToString("0", CultureInfo.InvariantCulture)).Append(' ').Append(view.TranslationY.ToString("0", CultureInfo.InvariantCulture)).Append(')');
+            if (view.Rotation != 0f)
+                line.Append(" (turned ").Append(view.Rotation.ToString("0", CultureInfo.InvariantCulture)).Append(')');
             if (view is TextureView && Silk.NET.OpenGLES.GL.LastFrame is string frame)
                 line.Append(" {").Append(frame).Append('}');
             if (!view.Enabled)

@@ -57,10 +57,12 @@ namespace Silk.NET.OpenGLES
         private readonly List<string> _drawn = new List<string>();
         private uint _program;
 
-        /// <summary>What the last frame drew: each model's opacity, and the camera's view matrix.</summary>
+        /// <summary>What the last frame drew: each model's opacity, the camera's view matrix, and the width to height its projection frames.</summary>
         public static string LastFrame { get; private set; }
 
         private string Values(string name) => string.Join(" ", Array.ConvertAll(Value(name), v => ((float)Math.Round(v, 2) + 0f).ToString("0.00", CultureInfo.InvariantCulture)));
+
+        private string Aspect() => Value("u_projection") is { Length: 16 } p ? (p[5] / p[0]).ToString("0.00", CultureInfo.InvariantCulture) : "none";
 
         private float[] Value(string name) => _uniforms.TryGetValue((_program, name), out var location) && _values.TryGetValue(location, out var value) ? value : new float[0];
 
@@ -102,7 +104,7 @@ namespace Silk.NET.OpenGLES
         public unsafe void DrawElements(PrimitiveType mode, uint count, DrawElementsType type, void* indices)
         {
             _drawn.Add(Values("u_opacity"));
-            LastFrame = $"drew {_drawn.Count}: opacity {string.Join(", ", _drawn)}; camera {Values("u_view")}";
+            LastFrame = $"drew {_drawn.Count}: opacity {string.Join(", ", _drawn)}; camera {Values("u_view")}; aspect {Aspect()}";
         }
 
         public void Flush()

@@ -136,13 +136,16 @@ public class EndToEndTests
     {
         await using var run = await AppRun.StartAsync();
         run.SignIn().Screen("\"Maria Jensen\"");
-        run.Send("tap patientNameTextView 1").Screen("{drew 1: opacity 1.00;");
-        run.Send("tap flModel3D").Screen("#ibSliders");
+        // The model is framed for the view it fills (width to height): 1080x480 in the case, the full screen maximised.
+        run.Send("tap patientNameTextView 1").Screen("{drew 1: opacity 1.00;", screen => screen.Contains("aspect 2.25}"));
+        run.Send("tap flModel3D").Screen("#ibSliders", screen => screen.Contains("aspect 0.50}"));
         run.Send("tap ibSliders").Send("slide seekBar 40").Screen("{drew 1: opacity 0.40;");
         // The camera's view matrix: a fitted camera looks straight at the model, turned it is rotated.
         const string straight = "camera 1.00 0.00 0.00 0.00 0.00 1.00 0.00 0.00 0.00 0.00 1.00 0.00";
         Assert.DoesNotContain(straight, run.Send("swipe flModel3D left").Screen("#glTextureView"));
         Assert.Contains(straight, run.Send("doubletap flModel3D").Screen("#glTextureView"));
+        // Minimised, once the comments are back, it is framed for the case's model area again.
+        run.Send("tap ibMinimize").Screen("#comments", screen => screen.Contains("aspect 2.25}"));
     }
 
     /// <summary>A photo of that size: a PNG whose header (what the Bitmap stand-in reads) says so.</summary>
@@ -252,7 +255,10 @@ public class EndToEndTests
         run.Send("tap patientNameTextView 1").Screen("{drew 1: opacity 1.00;");
         run.Send("tap flModel3D").Screen("#btnAddScreenshot");
         run.Send("tap btnAddScreenshot").Screen("#ibScreenshot");
-        run.Send("tap ibScreenshot").Send("tap ibDrawingEditImage").Send("swipe drawingView left").Send("tap ibArrowEditImage").Send("tap ibAddArrow").Screen("RotaryArrowView");
+        run.Send("tap ibScreenshot").Send("tap ibDrawingEditImage").Send("swipe drawingView left").Send("tap ibArrowEditImage").Send("tap ibAddArrow").Screen("RotaryArrowView (moved 0 20)");
+        // Dragged, the arrow moves (a third of its width); its circle dragged to the left turns it there.
+        run.Send("swipe 222 right").Screen("RotaryArrowView (moved 32 20)");
+        run.Send("swipe 111 left").Screen("RotaryArrowView (moved 32 20) (turned 270)");
         run.Send("tap ibOkEditImage").Screen("#previewImage");
         run.Send("type commentInput Screenshot of 11").Send("tap buttonSend");
         Assert.True(Until(() => run.Store.Cases[new Guid(AppRun.Maria)].Case.Comments.Any(c => c.ShortComment == "Screenshot of 11" && c.Attachments.Count == 1), run.Store));
