@@ -1113,13 +1113,13 @@ namespace Android.Views
             }
             foreach (var view in surfaced.Where(v => v.IsShown && v.Size != v._surfaceSize))
             {
-                view._surfaceSize = view.Size;
-                view._listener?.OnSurfaceTextureSizeChanged(view.SurfaceTexture, view.Size.Width, view.Size.Height);
+                var (width, height) = view._surfaceSize = view.Size;
+                view._listener?.OnSurfaceTextureSizeChanged(view.SurfaceTexture, width, height);
             }
             foreach (var view in drawn)
             {
-                view._surfaceSize = view.Size;
-                view._listener?.OnSurfaceTextureAvailable(view.SurfaceTexture = new SurfaceTexture(0), view.Size.Width, view.Size.Height);
+                var (width, height) = view._surfaceSize = view.Size;
+                view._listener?.OnSurfaceTextureAvailable(view.SurfaceTexture = new SurfaceTexture(0), width, height);
             }
         }
 

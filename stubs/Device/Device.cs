@@ -475,7 +475,7 @@ public sealed class Device
     private View Find(string idName, int nth)
     {
         var root = Dialog.ShowingDialogs.LastOrDefault()?.Window.DecorView ?? Top?.Window.DecorView;
-        var view = root == null ? null : Shown(root, 0).Select(v => v.View).Where(v => v.Id > 0 && (Name(v.Id) ?? v.Id.ToString(CultureInfo.InvariantCulture)) == idName).Skip(nth - 1).FirstOrDefault();
+        var view = root == null ? null : Shown(root, 0).Select(v => v.View).Where(v => v.Id > 0 && Name(v.Id) == idName).Skip(nth - 1).FirstOrDefault();
         if (view == null)
             Console.WriteLine($"no view '{idName}'{(nth > 1 ? " " + nth : string.Empty)} on the screen");
         return view;
@@ -503,7 +503,7 @@ public sealed class Device
         {
             var line = new StringBuilder(new string(' ', depth * 2)).Append(view.GetType().Name);
             if (view.Id > 0)
-                line.Append(" #").Append(Name(view.Id) ?? view.Id.ToString(CultureInfo.InvariantCulture));
+                line.Append(" #").Append(Name(view.Id));
             if (view is TextView text && !string.IsNullOrEmpty(text.Text))
                 line.Append(" \"").Append(text.Text).Append('"');
             if (view is CompoundButton toggle)
@@ -528,6 +528,7 @@ public sealed class Device
         }
     }
 
+    /// <summary>The id's resource name, or its number for an id the code sets.</summary>
     private string Name(int id)
     {
         try
@@ -536,7 +537,7 @@ public sealed class Device
         }
         catch (Exception)
         {
-            return null;
+            return id.ToString(CultureInfo.InvariantCulture);
         }
     }
 
