@@ -286,7 +286,7 @@ public sealed class TakePhotoContract : AcquirePhotoContract
 		var defaultFileName = "temp_attachment";
 
 		File storageDirectory;
-		if (c.GetExternalFilesDir(Environment.DirectoryPictures).CanWrite())
+		if (c.GetExternalFilesDir(Environment.DirectoryPictures)?.CanWrite() == true)
 		{
 			storageDirectory = c.GetExternalFilesDir(Environment.DirectoryPictures);
 		}

@@ -383,7 +383,7 @@ public static class ImageHelpers
     {
         File destination;
 
-        if (c.GetExternalFilesDir(Environment.DirectoryPictures)!.CanWrite())
+        if (c.GetExternalFilesDir(Environment.DirectoryPictures)?.CanWrite() == true)
             destination = c.GetExternalFilesDir(Environment.DirectoryPictures)!;
         else if (c.ExternalCacheDir != null)
             destination = c.ExternalCacheDir;
