@@ -260,6 +260,8 @@ namespace AndroidX.Fragment.App
         public IList<Fragment> Fragments => _added.ToList();
         public int BackStackEntryCount => _backStack.Count;
         public bool IsDestroyed { get; private set; }
+        /// <summary>From the host's stop (its state is saved then) until it starts again; a commit then throws.</summary>
+        public bool IsStateSaved { get; internal set; }
 
         public FragmentTransaction BeginTransaction() => new FragmentTransaction(this);
 
@@ -289,6 +291,8 @@ namespace AndroidX.Fragment.App
         {
             var down = state < _state;
             _state = state;
+            if (down && state < Fragment.Started) IsStateSaved = true;
+            else if (state >= Fragment.Started) IsStateSaved = false;
             foreach (var f in _added.ToList()) MoveFragment(f, down ? Math.Min(f.State, state) : Target(f));
             if (state != Fragment.Initializing) return;
             IsDestroyed = true;
@@ -457,6 +461,12 @@ namespace AndroidX.Fragment.App
 
         public int Commit()
         {
+            if (_manager.IsStateSaved) throw new Java.Lang.IllegalStateException("Can not perform this action after onSaveInstanceState");
+            return CommitAllowingStateLoss();
+        }
+
+        public int CommitAllowingStateLoss()
+        {
             if (_committed) throw new Java.Lang.IllegalStateException("commit already called");
             _committed = true;
             Android.OS.Handler.Enter();
@@ -476,6 +486,18 @@ namespace AndroidX.Fragment.App
         public FragmentManager SupportFragmentManager => _fragments ??= new FragmentManager(this, null);
 
         internal override void DispatchState(int state) => SupportFragmentManager.DispatchState(state);
+
+        protected override void OnStart()
+        {
+            SupportFragmentManager.IsStateSaved = false;
+            base.OnStart();
+        }
+
+        protected override void OnActivityResult(int requestCode, [GeneratedEnum] Result resultCode, Intent data)
+        {
+            SupportFragmentManager.IsStateSaved = false;
+            base.OnActivityResult(requestCode, resultCode, data);
+        }
 
         public override void OnBackPressed()
         {

@@ -209,6 +209,8 @@ public class EndToEndTests
         Assert.True(Until(() => run.Store.Subscriptions.GetValueOrDefault(new Guid(AppRun.Clinic)) == "device-token-2", run.Store));
         run.Send($"push {AppRun.Peter}").Screen("The case of Peter Nielsen was updated.");
         run.Send("tap button1").Screen("#titleTexview \"Peter Nielsen\"");
+        // One that comes while the app is in the background shows once the app is back.
+        Assert.Contains("The case of Peter Nielsen was updated.", Unlock(run.Send("home").Send($"push {AppRun.Peter}").Send("return")));
     }
 
     /// <summary>While the re-login's sign-in page waits, the lock screen covers the app; signing in there lifts it. Returns the screen then.</summary>

@@ -678,7 +678,7 @@ namespace CommunicateApp.Droid.UI.Activities
 
                 // The dialog is added through a transaction with an empty tag, so it cannot be
                 // found again by tag.
-                SupportFragmentManager.BeginTransaction().Add(notificationDialog, string.Empty).Commit();
+                SupportFragmentManager.BeginTransaction().Add(notificationDialog, string.Empty).CommitAllowingStateLoss();
             });
         }
         
