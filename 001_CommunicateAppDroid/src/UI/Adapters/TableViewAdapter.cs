@@ -136,6 +136,7 @@ namespace CommunicateApp.Droid.UI.Adapters
         protected void Configure()
         {
             Data.Clear();
+            _hiddenSections.Clear();
             var id = -1;
             for (int j = 0; j < NumberOfSections; j++)
             {
