@@ -18,6 +18,8 @@ namespace CommunicateApp.Droid.UI.Adapters.ViewHolders
 
         public ImageView AttachmentImage { get; set; }
 
+        private AttachmentInfo _boundAttachment;
+
         public AttachmentViewHolder(View itemView) : base(itemView)
         {
             AttachmentImage = itemView.FindViewById<ImageView>(Resource.Id.iv_info_image);
@@ -28,9 +30,13 @@ namespace CommunicateApp.Droid.UI.Adapters.ViewHolders
             // Shows the placeholder first so a recycled cell does not keep the previous attachment
             // while the new image loads.
             AttachmentImage.SetImageResource(Resource.Drawable.image_placeholder);
+            _boundAttachment = attachmentInfo;
             Microsoft.Maui.ApplicationModel.MainThread.InvokeOnMainThreadAsync(async () =>
              {
-                 var bitmap = ImageHelpers.ScaleImage(await CaseManager.Instance.ImageCache().ImageAsync(attachmentInfo), IMAGE_DISPLAY_MAX_DIM);
+                 var image = await CaseManager.Instance.ImageCache().ImageAsync(attachmentInfo);
+                 if (!ReferenceEquals(_boundAttachment, attachmentInfo))
+                     return;
+                 var bitmap = ImageHelpers.ScaleImage(image, IMAGE_DISPLAY_MAX_DIM);
                  AttachmentImage.SetImageBitmap(bitmap);
                  // The tag records which attachment the bitmap belongs to.
                  AttachmentImage.Tag = attachmentInfo.AttachmentId;
