@@ -28,6 +28,8 @@ namespace CommunicateApp.Droid.UI.Adapters.ViewHolders
 
         private Action<TableModel> _onTap;
 
+        private int _logoRequest;
+
         public FilterViewHolder(View itemView, Action<TableModel> onTap) : base(itemView)
         {
             _onTap = onTap;
@@ -62,12 +64,18 @@ namespace CommunicateApp.Droid.UI.Adapters.ViewHolders
 
             // The logo is converted off the UI thread. Only the view update is posted back, since
             // Android views may be touched only on the main thread.
+            var request = ++_logoRequest;
             Task.Run(async () =>
             {
                 var bitmap = await ImageHelpers.ToImage(model.Logo);
 
                 Microsoft.Maui.ApplicationModel.MainThread.BeginInvokeOnMainThread(() =>
                 {
+                    if (request != _logoRequest)
+                    {
+                        return;
+                    }
+
                     // A null conversion result falls back to the bundled connection logo.
                     if (bitmap != null)
                     {
