@@ -56,6 +56,8 @@ namespace CommunicateApp.Droid.UI.Adapters.ViewHolders.Settings
 			// Turning the switch on always resets the channel to "contributor", even if it was
 			// "team" before it was switched off.
 			Setting.Channel = _switch.Checked ? "contributor" : "disabled";
+			if (_switch.Checked)
+				_stepper.ItemIndexSelected = 0;
 			_stepper.Visibility = _switch.Checked ? ViewStates.Visible : ViewStates.Gone;
 		}
 
