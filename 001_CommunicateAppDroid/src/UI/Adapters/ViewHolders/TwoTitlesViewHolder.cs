@@ -5,6 +5,7 @@ using AndroidX.AppCompat.Widget;
 using AndroidX.CardView.Widget;
 using AndroidX.RecyclerView.Widget;
 using System;
+using System.Collections.Generic;
 
 namespace CommunicateApp.Droid.UI.Adapters.ViewHolders
 {
@@ -21,6 +22,7 @@ namespace CommunicateApp.Droid.UI.Adapters.ViewHolders
         private ImageView _ivGuide;
         private CardView _cardImageGuide;
         private GuideModel _guide;
+        private readonly List<View> _leftDescriptionViews = new List<View>();
         /// <summary>
         /// Write-only. Assigning redraws the page, so set GuideArrow and DescriptionType first,
         /// because Update reads both.
@@ -97,7 +99,7 @@ namespace CommunicateApp.Droid.UI.Adapters.ViewHolders
                 case GuideArrowType.Down:
                     _tvUpArrow.Visibility = ViewStates.Gone;
                     _tvDownArrow.Visibility = ViewStates.Visible;
-                    if (GuideArrow != (GuideArrowType.Up, (int)GuidePageImageFlow.Intro))
+                    if (GuideArrow != (GuideArrowType.Down, (int)GuidePageImageFlow.Intro))
                         _tvDownArrow.Text = ItemView.Resources.GetString(GetStringResourceFromGuideCase(GuideArrow.Item2));
                     break;
             }
@@ -244,6 +246,9 @@ namespace CommunicateApp.Droid.UI.Adapters.ViewHolders
         private void SetLeftDescriptionTexts()
         {
             var parent = _cardImageGuide.Parent as RelativeLayout;
+            foreach (var view in _leftDescriptionViews)
+                (view.Parent as ViewGroup)?.RemoveView(view);
+            _leftDescriptionViews.Clear();
             switch (DescriptionType)
             {
                 case LeftDescriptionType.Drawings:
@@ -338,6 +343,7 @@ namespace CommunicateApp.Droid.UI.Adapters.ViewHolders
 					layoutParamsDescription.LeftMargin = leftMargin;
                     tvFifthDrawingDescription.Gravity = GravityFlags.Right;
 					parent.AddView(tvFifthDrawingDescription, layoutParamsDescription);
+					_leftDescriptionViews.AddRange(new View[] { tvFirstDrawingDescription, tvSecondDrawingDescription, tvThirdDrawingDescription, tvFourthDrawingDescription, tvFifthDrawingDescription });
 
 					break;
                 case LeftDescriptionType.Arrows:
@@ -377,6 +383,7 @@ namespace CommunicateApp.Droid.UI.Adapters.ViewHolders
 					layoutParamsArrows.LeftMargin = _cardImageGuide.Left + _ivGuide.Left - tvWidthArrows - 20;
                     layoutParamsArrows.Width = tvWidthArrows;
 					parent.AddView(tvLeftArrowsTextViewDown, layoutParamsArrows);
+					_leftDescriptionViews.AddRange(new View[] { tvLeftArrowsTextViewUp, tvLeftArrowsTextViewDown });
 
                     // Gravity set after AddView still takes effect, aligning the text to the edge
                     // next to the image.
