@@ -96,9 +96,8 @@ namespace CommunicateApp.Droid.UI.Custom
 
         public void OnTextChanged( Java.Lang.ICharSequence? s, int start, int before, int count )
         {
-            // count is the number of characters just inserted, so the button shows after typing
-            // and hides after a delete or after the text is cleared.
-            UpdateClearButton( count > 0 );
+            // The button shows while there is any text and hides once the text is empty.
+            UpdateClearButton( s != null && s.Length() > 0 );
         }
 
         private void UpdateClearButton( bool visible )
