@@ -22,7 +22,7 @@ namespace CommunicateApp.Droid.UI.Dialogs
 		void SimpleNeutralClick( IDialogInterface dialog );
 	}
 
-	public class SimpleDialog : DialogFragment, IDialogInterfaceOnClickListener
+	public class SimpleDialog : AndroidX.Fragment.App.DialogFragment, IDialogInterfaceOnClickListener
 	{
 		public const int DISMISS = 1;
 
@@ -49,8 +49,8 @@ namespace CommunicateApp.Droid.UI.Dialogs
 		string _negative = "";
 
 		/// <summary>
-		/// Leaves the listener null, so any dismiss, cancel or click made through this constructor
-		/// throws.
+		/// Leaves the listener null, so any click made through this constructor throws; dismiss and
+		/// cancel are not reported.
 		/// </summary>
 		public SimpleDialog()
 		{
@@ -97,18 +97,24 @@ namespace CommunicateApp.Droid.UI.Dialogs
 		{
 			base.OnStart();
 
-			// GetButton returns null for a button that was not added, so an empty positive or
-			// negative label makes these calls throw.
+			// GetButton returns null for a button that was not added, so such a button is not
+			// styled.
 			TextView button = (TextView)( (AlertDialog)Dialog ).GetButton( BUTTON_CLICK_POSITIVE );
-			button.SetTextColor( Color.ParseColor( "#d0004c" ) );
-			button.SetTypeface( Typeface.Monospace, TypefaceStyle.Normal );
-			// With FontSize left at 0 the buttons get a text size of 0 sp.
-			button.SetTextSize( ComplexUnitType.Sp, _fontSize );
+			if( button != null )
+			{
+				button.SetTextColor( Color.ParseColor( "#d0004c" ) );
+				button.SetTypeface( Typeface.Monospace, TypefaceStyle.Normal );
+				// With FontSize left at 0 the buttons get a text size of 0 sp.
+				button.SetTextSize( ComplexUnitType.Sp, _fontSize );
+			}
 
 			TextView button2 = (TextView)( (AlertDialog)Dialog ).GetButton( BUTTON_CLICK_NEGATVE );
-			button2.SetTextColor( Color.ParseColor( "#d0004c" ) );
-			button2.SetTypeface( Typeface.Serif, TypefaceStyle.Normal );
-			button2.SetTextSize( ComplexUnitType.Sp, _fontSize );
+			if( button2 != null )
+			{
+				button2.SetTextColor( Color.ParseColor( "#d0004c" ) );
+				button2.SetTypeface( Typeface.Serif, TypefaceStyle.Normal );
+				button2.SetTextSize( ComplexUnitType.Sp, _fontSize );
+			}
 
 			TextView msgTxt = (TextView)Dialog.FindViewById( Android.Resource.Id.Message );
 			msgTxt.Gravity = GravityFlags.Center;
@@ -120,13 +126,13 @@ namespace CommunicateApp.Droid.UI.Dialogs
 		public override void Dismiss()
 		{
 			base.Dismiss();
-			_simpleDialogListener.SimpleDismiss( DISMISS );
+			_simpleDialogListener?.SimpleDismiss( DISMISS );
 		}
 
 		public override void OnCancel( IDialogInterface dialog )
 		{
 			base.OnCancel( dialog );
-			_simpleDialogListener.SimpleCancel( dialog, BUTTON_CANCEL );
+			_simpleDialogListener?.SimpleCancel( dialog, BUTTON_CANCEL );
 		}
 
 		public void OnClick(IDialogInterface dialog, int which)
