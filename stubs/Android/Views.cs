@@ -209,6 +209,10 @@ namespace Android.Views
             _observer = null;
         }
         public IBinder WindowToken => IsAttachedToWindow ? new IBinder() : null;
+        public event EventHandler ViewAttachedToWindow;
+        public event EventHandler ViewDetachedFromWindow;
+        /// <summary>Tells this view and the views under it that they were attached to or detached from a window.</summary>
+        internal virtual void DispatchWindowAttach(bool attached) => (attached ? ViewAttachedToWindow : ViewDetachedFromWindow)?.Invoke(this, EventArgs.Empty);
         public Handler Handler { get; } = new Handler();
 
         public event EventHandler Click;
@@ -477,6 +481,7 @@ namespace Android.Views
             if (index < 0 || index > _children.Count) _children.Add(child);
             else _children.Insert(index, child);
             child.MoveObserverTo(RootView);
+            if (child.IsAttachedToWindow) child.DispatchWindowAttach(true);
             MarkLayoutDirty();
             TextureView.Frame();
         }
@@ -484,6 +489,7 @@ namespace Android.Views
         public virtual void RemoveView(View view)
         {
             if (!_children.Remove(view)) return;
+            if (IsAttachedToWindow) view.DispatchWindowAttach(false);
             view.Parent = null;
             MarkLayoutDirty();
         }
@@ -491,6 +497,12 @@ namespace Android.Views
         public virtual void RemoveAllViews()
         {
             foreach (var c in _children.ToList()) RemoveView(c);
+        }
+
+        internal override void DispatchWindowAttach(bool attached)
+        {
+            base.DispatchWindowAttach(attached);
+            foreach (var c in _children.ToList()) c.DispatchWindowAttach(attached);
         }
 
         internal void BringChildToFront(View child)

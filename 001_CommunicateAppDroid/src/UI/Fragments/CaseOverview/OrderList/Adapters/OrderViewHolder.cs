@@ -89,9 +89,10 @@ namespace CommunicateApp.Droid.UI.Fragments.CaseOverview.OrderList.Adapters
             // until then a drag cannot move the row.
             itemView.Post(() => _maxOffset = _hideActionContainer.Width);
 
-            // The holder subscribes to the shared interaction here and unsubscribes only in the
-            // finalizer, so the interaction keeps a reference to this holder until that runs.
-            _itemListInteraction.SelectedCaseChanged += OnSelectedCaseChanged;
+            // The holder listens to the shared interaction only while its row is attached, so the
+            // interaction does not keep detached or discarded holders reachable.
+            itemView.ViewAttachedToWindow += (sender, e) => _itemListInteraction.SelectedCaseChanged += OnSelectedCaseChanged;
+            itemView.ViewDetachedFromWindow += (sender, e) => _itemListInteraction.SelectedCaseChanged -= OnSelectedCaseChanged;
         }
 
         ~OrderViewHolder()
