@@ -76,6 +76,7 @@ namespace CommunicateApp.Droid.UI.Fragments.OrderItem.Adapters
             TextViewColor.Text = e.IsChecked ? _context.Resources.GetString(Resource.String.color) : _context.Resources.GetString(Resource.String.texture);
             TextViewColor.Gravity = e.IsChecked ? GravityFlags.CenterVertical | GravityFlags.Left : GravityFlags.CenterVertical | GravityFlags.Right;
             OnSliderEvents.TextureEnabled = e.IsChecked;
+            OnSliderEvents.UpdateRendering();
         }
     }
 }
