@@ -24,6 +24,7 @@ namespace CommunicateApp.Droid.UI.Fragments.OrderItem
         private TouchImageView _expandedTouchImageView;
 
         private Animator _currentAnimator;
+        private bool _isClosing;
         private Rect _startBounds;
         private Rect _finalBounds;
         private float _startScale;
@@ -222,6 +223,11 @@ namespace CommunicateApp.Droid.UI.Fragments.OrderItem
 
         public void CloseAnimation()
         {
+            if (_isClosing)
+            {
+                return;
+            }
+            _isClosing = true;
             CalculateBounds();
             AnimateBackButtonVisibility(false, 300);
             AnimatorSet set = new AnimatorSet();
