@@ -490,6 +490,7 @@ namespace CommunicateApp.Droid.UI.Fragments.OrderItem
             var order = _caseManager.GetCaseById(CaseId);
             if (!order.HasValue)
             {
+                CaseUpdateInProgress = false;
                 return;
             }
 
