@@ -95,8 +95,8 @@ namespace CommunicateApp.Droid.UI.Fragments.OrderList.Adapters
 
             UpdateStatus(orderHolder.StateImageView, order.State, order.Status, order.Initiator(UserManager.Instance.User.AccountID), orderHolder.RejectedView);
 
-            // Loaded without awaiting; with recycled holders a late load can still land on a
-            // holder rebound to another case.
+            // Loaded without awaiting; a late load for a holder since rebound to another case is
+            // dropped.
             _ = SetOrderThumbnail(orderHolder, order);
         }
 
@@ -306,6 +306,10 @@ namespace CommunicateApp.Droid.UI.Fragments.OrderList.Adapters
 
         private void OnClick(int position)
         {
+            if (position < 0 || position >= Orders.Count)
+            {
+                return;
+            }
             OrderItemSelected?.Invoke(Orders[position].Id, arg2: false);
             // Tapping a row closes any swiped row.
             _previouslySwipedItem?.SwipeLayout.Close();
@@ -336,6 +340,10 @@ namespace CommunicateApp.Droid.UI.Fragments.OrderList.Adapters
             AttachmentInfo first = @case.AttachmentInfo.First();
 
             Bitmap bitmap = await CaseManager.Instance.ImageCache().CaseListImageAsync(first);
+            if (holder.Order.Id != orderId)
+            {
+                return;
+            }
             if (bitmap != null)
             {
                 holder.OrderImageView.SetImageBitmap(bitmap);
