@@ -143,16 +143,17 @@ namespace CommunicateApp.Droid.UI.Fragments.OrderList
         {
             var orderToUpdate = _orderListAdapter.GetCaseById(caseId);
 
-            // An update is applied only when the listed row matches the search. The row is removed
-            // and then re-added, so its group and position follow the new data.
-            if (orderToUpdate != null && CaseHelper.MatchedToSearch(orderToUpdate.Value))
+            // An update is applied only to a listed row. The row is removed and then re-added when
+            // the new data matches the search, so its group and position follow the new data.
+            if (orderToUpdate != null)
             {
                 _orderListAdapter.RemoveCaseFromGroup(caseId);
 
                 var updatedOrder = Managers.CaseManager.Instance.TryGetCaseById(caseId, false);
 
-                // If the manager no longer has the case, the row stays removed.
-                if (updatedOrder == null)
+                // If the manager no longer has the case, or it no longer matches the search, the row
+                // stays removed.
+                if (updatedOrder == null || !CaseHelper.MatchedToSearch(updatedOrder.Value))
                 {
                     return;
                 }
