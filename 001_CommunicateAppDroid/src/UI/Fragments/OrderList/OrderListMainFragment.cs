@@ -129,7 +129,14 @@ namespace CommunicateApp.Droid.UI.Fragments.OrderList
         /// </summary>
         private async void ShowUcDialogAndHelpCenterIfNeed()
         {
-            if (await EndOfLifeService.Instance.NeedShowUcDialog())
+            bool needShowUcDialog = await EndOfLifeService.Instance.NeedShowUcDialog();
+
+            if (Activity == null)
+            {
+                return;
+            }
+
+            if (needShowUcDialog)
             {
                 ShowUniteCloudDialogPhone();
             }
