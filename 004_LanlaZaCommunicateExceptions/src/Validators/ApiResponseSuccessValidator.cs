@@ -23,7 +23,7 @@ namespace LanlaZa.Communicate.Exceptions.Validators
             {
                 // Blocking on the async check wraps any error in an AggregateException, so the
                 // catch below unwraps it before callers see it.
-                ValidateResponseAsync(httpResponseMessage).Wait();
+                Task.Run(() => ValidateResponseAsync(httpResponseMessage)).Wait();
             }
             catch (AggregateException e)
             {
