@@ -116,9 +116,8 @@ namespace LanlaZa.Identity.Data.Client.Companies
         public async Task<PagedResult<SearchedCompany>> SearchAsync(string token, string search, string filter, string sort, int page, int pageSize = 100, string[] searchFields = null, CancellationToken cancellationToken = default)
         {
             string fieldParameter = searchFields == null ? "" : "&fields=" + string.Join(",", searchFields);
-            // Search, filter and sort are inserted without URL encoding, so values containing
-            // characters such as & or # change the query; null values become empty parameters.
-            var requestUrl = $"{IdentityApiDiscovery.CompaniesEndpoint}/search?search={search}&filter={filter}&sort={sort}&page={page}&pageSize={pageSize}{fieldParameter}";
+            // Search, filter and sort are URL encoded; null values become empty parameters.
+            var requestUrl = $"{IdentityApiDiscovery.CompaniesEndpoint}/search?search={Uri.EscapeDataString(search ?? "")}&filter={Uri.EscapeDataString(filter ?? "")}&sort={Uri.EscapeDataString(sort ?? "")}&page={page}&pageSize={pageSize}{fieldParameter}";
             var request = new HttpRequestMessage(HttpMethod.Get, requestUrl);
             request.SetBearerToken(token);
 
@@ -131,7 +130,7 @@ namespace LanlaZa.Identity.Data.Client.Companies
         /// </summary>
         public async Task<PagedResult<Company>> GetAsync(string token, string search, int page, int pageSize = 100, CancellationToken cancellationToken = default)
         {
-            var requestUrl = $"{IdentityApiDiscovery.CompaniesEndpoint}?search={search}&page={page}&pageSize={pageSize}";
+            var requestUrl = $"{IdentityApiDiscovery.CompaniesEndpoint}?search={Uri.EscapeDataString(search ?? "")}&page={page}&pageSize={pageSize}";
             var request = new HttpRequestMessage(HttpMethod.Get, requestUrl);
             request.SetBearerToken(token);
             return await (await GetAndVerifyResponseAsync(request, cancellationToken)).ReadAsAsync<PagedResult<Company>>();
@@ -258,7 +257,7 @@ namespace LanlaZa.Identity.Data.Client.Companies
         /// </summary>
         public async Task<bool> ExistsAsync(string token, string companyName, CancellationToken cancellationToken = default)
         {
-            var requestUrl = IdentityApiDiscovery.CompaniesEndpoint + "/" + companyName;
+            var requestUrl = IdentityApiDiscovery.CompaniesEndpoint + "/" + Uri.EscapeDataString(companyName ?? "");
 
             var request = new HttpRequestMessage(HttpMethod.Head, requestUrl);
             request.SetBearerToken(token);
@@ -405,7 +404,7 @@ namespace LanlaZa.Identity.Data.Client.Companies
         {
             // A null groupId, roleName or email still sends the parameter with an empty value
             // rather than leaving it out.
-            var requestUrl = new Uri($"{IdentityApiDiscovery.CompaniesEndpoint}/{companyId}/employees?groupId={groupId}&roleName={roleName}&email={email}&page={page}&pageSize={pageSize}");
+            var requestUrl = new Uri($"{IdentityApiDiscovery.CompaniesEndpoint}/{companyId}/employees?groupId={groupId}&roleName={Uri.EscapeDataString(roleName ?? "")}&email={Uri.EscapeDataString(email ?? "")}&page={page}&pageSize={pageSize}");
 
             var request = new HttpRequestMessage(HttpMethod.Get, requestUrl);
             request.SetBearerToken(token);
