@@ -148,19 +148,20 @@ namespace LanlaZa.Identity.Data.Client.Companies
             // UriBuilder.Query on .NET Standard 2.0 returns the query with its leading '?' when
             // one exists and an empty string otherwise. This step makes a lone "?" in the empty
             // case, so the separator check below works for both.
-            if (!uriBuilder.Query.StartsWith("?"))
+            var query = uriBuilder.Query;
+            if (!query.StartsWith("?"))
             {
-                uriBuilder.Query = "?" + uriBuilder.Query;
+                query = "?" + query;
             }
 
-            var sBuilder = new StringBuilder(uriBuilder.Query);
+            var sBuilder = new StringBuilder(query);
             // A bare "?" needs no '&' before the first parameter, while an existing query does.
-            string separator = uriBuilder.Query.EndsWith("?") ? "" : "&";
+            string separator = query.EndsWith("?") ? "" : "&";
             sBuilder.Append($"{separator}page={page}");
             sBuilder.Append($"&pageSize={pageSize}");
-            // The string assigned here already starts with '?'. Changing the order of the steps
-            // above can produce a doubled '?' on some platforms.
-            uriBuilder.Query = sBuilder.ToString();
+            // The string assigned here has its leading '?' removed, because the setter adds one
+            // on some platforms and keeps a single one on others.
+            uriBuilder.Query = sBuilder.ToString(1, sBuilder.Length - 1);
 
             return uriBuilder.Uri;
         }
