@@ -173,9 +173,9 @@ namespace LanlaZa.Identity.Data.Client.Users
 
         public async Task<PagedResult<User>> GetAsync(string token, string? search, int page, int pageSize = 100, CancellationToken cancellationToken = default)
         {
-            // A null search becomes an empty "search=" parameter. The value is not URL-encoded, so
-            // "&" or "#" inside it splits or truncates the query.
-            string endpoint = IdentityApiDiscovery.UsersEndpoint + $"?search={search}&page={page}&pageSize={pageSize}";
+            // A null search becomes an empty "search=" parameter. The value is URL-encoded, so
+            // "&" or "#" inside it reaches the server as part of the search term.
+            string endpoint = IdentityApiDiscovery.UsersEndpoint + $"?search={Uri.EscapeDataString(search ?? string.Empty)}&page={page}&pageSize={pageSize}";
             var request = new HttpRequestMessage(HttpMethod.Get, endpoint);
             request.SetBearerToken(token);
             HttpResponseMessage response = await GetAndVerifyResponseAsync(request, cancellationToken);
@@ -247,8 +247,8 @@ namespace LanlaZa.Identity.Data.Client.Users
 
         public async Task<PagedResult<SearchedUser>> SearchAsync(string token, string? search, string? filter, string? sort, int page, int pageSize = 100, CancellationToken cancellationToken = default)
         {
-            // None of search, filter or sort is encoded, and null values become empty parameters.
-            string endpoint = $"{IdentityApiDiscovery.UsersEndpoint}/search?search={search}&filter={filter}&sort={sort}&page={page}&pageSize={pageSize}";
+            // Search, filter and sort are URL-encoded, and null values become empty parameters.
+            string endpoint = $"{IdentityApiDiscovery.UsersEndpoint}/search?search={Uri.EscapeDataString(search ?? string.Empty)}&filter={Uri.EscapeDataString(filter ?? string.Empty)}&sort={Uri.EscapeDataString(sort ?? string.Empty)}&page={page}&pageSize={pageSize}";
             var request = new HttpRequestMessage(HttpMethod.Get, endpoint);
             request.SetBearerToken(token);
             HttpResponseMessage response = await GetAndVerifyResponseAsync(request, cancellationToken);
