@@ -57,16 +57,17 @@ namespace LanlaZa.Mobile.Droid.Shared.Adapters
                 var layoutInflater = (LayoutInflater)_activity.LayoutInflater;
                 view = layoutInflater.Inflate(Resource.Layout.button_option_list_item, parent, false);
                 viewHolder.Option= view.FindViewById<Button>(Resource.Id.btnOption);
-                // Text and click handler are bound only when a row view is first inflated.
-                viewHolder.Option.Text = _items[position].Text;
-
+                // The click handler is attached only when a row view is first inflated.
                 viewHolder.Option.Click += (sender, e) =>
                     {
                         Dialog?.Dismiss();
-                        CustomOptionClickListener.OnOptionItemClick(_items[position].Option);
+                        CustomOptionClickListener.OnOptionItemClick(_items[viewHolder.Position].Option);
                     };
                 view.Tag = viewHolder;
             }
+
+            viewHolder.Position = position;
+            viewHolder.Option.Text = _items[position].Text;
 
             return view;
         }
@@ -80,5 +81,6 @@ namespace LanlaZa.Mobile.Droid.Shared.Adapters
     class ImageOptionsAdapterViewHolder : Java.Lang.Object
     {
         public Button Option { get; set; }
+        public int Position { get; set; }
     }
 }
