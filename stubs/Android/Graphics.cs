@@ -84,6 +84,7 @@ namespace Android.Graphics
         public int ByteCount => Width * Height * 4;
         public Config GetConfig() => _config;
         public void Recycle() { }
+        public Bitmap Copy(Config config, bool isMutable) => new Bitmap(Width, Height, config);
 
         public static Bitmap CreateBitmap(int width, int height, Config config) => new Bitmap(width, height, config);
         public static Bitmap CreateBitmap(Bitmap src) => new Bitmap(src.Width, src.Height, src._config);

@@ -58,7 +58,7 @@ namespace LanlaZa.Mobile.Droid.Shared.Custom
 
             var blurTemplate = Bitmap.CreateBitmap(bmp, 0, 0, bmp.Width, requiredHeight);
             // A separate output bitmap, so the blur never reads and writes the same pixels.
-            var blurMiddleware = Bitmap.CreateBitmap(blurTemplate);
+            var blurMiddleware = blurTemplate.Copy(blurTemplate.GetConfig(), true);
 
             var rs = RenderScript.Create(_context);
             var theIntrinsic = ScriptIntrinsicBlur.Create(rs, Element.U8_4(rs));
@@ -78,7 +78,10 @@ namespace LanlaZa.Mobile.Droid.Shared.Custom
             canvas.DrawBitmap(blurMiddleware, 0, 0, null);
 
             // The source bitmap is not recycled here; the caller still owns it.
-            blurTemplate.Recycle();
+            if (!blurTemplate.Equals(bmp))
+            {
+                blurTemplate.Recycle();
+            }
             blurMiddleware.Recycle();
 
             tmpIn.Destroy();
