@@ -30,6 +30,10 @@ namespace LanlaZa.Mobile.Droid.Shared.Dialogs
             ft.Commit();
         }
         
+        public InteractionDialog()
+        {
+        }
+
         public InteractionDialog(string title, string message, string positive, string negative, Action<ButtonActionType> userAction)
         {
             _title = title;
