@@ -304,7 +304,7 @@ public static class ImageHelpers
         // goes below the requested size on either axis.
         if (height > reqHeight || width > reqWidth)
         {
-            while (height / inSampleSize > reqHeight && width / inSampleSize > reqWidth)
+            while (height / (inSampleSize * 2) >= reqHeight && width / (inSampleSize * 2) >= reqWidth)
                 inSampleSize *= 2;
         }
 
