@@ -26,6 +26,7 @@ namespace LanlaZa.Mobile.Droid.Shared.UI.Fragments
         public Action DismissAction;
         public Context ResourceContext { get; set; }
         public bool IsPopover { get; private set; }
+        private bool _shownAsDialog;
         public Button PresenterButton { get; set; }
         /// <summary>
         /// -1 stands for "not yet read" until OnResume records the activity's orientation.
@@ -59,8 +60,9 @@ namespace LanlaZa.Mobile.Droid.Shared.UI.Fragments
         public void ShowDialog(FragmentActivity activity)
         {
             IsPopover = false;
-            // Added with an empty tag and no back stack entry, so Dismiss's PopBackStack would pop
-            // some other entry instead.
+            _shownAsDialog = true;
+            // Added with an empty tag and no back stack entry, so Dismiss closes it as a dialog
+            // rather than popping the back stack.
             activity.SupportFragmentManager.BeginTransaction().Add(this, "").Commit();
             PopupStateHandler.AddPopup(this);
         }
@@ -112,7 +114,7 @@ namespace LanlaZa.Mobile.Droid.Shared.UI.Fragments
 
         public override void Dismiss()
         {
-            if (IsPopover)
+            if (IsPopover || _shownAsDialog)
             {
                 base.Dismiss();
             }
