@@ -27,6 +27,7 @@ namespace LanlaZa.Mobile.Droid.Shared.UI.Fragments
   public class Model3DRenderFragment : Fragment, TextureView.ISurfaceTextureListener
   {
     private readonly DcmLoader _dcmLoader = new DcmLoader(new DcmHandler.DcmHandler());
+    private readonly object _startLock = new object();
     private Action _startRenderingAction;
     private TextureView _glTextureView;
     private AndroidGLRenderer _renderer;
@@ -52,14 +53,16 @@ namespace LanlaZa.Mobile.Droid.Shared.UI.Fragments
     {
       if (_renderer == null)
       {
-        _renderer = new AndroidGLRenderer(Activity, surface);
-        // A model load that finished before the surface existed left its start as a pending
-        // action; it runs here once.
-        if (_startRenderingAction != null)
+        Action pending;
+        lock (_startLock)
         {
-          _startRenderingAction();
+          _renderer = new AndroidGLRenderer(Activity, surface);
+          pending = _startRenderingAction;
           _startRenderingAction = null;
         }
+        // A model load that finished before the surface existed left its start as a pending
+        // action; it runs here once.
+        pending?.Invoke();
       }
       else
       {
@@ -143,15 +146,26 @@ namespace LanlaZa.Mobile.Droid.Shared.UI.Fragments
       if (_renderer == null)
       {
         var tcs = new TaskCompletionSource<bool>();
-        _startRenderingAction = () =>
+        bool pending = false;
+        lock (_startLock)
         {
-          var success = StartRenderer(modelHandler, dentalModels);
-          SetupCamera();
-          tcs.TrySetResult(success);
-        };
+          if (_renderer == null)
+          {
+            _startRenderingAction = () =>
+            {
+              var success = StartRenderer(modelHandler, dentalModels);
+              SetupCamera();
+              tcs.TrySetResult(success);
+            };
+            pending = true;
+          }
+        }
         // Waits until OnSurfaceTextureAvailable creates the renderer; if the surface never shows
         // up this task never completes.
-        return await tcs.Task;
+        if (pending)
+        {
+          return await tcs.Task;
+        }
       }
 
       var didStart = StartRenderer(modelHandler, dentalModels);
@@ -191,7 +205,7 @@ namespace LanlaZa.Mobile.Droid.Shared.UI.Fragments
     public Bitmap TakeScreenshot(Android.Graphics.Rect screenshotArea)
     {
       // Check if screenshotArea is outside of bounds of the Bitmap, in that case it crashes. Offset top to be inside bounds.
-      var top = screenshotArea.Height() + screenshotArea.Top > _glTextureView.Bitmap.Height ? _glTextureView.Top : screenshotArea.Top;
+      var top = screenshotArea.Height() + screenshotArea.Top > _glTextureView.Bitmap.Height ? _glTextureView.Bitmap.Height - screenshotArea.Height() : screenshotArea.Top;
       // Crops from the TextureView's current bitmap, so the area must lie inside the drawn view.
       return Bitmap.CreateBitmap(_glTextureView.Bitmap, screenshotArea.Left, top, screenshotArea.Width(), screenshotArea.Height());
     }
