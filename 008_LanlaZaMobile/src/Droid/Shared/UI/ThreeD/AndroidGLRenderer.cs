@@ -131,7 +131,7 @@ namespace LanlaZa.Mobile.Droid.Shared.UI.ThreeD
 
     public void Render(bool forceUpdate = false)
     {
-      if (_isFinished)
+      if (_isFinished || _surface == null)
       {
         return;
       }
@@ -336,8 +336,7 @@ namespace LanlaZa.Mobile.Droid.Shared.UI.ThreeD
       // Handler data is cleared even when no EGL state exists.
       _modelHandler?.Clear();
 
-      if (_egl == null ||
-          _surface == null)
+      if (_egl == null)
       {
         return;
       }
@@ -345,10 +344,14 @@ namespace LanlaZa.Mobile.Droid.Shared.UI.ThreeD
       // The context is unbound before context and surface are destroyed.
       _egl.EglMakeCurrent(_display, EGL10.EglNoSurface, EGL10.EglNoSurface, EGL10.EglNoContext);
       _egl.EglDestroyContext(_display, _context);
-      _egl.EglDestroySurface(_display, _surface);
+      if (_surface != null)
+      {
+        _egl.EglDestroySurface(_display, _surface);
+      }
       _egl.EglTerminate(_display);
       _egl.Dispose();
       _display.Dispose();
+      _egl = null;
 
       // Clear up memory. When LargeObjectHeap reaches a certain size it wont clean up by it self. Seems to be buggy.
       System.Runtime.GCSettings.LargeObjectHeapCompactionMode = System.Runtime.GCLargeObjectHeapCompactionMode.CompactOnce;
