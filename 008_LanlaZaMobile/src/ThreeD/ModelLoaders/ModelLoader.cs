@@ -107,7 +107,7 @@ namespace LanlaZa.Mobile.ThreeD.ModelLoaders
                         uniqueVertices[nUniqueVertices] = vertex;
 
                         // Add To Normal List
-                        uniqueNormals[nUniqueVertices] = normal;
+                        uniqueNormals[nUniqueVertices] = new Vector3f(normal.X, normal.Y, normal.Z);
 
                         // Set Equality
                         uniqueVertexNames.Add(uniqueVertexName);
@@ -128,10 +128,9 @@ namespace LanlaZa.Mobile.ThreeD.ModelLoaders
             // Only the first nUniqueVertices entries are uploaded; the zero padding past that
             // point is left out of the vertex buffer.
             var material = SetupOpenGLNonTextured(gl, nUniqueVertices, facetCount, uniqueNormals, uniqueVertices, triangleIndexArray, shaderInfo);
-            // Bounds are taken from the whole padded list, so when any vertex is shared the zero
-            // entries pull the centre toward the origin and the box is widened to include the
-            // origin.
-            model.CalculateMinMaxBounds(uniqueVertices);
+            // Bounds are taken from the first nUniqueVertices entries only, so the zero padding
+            // does not affect the centre or the box.
+            model.CalculateMinMaxBounds(uniqueVertices.GetRange(0, nUniqueVertices));
 
             return material;
            
