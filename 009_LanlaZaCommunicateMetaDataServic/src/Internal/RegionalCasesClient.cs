@@ -325,6 +325,11 @@ namespace LanlaZa.Communicate.MetaDataService.Client.Internal
             var jsonContent = await responseMessage.Content.ReadAsStringAsync();
             var errorResponse = JsonConvert.DeserializeObject<ErrorResponse>(jsonContent);
 
+            if (errorResponse == null)
+            {
+                throw new UnknownErrorException($"{(int)responseMessage.StatusCode} {responseMessage.ReasonPhrase}");
+            }
+
             switch (errorResponse.ErrorCode)
             {
                 case ErrorCode.CaseNotFound:
