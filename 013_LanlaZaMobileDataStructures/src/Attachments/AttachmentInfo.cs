@@ -177,7 +177,6 @@ namespace LanlaZa.Mobile.DataStructures.Attachments
             hash = (hash * 23) + (this.Hash?.GetHashCode() ?? 0);
             hash = (hash * 23) + (this.FileName?.GetHashCode() ?? 0);
             hash = (hash * 23) + (this.CaseId?.GetHashCode() ?? 0);
-            hash = (hash * 23) + this.Timestamp.GetHashCode();
             return hash;
         }
 
