@@ -27,15 +27,20 @@ namespace LanlaZa.Mobile.DataStructures.Case {
         public override int GetHashCode()
         {
             var hash = 13;
+            if (Roles != null && Roles.Count == 0)
+            {
+                return hash;
+            }
+
             hash = (hash * 7) + AccountID.GetHashCode();
             // Name can only be null on a default instance; AccountID and Email would then throw
             // here.
             if (Name != null)
             {
-                hash = (hash * 7) + Name.GetHashCode();
+                hash = (hash * 7) + StringComparer.OrdinalIgnoreCase.GetHashCode(Name);
             }
 
-            hash = (hash * 7) + Email.GetHashCode();
+            hash = (hash * 7) + StringComparer.OrdinalIgnoreCase.GetHashCode(Email);
 
             return hash;
         }
