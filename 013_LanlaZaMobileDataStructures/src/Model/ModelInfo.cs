@@ -85,8 +85,7 @@ namespace LanlaZa.Mobile.DataStructures.Model
                 hash = hash * 23 + ModelId.GetHashCode();
                 hash = hash * 23 + ModelResource.Href.GetHashCode();
                 hash = hash * 23 + ShaderInfo.GetHashCode();
-                hash = hash * 23 + ModelTransformationStates.GetHashCode();
-                hash = hash * 23 + ModelAffiliation.GetHashCode();
+                hash = hash * 23 + ModelTransformationStates.Count;
                 hash = hash * 23 + ModelType.GetHashCode();
                 return hash;
             }
