@@ -39,7 +39,6 @@ namespace LanlaZa.Mobile.DataStructures.Model
             unchecked
             {
                 int hash = 17;
-                hash = hash * 23 + Opacity.GetHashCode();
                 hash = hash * 23 + ShaderType.GetHashCode();
                 return hash;
             }
