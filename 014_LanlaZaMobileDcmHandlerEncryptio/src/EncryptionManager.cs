@@ -188,19 +188,21 @@ namespace LanlaZa.Mobile.DcmHandler.Encryption
             var textureCoordNode = doc.SelectSingleNode("//HPS/TextureData2/PerVertexTextureCoord");
             if (textureCoordNode != null)
             {
-                textureCoordNode.InnerText = PadAndEncrypt(textureCoordNode.InnerText, password, true);
+                textureCoordNode.InnerText = PadAndEncrypt(textureCoordNode.InnerText, password, ShouldScrambleKey(textureCoordNode));
             }
             var partialTextureCoordNodes = doc.SelectNodes("//HPS/PartialTextureData/PerVertexTextureCoord");
             if (partialTextureCoordNodes != null)
                 foreach (XmlNode node in partialTextureCoordNodes)
                 {
-                    node.InnerText = PadAndEncrypt(node.InnerText, password, true);
+                    node.InnerText = PadAndEncrypt(node.InnerText, password, ShouldScrambleKey(node));
                 }
         }
 
         private static void EncryptAdditionalGlobalTextureImages(XmlNode doc, string password)
         {
-            var additionalImageNodes = doc.SelectNodes("//HPS/TextureData2/TextureImages/AdditionalTextureImage") ?? doc.SelectNodes("//HPS/TextureData/TextureImages/AdditionalTextureImage");
+            var additionalImageNodes = doc.SelectNodes("//HPS/TextureData2/TextureImages/AdditionalTextureImage");
+            if (additionalImageNodes == null || additionalImageNodes.Count == 0)
+                additionalImageNodes = doc.SelectNodes("//HPS/TextureData/TextureImages/AdditionalTextureImage");
             if (additionalImageNodes != null)
                 foreach (XmlNode node in additionalImageNodes)
                 {
@@ -310,7 +312,9 @@ namespace LanlaZa.Mobile.DcmHandler.Encryption
 
         private static void DecryptAdditionalGlobalTextureImages(XmlNode doc, string password)
         {
-            var additionalImageNodes = doc.SelectNodes("//HPS/TextureData2/TextureImages/AdditionalTextureImage") ?? doc.SelectNodes("//HPS/TextureData/TextureImages/AdditionalTextureImage");
+            var additionalImageNodes = doc.SelectNodes("//HPS/TextureData2/TextureImages/AdditionalTextureImage");
+            if (additionalImageNodes == null || additionalImageNodes.Count == 0)
+                additionalImageNodes = doc.SelectNodes("//HPS/TextureData/TextureImages/AdditionalTextureImage");
             if (additionalImageNodes != null)
                 foreach (XmlNode node in additionalImageNodes)
                     DecryptAndUnpadBase64Node(node, password);
