@@ -24,10 +24,10 @@ namespace LanlaZa.Mobile.HttpHandling.Cases.Converters
             if (typeClass.Equals("Antagonist") || typeClass.Equals("AntagonistModel"))
                 return (ModelType.OpposingModel, GetAntagonistAffiliationFromModelElements(modelElements));
             
-            // Preparation models are given the type OpposingModel, but their jaw uses the normal
+            // Preparation models are given the type MasterModel, and their jaw uses the normal
             // tooth-number rule rather than the inverted antagonist rule.
             if (typeClass.Equals("Preparation") || typeClass.Equals("PreparationModel"))
-                return (ModelType.OpposingModel, GetAffiliationFromModelElements(modelElements));
+                return (ModelType.MasterModel, GetAffiliationFromModelElements(modelElements));
             
             // Jaw and arch types carry their affiliation in the name itself, so modelElements is
             // not read for them.
