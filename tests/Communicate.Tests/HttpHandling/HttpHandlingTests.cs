@@ -26,12 +26,7 @@ public class HttpHandlingTests
         var updated = new DateTime(2026, 5, 1, 10, 0, 30, DateTimeKind.Utc);
         var server = new FakeCaseServer();
         server.Updates.Add(new UpdatedCase { CaseId = id, Version = 1, UpdatedTime = updated, Href = new Uri($"https://region.example/cases/{id}") });
-        server.Cases[id] = new DtoCase
-        {
-            Id = id, Version = 1, PatientName = "Ann Marie Lee", Created = updated, UpdatedOn = updated, State = "Designed", StateFlag = "Sent",
-            Actors = new List<Actor>(), ModelElements = new List<ModelElement>(), Scans = new List<Scan>(), Designs = new List<Design>(), Attachments = new List<Attachment>(),
-            Comments = new List<Comment> { new Comment { Id = Guid.NewGuid(), ShortComment = "Please check", Author = "Dr Other", Timestamp = updated, Attachments = new List<Attachment>() } },
-        };
+        server.Cases[id] = NewCase(id, updated, new Comment { Id = Guid.NewGuid(), ShortComment = "Please check", Author = "Dr Other", Timestamp = updated, Attachments = new List<Attachment>() });
         var cache = new FakeCaseCache();
         var reported = new List<CaseUpdateInfo>();
         var downloader = new CaseListDownloader(cache, server, server, server, Me, new HashSet<ModelType>());
@@ -45,6 +40,33 @@ public class HttpHandlingTests
         // A refresh marks a new case that someone else commented on as unread.
         Assert.False(stored.IsRead);
         Assert.Equal(updated.Ticks / TimeSpan.TicksPerSecond, cache.LatestModifiedCaseTicks);
+    }
+
+    private static DtoCase NewCase(Guid id, DateTime updated, params Comment[] comments) => new DtoCase
+    {
+        Id = id, Version = 1, PatientName = "Ann Marie Lee", Created = updated, UpdatedOn = updated, State = "Designed", StateFlag = "Sent",
+        Actors = new List<Actor>(), ModelElements = new List<ModelElement>(), Scans = new List<Scan>(), Designs = new List<Design>(), Attachments = new List<Attachment>(),
+        Comments = comments.ToList(),
+    };
+
+    [Fact]
+    public async Task CaseListDownload_CancelledAfterOneCase_FetchesTheOthersNextTime()
+    {
+        var server = new FakeCaseServer();
+        var first = new DateTime(2026, 5, 1, 10, 0, 0, DateTimeKind.Utc);
+        var ids = new[] { Guid.NewGuid(), Guid.NewGuid() };
+        for (var i = 0; i < ids.Length; i++)
+        {
+            server.Updates.Add(new UpdatedCase { CaseId = ids[i], Version = 1, UpdatedTime = first.AddMinutes(i), Href = new Uri($"https://region.example/cases/{ids[i]}") });
+            server.Cases[ids[i]] = NewCase(ids[i], first.AddMinutes(i));
+        }
+        var cache = new FakeCaseCache();
+        var downloader = new CaseListDownloader(cache, server, server, server, Me, new HashSet<ModelType>());
+
+        await downloader.Download(DownloadType.All, null, _ => downloader.Cancel());
+        await downloader.Download(DownloadType.All);
+
+        Assert.All(ids, id => Assert.NotNull(cache.TryGetCaseById(id.ToString())));
     }
 
     [Fact]

@@ -75,9 +75,9 @@ namespace LanlaZa.Mobile.HttpHandling.Cases.Implementation
         {
 
             // Cases are grouped so each one is handled once per region. The group whose newest
-            // update is latest goes first.
+            // update is earliest goes first.
             var orderedUpdatesByCase = updates.GroupBy(i => i.CaseId)
-                                            .OrderByDescending(g => g.OrderBy(c => c.UpdatedTime).Last().UpdatedTime);
+                                            .OrderBy(g => g.OrderBy(c => c.UpdatedTime).Last().UpdatedTime);
 
             foreach (var caseGroup in orderedUpdatesByCase)
             {
