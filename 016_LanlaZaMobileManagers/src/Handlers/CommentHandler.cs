@@ -249,7 +249,17 @@ namespace LanlaZa.Mobile.Managers.Handlers
             }
             else
             {
+                Task<Exception> previousTask = _sendingCommentsTask;
                 await SendPendingComments();
+                if(_sendingCommentsTask != previousTask)
+                {
+                    Exception sendException = await _sendingCommentsTask;
+                    if(sendException != null)
+                    {
+                        throw sendException;
+                    }
+                }
+
                 await stateUpdateAction();
             }
         }
@@ -306,18 +316,20 @@ namespace LanlaZa.Mobile.Managers.Handlers
             try
             {
                 await _caseModifier.AddCommentAsync(comment.Id, comment, attachments);
-                await PendingCommentSentWithSuccess(comment);
+                PendingCommentSentWithSuccess(comment);
                 Console.WriteLine(
                     $"{commentWithAttachmentsString} was successfully sent at {DateTime.UtcNow:yyyy-MMMM-dd dddd HH:mm:ss tt zz}");
-                return null;
+                // Sends the next entry here, so the first send's task completes only when the queue
+                // is drained or fails.
+                return await ConsumeNextPendingComment();
             }
             catch(Exception e) when(e.Message.Contains("already exists") ||
                                     e.InnerException != null && e.InnerException.Message.Contains("already exists"))
             {
                 Console.WriteLine(commentWithAttachmentsString + " was failed to send, error type : " +
                                   e.GetType().Name + ", error message: " + (e.InnerException?.Message ?? e.Message));
-                PopPendingComment();
-                return null;
+                PendingCommentSentWithSuccess(comment);
+                return await ConsumeNextPendingComment();
             }
             catch(Exception e)
             {
@@ -343,15 +355,12 @@ namespace LanlaZa.Mobile.Managers.Handlers
             SendingAllCommentsDidFinish?.Invoke(exception);
         }
 
-        private async Task PendingCommentSentWithSuccess(Comment comment)
+        private void PendingCommentSentWithSuccess(Comment comment)
         {
             PopPendingComment();
             UpdateCommentState(comment.Id, comment.CommentID, CommentState.Sent);
             CommentSent?.Invoke(new Guid(comment.Id), null);
             CaseManager.Instance.CaseUpdated?.Invoke(comment.Id.ToString());
-            // Sends the next entry inside this call, so the first send's task completes only when
-            // the queue is drained or fails.
-            await ConsumeNextPendingComment();
         }
 
         private void PendingCommentSentWithFailure(Comment comment, Exception e)

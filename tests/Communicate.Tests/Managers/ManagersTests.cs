@@ -143,6 +143,9 @@ public class ManagersTests
         Assert.Equal(ActionState.Design, @case.CurrentActionState("me"));
         app.Modifier.Fail = true;
         await CaseManager.Instance.CommentHandler.AddCommentAsync(new Comment(A, "Looks good", "Me", DateTime.UtcNow, CommentState.Pending), Array.Empty<MemoryStream>());
+        // While the comment still fails to send, the approval is not sent.
+        await Assert.ThrowsAsync<HttpRequestException>(() => CaseManager.Instance.CommentHandler.ApproveCase(A, "me"));
+        Assert.Empty(app.Modifier.Calls);
 
         app.Modifier.Fail = false;
         await CaseManager.Instance.CommentHandler.ApproveCase(A, "me");
