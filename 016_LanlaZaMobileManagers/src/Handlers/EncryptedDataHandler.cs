@@ -107,7 +107,7 @@ namespace LanlaZa.Mobile.Managers.Handlers
 
                 var encryptedStream = new MemoryStream();
                 using (var encryptor = aes.CreateEncryptor())
-                using (var cryptoStream = new CryptoStream(encryptedStream, encryptor, CryptoStreamMode.Write))
+                using (var cryptoStream = new CryptoStream(encryptedStream, encryptor, CryptoStreamMode.Write, leaveOpen: true))
                 {
                     var serialized = JsonSerializer.SerializeToUtf8Bytes(data, SerializerOptions);
                     cryptoStream.Write(serialized, 0, serialized.Length);
