@@ -28,37 +28,46 @@ namespace LanlaZa.Mobile.Managers.Repositories
         {
             // Duplicates are not checked; the same comment can be queued twice and will be sent
             // once per entry.
-            Data.Add(comment);
-            Save();
+            lock(_readWriteLock)
+            {
+                Data.Add(comment);
+                Save();
+            }
         }
 
         public PendingComment? Peek()
         {
-            if(!Data.Any())
+            lock(_readWriteLock)
             {
-                return null;
-            }
+                if(!Data.Any())
+                {
+                    return null;
+                }
 
-            return Data[0];
+                return Data[0];
+            }
         }
 
         public PendingComment? Pop()
         {
             // An empty queue yields null, but the file is still rewritten with the unchanged list.
-            PendingComment? first = !Data.Any() ? null : (PendingComment?) Data[0];
-            if(first != null)
+            lock(_readWriteLock)
             {
-                Data.RemoveAt(0);
-            }
+                PendingComment? first = !Data.Any() ? null : (PendingComment?) Data[0];
+                if(first != null)
+                {
+                    Data.RemoveAt(0);
+                }
 
-            Save();
-            return first;
+                Save();
+                return first;
+            }
         }
 
         public int Count => Data.Count;
 
         /// <summary>
-        /// Only the disk write is locked; Add, Pop and Peek change the list outside the lock.
+        /// The disk write is locked; Add, Pop and Peek take the same lock around the list.
         /// </summary>
         public void Save()
         {
