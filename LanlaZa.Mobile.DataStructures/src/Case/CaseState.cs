@@ -2,7 +2,7 @@ namespace LanlaZa.Mobile.DataStructures.Case
 {
     /// <summary>
     /// Order state shown for a case. Undefined (0) means not recognised. The case service's states
-    /// (as 015 converts them) and the names the app's screens give them (001) are one set: a new
+    /// (as HttpHandling converts them) and the names the app's screens give them are one set: a new
     /// case is a Draft, sent for design is SentFromClinic, received for design is Received, accepted
     /// by the manufacturer is InProduction, declined by it is Cancelled, shipped is Delivered.
     /// </summary>
