@@ -26,12 +26,12 @@ public interface IMetadataClient
     /// <summary>
     /// Creates a new case using provided arguments.
     /// </summary>
-    /// <param attachmentName="accessToken">The acccess token.</param>
-    /// <param attachmentName="companyCountryCode">The country code company</param>
-    /// <param attachmentName="treatmentGroupId">The treatment Group Id</param>
-    /// <param attachmentName="caseType">The case type</param>
-    /// <param attachmentName="model">The case model representing the type of the case.</param>
-    /// <param attachmentName="files">The files attached to the case.</param>
+    /// <param name="accessToken">The acccess token.</param>
+    /// <param name="companyCountryCode">The country code company</param>
+    /// <param name="treatmentGroupId">The treatment Group Id</param>
+    /// <param name="caseType">The case type</param>
+    /// <param name="model">The case model representing the type of the case.</param>
+    /// <param name="files">The files attached to the case.</param>
     /// <returns>A task that represents the asynchronous operation.</returns>
     Task<RegionalResult<CreatedCase>> CreateCaseAsync(
         string accessToken,
@@ -45,12 +45,12 @@ public interface IMetadataClient
     /// <summary>
     /// Creates a new case using provided arguments.
     /// </summary>
-    /// <param attachmentName="accessToken">The acccess token.</param>
-    /// <param attachmentName="companyCountryCode">The country code company</param>
-    /// <param attachmentName="treatmentGroupId">The treatment Group Id</param>
-    /// <param attachmentName="caseType">The case type</param>
-    /// <param attachmentName="model">The case model representing the type of the case.</param>
-    /// <param attachmentName="attachments">The attached files.</param>
+    /// <param name="accessToken">The acccess token.</param>
+    /// <param name="companyCountryCode">The country code company</param>
+    /// <param name="treatmentGroupId">The treatment Group Id</param>
+    /// <param name="caseType">The case type</param>
+    /// <param name="model">The case model representing the type of the case.</param>
+    /// <param name="attachments">The attached files.</param>
     /// <returns>A task that represents the asynchronous operation.</returns>
     Task<RegionalResult<CreatedCase>> CreateCaseAsync(
         string accessToken,

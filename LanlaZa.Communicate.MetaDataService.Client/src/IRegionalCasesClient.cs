@@ -17,12 +17,12 @@ using Attachment = LanlaZa.Communicate.MetaDataService.Dto.Create.Attachment;
 public interface IRegionalCasesClient
 {
     /// <summary>
-    /// Adds a comment on a case, using the provided <paramref attachmentName="accessToken"/> for authorization.
+    /// Adds a comment on a case, using the provided <paramref name="accessToken"/> for authorization.
     /// </summary>
-    /// <param attachmentName="accessToken">The acccess token.</param>
-    /// <param attachmentName="caseId">The id of the case to add the comment to.</param>
-    /// <param attachmentName="comment">The comment to add to the case.</param>
-    /// <param attachmentName="attachments">Any files to upload with the new comment.</param>
+    /// <param name="accessToken">The acccess token.</param>
+    /// <param name="caseId">The id of the case to add the comment to.</param>
+    /// <param name="comment">The comment to add to the case.</param>
+    /// <param name="attachments">Any files to upload with the new comment.</param>
     /// <returns>A task that represents the asynchronous retrieval of information.</returns>
     Task AddCommentAsync(
         string accessToken,
@@ -32,45 +32,45 @@ public interface IRegionalCasesClient
         params Attachment[] attachments);
 
     /// <summary>
-    /// Gets whether a given case exists and is accessible using the provided <paramref attachmentName="accessToken"/> for authorization.
+    /// Gets whether a given case exists and is accessible using the provided <paramref name="accessToken"/> for authorization.
     /// </summary>
-    /// <param attachmentName="accessToken">The acccess token.</param>
-    /// <param attachmentName="caseId">The id of the case to check if exists.</param>
-    /// <returns>A Task that represents the asynchronous retrieval of information. The task returns a <see.typeparam attachmentName="bool"/> which indicates whether the requested case exists and is accessible with the given <paramref attachmentName="accessToken"/>.</returns>
+    /// <param name="accessToken">The acccess token.</param>
+    /// <param name="caseId">The id of the case to check if exists.</param>
+    /// <returns>A Task that represents the asynchronous retrieval of information. The task returns a <see.typeparam name="bool"/> which indicates whether the requested case exists and is accessible with the given <paramref name="accessToken"/>.</returns>
     Task<bool> CaseExistsAsync(
         string accessToken,
         Guid caseId,
         CancellationToken cancellationToken = default);
 
     /// <summary>
-    /// Gets a case with all comments, all images, all files and all increments using the provided <paramref attachmentName="accessToken"/> for authorization.
+    /// Gets a case with all comments, all images, all files and all increments using the provided <paramref name="accessToken"/> for authorization.
     /// </summary>
-    /// <param attachmentName="accessToken">The acccess token.</param>
-    /// <param attachmentName="caseId">The id of the case to return.</param>
-    /// <returns>A Task that represents the asynchronous retrieval of information. The task returns a <see.typeparam attachmentName="Case"/> which is the requested case.</returns>
+    /// <param name="accessToken">The acccess token.</param>
+    /// <param name="caseId">The id of the case to return.</param>
+    /// <returns>A Task that represents the asynchronous retrieval of information. The task returns a <see.typeparam name="Case"/> which is the requested case.</returns>
     Task<Case> GetCaseAsync(
         string accessToken,
         Guid caseId,
         CancellationToken cancellationToken = default);
 
     /// <summary>
-    /// Gets a restricted case with limited amount of comments and no images, no files and no increments using the provided <paramref attachmentName="accessToken"/> for authorization.
+    /// Gets a restricted case with limited amount of comments and no images, no files and no increments using the provided <paramref name="accessToken"/> for authorization.
     /// </summary>
-    /// <param attachmentName="accessToken">The acccess token.</param>
-    /// <param attachmentName="caseId">The id of the case to return.</param>
-    /// <returns>A Task that represents the asynchronous retrieval of information. The task returns a <see.typeparam attachmentName="Case"/> which is the requested case.</returns>
+    /// <param name="accessToken">The acccess token.</param>
+    /// <param name="caseId">The id of the case to return.</param>
+    /// <returns>A Task that represents the asynchronous retrieval of information. The task returns a <see.typeparam name="Case"/> which is the requested case.</returns>
     Task<RestrictedCase?> GetRestrictedCaseAsync(
         string accessToken,
         Guid caseId,
         CancellationToken cancellationToken = default);
 
     /// <summary>
-    /// Gets an attachment on a case, using the provided <paramref attachmentName="accessToken"/> for authorization.
+    /// Gets an attachment on a case, using the provided <paramref name="accessToken"/> for authorization.
     /// </summary>
-    /// <param attachmentName="accessToken">The acccess token.</param>
-    /// <param attachmentName="caseId">The id of the case containing the attachment.</param>
-    /// <param attachmentName="attachmentId">The id of the attachment to return.</param>
-    /// <returns>A task that represents the asynchronous retrieval of information. The task returns a <see.typeparam attachmentName="Stream"/> containing the contents of the attachment.</returns>
+    /// <param name="accessToken">The acccess token.</param>
+    /// <param name="caseId">The id of the case containing the attachment.</param>
+    /// <param name="attachmentId">The id of the attachment to return.</param>
+    /// <returns>A task that represents the asynchronous retrieval of information. The task returns a <see.typeparam name="Stream"/> containing the contents of the attachment.</returns>
     Task<Stream> GetAttachmentAsync(
         string accessToken,
         Guid caseId,
@@ -80,10 +80,10 @@ public interface IRegionalCasesClient
     /// <summary>
     /// Gets low resolution scan image.
     /// </summary>
-    /// <param attachmentName="accessToken">The acccess token.</param>
-    /// <param attachmentName="caseId">The id of the case containing the attachment.</param>
-    /// <param attachmentName="imageId">The id of the low resolution image scan to return.</param>
-    /// <returns>A task that represents the asynchronous retrieval of information. The task returns a <see.typeparam attachmentName="Stream"/> containing the contents of the low resolution image scan.</returns>
+    /// <param name="accessToken">The acccess token.</param>
+    /// <param name="caseId">The id of the case containing the attachment.</param>
+    /// <param name="imageId">The id of the low resolution image scan to return.</param>
+    /// <returns>A task that represents the asynchronous retrieval of information. The task returns a <see.typeparam name="Stream"/> containing the contents of the low resolution image scan.</returns>
     Task<Stream> GetLowResImageAsync(
         string accessToken,
         Guid caseId,
@@ -91,14 +91,14 @@ public interface IRegionalCasesClient
         CancellationToken cancellationToken = default);
 
     /// <summary>
-    /// Gets a list of cases according to the <paramref attachmentName="accessToken"/> using the optional parameters.
+    /// Gets a list of cases according to the <paramref name="accessToken"/> using the optional parameters.
     /// </summary>
-    /// <param attachmentName="accessToken">The acccess token.</param>
-    /// <param attachmentName="treatmentGroupId">The treatment group id to get cases for.</param>
-    /// <param attachmentName="page">An optional specificatation of how many pages to skip when returning results. Use this to fetch more results than the current maximum of 50 results.</param>
-    /// <param attachmentName="from">An optional specificatation of which time range to return results from. i.e. only return cases created later than the supplied value.</param>
-    /// <param attachmentName="to">An optional specificatation of which time range to return results to. i.e. only return cases created earlier than the supplied value.</param>
-    /// <param attachmentName="actorId">An optional specificatation of a specific doctor or lab.</param>
+    /// <param name="accessToken">The acccess token.</param>
+    /// <param name="treatmentGroupId">The treatment group id to get cases for.</param>
+    /// <param name="page">An optional specificatation of how many pages to skip when returning results. Use this to fetch more results than the current maximum of 50 results.</param>
+    /// <param name="from">An optional specificatation of which time range to return results from. i.e. only return cases created later than the supplied value.</param>
+    /// <param name="to">An optional specificatation of which time range to return results to. i.e. only return cases created earlier than the supplied value.</param>
+    /// <param name="actorId">An optional specificatation of a specific doctor or lab.</param>
     /// <returns>A task that contains the result of the created query.</returns>
     Task<CaseList> GetCasesAsync(
         string accessToken,
@@ -111,12 +111,12 @@ public interface IRegionalCasesClient
 
     /// <summary>
     /// Gets a list of cases with the role of patient for the current user,
-    /// according to the <paramref attachmentName="accessToken"/> using the optional parameters.
+    /// according to the <paramref name="accessToken"/> using the optional parameters.
     /// </summary>
-    /// <param attachmentName="accessToken">The acccess token.</param>
-    /// <param attachmentName="page">An optional specificatation of how many pages to skip when returning results. Use this to fetch more results than the current maximum of 50 results.</param>
-    /// <param attachmentName="from">An optional specificatation of which time range to return results from. i.e. only return cases created later than the supplied value.</param>
-    /// <param attachmentName="to">An optional specificatation of which time range to return results to. i.e. only return cases created earlier than the supplied value.</param>
+    /// <param name="accessToken">The acccess token.</param>
+    /// <param name="page">An optional specificatation of how many pages to skip when returning results. Use this to fetch more results than the current maximum of 50 results.</param>
+    /// <param name="from">An optional specificatation of which time range to return results from. i.e. only return cases created later than the supplied value.</param>
+    /// <param name="to">An optional specificatation of which time range to return results to. i.e. only return cases created earlier than the supplied value.</param>
     /// <returns>A task that contains the result of the created query.</returns>
     Task<CaseList> GetPatientCasesAsync(
         string accessToken,
@@ -127,10 +127,10 @@ public interface IRegionalCasesClient
         CancellationToken cancellationToken = default);
 
     /// <summary>
-    /// Gets a list of permissions that is relevant to current user in a case according to <paramref attachmentName="accessToken"/>.
+    /// Gets a list of permissions that is relevant to current user in a case according to <paramref name="accessToken"/>.
     /// </summary>
-    /// <param attachmentName="accessToken">The acccess token.</param>
-    /// <param attachmentName="caseId">The server-id of the case to get permissions for.</param>
+    /// <param name="accessToken">The acccess token.</param>
+    /// <param name="caseId">The server-id of the case to get permissions for.</param>
     /// <returns>A task that contains the result of the created query.</returns>
     Task<Permissions> GetPermissionsAsync(
         string accessToken,
@@ -138,11 +138,11 @@ public interface IRegionalCasesClient
         CancellationToken cancellationToken = default);
 
     /// <summary>
-    /// Gets a list of permissions that is relevant to current user in a case according to <paramref attachmentName="accessToken"/>.
+    /// Gets a list of permissions that is relevant to current user in a case according to <paramref name="accessToken"/>.
     /// </summary>
-    /// <param attachmentName="accessToken">The acccess token.</param>
-    /// <param attachmentName="caseId">The server-id of the case to get permissions for.</param>
-    /// <param attachmentName="treatmentGroupId">The server-id of the treatment group containing the case.</param>
+    /// <param name="accessToken">The acccess token.</param>
+    /// <param name="caseId">The server-id of the case to get permissions for.</param>
+    /// <param name="treatmentGroupId">The server-id of the treatment group containing the case.</param>
     /// <returns>A task that contains the result of the created query.</returns>
     Task<Permissions> GetPermissionsAsync(
         string accessToken,
@@ -153,8 +153,8 @@ public interface IRegionalCasesClient
     /// <summary>
     /// Sets the status of a case to deleted.
     /// </summary>
-    /// <param attachmentName="accessToken">The acccess token.</param>
-    /// <param attachmentName="caseId">The server-id of the case to get permissions for.</param>
+    /// <param name="accessToken">The acccess token.</param>
+    /// <param name="caseId">The server-id of the case to get permissions for.</param>
     /// <returns>A task that contains the result of the created query.</returns>
     Task DeleteCaseAsync(
         string accessToken,
@@ -164,9 +164,9 @@ public interface IRegionalCasesClient
     /// <summary>
     /// Gets an enumerable of Updated cases from a specific time until now.
     /// </summary>
-    /// <param attachmentName="accessToken">The acccess token.</param>
-    /// <param attachmentName="treatmentGroupId">The treatment group to scope the operation to.</param>
-    /// <param attachmentName="from">An specification of which timestamp to return updated cases from. I.e. only return cases updated later than the supplied value</param>
+    /// <param name="accessToken">The acccess token.</param>
+    /// <param name="treatmentGroupId">The treatment group to scope the operation to.</param>
+    /// <param name="from">An specification of which timestamp to return updated cases from. I.e. only return cases updated later than the supplied value</param>
     /// <returns>A task that contains the result of the created query.</returns>
     Task<IEnumerable<UpdatedCase>> GetUpdatedCasesAsync(
         string accessToken,
@@ -177,10 +177,10 @@ public interface IRegionalCasesClient
     /// <summary>
     /// Gets an enumerable of Updated cases from a specific time until another specific time.
     /// </summary>
-    /// <param attachmentName="accessToken">The acccess token.</param>
-    /// <param attachmentName="treatmentGroupId">The treatment group to scope the operation to.</param>
-    /// <param attachmentName="from">An specification of which timestamp to return updated cases from. I.e. only return cases updated later than the supplied value</param>
-    /// <param attachmentName="to">An specification of which timestamp to return updated cases to. I.e. only return cases updated earlier than the supplied value</param>
+    /// <param name="accessToken">The acccess token.</param>
+    /// <param name="treatmentGroupId">The treatment group to scope the operation to.</param>
+    /// <param name="from">An specification of which timestamp to return updated cases from. I.e. only return cases updated later than the supplied value</param>
+    /// <param name="to">An specification of which timestamp to return updated cases to. I.e. only return cases updated earlier than the supplied value</param>
     /// <returns>A task that contains the result of the created query.</returns>
     Task<IEnumerable<UpdatedCase>> GetUpdatedCasesAsync(
         string accessToken,
@@ -192,9 +192,9 @@ public interface IRegionalCasesClient
     /// <summary>
     /// Gets a case increment by id.
     /// </summary>
-    /// <param attachmentName="accessToken">The acccess token.</param>
-    /// <param attachmentName="caseId">The case to get the increment for.</param>
-    /// <param attachmentName="incrementId">The id of the increment.</param>
+    /// <param name="accessToken">The acccess token.</param>
+    /// <param name="caseId">The case to get the increment for.</param>
+    /// <param name="incrementId">The id of the increment.</param>
     /// <returns>A task that contains the result of the created query.</returns>
     Task<CaseIncrement> GetCaseIncrementAsync(
         string accessToken,
@@ -203,14 +203,14 @@ public interface IRegionalCasesClient
         CancellationToken cancellationToken = default);
 
     /// <summary>
-    /// Update a case on a treatment group, using the provided <paramref attachmentName="accessToken"/> for authorization.
+    /// Update a case on a treatment group, using the provided <paramref name="accessToken"/> for authorization.
     /// </summary>
-    /// <param attachmentName="accessToken">The acccess token.</param>
-    /// <param attachmentName="caseId">The id of the case to update.</param>
-    /// <param attachmentName="treatmentGroupId">The id of the treatment group containing the case.</param>
-    /// <param attachmentName="updateCaseModel">The command object to send to the server, containing emails to share with, recipientInformation, AddedAttachments and RemovableAttachments (by attachment server id).</param>
-    /// <param attachmentName="attachments">The case attachments to add to the case along with AddedAttachments in the updateCaseModel.</param>
-    /// <param attachmentName="cancellationToken">The cancel token.</param>
+    /// <param name="accessToken">The acccess token.</param>
+    /// <param name="caseId">The id of the case to update.</param>
+    /// <param name="treatmentGroupId">The id of the treatment group containing the case.</param>
+    /// <param name="updateCaseModel">The command object to send to the server, containing emails to share with, recipientInformation, AddedAttachments and RemovableAttachments (by attachment server id).</param>
+    /// <param name="attachments">The case attachments to add to the case along with AddedAttachments in the updateCaseModel.</param>
+    /// <param name="cancellationToken">The cancel token.</param>
     /// /// <returns>A task that represents the asynchronous operation.</returns>
     Task UpdateCase(
         string accessToken,
@@ -221,11 +221,11 @@ public interface IRegionalCasesClient
         params Attachment[] attachments);
 
     /// <summary>
-    /// Gets the full text version of a comment, using the provided <paramref attachmentName="accessToken"/> for authorization.
+    /// Gets the full text version of a comment, using the provided <paramref name="accessToken"/> for authorization.
     /// </summary>
-    /// <param attachmentName="accessToken">The acccess token</param>
-    /// <param attachmentName="caseId">The id of the case that contains the comment to return a full text version of.</param>
-    /// <param attachmentName="commentId">The id of the comment to return a full text version of.</param>
+    /// <param name="accessToken">The acccess token</param>
+    /// <param name="caseId">The id of the case that contains the comment to return a full text version of.</param>
+    /// <param name="commentId">The id of the comment to return a full text version of.</param>
     /// <returns>A task that represents the asynchronous operation.</returns>
     Task<string?> GetCommentFullText(
         string accessToken, Guid caseId, Guid commentId, CancellationToken cancellationToken = default);
