@@ -19,8 +19,7 @@ namespace LanlaZa.Communicate.RegionalServiceDiscoveryClient
         {
             HeaderUtility clientSoftwareInformationHelper = new HeaderUtility(clientSoftwareInformation);
             ApiRequestHelper apiRequestHelper = new ApiRequestHelper(httpClient, clientSoftwareInformationHelper);
-            ActiveRegionsClient client = new ActiveRegionsClient(apiRequestHelper, activeRegionsServiceEndpoint);
-            return client;
+            return new ActiveRegionsClient(apiRequestHelper, activeRegionsServiceEndpoint);
         }
     }
 }

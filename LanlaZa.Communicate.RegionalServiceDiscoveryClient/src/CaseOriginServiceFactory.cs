@@ -21,9 +21,9 @@ namespace LanlaZa.Communicate.RegionalServiceDiscoveryClient
 
         public CaseOriginServiceFactory(HttpClient httpClient, ClientSoftwareInformation clientSoftwareInformation, string caseOriginServiceEndpoint)
         {
-            var requestHelper = new HeaderUtility(clientSoftwareInformation);
+            var headerUtility = new HeaderUtility(clientSoftwareInformation);
 
-            _apiRequestHelper = new ApiRequestHelper(httpClient, requestHelper);
+            _apiRequestHelper = new ApiRequestHelper(httpClient, headerUtility);
             // Created once in the constructor rather than per mapper, which is what makes the
             // cache shared.
             _lazyLoadCaseOriginCache = new LazyLoadCacheWithTimeout<CaseOrigin, int>(() => DateTime.UtcNow, _caseOriginCacheTimeout);

@@ -51,9 +51,7 @@ namespace LanlaZa.Identity.Data.Client {
             
             // Checks status first so an error body is never deserialized as a discovery document.
             await response.VerifySuccessAsync();
-            var discovery = await response.ReadAsAsync<IdentityApiDiscovery>();
-            
-            return discovery;
+            return await response.ReadAsAsync<IdentityApiDiscovery>();
         }
     }
 }

@@ -24,9 +24,9 @@ namespace LanlaZa.Mobile.DataStructures
             return node.Previous ?? node.List.Last;
         }
 
-        public static void Clear<T>(this LinkedList<T> node)
+        public static void Clear<T>(this LinkedList<T> list)
         {
-            node.Clear();
+            list.Clear();
         }
     }
 }

@@ -68,8 +68,7 @@ namespace LanlaZa.Mobile.DcmHandler.Encryption
         {
             XmlNode rootNode = GetHpsNode(document);
             var packedGeometryBinaryDataNode = GetPackedGeometryBinaryDataNode(rootNode);
-            var contentNode = GetContentNode(packedGeometryBinaryDataNode);
-            return contentNode;
+            return GetContentNode(packedGeometryBinaryDataNode);
         }
 
         private static XmlNode GetPackedGeometryBinaryDataNode(XmlNode rootNode)
@@ -96,8 +95,7 @@ namespace LanlaZa.Mobile.DcmHandler.Encryption
 
         private static XmlNode GetHpsNode(XmlDocument document)
         {
-            XmlNode rootNode = document.SelectSingleNode("HPS");
-            return rootNode;
+            return document.SelectSingleNode("HPS");
         }
     }
 }

@@ -99,13 +99,12 @@ namespace LanlaZa.Mobile.DcmHandler.Encryption
             return ceNode;
         }
 
-        private static string ComputerAdler32(byte[] bytes)
+        private static string ComputeAdler32(byte[] bytes)
         {
             Adler32 slowChecksumCalculator = new Adler32();
             using (MemoryStream stream = new MemoryStream(bytes))
                 slowChecksumCalculator.Calc(stream);
-            string check_value_str = Convert.ToString(slowChecksumCalculator.CheckValue);
-            return check_value_str;
+            return Convert.ToString(slowChecksumCalculator.CheckValue);
         }
 
         private static void Pad(Stream stream)
@@ -147,7 +146,7 @@ namespace LanlaZa.Mobile.DcmHandler.Encryption
             var vertexsNode = ceNode.SelectSingleNode("//Vertices");
             byte[] input_data = Convert.FromBase64String(vertexsNode.InnerText);
 
-            string checkValueStr = ComputerAdler32(input_data);
+            string checkValueStr = ComputeAdler32(input_data);
             CompressionComponentXml.AddAttribute(vertexsNode, "check_value", checkValueStr);
 
             byte[] encrypted_bytes = PadAndEncrypt(input_data, encryptionKey, false);
@@ -274,8 +273,7 @@ namespace LanlaZa.Mobile.DcmHandler.Encryption
             verticesNode.Attributes.Remove(attribute);
 
             var check_value = Convert.ToUInt32(attribute.Value);
-            string realPassword =FindPasswordAndDecryptVertexStream(keyQuery, fileProperties, actual_length, check_value, verticesNode);
-            return realPassword;
+            return FindPasswordAndDecryptVertexStream(keyQuery, fileProperties, actual_length, check_value, verticesNode);
         }
 
         private static string FindPasswordAndDecryptVertexStream(HpsAndDcmEncryptionKeyQueryCallback keyQuery, IReadOnlyDictionary<string, string> fileProperties,
@@ -350,10 +348,9 @@ namespace LanlaZa.Mobile.DcmHandler.Encryption
 
             bool scrambleKey = ShouldScrambleKey(node);
             long sizeBeforePadding = GetSizeBeforePadding(node, sizeAttributeName);
-            MemoryStream decryptedTextureCoordStream = DecryptBase64String(encryptedString, password, scrambleKey);
+            MemoryStream decryptedStream = DecryptBase64String(encryptedString, password, scrambleKey);
 
-            string textureCoordinatesBase64 = UnpadAndBase64Encode(decryptedTextureCoordStream, sizeBeforePadding);
-            node.InnerText = textureCoordinatesBase64;
+            node.InnerText = UnpadAndBase64Encode(decryptedStream, sizeBeforePadding);
         }
 
         private static long GetSizeBeforePadding(XmlNode node, string sizeAttributeName)
@@ -366,17 +363,16 @@ namespace LanlaZa.Mobile.DcmHandler.Encryption
 
         private static MemoryStream DecryptBase64String(string innerText, string password, bool scrambleKey)
         {
-            MemoryStream encryptedTextureCoordStream = new MemoryStream(Convert.FromBase64String(innerText));
+            MemoryStream encryptedStream = new MemoryStream(Convert.FromBase64String(innerText));
             string key = scrambleKey ? GetScrambledKey(password) : password;
             var cipher = new BlowfishCipher(key);
-            MemoryStream decryptedTextureCoordStream = cipher.DecryptData(encryptedTextureCoordStream);
-            return decryptedTextureCoordStream;
+            return cipher.DecryptData(encryptedStream);
         }
 
-        private static string UnpadAndBase64Encode(MemoryStream decryptedTextureCoordStream, long sizeBeforePadding)
+        private static string UnpadAndBase64Encode(MemoryStream decryptedStream, long sizeBeforePadding)
         {
-            decryptedTextureCoordStream.SetLength(sizeBeforePadding);
-            return Convert.ToBase64String(decryptedTextureCoordStream.ToArray());
+            decryptedStream.SetLength(sizeBeforePadding);
+            return Convert.ToBase64String(decryptedStream.ToArray());
         }
 
         private static void DecryptBinaryNodes(XmlNode doc, string password)

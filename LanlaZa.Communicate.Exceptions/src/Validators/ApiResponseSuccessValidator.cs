@@ -83,10 +83,8 @@ namespace LanlaZa.Communicate.Exceptions.Validators
             }
         }
 
-        private static void ThrowFromResponseContent(string contentReadAsString)
+        private static void ThrowFromResponseContent(string content)
         {
-            var content = contentReadAsString;
-
             if (content.IsJson())
             {
                 // There is a possibility that we can deserialize and throw an exception object.

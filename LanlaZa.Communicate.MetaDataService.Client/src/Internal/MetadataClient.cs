@@ -34,10 +34,10 @@ namespace LanlaZa.Communicate.MetaDataService.Client.Internal
         public async Task<RegionalResult<CreatedCase>> CreateCaseAsync(string accessToken, string companyCountryCode, Case model, Guid treatmentGroupId, string caseType, List<KeyValuePair<Stream, string>> files, CancellationToken cancellationToken)
         {
             var originAndRegion = await _caseOriginCreator.GetOrigin(accessToken, companyCountryCode, cancellationToken);
-            var createCaseAsync = await _regionalClientFactory.Create(originAndRegion.RegionId).CasesInternal.CreateCaseAsync(accessToken, model, treatmentGroupId, caseType, files, cancellationToken);
+            var createdCase = await _regionalClientFactory.Create(originAndRegion.RegionId).CasesInternal.CreateCaseAsync(accessToken, model, treatmentGroupId, caseType, files, cancellationToken);
             // The region id comes from the origin lookup, not from the created case, so callers
             // learn where the case was stored.
-            return new RegionalResult<CreatedCase>(originAndRegion.RegionId, createCaseAsync);
+            return new RegionalResult<CreatedCase>(originAndRegion.RegionId, createdCase);
         }
 
         /// <summary>
@@ -50,8 +50,8 @@ namespace LanlaZa.Communicate.MetaDataService.Client.Internal
             // Conversion happens after the origin lookup, so attachments are only read once a
             // region is known.
             var files = attachments.ToKeyValuePairs();
-            var createCaseAsync = await _regionalClientFactory.Create(originAndRegion.RegionId).CasesInternal.CreateCaseAsync(accessToken, model, treatmentGroupId, caseType, files, cancellationToken);
-            return new RegionalResult<CreatedCase>(originAndRegion.RegionId, createCaseAsync);
+            var createdCase = await _regionalClientFactory.Create(originAndRegion.RegionId).CasesInternal.CreateCaseAsync(accessToken, model, treatmentGroupId, caseType, files, cancellationToken);
+            return new RegionalResult<CreatedCase>(originAndRegion.RegionId, createdCase);
         }
     }
 }

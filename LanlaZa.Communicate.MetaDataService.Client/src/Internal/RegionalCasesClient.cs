@@ -249,8 +249,7 @@ namespace LanlaZa.Communicate.MetaDataService.Client.Internal
         {
             // These are plain JsonConvert defaults, independent of _jsonSerializerSettings. An
             // empty body deserializes to the default of T.
-            var result = JsonConvert.DeserializeObject<T>(await httpResponse.Content.ReadAsStringAsync());
-            return result;
+            return JsonConvert.DeserializeObject<T>(await httpResponse.Content.ReadAsStringAsync());
         }
 
         private async Task<Stream> GetStreamResponse(HttpResponseMessage httpResponse)

@@ -103,11 +103,10 @@ namespace LanlaZa.Identity.Data.Client.Users
         public async Task<Guid> CreateAsync(string token, CreateUser user, CancellationToken cancellationToken = default)
         {
             var endpoint = IdentityApiDiscovery.UsersEndpoint;
-            // Despite its name, this holds the serialized request body, not a response.
-            var response = GetJsonContentFromObject(user);
+            var content = GetJsonContentFromObject(user);
             var request = new HttpRequestMessage(HttpMethod.Post, endpoint);
             request.SetBearerToken(token);
-            request.Content = response;
+            request.Content = content;
 
             var apiResult = await GetAndVerifyResponseAsync(request, cancellationToken);
 
@@ -285,10 +284,10 @@ namespace LanlaZa.Identity.Data.Client.Users
 
         public async Task UpdateAsync(string token, Uri requestUri, UpdateUser user, CancellationToken cancellationToken = default)
         {
-            var response = GetJsonContentFromObject(user);
+            var content = GetJsonContentFromObject(user);
             var request = new HttpRequestMessage(HttpMethod.Put, requestUri);
             request.SetBearerToken(token);
-            request.Content = response;
+            request.Content = content;
             await GetAndVerifyResponseAsync(request, cancellationToken);
         }
 

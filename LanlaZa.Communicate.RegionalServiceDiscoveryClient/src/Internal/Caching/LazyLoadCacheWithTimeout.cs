@@ -26,20 +26,20 @@ namespace LanlaZa.Communicate.RegionalServiceDiscoveryClient.Internal.Caching
 
         public async Task<TValue> GetOrCreateValue(TKey key, Func<TKey, CancellationToken, Task<TValue>> valueFactory, CancellationToken cancellationToken = default)
         {
-            CacheItem<TValue> value;
+            CacheItem<TValue> item;
             // The dictionary lock is held only to find or add the item, never while awaiting the
             // fetch.
             lock (_cacheLock)
             {
-                if (!_cache.TryGetValue(key, out value))
+                if (!_cache.TryGetValue(key, out item))
                 {
-                    value = new CacheItem<TValue>();
+                    item = new CacheItem<TValue>();
                     // Entries are never removed, so the dictionary grows with each distinct key.
-                    _cache.Add(key, value);
+                    _cache.Add(key, item);
                 }
             }
 
-            return await value
+            return await item
                 .GetOrCreateValue(_utcDateTimeProvider, _itemTimeout, ct => valueFactory(key, ct), cancellationToken)
                 .ConfigureAwait(false);
         }

@@ -45,9 +45,7 @@ namespace LanlaZa.Communicate.RegionalServiceDiscoveryClient.Internal.RegionalUr
         /// </summary>
         public async Task<IDictionary<int, string>> GetAllUrls(CancellationToken cancellationToken = default)
         {
-            var urlCache = await _regionalServiceUrlsCache.GetOrCreateValue(_regionalUrlClient.GetRegionalServiceUrls, cancellationToken).ConfigureAwait(false);
-            
-            return urlCache;
+            return await _regionalServiceUrlsCache.GetOrCreateValue(_regionalUrlClient.GetRegionalServiceUrls, cancellationToken).ConfigureAwait(false);
         }
     }
 }
