@@ -270,12 +270,12 @@ namespace LanlaZa.Mobile.Managers
 
             Case c = possibleCase.Value;
             // The return value is whatever UpdateStateHistory reports, passed back to the caller.
-            bool crossPlatformIsNew = c.UpdateStateHistory(true, caseStatus, user.AccountID);
+            bool historyEntryAdded = c.UpdateStateHistory(true, caseStatus, user.AccountID);
             // The new state depends on whether the user is a clinic as well as on the approve or
             // reject status.
             c.CaseState = CaseStateConverter.GetCaseStateAfterApproveReject(user.IsClinic, caseStatus, c.CaseState);
             this.AddCase(c);
-            return crossPlatformIsNew;
+            return historyEntryAdded;
         }
 
         public void AddCase(Case @case)
@@ -286,10 +286,10 @@ namespace LanlaZa.Mobile.Managers
             }
         }
 
-        public Task AddResource(string caseId, string tempFile, ModelInfo attachment)
+        public Task AddResource(string caseId, string tempFile, ModelInfo model)
         {
             // Runs on a background task; the move happens outside the case lock.
-            return Task.Run(() => _repository.MoveResourceToDestination(tempFile, attachment.ModelResource.Filename, caseId));
+            return Task.Run(() => _repository.MoveResourceToDestination(tempFile, model.ModelResource.Filename, caseId));
         }
 
         /// <summary>

@@ -437,8 +437,7 @@ namespace LanlaZa.Mobile.Managers
             try
             {
                 // Any failure counts as not accepted.
-                var result = await _consentsClient.IsAnyOfAgreementsAccepted(User.CompanyID);
-                return result;
+                return await _consentsClient.IsAnyOfAgreementsAccepted(User.CompanyID);
             }
             catch (Exception)
             {

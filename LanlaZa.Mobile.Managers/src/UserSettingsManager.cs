@@ -383,7 +383,7 @@ namespace LanlaZa.Mobile.Managers
         {
             // Users whose company country is in this list start with notifications turned off and
             // are shown the initialization notice.
-            string[] optInCounties = { "CN" };
+            string[] optInCountries = { "CN" };
 
             // Setting Cutoff also resets the case marker. The explicit reset on the next line
             // repeats it.
@@ -391,7 +391,7 @@ namespace LanlaZa.Mobile.Managers
             LatestModifiedCaseTicks = 0;
             ActiveFilters = new Dictionary<ActiveCase, dynamic>();
 
-            if (optInCounties.Contains(UserManager.Instance.User.CompanyCountry))
+            if (optInCountries.Contains(UserManager.Instance.User.CompanyCountry))
             {
                 //Force disable on opt in countries
                 await SwitchNotifications(false);

@@ -173,7 +173,7 @@ namespace LanlaZa.Mobile.HttpHandling.Authentication
         /// </summary>
         private async Task<Token> RefreshAuthentication()
         {
-            var tokenRequest = await _client.RequestRefreshTokenAsync(new RefreshTokenRequest
+            var tokenResponse = await _client.RequestRefreshTokenAsync(new RefreshTokenRequest
             {
                 Address = _token.TokenAddress,
                 ClientId = _clientId,
@@ -181,30 +181,30 @@ namespace LanlaZa.Mobile.HttpHandling.Authentication
                 RefreshToken = _token.RefreshToken
             });
 
-            if (tokenRequest.IsError)
+            if (tokenResponse.IsError)
             {
                 // Network failures are rethrown as they are, so callers can tell being offline
                 // apart from a rejected token.
-                if (tokenRequest.Exception is HttpRequestException)
+                if (tokenResponse.Exception is HttpRequestException)
                 {
-                    throw tokenRequest.Exception;
+                    throw tokenResponse.Exception;
                 }
                 
                 // && binds tighter than ||, so invalid_grant matches whatever the error type is,
                 // while invalid_client must be a protocol error.
-                if (tokenRequest.ErrorType == ResponseErrorType.Protocol &&
-                    tokenRequest.Error == "invalid_client" || tokenRequest.Error == "invalid_grant")
+                if (tokenResponse.ErrorType == ResponseErrorType.Protocol &&
+                    tokenResponse.Error == "invalid_client" || tokenResponse.Error == "invalid_grant")
                 {
                     //Signal that the user should be locked out from using the cached token as the client no longer have acccess 
                     return default(Token);
                 }
 
-                throw new TokenException(tokenRequest.Error);
+                throw new TokenException(tokenResponse.Error);
             }
 
             // The refresh response has no identity token, so the old one is kept for logout,
             // together with the original token address.
-            return new Token(tokenRequest.AccessToken, _token.IdentityToken, tokenRequest.TokenType, tokenRequest.RefreshToken, tokenRequest.ExpiresIn, _token.TokenAddress);
+            return new Token(tokenResponse.AccessToken, _token.IdentityToken, tokenResponse.TokenType, tokenResponse.RefreshToken, tokenResponse.ExpiresIn, _token.TokenAddress);
         }
     }
 }

@@ -11,6 +11,6 @@ namespace LanlaZa.Mobile.HttpHandling.Models
         /// <summary>
         /// Takes a temporary file path, not the model bytes.
         /// </summary>
-        Task AddResource(string caseId, string tempFile, ModelInfo attachment);
+        Task AddResource(string caseId, string tempFile, ModelInfo model);
     }
 }

@@ -161,13 +161,13 @@ namespace LanlaZa.Mobile.Managers.Handlers
 
         public async Task AddCommentToPendingQueue(Comment comment)
         {
-            var id = new PendingComment
+            var pendingComment = new PendingComment
             {
                 Id = comment.Id,
                 CommentID = comment.CommentID
             };
 
-            PushPendingCommentIDs(id);
+            PushPendingCommentIDs(pendingComment);
             // Starts draining the whole queue, not just this comment.
             await SendPendingComments();
         }
@@ -360,7 +360,7 @@ namespace LanlaZa.Mobile.Managers.Handlers
             PopPendingComment();
             UpdateCommentState(comment.Id, comment.CommentID, CommentState.Sent);
             CommentSent?.Invoke(new Guid(comment.Id), null);
-            CaseManager.Instance.CaseUpdated?.Invoke(comment.Id.ToString());
+            CaseManager.Instance.CaseUpdated?.Invoke(comment.Id);
         }
 
         private void PendingCommentSentWithFailure(Comment comment, Exception e)

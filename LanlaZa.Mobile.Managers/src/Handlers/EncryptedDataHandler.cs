@@ -55,8 +55,7 @@ namespace LanlaZa.Mobile.Managers.Handlers
                         using (var cs = new CryptoStream(fileStream, decryptor, CryptoStreamMode.Read))
                         using (var sr = new StreamReader(cs))
                         {
-                            var readToEnd = sr.ReadToEnd();
-                            return JsonSerializer.Deserialize<T>(readToEnd, SerializerOptions);
+                            return JsonSerializer.Deserialize<T>(sr.ReadToEnd(), SerializerOptions);
                         }
                     }
                 }

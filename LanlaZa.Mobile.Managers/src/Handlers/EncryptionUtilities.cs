@@ -17,7 +17,7 @@ namespace LanlaZa.Mobile.Managers.Handlers
             // This caps the copy so input over 32 bytes does not overrun the buffer.
             var length = Math.Min(32, byteArray.Length);
 
-            var byteArray2 = new byte[32]
+            var key = new byte[32]
             {
                 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00,
                 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00,
@@ -25,9 +25,9 @@ namespace LanlaZa.Mobile.Managers.Handlers
                 0x00, 0x00
             };
 
-            Buffer.BlockCopy(byteArray, 0, byteArray2, 0, length);
+            Buffer.BlockCopy(byteArray, 0, key, 0, length);
 
-            return byteArray2;
+            return key;
         }
     }
 }

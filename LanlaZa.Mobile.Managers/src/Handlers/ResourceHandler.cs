@@ -39,7 +39,7 @@ namespace LanlaZa.Mobile.Managers.Handlers
 
         public void DeleteResources(string caseId)
         {
-            var path = ResourceForDirectory(caseId);
+            var path = CaseDirectory(caseId);
 
             if (Directory.Exists(path))
                 Directory.Delete(path, true);
@@ -59,7 +59,7 @@ namespace LanlaZa.Mobile.Managers.Handlers
         {
             lock (_readWriteLock)
             {
-                var dirPath = ResourceForDirectory(caseId);
+                var dirPath = CaseDirectory(caseId);
                 var filePath = Path.Combine(dirPath, fileName);
                 return File.Exists(filePath);
             }
@@ -67,7 +67,7 @@ namespace LanlaZa.Mobile.Managers.Handlers
 
         public void DeleteResource(string fileName, string caseId)
         {
-            var dirPath = ResourceForDirectory(caseId);
+            var dirPath = CaseDirectory(caseId);
             var filePath = Path.Combine(dirPath, fileName);
             if (File.Exists(filePath))
                 File.Delete(filePath);
@@ -75,19 +75,19 @@ namespace LanlaZa.Mobile.Managers.Handlers
 
         public string PathToResource(string fileName, string caseId)
         {
-            var path = ResourceForDirectory(caseId);
+            var path = CaseDirectory(caseId);
 
             return Path.Combine(path, fileName);
         }
 
-        string ResourceForDirectory(string caseId)
+        string CaseDirectory(string caseId)
         {
             return Path.Combine(_pathToDirectory, caseId);
         }
 
         void CreateDirectoryForCaseId(string caseId)
         {
-            var path = ResourceForDirectory(caseId);
+            var path = CaseDirectory(caseId);
 
             Directory.CreateDirectory(path);
         }

@@ -43,8 +43,7 @@ namespace LanlaZa.Mobile.HttpHandling.Cases.Clients
         {
             var token = await GetUserToken();
             var client = await CreateMetadataClient();
-            var result = await client.CreateCaseAsync(token, Settings.CompanyCountry, @case, Settings.TreatmentGroupId, _caseTypeForSmileDesign, cancellationToken, attachments);
-            return result;
+            return await client.CreateCaseAsync(token, Settings.CompanyCountry, @case, Settings.TreatmentGroupId, _caseTypeForSmileDesign, cancellationToken, attachments);
         }
 
         public async Task ApproveCaseAsync(string regionId, string caseId, CancellationToken cancellationToken = default(CancellationToken))
@@ -81,16 +80,14 @@ namespace LanlaZa.Mobile.HttpHandling.Cases.Clients
         {
             var token = await GetUserToken();
             var client = await GetRegionalClient(regionId);
-            var resultCase = await client.GetCaseAsync(token, new Guid(caseId), cancellationToken);
-            return resultCase;
+            return await client.GetCaseAsync(token, new Guid(caseId), cancellationToken);
         }
 
         public async Task<Permissions> GetPermissionsAsync(string regionId, string caseId, CancellationToken cancellationToken = default(CancellationToken))
         {
             var token = await GetUserToken();
             var client = await GetRegionalClient(regionId);
-            var permissions = await client.GetPermissionsAsync(token, new Guid(caseId), cancellationToken);
-            return permissions;
+            return await client.GetPermissionsAsync(token, new Guid(caseId), cancellationToken);
         }
 
         public async Task<System.Collections.Generic.IEnumerable<UpdatedCase>> GetUpdatesForCaseAsync(string regionId, string caseId, DateTime updateTime, CancellationToken cancellationToken = default(CancellationToken))
@@ -110,16 +107,14 @@ namespace LanlaZa.Mobile.HttpHandling.Cases.Clients
         {
             var token = await GetUserToken();
             var client = await GetRegionalClient(regionId);
-            var caseIncrement = await client.GetCaseIncrementAsync(token, updatedCase.CaseId, updatedCase.UpdateId, cancellationToken);
-            return caseIncrement;
+            return await client.GetCaseIncrementAsync(token, updatedCase.CaseId, updatedCase.UpdateId, cancellationToken);
         }
 
         public async Task<string> GetFullCommentAsync(string regionId, string caseId, Guid commentId, CancellationToken cancellationToken = default(CancellationToken))
         {
             var token = await GetUserToken();
             var client = await GetRegionalClient(regionId);
-            var fullComment = await client.GetCommentFullText(token, new Guid(caseId), commentId, cancellationToken);
-            return fullComment;
+            return await client.GetCommentFullText(token, new Guid(caseId), commentId, cancellationToken);
         }
 
         public async Task<Case> GetNewestCaseAsync(string regionId, CancellationToken cancellationToken = default(CancellationToken))

@@ -218,9 +218,9 @@ namespace LanlaZa.Mobile.HttpHandling.Cases.Implementation
             if(stateString != null || statusString != null)
             {
                 var state = CaseStateConverter.GetOrderState(statusString, stateString, user);
-                // Zero is treated as "no state recognised" and leaves the previous value in place;
-                // the same rule applies to state and status below.
-                if (state != 0)
+                // Undefined is treated as "no state recognised" and leaves the previous value in
+                // place; the same rule applies to state and status below.
+                if (state != CaseState.Undefined)
                 {
                     target.CaseState = state;
                 }
@@ -232,16 +232,16 @@ namespace LanlaZa.Mobile.HttpHandling.Cases.Implementation
                 ? Status.Ok
                 : CaseStateConverter.GetStatusFromString(statusString);
 
-            if (newState != 0)
+            if (newState != State.Undefined)
             {
                 target.State = newState;
             }
-            if (newStatus != 0)
+            if (newStatus != Status.Undefined)
             {
                 target.Status = newStatus;
             }
 
-            if (newState != 0 || newStatus != 0)
+            if (newState != State.Undefined || newStatus != Status.Undefined)
             {
                 // A history entry is written whenever either part is recognised, even if the
                 // values equal the current ones.

@@ -40,10 +40,10 @@ namespace LanlaZa.Mobile.HttpHandling.Cases.Implementation
                     return;
                 }
 
-                var oldestCaseInCache = _caseCache.GetFirstCase();
+                var cachedCase = _caseCache.GetFirstCase();
                 // The cache is rebuilt when it is empty, holds a different case, or holds an older
                 // version of the same case. An equal or newer cached version is kept.
-                if (!oldestCaseInCache.HasValue || newestCase.Id.ToString() != oldestCaseInCache.Value.Id || newestCase.Version > oldestCaseInCache.Value.Version)
+                if (!cachedCase.HasValue || newestCase.Id.ToString() != cachedCase.Value.Id || newestCase.Version > cachedCase.Value.Version)
                 {
                     _caseCache.Reset();
 
@@ -57,7 +57,7 @@ namespace LanlaZa.Mobile.HttpHandling.Cases.Implementation
                 }
                 else
                 {
-                    caseUpdated?.Invoke(new CaseUpdateInfo(oldestCaseInCache.Value.Id, CaseUpdateType.Ignored, DateTime.UtcNow, false));
+                    caseUpdated?.Invoke(new CaseUpdateInfo(cachedCase.Value.Id, CaseUpdateType.Ignored, DateTime.UtcNow, false));
                 }
             }, didStart);
         }

@@ -32,7 +32,7 @@ namespace LanlaZa.Mobile.HttpHandling.Users.Implementation
         private readonly LazyDataClient<IConnectionServiceClient> _connectionDataClient;
         private readonly Func<Task<string>> _getUserToken;
         private readonly JwtSecurityTokenHandler _jwtTokenHandler;
-        private readonly string _sign;
+        private readonly string _sessionId;
 
         public UserHandler(UserDataClient dataClient,
             LazyDataClient<Identity.Data.Client.IIdentityDataClient> identityDataClient,
@@ -47,7 +47,7 @@ namespace LanlaZa.Mobile.HttpHandling.Users.Implementation
             _jwtTokenHandler = new JwtSecurityTokenHandler();
             // One random 32-character hex value per handler instance, stamped as SessionId on
             // every user this instance maps, so users read by the same handler share it.
-            _sign = Guid.NewGuid().ToString("d").Replace("-", "");
+            _sessionId = Guid.NewGuid().ToString("d").Replace("-", "");
             _getUserToken = getUserToken;
         }
 
@@ -156,15 +156,15 @@ namespace LanlaZa.Mobile.HttpHandling.Users.Implementation
         }
 
         /// <summary>
-        /// Despite the parameter name, the items are treatment group ids. Partners reached through
-        /// several groups appear once per group, each with its own logo request.
+        /// Partners reached through several groups appear once per group, each with its own logo
+        /// request.
         /// </summary>
-        private async Task<IList<DataStructures.User.Connection>> GetTreatmentGroupConnectionsAsync(IReadOnlyList<Guid> accounts)
+        private async Task<IList<DataStructures.User.Connection>> GetTreatmentGroupConnectionsAsync(IReadOnlyList<Guid> treatmentGroupIds)
         {
             var connections = new List<DataStructures.User.Connection>();
             var token = await _getUserToken();
             var client = await _connectionDataClient.Client;
-            foreach (var treatmentGroupId in accounts)
+            foreach (var treatmentGroupId in treatmentGroupIds)
             {
                 // Only the first 100 connections per group are read.
                 var connectionsResult = await client.Connections.GetConnectionsAsync(token, treatmentGroupId, 1, 100);
@@ -200,7 +200,7 @@ namespace LanlaZa.Mobile.HttpHandling.Users.Implementation
         {
             var user = new DataStructures.User.User
             {
-                SessionId = _sign,
+                SessionId = _sessionId,
                 AccountID = userDto.Id.ToString(),
                 Firstname = userDto.FirstName,
                 Lastname = userDto.LastName,
