@@ -378,8 +378,8 @@ public class ModelHandler
         {
             // Each stage adds its points in turn, so the camera fits the union of every stage, not
             // just the shown one.
-            var render = CalculateModelBoundariesForStage(stageNumber);
-            totalBoundingVolume.Add(render);
+            var stageBounds = CalculateModelBoundariesForStage(stageNumber);
+            totalBoundingVolume.Add(stageBounds);
         }
         return totalBoundingVolume;
     }
@@ -439,7 +439,6 @@ public class ModelHandler
         foreach (var (id, modelStageFrom) in modelStagesFrom)
         {
             var renderModelFrom = _models[modelStageFrom.ModelId].RenderModel;
-            var transformationFrom = modelStageFrom.Transformation;
             // Models are matched by model id across stages; only models of fromStage are drawn, so
             // models present only in toStage never appear.
             if (modelStagesTo.ContainsKey(id))

@@ -82,11 +82,11 @@ public class ModelStage : IComparer<ModelStage>, IComparable
             return -1;
         }
 
-        var addEqual = x.StageNumber == y.StageNumber;
-        var moveEqual = x.ModelId == y.ModelId;
-        if (!(addEqual && moveEqual))
+        var sameStage = x.StageNumber == y.StageNumber;
+        var sameModelId = x.ModelId == y.ModelId;
+        if (!(sameStage && sameModelId))
         {
-            return !addEqual
+            return !sameStage
                 ? x.StageNumber.CompareTo(y.StageNumber) 
                 : -1;
         }

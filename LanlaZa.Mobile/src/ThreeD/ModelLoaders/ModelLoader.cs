@@ -142,13 +142,13 @@ namespace LanlaZa.Mobile.ThreeD.ModelLoaders
         /// Loads a facet model that already has shared vertices; its indices are copied unchanged
         /// and its normals are used as given.
         /// </summary>
-        public static Material SetupDCMNonTextured(GL gl, FacetModel model, IShaderInfo modelInfo)
+        public static Material SetupDCMNonTextured(GL gl, FacetModel model, IShaderInfo shaderInfo)
         {
           
             #region Get Basic Data
 
             var facetCount = model.FacetCount;
-            var idxCount = model.VertexCount;
+            var vertexCount = model.VertexCount;
 
             var verts  = model.Verts;
             var normals = model.Normals;
@@ -164,9 +164,7 @@ namespace LanlaZa.Mobile.ThreeD.ModelLoaders
 
             #region Opengl part
 
-            var material = SetupOpenGLNonTextured(gl, idxCount, facetCount, normals, verts, indexBuffer, modelInfo);
-           
-            return material;
+            return SetupOpenGLNonTextured(gl, vertexCount, facetCount, normals, verts, indexBuffer, shaderInfo);
             #endregion Opengl part
         }
 
@@ -226,25 +224,23 @@ namespace LanlaZa.Mobile.ThreeD.ModelLoaders
         /// stride and the attribute offsets 0 and 12 that RenderModel.RenderMaterial reads for
         /// untextured materials.
         /// </summary>
-        private static unsafe  Material SetupOpenGLNonTextured(GL gl, int vertexCount, int facetCount, List<Vector3f> normals, List<Vector3f> vertices, uint[] indices, IShaderInfo modelInfo)
+        private static unsafe  Material SetupOpenGLNonTextured(GL gl, int vertexCount, int facetCount, List<Vector3f> normals, List<Vector3f> vertices, uint[] indices, IShaderInfo shaderInfo)
         {
-            // BYTES_PER_VERTEX_AND_NORMAL holds a count of floats, not bytes; the byte size comes
-            // from the multiply by sizeof(float) below.
-            var vertexData = new float[vertexCount * BYTES_PER_VERTEX_AND_NORMAL];
+            var vertexData = new float[vertexCount * FLOATS_PER_VERTEX_AND_NORMAL];
             for (var i = 0; i < vertexCount; i++)
             {
-                vertexData[i * BYTES_PER_VERTEX_AND_NORMAL] = vertices[i].X;
-                vertexData[i * BYTES_PER_VERTEX_AND_NORMAL + 1] = vertices[i].Y;
-                vertexData[i * BYTES_PER_VERTEX_AND_NORMAL + 2] = vertices[i].Z;
-                vertexData[i * BYTES_PER_VERTEX_AND_NORMAL + 3] = normals[i].X;
-                vertexData[i * BYTES_PER_VERTEX_AND_NORMAL + 4] = normals[i].Y;
-                vertexData[i * BYTES_PER_VERTEX_AND_NORMAL + 5] = normals[i].Z;
+                vertexData[i * FLOATS_PER_VERTEX_AND_NORMAL] = vertices[i].X;
+                vertexData[i * FLOATS_PER_VERTEX_AND_NORMAL + 1] = vertices[i].Y;
+                vertexData[i * FLOATS_PER_VERTEX_AND_NORMAL + 2] = vertices[i].Z;
+                vertexData[i * FLOATS_PER_VERTEX_AND_NORMAL + 3] = normals[i].X;
+                vertexData[i * FLOATS_PER_VERTEX_AND_NORMAL + 4] = normals[i].Y;
+                vertexData[i * FLOATS_PER_VERTEX_AND_NORMAL + 5] = normals[i].Z;
             }
             var modelObject = new Material.GLModelObjects();
             gl.GenBuffers(1, ref modelObject.VertexBuffer);
             gl.BindBuffer(GLEnum.ArrayBuffer, modelObject.VertexBuffer);
             fixed (float* buffer = vertexData)
-               gl.BufferData(GLEnum.ArrayBuffer, (nuint)(vertexCount * BYTES_PER_VERTEX_AND_NORMAL * sizeof(float)), buffer, GLEnum.StaticDraw);
+               gl.BufferData(GLEnum.ArrayBuffer, (nuint)(vertexCount * FLOATS_PER_VERTEX_AND_NORMAL * sizeof(float)), buffer, GLEnum.StaticDraw);
            // The buffers are unbound after upload, so drawing code has to bind them again by
            // handle before each draw.
            gl.BindBuffer(GLEnum.ArrayBuffer,0);
@@ -259,7 +255,7 @@ namespace LanlaZa.Mobile.ThreeD.ModelLoaders
             modelObject.NumberOfElements = facetCount*3;
 
 
-            var material = MaterialCreator.MaterialFactory(gl, modelInfo.ShaderType, false);
+            var material = MaterialCreator.MaterialFactory(gl, shaderInfo.ShaderType, false);
             material.OpenGLModelObjects = modelObject;
 
             return material;
@@ -332,8 +328,8 @@ namespace LanlaZa.Mobile.ThreeD.ModelLoaders
 
         private const int STL_HEADER_SIZE = 84;
         private const int STL_FACET_SIZE = 50;
-        private const int BYTES_PER_VERTEX_AND_NORMAL = 6;
-        private const int FLOATS_PER_TEXTURED_VERTEX = 8;
+        internal const int FLOATS_PER_VERTEX_AND_NORMAL = 6;
+        internal const int FLOATS_PER_TEXTURED_VERTEX = 8;
 
     }
 }

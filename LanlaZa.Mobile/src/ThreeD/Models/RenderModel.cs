@@ -185,7 +185,7 @@ namespace LanlaZa.Mobile.ThreeD.Models
                 material.ActivateMaterial(camera, modelProjection);
                 // Stride must match the loader's layout: 6 floats for position and normal, 8 when
                 // two texture coordinates follow.
-                var stride = (uint)(material.HasModelTexture ? sizeof(float) * 8 : sizeof(float) * 6);
+                var stride = (uint)(material.HasModelTexture ? sizeof(float) * ModelLoader.FLOATS_PER_TEXTURED_VERTEX : sizeof(float) * ModelLoader.FLOATS_PER_VERTEX_AND_NORMAL);
                 _gl.BindBuffer(GLEnum.ArrayBuffer, material.OpenGLModelObjects.VertexBuffer);               
                 _gl.EnableVertexAttribArray(0);               
                 _gl.VertexAttribPointer(0, 3, VertexAttribPointerType.Float, false, stride, null); 

@@ -31,10 +31,10 @@ namespace LanlaZa.Mobile.Apps.Shared.Models
             }
         }
 
-        public bool RemoveCase(Case newCase)
+        public bool RemoveCase(Case caseToRemove)
         {
             // Removal uses the case's equality, not the Id match used elsewhere.
-            return Cases.Remove(newCase);
+            return Cases.Remove(caseToRemove);
         }
 
         public void UpdateCase(Case newCase)

@@ -54,7 +54,7 @@ namespace LanlaZa.Mobile.Droid.Shared.Adapters
             if (viewHolder == null)
             {
                 viewHolder = new ImageOptionsAdapterViewHolder();
-                var layoutInflater = (LayoutInflater)_activity.LayoutInflater;
+                var layoutInflater = _activity.LayoutInflater;
                 view = layoutInflater.Inflate(Resource.Layout.button_option_list_item, parent, false);
                 viewHolder.Option= view.FindViewById<Button>(Resource.Id.btnOption);
                 // The click handler is attached only when a row view is first inflated.

@@ -58,34 +58,34 @@ namespace LanlaZa.Mobile.Droid.Shared.Custom
 
             var blurTemplate = Bitmap.CreateBitmap(bmp, 0, 0, bmp.Width, requiredHeight);
             // A separate output bitmap, so the blur never reads and writes the same pixels.
-            var blurMiddleware = blurTemplate.Copy(blurTemplate.GetConfig(), true);
+            var blurOutput = blurTemplate.Copy(blurTemplate.GetConfig(), true);
 
             var rs = RenderScript.Create(_context);
             var theIntrinsic = ScriptIntrinsicBlur.Create(rs, Element.U8_4(rs));
             var tmpIn = RenderscriptAllocation.CreateFromBitmap(rs, blurTemplate);
-            var tmpFin = RenderscriptAllocation.CreateFromBitmap(rs, blurMiddleware);
+            var tmpOut = RenderscriptAllocation.CreateFromBitmap(rs, blurOutput);
 
             theIntrinsic.SetRadius(radius);
             theIntrinsic.SetInput(tmpIn);
-            theIntrinsic.ForEach(tmpFin);
-            tmpFin.CopyTo(blurMiddleware);
+            theIntrinsic.ForEach(tmpOut);
+            tmpOut.CopyTo(blurOutput);
 
             rs.Destroy();
 
             // The original goes first and the blurred strip over its top, so in half mode the
             // lower half stays sharp.
             canvas.DrawBitmap(bmp, 0, 0, null);
-            canvas.DrawBitmap(blurMiddleware, 0, 0, null);
+            canvas.DrawBitmap(blurOutput, 0, 0, null);
 
             // The source bitmap is not recycled here; the caller still owns it.
             if (!blurTemplate.Equals(bmp))
             {
                 blurTemplate.Recycle();
             }
-            blurMiddleware.Recycle();
+            blurOutput.Recycle();
 
             tmpIn.Destroy();
-            tmpFin.Destroy();
+            tmpOut.Destroy();
             theIntrinsic.Destroy();
 
             return result;

@@ -27,9 +27,9 @@ public class BlurImageConverter : IImageConverter
         }
         else
         {
-            using var blurred = await ImageHelpers.ResizeToBitmap(originalImage, _dimensions);
-            using var image = new BlurredTransformation(false).Transform(blurred);
-            return await ImageHelpers.ToPngByte(image);
+            using var resized = await ImageHelpers.ResizeToBitmap(originalImage, _dimensions);
+            using var blurredImage = new BlurredTransformation(false).Transform(resized);
+            return await ImageHelpers.ToPngByte(blurredImage);
         }
     }
 }

@@ -31,9 +31,9 @@ public class HalfBlurImageConverter : IImageConverter
         }
         else
         {
-            using var blurred = await ImageHelpers.ResizeToBitmap(originalImage, _dimensions);
-            using var image = new BlurredTransformation(true).Transform(blurred);
-            return await ImageHelpers.ToPngByte(image);
+            using var resized = await ImageHelpers.ResizeToBitmap(originalImage, _dimensions);
+            using var blurredImage = new BlurredTransformation(true).Transform(resized);
+            return await ImageHelpers.ToPngByte(blurredImage);
         }
     }
 }

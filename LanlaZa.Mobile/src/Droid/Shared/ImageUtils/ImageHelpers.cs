@@ -141,22 +141,22 @@ public static class ImageHelpers
         // determine the correct scaling matrix to scale the original bitmap to fit the targetSize
         if (bitmapAspectRatio > wantAspectRatio)
         {
-            float max = targetHeight / bitmapHeight;
+            float scale = targetHeight / bitmapHeight;
 
             // Factors between 0.9 and 1 are skipped to avoid a resample for a small shrink, so the
             // crop then cuts up to about 10 percent from each dimension. Outside that range scaler
             // must not be null.
-            if (max is < 0.9f or > 1f)
-                scaler!.SetScale(max, max);
+            if (scale is < 0.9f or > 1f)
+                scaler!.SetScale(scale, scale);
             else
                 scaler = null;
         }
         else
         {
-            float max = targetWidth / bitmapWidth;
+            float scale = targetWidth / bitmapWidth;
 
-            if (max is < 0.9f or > 1f)
-                scaler!.SetScale(max, max);
+            if (scale is < 0.9f or > 1f)
+                scaler!.SetScale(scale, scale);
             else
                 scaler = null;
         }
@@ -409,7 +409,7 @@ public static class ImageHelpers
     {
         // The view's own size is not used. A view larger than width by height is clipped.
         Bitmap image = Bitmap.CreateBitmap(width, height, Bitmap.Config.Argb8888);
-        var canvas1 = new Canvas(image);
+        var canvas = new Canvas(image);
 
         var background = view.Background;
 
@@ -417,14 +417,14 @@ public static class ImageHelpers
         // transparent.
         if (background != null)
         {
-            background.Draw(canvas1);
+            background.Draw(canvas);
         }
         else
         {
-            canvas1.DrawColor(Color.White);
+            canvas.DrawColor(Color.White);
         }
 
-        view.Draw(canvas1);
+        view.Draw(canvas);
 
         return image;
     }

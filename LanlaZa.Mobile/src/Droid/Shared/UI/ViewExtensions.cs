@@ -18,13 +18,13 @@ namespace LanlaZa.Mobile.Droid.Shared.UI
             {
                 // Made visible first so the fade-in can be seen.
                 view.Visibility = toViewState;
-                var animation1 = new AlphaAnimation(0.0f, 1.0f) { Duration = duration };
-                view.StartAnimation(animation1);
+                var fadeIn = new AlphaAnimation(0.0f, 1.0f) { Duration = duration };
+                view.StartAnimation(fadeIn);
             }
             else
             {
-                var animation2 = new AlphaAnimation(1.0f, 0.0f) { Duration = duration };
-                view.StartAnimation(animation2);
+                var fadeOut = new AlphaAnimation(1.0f, 0.0f) { Duration = duration };
+                view.StartAnimation(fadeOut);
                 // The new state applies only when the fade ends; until then the view stays
                 // visible.
                 view.Animation.AnimationEnd += (o, e) => { view.Visibility = toViewState; };

@@ -30,8 +30,7 @@ namespace LanlaZa.Mobile.Droid.Shared.Utils
         {
             // Divides by the density scale dpi/160. For example, 300 px at 480 dpi gives 300 / 3 =
             // 100 dp.
-            var dp = (int) Math.Round(px / ((int) context.Resources.DisplayMetrics.DensityDpi / 160f));
-            return dp;
+            return (int) Math.Round(px / ((int) context.Resources.DisplayMetrics.DensityDpi / 160f));
         }
 
         /// <summary>

@@ -90,7 +90,7 @@ namespace LanlaZa.Mobile.Droid.Shared.UI.Fragments
         {
             base.OnResume();
 
-            ScreenOrientationBefore = (Activity as Activity).RequestedOrientation;
+            ScreenOrientationBefore = Activity.RequestedOrientation;
 
             if (IsPopover)
             {
@@ -134,11 +134,8 @@ namespace LanlaZa.Mobile.Droid.Shared.UI.Fragments
         {
             Point size = CalculateDialogWidthHeight();
 
-            int width = size.X;
-            int height = size.Y;
-
             // Set the dialog size
-            window.SetLayout(width, height);
+            window.SetLayout(size.X, size.Y);
         }
 
         private Point CalculateDialogWidthHeight()

@@ -7,7 +7,6 @@ using AndroidX.Fragment.App;
 using LanlaZa.Mobile.Droid.Shared.Custom;
 using LanlaZa.Mobile.Droid.Shared.ImageUtils;
 using System;
-using Android.App;
 
 namespace LanlaZa.Mobile.Droid.Shared.UI.Fragments
 {
@@ -46,11 +45,11 @@ namespace LanlaZa.Mobile.Droid.Shared.UI.Fragments
             IsActive = true;
             try
             {
-                ((Activity)Activity).RequestedOrientation = (Activity.Resources.Configuration.Orientation == Android.Content.Res.Orientation.Portrait) ?
+                Activity.RequestedOrientation = (Activity.Resources.Configuration.Orientation == Android.Content.Res.Orientation.Portrait) ?
                     ScreenOrientation.Portrait :
                     ScreenOrientation.Landscape;
 
-                View.Background = new BitmapDrawable(Activity.Resources, BuildBlur((Activity).FindViewById(Android.Resource.Id.Content), _intensity));
+                View.Background = new BitmapDrawable(Activity.Resources, BuildBlur(Activity.FindViewById(Android.Resource.Id.Content), _intensity));
             }
             catch (Exception)
             {
@@ -88,7 +87,7 @@ namespace LanlaZa.Mobile.Droid.Shared.UI.Fragments
             }
 
             IsActive = false;
-            ((Activity)Activity).RequestedOrientation = ScreenOrientation.Unspecified;
+            Activity.RequestedOrientation = ScreenOrientation.Unspecified;
             Activity.SupportFragmentManager.BeginTransaction().Remove(this).Commit();
         }
     }

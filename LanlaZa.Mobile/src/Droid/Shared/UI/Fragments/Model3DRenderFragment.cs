@@ -278,8 +278,7 @@ namespace LanlaZa.Mobile.Droid.Shared.UI.Fragments
       }
       else if (IsTouch1FingerDown(e))
       {
-        PointF touch = new PointF(e.GetX(), e.GetY());
-        _renderer.InteractionBegan1Finger(touch);
+        _renderer.InteractionBegan1Finger(new PointF(e.GetX(), e.GetY()));
       }
       else if (IsTouch1FingerMove(e))
       {

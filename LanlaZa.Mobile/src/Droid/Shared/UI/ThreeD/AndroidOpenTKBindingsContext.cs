@@ -15,9 +15,9 @@ namespace LanlaZa.Mobile.Droid.Shared.UI.ThreeD
 
     public IntPtr GetProcAddress(string procName)
     {
-      var add = EglGetProcAddress(procName);
-      Console.WriteLine($"GetProcAddress: {procName} -> {add}");
-      return add;
+      var address = EglGetProcAddress(procName);
+      Console.WriteLine($"GetProcAddress: {procName} -> {address}");
+      return address;
     }
 
     public IntPtr GetProcAddress(string procName, int? slot)
