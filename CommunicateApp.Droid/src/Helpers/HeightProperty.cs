@@ -16,7 +16,7 @@ namespace CommunicateApp.Droid.Helpers
 
         public override Object Get(Object object1)
         {
-            return (int)((View)object1).Height;
+            return ((View)object1).Height;
         }
 
         /// <summary>

@@ -30,13 +30,9 @@ namespace CommunicateApp.Droid.Helpers
 			return valueInPx / context.Resources.DisplayMetrics.Density;
 		}
 
-		/// <summary>
-		/// The int is passed to GetDimension, so it is read as a dimension resource id, not as a
-		/// pixel count.
-		/// </summary>
-		public static float ConvertPxToSp(Context context, int resourceValueInPx)
+		public static float ConvertPxToSp(Context context, int dimensionResourceId)
 		{
-			return context.Resources.GetDimension(resourceValueInPx) / context.Resources.DisplayMetrics.Density;
+			return context.Resources.GetDimension(dimensionResourceId) / context.Resources.DisplayMetrics.Density;
 		}
 	}
 }

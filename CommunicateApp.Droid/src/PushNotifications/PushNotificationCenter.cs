@@ -50,14 +50,12 @@ namespace CommunicateApp.Droid.PushNotifications
 
 		public async Task<string> GetToken()
 		{
-			var fbmInstance = FirebaseMessaging.Instance;
-			return (string)await fbmInstance.GetToken();
+			return (string)await FirebaseMessaging.Instance.GetToken();
 		}
 
 		public async Task RemoveToken()
 		{
-			var fbmInstance = FirebaseMessaging.Instance;
-			await fbmInstance.DeleteToken();
+			await FirebaseMessaging.Instance.DeleteToken();
 		}
 
 		#endregion

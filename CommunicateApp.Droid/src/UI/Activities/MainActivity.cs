@@ -687,7 +687,7 @@ namespace CommunicateApp.Droid.UI.Activities
             _closeBannerButton?.SetColorFilter(Color.White, PorterDuff.Mode.SrcIn);
             
             var defaultColor = new ForegroundColorSpan(new Color(this.GetColor(Resource.Color.blueDark)));
-            var lightFontStyle = new TypefaceSpan(FontHelper.MediumFont(ResourceContext));
+            var mediumFontStyle = new TypefaceSpan(FontHelper.MediumFont(ResourceContext));
             var regularFontStyle = new TypefaceSpan(FontHelper.RegularFont(ResourceContext));
 
             string completeText = ResourceContext.GetString(Resource.String.endOfLife_Banner_Text);
@@ -700,8 +700,8 @@ namespace CommunicateApp.Droid.UI.Activities
 
             // Fixed character offsets into the localized banner text. Every translation must be at
             // least 121 characters long, or SetSpan throws. The first 20 characters use the medium
-            // font, despite the variable name.
-            spannableString.SetSpan(lightFontStyle, 0, 20, SpanTypes.ExclusiveExclusive);
+            // font.
+            spannableString.SetSpan(mediumFontStyle, 0, 20, SpanTypes.ExclusiveExclusive);
             spannableString.SetSpan(new UnderlineSpan(), 103, 121, SpanTypes.ExclusiveExclusive);
             _bannerText.SetText(spannableString, TextView.BufferType.Spannable);
         }

@@ -124,8 +124,8 @@ namespace CommunicateApp.Droid.UI.Adapters
                 _hiddenSections.AddRange(Data.Where(x => x.Section == section && (x.ViewType == TableViewType.Element || x.ViewType == TableViewType.Placeholder)));
                 Data.RemoveAll(x => x.Section == section && (x.ViewType == TableViewType.Element || x.ViewType == TableViewType.Placeholder));
                 // The position is the header index plus one, where the removed rows used to start.
-                var s = _hiddenSections.Where(x => x.Section == section);
-                NotifyItemRangeRemoved(Data.FindIndex(x => x.Section == section) + 1, s.Count());
+                var hiddenRows = _hiddenSections.Where(x => x.Section == section);
+                NotifyItemRangeRemoved(Data.FindIndex(x => x.Section == section) + 1, hiddenRows.Count());
             }
         }
 

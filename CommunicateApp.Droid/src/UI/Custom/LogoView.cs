@@ -76,8 +76,8 @@ namespace CommunicateApp.Droid.UI.Custom
                 var image = CreateImageView(ImageSources[i]);
                 AddView(image);
 
-                int paddingLeft = GetMarginLeft(i, GetSpacing());
-                SetConstraintToView(image, paddingLeft);
+                int marginLeft = GetMarginLeft(i, GetSpacing());
+                SetConstraintToView(image, marginLeft);
             }
 
             // BringToFront moves a child to the end of the drawing order. Walking backwards leaves
@@ -139,9 +139,9 @@ namespace CommunicateApp.Droid.UI.Custom
             return imageView;
         }
 
-        int GetMarginLeft(int position, float padding)
+        int GetMarginLeft(int position, float spacing)
         {
-            return (int)((_imageSize + padding) * position);
+            return (int)((_imageSize + spacing) * position);
         }
 
         async Task SetImage(ShapeableImageView image, byte[] bytes)

@@ -15,7 +15,7 @@ namespace CommunicateApp.Droid.UI.Custom
     {
         public event EventHandler<int> ItemTouched;
 
-        private ImageView _backImageView;
+        private ImageView _arrowImageView;
         private ImageView _rotorImageView;
         private int _arrowHeight;
         private int _arrowWidth;
@@ -46,10 +46,10 @@ namespace CommunicateApp.Droid.UI.Custom
 
         public void Init(Context c)
         {
-            _backImageView = new ImageView(c);
+            _arrowImageView = new ImageView(c);
             // Fixed ids let OnTouch tell the circle from the arrow.
-            _backImageView.Id = 222;
-            _backImageView.SetImageResource(Resource.Drawable.rotaryarrow_arrow);
+            _arrowImageView.Id = 222;
+            _arrowImageView.SetImageResource(Resource.Drawable.rotaryarrow_arrow);
 
             _options = new BitmapFactory.Options();
             // Reads only bitmap size, without loading pixels, to size the child views.
@@ -80,7 +80,7 @@ namespace CommunicateApp.Droid.UI.Custom
             arrowLP.AddRule(LayoutRules.AlignParentBottom);
             arrowLP.AddRule(LayoutRules.CenterHorizontal);
             arrowLP.BottomMargin = _arrowWidth/4;
-            AddView(_backImageView, arrowLP);
+            AddView(_arrowImageView, arrowLP);
 
             // Pivot at the circle's center, assuming the circle sits at the bottom with height at
             // least width, so rotation turns around it.
@@ -88,7 +88,7 @@ namespace CommunicateApp.Droid.UI.Custom
             PivotY = _circleHeight - _circleWidth/2;
 
             _rotorImageView.SetOnTouchListener(this);
-            _backImageView.SetOnTouchListener(this);
+            _arrowImageView.SetOnTouchListener(this);
             SetOnTouchListener(this);
         }
 
@@ -131,8 +131,7 @@ namespace CommunicateApp.Droid.UI.Custom
                 // Circle touches only rotate; they never move the view.
                 return true;
             }
-            var imgAction = e.Action;
-            switch (imgAction)
+            switch (e.Action)
             {
                 case MotionEventActions.Down:
                 {

@@ -121,8 +121,8 @@ namespace CommunicateApp.Droid.UI.Custom
             // With attachToRoot true, Inflate returns this view itself. That is why the cast
             // holds, and RemoveAllViews then clears the previous circles and dividers before the
             // rebuild.
-            var inflater = (LinearLayout)LayoutInflater.From(Context).Inflate(Resource.Layout.steps_view_layout, this, true);
-            inflater.RemoveAllViews();
+            var root = (LinearLayout)LayoutInflater.From(Context).Inflate(Resource.Layout.steps_view_layout, this, true);
+            root.RemoveAllViews();
 
             // A MaxSteps of zero or less leaves the row empty. A CurrentStep of 0 marks no step,
             // and one above MaxSteps marks every step as successful.
@@ -150,7 +150,7 @@ namespace CommunicateApp.Droid.UI.Custom
                     var divider = CreateDividerView();
                     divider.SetBackgroundColor(color);
 
-                    inflater.AddView(divider);
+                    root.AddView(divider);
                 }
 
                 var view = CreateRadioView();
@@ -159,7 +159,7 @@ namespace CommunicateApp.Droid.UI.Custom
                 // CreateRadioView sets to the disabled colour.
                 view.IsSelected = i <= CurrentStep;
 
-                inflater.AddView(view);
+                root.AddView(view);
             }
         }
 

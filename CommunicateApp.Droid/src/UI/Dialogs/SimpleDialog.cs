@@ -99,21 +99,21 @@ namespace CommunicateApp.Droid.UI.Dialogs
 
 			// GetButton returns null for a button that was not added, so such a button is not
 			// styled.
-			TextView button = (TextView)( (AlertDialog)Dialog ).GetButton( BUTTON_CLICK_POSITIVE );
-			if( button != null )
+			TextView positiveButton = (TextView)( (AlertDialog)Dialog ).GetButton( BUTTON_CLICK_POSITIVE );
+			if( positiveButton != null )
 			{
-				button.SetTextColor( Color.ParseColor( "#d0004c" ) );
-				button.SetTypeface( Typeface.Monospace, TypefaceStyle.Normal );
+				positiveButton.SetTextColor( Color.ParseColor( "#d0004c" ) );
+				positiveButton.SetTypeface( Typeface.Monospace, TypefaceStyle.Normal );
 				// With FontSize left at 0 the buttons get a text size of 0 sp.
-				button.SetTextSize( ComplexUnitType.Sp, _fontSize );
+				positiveButton.SetTextSize( ComplexUnitType.Sp, _fontSize );
 			}
 
-			TextView button2 = (TextView)( (AlertDialog)Dialog ).GetButton( BUTTON_CLICK_NEGATVE );
-			if( button2 != null )
+			TextView negativeButton = (TextView)( (AlertDialog)Dialog ).GetButton( BUTTON_CLICK_NEGATVE );
+			if( negativeButton != null )
 			{
-				button2.SetTextColor( Color.ParseColor( "#d0004c" ) );
-				button2.SetTypeface( Typeface.Serif, TypefaceStyle.Normal );
-				button2.SetTextSize( ComplexUnitType.Sp, _fontSize );
+				negativeButton.SetTextColor( Color.ParseColor( "#d0004c" ) );
+				negativeButton.SetTypeface( Typeface.Serif, TypefaceStyle.Normal );
+				negativeButton.SetTextSize( ComplexUnitType.Sp, _fontSize );
 			}
 
 			TextView msgTxt = (TextView)Dialog.FindViewById( Android.Resource.Id.Message );

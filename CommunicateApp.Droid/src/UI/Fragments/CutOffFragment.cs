@@ -68,7 +68,7 @@ namespace CommunicateApp.Droid.UI.Fragments
             {
                 // SettingsRefresh must be set by the caller, or this throws once the selection has
                 // changed.
-                CutOffDate cutoffDate = ((int)_selectAdapter.SelectedItem).IntToCutoffDate();
+                CutOffDate cutoffDate = _selectAdapter.SelectedItem.IntToCutoffDate();
                 SettingsRefresh.OnCutoffChange(cutoffDate);
             }
         }

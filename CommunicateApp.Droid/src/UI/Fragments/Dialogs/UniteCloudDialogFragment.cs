@@ -66,11 +66,10 @@ namespace CommunicateApp.Droid.UI.Fragments.Dialogs
         public override void OnStart()
         {
             base.OnStart();
-            // -1 is MATCH_PARENT for both width and height, which makes the dialog fill the
-            // screen.
+            // Makes the dialog fill the screen.
             if (Dialog.Window != null)
             {
-                Dialog.Window.SetLayout(-1, -1);
+                Dialog.Window.SetLayout(WindowManagerLayoutParams.MatchParent, WindowManagerLayoutParams.MatchParent);
                 Dialog.Window.SetStatusBarColor(Color.Transparent);
             }
         }

@@ -41,8 +41,7 @@ namespace CommunicateApp.Droid.UI.Fragments.Guides
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
-            var view = inflater.Inflate(Resource.Layout.guide_two_title_image_view, container, false);
-            return view;
+            return inflater.Inflate(Resource.Layout.guide_two_title_image_view, container, false);
         }
 
         public override void OnViewCreated(View inflatedView, Bundle savedInstanceState)

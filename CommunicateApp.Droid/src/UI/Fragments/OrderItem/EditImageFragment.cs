@@ -244,16 +244,16 @@ namespace CommunicateApp.Droid.UI.Fragments.OrderItem
         {
             int xPosition = (int)_imageView.GetX();
 
-            RelativeLayout.LayoutParams params1 = (RelativeLayout.LayoutParams)this._leftOfDrawingView.LayoutParameters;
-            params1.Width = xPosition;
-            this._leftOfDrawingView.LayoutParameters = params1;
+            RelativeLayout.LayoutParams leftParams = (RelativeLayout.LayoutParams)this._leftOfDrawingView.LayoutParameters;
+            leftParams.Width = xPosition;
+            this._leftOfDrawingView.LayoutParameters = leftParams;
 
-            RelativeLayout.LayoutParams params2 = (RelativeLayout.LayoutParams)this._rightOfDrawingView.LayoutParameters;
-            params2.Width = xPosition;
+            RelativeLayout.LayoutParams rightParams = (RelativeLayout.LayoutParams)this._rightOfDrawingView.LayoutParameters;
+            rightParams.Width = xPosition;
             // Uses the full display width, so this assumes the image parent spans the whole
             // screen.
-            params2.LeftMargin = (int)(Resources.DisplayMetrics.WidthPixels - xPosition);
-            this._rightOfDrawingView.LayoutParameters = params2;
+            rightParams.LeftMargin = Resources.DisplayMetrics.WidthPixels - xPosition;
+            this._rightOfDrawingView.LayoutParameters = rightParams;
         }
 
         private void EditImageTap(EditImageViewType option)
@@ -393,7 +393,7 @@ namespace CommunicateApp.Droid.UI.Fragments.OrderItem
         {
             _infoImageButton.Enabled = false;
             // Blocks repeated taps for 500 ms so the help screen is not opened twice.
-            new Handler().PostDelayed(() => _infoImageButton.Enabled = true, 500);
+            new Handler().PostDelayed(() => _infoImageButton.Enabled = true, ApplicationParameters.GuideEnableDelay);
             var helpCenterFragment = new HelpCenterFragment
             {
                 GuideType = GuideType.ImageFlow,
@@ -514,7 +514,7 @@ namespace CommunicateApp.Droid.UI.Fragments.OrderItem
             Bitmap screenshot = ImageHelpers.TakeScreenshot(_rlImageParentView, _rlImageParentView.Width, _rlImageParentView.Height);
             var finalScreenshot = ImageHelpers.ScaleImageSubset(screenshot,
                 (int)_imageView.GetX(), (int)_imageView.GetY(),
-                (int)_imageView.Width, (int)_imageView.Height, Math.Max(_imageView.Drawable.IntrinsicWidth, _imageView.Drawable.IntrinsicHeight));
+                _imageView.Width, _imageView.Height, Math.Max(_imageView.Drawable.IntrinsicWidth, _imageView.Drawable.IntrinsicHeight));
             // The progress bar becomes visible only after the capture, so it never appears in the
             // image.
             _progressBar.Visibility = ViewStates.Visible;

@@ -337,7 +337,7 @@ namespace CommunicateApp.Droid.UI.Fragments.OrderItem
             _approveButton.Click -= OnApproveClick;
             _rejectButton.Click -= OnRejectClick;
 
-            View.ViewTreeObserver.RemoveOnGlobalLayoutListener((Android.Views.ViewTreeObserver.IOnGlobalLayoutListener)this);
+            View.ViewTreeObserver.RemoveOnGlobalLayoutListener(this);
 
             // Resets the keyboard mode that OnFocusChanged switched to AdjustPan.
             Activity.Window.SetSoftInputMode(SoftInput.AdjustNothing);
@@ -807,7 +807,7 @@ namespace CommunicateApp.Droid.UI.Fragments.OrderItem
         {
             // Clinic users follow a 5-step progress, others a 3-step one. The current step must
             // fall within this range.
-            _progressStepper.MaxSteps = isClinic ? 5 : 3;
+            _progressStepper.MaxSteps = isClinic ? StatusHelper.CountStateStepsClinic : StatusHelper.CountStateStepsLab;
             _progressStepper.CurrentStep = StatusHelper.GetStepForState(orderState, isClinic);
             _progressStepper.StepType = StatusHelper.GetStepTypeForOrderState(orderState, isClinic);
         }

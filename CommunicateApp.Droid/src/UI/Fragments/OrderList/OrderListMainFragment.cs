@@ -54,7 +54,7 @@ namespace CommunicateApp.Droid.UI.Fragments.OrderList
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Android.OS.Bundle savedInstanceState)
         {
-            var statisticsFragmentView = inflater.Inflate(Resource.Layout.OrderListMainFragment, container, false);
+            var inflatedView = inflater.Inflate(Resource.Layout.OrderListMainFragment, container, false);
 
             _caseManager = CaseManager.Instance;
             _userManager = UserManager.Instance;
@@ -69,7 +69,7 @@ namespace CommunicateApp.Droid.UI.Fragments.OrderList
 
             // InitViews must run before CreateOrderListFragment, because it sets
             // _mainFragmentLayoutId, which the phone branch uses to place the list.
-            InitViews(statisticsFragmentView);
+            InitViews(inflatedView);
             CreateOrderListFragment();
 
             // On any launch but the first, the help guide is switched off, so it only ever appears
@@ -82,7 +82,7 @@ namespace CommunicateApp.Droid.UI.Fragments.OrderList
             // Async void. It returns before the end-of-life check finishes, so the dialog or the
             // guide may appear after this view has been returned.
             ShowUcDialogAndHelpCenterIfNeed();
-            return statisticsFragmentView;
+            return inflatedView;
         }
 
         public override void InitLocalizedResources()
@@ -258,9 +258,9 @@ namespace CommunicateApp.Droid.UI.Fragments.OrderList
                 // The pending notification is kept only while its case is known locally. A case
                 // missing after a full download is dropped here, so OpenNotificationCase below
                 // does not start another download.
-                bool isHidden = _caseManager.TryGetCaseById(MyApplication.Instance.DelayedNotification, true).HasValue;
+                bool isKnownLocally = _caseManager.TryGetCaseById(MyApplication.Instance.DelayedNotification, true).HasValue;
 
-                if (!isHidden) {
+                if (!isKnownLocally) {
                     MyApplication.Instance.DelayedNotification = null;
                 }
 

@@ -400,7 +400,7 @@ namespace CommunicateApp.Droid.UI.Fragments.OrderItem.Models
         /// When turnLightOn is true, the view and status bar fade from black to the primary colour;
         /// when false, they fade back. Passing a duration of 0 applies the colour straight away.
         /// </summary>
-        private void AnimateBackgroundColor(View view, bool turnLightOn, int duration = 1000)
+        private void AnimateBackgroundColor(View view, bool turnLightOn, int duration = ApplicationParameters.LightChangeDuration)
         {
             var colorFrom = turnLightOn ? (int)Android.Graphics.Color.Black : ContextCompat.GetColor(Activity, Resource.Color.primaryColor);
             var colorTo = turnLightOn ? ContextCompat.GetColor(Activity, Resource.Color.primaryColor) : (int)Android.Graphics.Color.Black;
@@ -532,7 +532,7 @@ namespace CommunicateApp.Droid.UI.Fragments.OrderItem.Models
                 GuideType = _isInScreenshotMode ? GuideType.Screenshot : GuideType.Model3D,
                 IsModal = true
             }.Show(Activity, Activity.IsTablet(), FragmentTransition.SlideFromBottom);
-            new Handler().PostDelayed(() => _ibHelp.Enabled = true, 500);
+            new Handler().PostDelayed(() => _ibHelp.Enabled = true, ApplicationParameters.GuideEnableDelay);
         }
 
         public bool OnDoubleTap(MotionEvent e)

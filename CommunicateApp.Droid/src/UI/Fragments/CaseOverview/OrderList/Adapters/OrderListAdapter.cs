@@ -238,17 +238,16 @@ namespace CommunicateApp.Droid.UI.Fragments.CaseOverview.OrderList.Adapters
 
         private void RefreshItemCells(int index) 
         {
-            // This is the index of the last item. Example: with 10 items and index 4, it marks
-            // items 4 to 9 changed, 6 in all. An item at index 9 is reported as inserted instead.
-            int itemCount = _itemsSource.Count - 1;
+            // Example: with 10 items and index 4, it marks items 4 to 9 changed, 6 in all. An item at index 9 is reported as inserted instead.
+            int lastIndex = _itemsSource.Count - 1;
 
-            if (index == itemCount)
+            if (index == lastIndex)
             {
                 NotifyItemInserted(index);
                 return;
             }
 
-            NotifyItemRangeChanged(index, itemCount - index + 1);
+            NotifyItemRangeChanged(index, lastIndex - index + 1);
         }
 
         public void RemoveCaseFromGroup(string caseId) 
