@@ -238,7 +238,8 @@ namespace CommunicateApp.Droid.UI.Fragments.CaseOverview.OrderList.Adapters
 
         private void RefreshItemCells(int index) 
         {
-            // Example: with 10 items and index 4, it marks items 4 to 9 changed, 6 in all. An item at index 9 is reported as inserted instead.
+            // Example: with 10 items and index 4, it marks items 4 to 9 changed, 6 in all. An item
+            // at index 9 is reported as inserted instead.
             int lastIndex = _itemsSource.Count - 1;
 
             if (index == lastIndex)
