@@ -36,7 +36,7 @@ public class EndToEndTests
     {
         await using var run = await AppRun.StartAsync();
         run.Send("tap demo_button").Expect("> started MainActivity");
-        run.Screen("\"Peter Nielsen\"", screen => screen.Contains("\"Maria Jensen\""));
+        Listed(run);
         // Leaving the app and coming back keeps the demo user in the case they had open.
         run.Send("permission grant").Send("tap patientNameTextView 1").Screen("#titleTexview \"Maria Jensen\"");
         run.Send("home").Send("return").Screen("#titleTexview \"Maria Jensen\"");
@@ -52,7 +52,7 @@ public class EndToEndTests
         run.SignIn();
         var month = DateTime.Now.AddDays(-3).ToString("MMMM yyyy", CultureInfo.GetCultureInfo("en")).ToUpperInvariant();
         Assert.Matches(new Regex($"\"TODAY\".*\"Maria Jensen\".*\"Design in review\".*\"{month}\".*\"Peter Nielsen\".*\"Received\"", RegexOptions.Singleline),
-            run.Screen("\"Peter Nielsen\"", screen => screen.Contains("\"Maria Jensen\"")));
+            Listed(run));
 
         // Changed a second ago: the app asks for the changes up to the current whole second.
         var added = Guid.NewGuid().ToString();
@@ -108,7 +108,7 @@ public class EndToEndTests
     public async Task ACaseOpensFromTheListWithItsCommentAndItsPhotosTurnPageAndZoomFullScreen()
     {
         await using var run = await AppRun.StartAsync();
-        run.SignIn().Screen("\"Peter Nielsen\"", screen => screen.Contains("\"Maria Jensen\""));
+        Listed(run.SignIn());
         run.Send("tap patientNameTextView 1");
         Assert.Contains("#comment_text \"Margin is short on 11.\"", run.Screen("#titleTexview \"Maria Jensen\""));
         run.Send("back").Send("tap patientNameTextView 2").Screen("#vpSlider [page 1/2]");
@@ -120,7 +120,7 @@ public class EndToEndTests
     public async Task TheConnectionFilterKeepsTheLabsCasesAndASwipedCaseStaysHiddenAfterAPull()
     {
         await using var run = await AppRun.StartAsync();
-        run.SignIn().Screen("\"Peter Nielsen\"", screen => screen.Contains("\"Maria Jensen\""));
+        Listed(run.SignIn());
         run.Send("tap filtersButton").Screen("#viewProvider_Name \"Lars Holm\"");
         run.Send("tap viewProvider_Root 3").Send("back");
         Assert.DoesNotContain("Peter Nielsen", run.Screen("#filtersView"));
@@ -212,6 +212,9 @@ public class EndToEndTests
         // One that comes while the app is in the background shows once the app is back.
         Assert.Contains("The case of Peter Nielsen was updated.", Unlock(run.Send("home").Send($"push {AppRun.Peter}").Send("return")));
     }
+
+    /// <summary>The screen once both seeded cases are listed (the list fills oldest first).</summary>
+    private static string Listed(AppRun run) => run.Screen("\"Peter Nielsen\"", screen => screen.Contains("\"Maria Jensen\""));
 
     /// <summary>While the re-login's sign-in page waits, the lock screen covers the app; signing in there lifts it. Returns the screen then.</summary>
     private static string Unlock(AppRun run)
