@@ -358,6 +358,7 @@ public class ScreensTests : IClassFixture<AppStartTests.Phone>
             await Until(() => !list.Refreshing);
             list.OpenCaseDetail(CaseId);
             Shown<OrderItemFragment>(caseList.ChildFragmentManager);
+            Assert.True(list.IsAdded && list.IsVisible); // the list stays beside the case
         }
         finally
         {

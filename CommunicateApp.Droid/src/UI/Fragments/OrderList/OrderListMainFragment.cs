@@ -341,7 +341,7 @@ namespace CommunicateApp.Droid.UI.Fragments.OrderList
             // FindViewById on it fails.
             if (Activity.IsTablet())
             {
-                _mainFragmentLayoutId = Resource.Id.rl_main_content;
+                _mainFragmentLayoutId = Resource.Id.rl_main_content_phone;
                 _separatorView.BringToFront();
 
                 TabletLeftPanel = inflaterView.FindViewById<FrameLayout>(Resource.Id.left_panel_holder);
@@ -394,8 +394,8 @@ namespace CommunicateApp.Droid.UI.Fragments.OrderList
 
         private void ShowOrderItemFragment(string orderId)
         {
-            // On tablets the details replace the list container. On phones they are shown full
-            // screen from the activity.
+            // On tablets the details go beside the list, which stays in the left panel. On phones
+            // they are shown full screen from the activity.
             _orderItemFragment = new OrderItemFragment(_orderListFragment, this) {
                 CaseId = orderId
             };
