@@ -32,12 +32,12 @@ namespace LanlaZa.Communicate.MetaDataService.Dto.Events
         public Guid NotificationReceiverId { get; set; }
 
         /// <summary>
-        /// Reads UpdateAuthor.UserId, and throws if UpdateAuthor is null.
+        /// Reads UpdateAuthor.UserId, or Guid.Empty when no author is set.
         /// The empty setter lets deserialization pass over the value without error.
         /// </summary>
         public Guid CaseUpdatedByUserId
         {
-            get { return UpdateAuthor.UserId; }
+            get { return UpdateAuthor?.UserId ?? Guid.Empty; }
             set { }
         }
 

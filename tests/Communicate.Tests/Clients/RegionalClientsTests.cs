@@ -1,10 +1,12 @@
 using System.Net;
+using System.Text.Json;
 using LanlaZa.Communicate.ActiveRegions.Client;
 using LanlaZa.Communicate.MetaDataService.Client;
 using LanlaZa.Communicate.MetaDataService.Client.Exceptions;
 using LanlaZa.Communicate.RegionalServiceDiscoveryClient;
 using LanlaZa.Communicate.RegionalServiceDiscoveryClient.RegionResolution;
 using Xunit;
+using CaseNotificationMessage = LanlaZa.Communicate.MetaDataService.Dto.Events.CaseNotificationMessage;
 using NewCase = LanlaZa.Communicate.MetaDataService.Dto.Create.Case;
 
 namespace Communicate.Tests.Clients;
@@ -109,5 +111,13 @@ public class RegionalClientsTests
         Assert.Equal(3, await mapper.GetRegion("tok", new CaseOrigin("DK", 1)));
 
         Assert.Equal(new[] { "http://origin.test/api/v1/regions/DK/2", "http://origin.test/api/v1/regions/DK/1" }, handler.Requests.Select(r => r.RequestUri.ToString()));
+    }
+
+    [Fact]
+    public void ANotificationMessageWithoutAnAuthorSerializes()
+    {
+        var message = new CaseNotificationMessage { CaseId = Guid.NewGuid() };
+
+        Assert.Contains("\"CaseUpdatedByUserId\":\"00000000-0000-0000-0000-000000000000\"", JsonSerializer.Serialize(message));
     }
 }
