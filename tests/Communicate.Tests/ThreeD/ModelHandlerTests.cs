@@ -73,6 +73,25 @@ public class ModelHandlerTests
         Assert.All(placed, v => Assert.True(Math.Abs(Screen(v).X) < 1 && Math.Abs(Screen(v).Y) < 1));
         var centre = Screen(new Vector3f(9.5f, 0.5f, 0.25f));
         Assert.Equal((0f, 0f), (MathF.Round(centre.X, 3), MathF.Round(centre.Y, 3)));
+
+        // Toggling shows the first stage with the jaw back where it places it: the camera then
+        // fits the jaw unmoved beside the crown turned into place.
+        handler.InspectionMode = ModelInspectionMode.Toggle;
+        handler.Render(0);
+        handler.FitCamera(800, 600, 1f, true);
+        viewProjection = camera.View * camera.Projection;
+        centre = Screen(new Vector3f(5f, 0.5f, 0.25f));
+        Assert.Equal((0f, 0f), (MathF.Round(centre.X, 3), MathF.Round(centre.Y, 3)));
+    }
+
+    [Fact]
+    public void StagesOfOneNumberOrderByModelIdEitherWayRound()
+    {
+        var crown = new ModelStage(5, "crown", ModelType.Jaw, ModelAffiliation.Upper, Turned);
+        var jaw = new ModelStage(5, "jaw", ModelType.Jaw, ModelAffiliation.Upper, Turned);
+
+        Assert.True(crown.Compare(crown, jaw) < 0);
+        Assert.True(crown.Compare(jaw, crown) > 0);
     }
 
     [Fact]

@@ -66,8 +66,9 @@ public class ModelHandler
                     break;
                 case ModelInspectionMode.Toggle:
                     // In Toggle mode the valid active stage must be either FirstStage or LastStage, so we set
-                    // it explicitly here.
+                    // it explicitly here, and its models are projected and given to the renderer.
                     ActiveStage = (int)FirstStage;
+                    RenderModels(FirstStage);
                     break;
             }
 

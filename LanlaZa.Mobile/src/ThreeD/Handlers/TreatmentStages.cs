@@ -71,8 +71,7 @@ public class ModelStage : IComparer<ModelStage>, IComparable
     }
 
     /// <summary>
-    /// Orders by stage number first; entries of the same stage with different ids always compare as
-    /// -1, in both directions.
+    /// Orders by stage number first, then by model id (ordinal).
     /// </summary>
     public int Compare(ModelStage? x, ModelStage? y)
     {
@@ -88,7 +87,7 @@ public class ModelStage : IComparer<ModelStage>, IComparable
         {
             return !sameStage
                 ? x.StageNumber.CompareTo(y.StageNumber) 
-                : -1;
+                : string.CompareOrdinal(x.ModelId, y.ModelId);
         }
         return 0;
     }
