@@ -91,6 +91,22 @@ public class HttpHandlingTests
     }
 
     [Fact]
+    public async Task CaseUpdate_AppliesAnIncrementWithoutModelElements()
+    {
+        var id = Guid.NewGuid();
+        var updated = new DateTime(2026, 5, 2, 9, 0, 0, DateTimeKind.Utc);
+        var server = new FakeCaseServer();
+        server.Updates.Add(new UpdatedCase { CaseId = id, Version = 1, UpdatedTime = updated });
+        server.Increment = new CaseIncrement { CaseId = id, Version = 1, UpdatedOn = updated, State = "Designed", StateFlag = "Sent", Actors = new(), Comments = new(), Attachments = new() };
+        var cache = new FakeCaseCache();
+
+        var info = await new CaseUpdater(cache, server, Me, new HashSet<ModelType>()).UpdateCase(new Case(id.ToString()) { RegionId = "1" }, null);
+
+        Assert.Equal(CaseUpdateType.Updated, info.UpdateType);
+        Assert.Equal(1, cache.TryGetCaseById(id.ToString()).Value.Version);
+    }
+
+    [Fact]
     public async Task IsCancelationType_CountsACancelledRequestButNotATimeout()
     {
         var silent = new TcpListener(IPAddress.Loopback, 0);
@@ -116,6 +132,7 @@ public class HttpHandlingTests
         public readonly List<UpdatedCase> Updates = new();
         public readonly Dictionary<Guid, DtoCase> Cases = new();
         public bool HangOnUpdates;
+        public CaseIncrement Increment;
 
         public Task<IEnumerable<int>> GetActiveRegionsAsync(CancellationToken cancellationToken = default) => Task.FromResult<IEnumerable<int>>(new[] { 1 });
         public Task<IEnumerable<UpdatedCase>> GetUpdatedCasesAsync(string regionId, DateTime from, CancellationToken cancellationToken = default) =>
@@ -130,7 +147,7 @@ public class HttpHandlingTests
             return Updates.Where(u => u.CaseId.ToString() == caseId).ToList();
         }
         public Task<string> GetFullCommentAsync(string regionId, string caseId, Guid commentId, CancellationToken cancellationToken = default) => throw new NotSupportedException();
-        public Task<CaseIncrement> GetCaseIncrementAsync(string regionId, UpdatedCase updatedCase, CancellationToken cancellationToken = default) => throw new NotSupportedException();
+        public Task<CaseIncrement> GetCaseIncrementAsync(string regionId, UpdatedCase updatedCase, CancellationToken cancellationToken = default) => Task.FromResult(Increment);
         public Task<RegionalResult<CreatedCase>> CreateCaseAsync(LanlaZa.Communicate.MetaDataService.Dto.Create.Case order, LanlaZa.Communicate.MetaDataService.Dto.Create.Attachment[] attachments, CancellationToken cancellationToken = default) => throw new NotSupportedException();
         public Task AddCommentAsync(string regionId, string caseId, LanlaZa.Communicate.MetaDataService.Dto.Create.Comment comment, LanlaZa.Communicate.MetaDataService.Dto.Create.Attachment[] attachments, CancellationToken cancellationToken = default) => throw new NotSupportedException();
         public Task ApproveCaseAsync(string regionId, string caseId, CancellationToken cancellationToken = default) => throw new NotSupportedException();

@@ -148,9 +148,9 @@ namespace LanlaZa.Mobile.HttpHandling.Cases.Implementation
             UpdateStateAndStatus(ref target, increment.State, increment.StateFlag, _user);
             UpdateComments(ref target, increment.Comments, comments);
             SetRead(ref target);
-            // Unlike the material update, this throws ArgumentNullException when the increment has
-            // no model element list.
-            var scanUpdated = UpdateScans(ref target, increment.Scans, increment.ModelElements, _supportedModelTypes);
+            // Like the material update, an increment without a model element list leaves the scans
+            // unchanged.
+            var scanUpdated = increment.ModelElements != null && UpdateScans(ref target, increment.Scans, increment.ModelElements, _supportedModelTypes);
             var modelUpdated = UpdateModels(ref target, increment.ModelElements, increment.Designs, _supportedModelTypes);
             UpdateAttachments(ref target, increment.Attachments);
 
