@@ -350,20 +350,20 @@ namespace LanlaZa.Mobile.DataStructures.Case {
 
         public override int GetHashCode()
         {
-            // Hashes the collection references rather than their contents, so two cases equal by
-            // content can hash differently.
+            // Hashes the collections by their counts and the patient names without regard to case,
+            // so two cases that Equals finds equal hash alike.
             unchecked { // Overflow is fine, just wrap
                 int hash = 17;
 
                 hash = hash * 23 + Id.GetHashCode();
-                hash = hash * 23 + Actors.GetHashCode();
-                hash = hash * 23 + ModelElements.GetHashCode();
-                hash = hash * 23 + ScanFiles.GetHashCode();
-                hash = hash * 23 + AttachmentInfo.GetHashCode();
+                hash = hash * 23 + Actors.Count;
+                hash = hash * 23 + ModelElements.Count;
+                hash = hash * 23 + ScanFiles.Count;
+                hash = hash * 23 + AttachmentInfo.Count;
                 hash = hash * 23 + StateHistory.GetHashCode();
                 hash = hash * 23 + CaseNumber.GetHashCode();
-                hash = hash * 23 + PatientFirstName.GetHashCode();
-                hash = hash * 23 + PatientLastName.GetHashCode();
+                hash = hash * 23 + StringComparer.OrdinalIgnoreCase.GetHashCode(PatientFirstName);
+                hash = hash * 23 + StringComparer.OrdinalIgnoreCase.GetHashCode(PatientLastName);
                 hash = hash * 23 + Material.GetHashCode();
                 hash = hash * 23 + CreatorClientDatabaseID.GetHashCode();
                 hash = hash * 23 + State.GetHashCode();

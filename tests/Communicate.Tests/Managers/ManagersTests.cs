@@ -51,6 +51,18 @@ public class ManagersTests
     }
 
     [Fact]
+    public void A_copy_of_a_case_with_its_own_actors_and_the_name_in_capitals_is_found_in_a_set()
+    {
+        var original = AppData.NewCase(A, "Ann Lee", 3, "lab-1");
+        var copy = original;
+        copy.Actors = new HashSet<CaseActor>(original.Actors);
+        copy.PatientFirstName = "ANN";
+
+        Assert.True(original.Equals(copy));
+        Assert.Contains(copy, new HashSet<Case> { original });
+    }
+
+    [Fact]
     public void A_hidden_case_leaves_the_list_and_the_cut_off_purges_older_cases_with_their_files()
     {
         using var app = new AppData();
